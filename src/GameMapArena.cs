@@ -1,0 +1,53 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Local arena: the outcome comes from the base map, and rewards come from PopOpponentPanel.item_b.
+/// </summary>
+public class GameMapArena : GameMap
+{
+	public override void Start()
+	{
+        base.Start();
+	}
+
+    public override string GetBGS() { return DataSet.world.arena_bgs; }
+
+    public override int GetClassType() { return 36; }
+
+	private void OnLoadFinish()
+	{
+        // open_states[0] decides whether returning from the arena opens UIJJC or the main table.
+        if (GamePlayer.LocalPlayer.open_states[0] == true)
+        {
+            UIJJC.Open();
+        }
+        else
+        {
+            MainTable.Open();
+        }
+    }
+    public override void OnReturnToMainScene()
+    {
+        Engine.Instance.LoadLevelAsync("Main", OnLoadFinish);
+    }
+    public override void OnShowBattleResult(battle.BattleResultAction action)
+    {
+        base.OnShowBattleResult(action);
+        if( UIPanelBattleSuccess.Instance != null )
+        {
+            List<long> charactors = new List<long>();
+            foreach (GameActor a in aStar._actors)
+            {
+                GameCharactor c = a as GameCharactor;
+                if (c != null && c.card != null)
+                {
+                    charactors.Add(c.card.GetID());
+                }
+            }
+
+            UIPanelBattleSuccess.Instance.InitReward(3, 0, 0, PopOpponentPanel.item_b, charactors.ToArray(), 0);
+        }
+    }
+
+}

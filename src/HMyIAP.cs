@@ -1,0 +1,7 @@
+using System.Net.Sockets;
+
+using UnityEngine;
+
+public class HMyIAP : PureSingleton<HMyIAP>
+{
+}
