@@ -1,4 +1,4 @@
-using GameFriendMgr;
+using static GameFriendMgr;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System;
-using Skill = Card.Skill;
 
 public class Controller
 {

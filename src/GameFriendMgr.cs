@@ -129,6 +129,11 @@ public class GameFriendMgr : NetObject
         eMT_s2c_BlessAllFriendsAck,
     }
 
+    public enum MessageID
+    {
+        c2s_Request = MsgType.eMT_c2s_Ask,
+    }
+
     public GameFriendMgr()
     {
         myfriends = new List<Friend>();

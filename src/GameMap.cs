@@ -13,6 +13,14 @@ using System;
 /// </summary>
 public abstract class GameMap : ObjectBase
 {
+    public enum SKILL_INDEX
+    {
+        SKILL1,
+        SKILL2,
+        SKILL3,
+        SKILL4,
+    }
+
     public static GameWorld.Msg_s2c_PlayVideoAck video;
     public static bool IsPlayVideo
     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using battle;
-using Document;
+using static Document;
 
 /// <summary>
 /// Event-level battle map: enemies wait in a reserve list until summoned, kills are counted per

@@ -481,7 +481,7 @@ public class GameMapDefense : GameMapHand
     protected override void OnPlayActionEnd(battle.Action ac)
     {
         base.OnPlayActionEnd(ac);
-        if(ac.type == ActionType.eBattleSummon)
+        if(ac.type == (int)battle.ActionType.Summon)
         {
             step = UpdateStep.Battle;
             target = SelectTarget();

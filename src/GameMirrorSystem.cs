@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Document;
+using static Document;
 
 /// <summary>
 /// Ranked mirror battle state: remaining battles, tickets bought today, bless settings and the

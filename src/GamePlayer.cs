@@ -161,6 +161,14 @@ public class GamePlayer : NetObject {
 		eMt_s2c_IsSweep,       //是否开启扫荡
 		
 		eMT_s2c_SweepMirrorLevelAck,       //  无尽关扫荡
+		eMT_c2s_SweepKeJi,
+	}
+
+	public enum MessageID
+	{
+		c2s_BuyActivityTicket = MsgType.eMT_c2s_BuyActivityTicket,
+		c2s_SweepKeJi = MsgType.eMT_c2s_SweepKeJi,
+		s2c_OnPassActivityKeJi = MsgType.eMt_s2c_OnPassActivityKeJi,
 	}
 
 	public enum Functions {
@@ -210,6 +218,7 @@ public class GamePlayer : NetObject {
     public int fanYongNum;
     public int zhuanYongNum;
     public int chuanQiNum;
+    public int need_send_update_task_state;
 	// info
 	public int accountId;
 	public int guid;
@@ -1847,11 +1856,16 @@ public class GamePlayer : NetObject {
 		public int reset;
 	}
 
-	public class TaskData
+	public class task_state
 	{
 		public int id;
-		public string progress;
+		public int[] param;
 		public int state;
+	}
+
+	public class TaskData : task_state
+	{
+		public string progress;
 	}
 
 	public class Msg_c2s_GetTaskList

@@ -99,6 +99,11 @@ public class GameShop : NetObject {
             eMT_s2c_RefreshShopAck
         };
 
+        public enum MessageID
+        {
+            c2s_BuyItem = MsgType.eMT_c2s_BuyItem,
+        }
+
         public class Msg_c2s_BuyItem
         {
             public int index;

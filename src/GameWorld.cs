@@ -162,6 +162,18 @@ public class GameWorld : NetObject {
 		/// </summary>
 		eMT_s2c_GetTurnIsOpen,						//天天转开服第三天之后才开放
 	}
+
+	public enum MessageID
+	{
+		c2s_ClickLink = MsgType.eMT_c2s_ClickLink,
+	}
+
+	public enum enMessage
+	{
+		C2S_TurnReq = MsgType.eMT_c2s_Turn,
+		C2S_TurnInfoReq = MsgType.eMT_c2s_GetTurnInfo,
+		C2S_TurnAllRewardReq = MsgType.eMT_c2s_GetAllReward,
+	}
 	
 	/// <summary>
 	/// Implicit ordinals from zero as well, so the order here fixes the integer each channel takes.

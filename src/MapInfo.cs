@@ -1,5 +1,5 @@
 using UnityEngine;
-using Document;
+using static Document;
 using System.Collections.Generic;
 
 /// <summary>

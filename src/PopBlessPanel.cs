@@ -1,5 +1,5 @@
 using UnityEngine;
-using GamePlayer;
+using static GamePlayer;
 
 public class PopBlessPanel : MonoBehaviour 
 {

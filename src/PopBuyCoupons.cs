@@ -1,4 +1,4 @@
-using GameWorld;
+using static GameWorld;
 using UnityEngine;
 
 public class PopBuyCoupons : MonoBehaviour

@@ -4,6 +4,17 @@
 /// </summary>
 public class Skill : NetObject
 {
+	/// <summary>
+	/// Target kinds that need no tap: the skill is fired at once. The enemy kinds lie past the
+	/// table's codes 0-4 (GameBattler.GetSkillTargetBattlers).
+	/// </summary>
+	public static class TARGET
+	{
+		public const int TARGET_SELF = 2;
+		public const int TARGET_ENERMY_HP_MIN = 5;
+		public const int TARGET_ENERMY_RAND = 6;
+	}
+
 	private int _level;
 	public  int _baseId;
 	private bool _learn;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using GamePlayer;
+using static GamePlayer;
 
 public class TaskPanel : MonoBehaviour
 {

@@ -477,7 +477,7 @@ public class TestGameMap : GameMap
 
 	protected override battle.PlayAction createPlayAction(battle.Action ac)
 	{
-		switch(ac.type)
+		switch((battle.ActionType)ac.type)
 		{
 			case battle.ActionType.SKILL:
 				return new battle.PlayAction_UseSkill(this, (battle.SkillAction)ac, _fx);

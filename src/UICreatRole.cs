@@ -295,7 +295,7 @@ public class UICreatRole : MonoBehaviour {
 
 		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
 	}
-	public void OnCreateRoleAck(Msg msg)
+	public void OnCreatePlayerAck(Msg msg)
 	{
 		Debug.Log ("创建角色返回");		
 		Engine.HideWaitingUI();

@@ -169,6 +169,11 @@ public class UIDialog : MonoBehaviour
         return Open(text, null, null);
     }
 
+    public static UIDialog Open(string text, string[] btn)
+    {
+        return Open(text, btn, null);
+    }
+
     /// <summary>
     /// 弹出对话框
     /// </summary>

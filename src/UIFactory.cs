@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
-using GameWorld;
-using GamePlayer;
+using static GameWorld;
+using static GamePlayer;
 
 public class UIFactory : MonoBehaviour
 {

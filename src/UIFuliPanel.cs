@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GamePlayer;
+using static GamePlayer;
 using System.Collections.Generic;
 
 /// <summary>

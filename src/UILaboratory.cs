@@ -1,9 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GamePlayer;
+using static GamePlayer;
 using UnityEngine;
-using UnionBattle;
 using System.Linq;
 public class UILaboratory : MonoBehaviour {
 	public UISprite robotcompoundmark;		//合成界面合成提示

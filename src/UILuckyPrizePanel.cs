@@ -1,5 +1,5 @@
 using UnityEngine;
-using GamePlayer;
+using static GamePlayer;
 
 /// <summary>
 /// Lucky draw panel: single pulls (type 0) and ten-pulls (type 1). Each day, up to

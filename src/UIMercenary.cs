@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using GamePlayer;
+using static GamePlayer;
 
 public class UIMercenary : MonoBehaviour {
 	public UILabel name;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameWorld;
+using static GameWorld;
 
 public class UIWaiting : MonoBehaviour
 { 	

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using GameWorld;
+using static GameWorld;
 
 
 public class UIWheelsPrizePanel : MonoBehaviour
@@ -238,7 +238,7 @@ public class UIWheelsPrizePanel : MonoBehaviour
 
         // NGUITools.AddChild parents the panel under the UI root so it takes on that root's layer
         // and scale.
-        Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, Resources.Load("UIWheelsPrizePanel")).GetComponent<UIWheelsPrizePanel>();
+        Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, Resources.Load("UIWheelsPrizePanel") as GameObject).GetComponent<UIWheelsPrizePanel>();
 
         PureSingleton<MyIAP>.instance.CheckIAPReceipt();
         return Instance;

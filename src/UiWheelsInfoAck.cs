@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameWorld;
+using static GameWorld;
 
 
 public class UiWheelsInfoAck : PureSingleton<UiWheelsInfoAck>

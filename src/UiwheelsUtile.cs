@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using GameWorld;
+using static GameWorld;
 
 public class UiwheelsUtile : MonoBehaviour
 {

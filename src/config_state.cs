@@ -20,7 +20,9 @@ public class config_state
         NoSkill,//无法使用技能
         NoAttack,//无法使用物攻
         NoEvade,//无法闪避
-        NoDebuff//无负面状态
+        NoDebuff,//无负面状态
+        Miss,
+        MissMagic,
     };
 
     public int id;

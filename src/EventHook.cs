@@ -1,0 +1,4 @@
+public static class EventHook
+{
+    public static bool havenewmsg;
+}

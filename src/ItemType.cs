@@ -1,0 +1,4 @@
+public enum ItemType
+{
+    eIT_Equip = 1,
+}

@@ -1,0 +1,5 @@
+public class PlayerInfo
+{
+    public long id;
+    public string name;
+}

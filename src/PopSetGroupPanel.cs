@@ -1,0 +1,137 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Team popup of the activity, mirror and arena battles: five slots of the player's own mechs
+/// (CallRobot rows), as in PopVFightingSetGroup6. rtid is GamePlayer.Group itself. A non-zero
+/// typelimit lists only the mechs of that type.
+/// </summary>
+public class PopSetGroupPanel : MonoBehaviour {
+    public GameObject father;
+    public GameObject son;
+    public ArrayList robotObj = new ArrayList();
+
+    public UIImageButton btnback;
+    public UIImageButton[] robotset;
+    public UISprite[] kuang;
+    public UITexture[] image;
+    public BitmapFont[] showlevel;
+
+    public long[] rtid = new long[6];
+    public GameCard card;
+    public int typelimit;
+
+    public static PopSetGroupPanel Instance;
+
+    void Start()
+    {
+        UIEventListener.Get(btnback.gameObject).onClick = OnBack;
+        UIEventListener.VoidDelegate[] sets = { OnSet1, OnSet2, OnSet3, OnSet4, OnSet5 };
+        for (int i = 0; i < robotset.Length; i++)
+        {
+            UIEventListener.Get(robotset[i].gameObject).onClick = sets[i];
+        }
+        foreach (GameCard mecha in GamePlayer.LocalPlayer.Package.cards)
+        {
+            if (typelimit != 0 && mecha.type() != typelimit)
+                continue;
+            CallRobot cr = NGUITools.AddChild(father, son).GetComponent<CallRobot>();
+            cr.transform.localPosition = new Vector3(0, 210 - 120 * robotObj.Count, 0);
+            cr.RobotInfo(mecha);
+            robotObj.Add(cr);
+        }
+        RefreshGroup();
+    }
+
+    public void OnBack(GameObject go)
+    {
+        Close();
+    }
+
+    /// <summary>
+    /// Team badge on the rows of slots 0-4 (the guard, trade and fallen badges stay), then the slots.
+    /// </summary>
+    public void RefreshGroup()
+    {
+        for (int i = 0; i < robotObj.Count; i++)
+        {
+            CallRobot cr = robotObj[i] as CallRobot;
+            if (System.Array.IndexOf(rtid, cr.card.GetID(), 0, 5) >= 0)
+            {
+                cr.groupsign.gameObject.SetActive(true);
+                cr.groupsign.spriteName = "06战斗出击标头信息底图";
+            }
+            else if (cr.groupsign.spriteName != "20联盟_卡片守营中标志" &&
+                     cr.groupsign.spriteName != "20联盟_卡片贸易中标志" &&
+                     cr.groupsign.spriteName != "21V作战_已阵亡标志")
+            {
+                cr.groupsign.gameObject.SetActive(false);
+            }
+        }
+        for (int i = 0; i < 5; i++)
+        {
+            GameCard gc = ObjectManager.Find<GameCard>(rtid[i]);
+            if (gc != null)
+                SlotShow(i, gc.BaseData(), gc.level());
+            else
+                SlotShow(i, null, 0);
+        }
+    }
+
+    void SlotShow(int p, config_card cc, int level)
+    {
+        if (p >= kuang.Length)
+            return;
+        kuang[p].gameObject.SetActive(cc != null);
+        kuang[p].color = cc != null ? Util.quality_color(cc.quality) : Color.white;
+        image[p].mainTexture = cc != null ? ResourceManager.LoadIcon(cc.icon1) : null;
+        showlevel[p].number = level;
+    }
+
+    /// <summary>
+    /// The picked card moves here from any other slot; with no pick a click empties the slot.
+    /// </summary>
+    void OnSet(int p)
+    {
+        if (card != null)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                if (rtid[i] == card.GetID())
+                    rtid[i] = 0;
+            }
+            rtid[p] = card.GetID();
+            card = null;
+        }
+        else if (rtid[p] != 0)
+            rtid[p] = 0;
+        else
+            return;
+        RefreshGroup();
+    }
+
+    public void OnSet1(GameObject go) { OnSet(0); }
+    public void OnSet2(GameObject go) { OnSet(1); }
+    public void OnSet3(GameObject go) { OnSet(2); }
+    public void OnSet4(GameObject go) { OnSet(3); }
+    public void OnSet5(GameObject go) { OnSet(4); }
+
+    public static PopSetGroupPanel Open(int limit)
+    {
+        if (Instance != null)
+        {
+            return Instance;
+        }
+        Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, Resources.Load("PopSetGroupPanel") as GameObject).GetComponent<PopSetGroupPanel>();
+        Instance.rtid = GamePlayer.LocalPlayer.Group;
+        Instance.typelimit = limit;
+        return Instance;
+    }
+
+    public static void Close()
+    {
+        if (Instance == null) return;
+        Destroy(Instance.gameObject);
+        Instance = null;
+    }
+}

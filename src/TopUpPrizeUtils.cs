@@ -1,0 +1,9 @@
+public class TopUpPrizeUtils
+{
+    public static int overTimeCount;
+
+    public void TopUpprizeHuiDiao(int orderId)
+    {
+        SDK.Pay(orderId);
+    }
+}

@@ -1,0 +1,88 @@
+using UnityEngine;
+
+/// <summary>
+/// Campaign map: the chapter list and the gates of the selected chapter and difficulty.
+/// </summary>
+public class UIFighting : MonoBehaviour
+{
+    public GameObject chapterroot;
+    public GameObject chapterprefab;
+    public UISprite warmap;
+    public UIGrid Gateslist;
+    public NewCallGate[] gateObj;
+    public UIImageButton backbtn;
+
+    public int Selectdifficulty;
+    public int Selectchapter;
+    public int Selectgateid;
+    public string maptype;
+    public int currentcp;
+    // Level id that gets the arrow, or 0.
+    public int jumpgate;
+    public static bool hidearrow;
+
+    public static UIFighting Instance;
+
+    void Start()
+    {
+        UIEventListener.Get(backbtn.gameObject).onClick = OnBack;
+        for (int i = 1, imax = DataSet.GetMaxChapters(); i <= imax; i++)
+        {
+            CallChapter cc = NGUITools.AddChild(chapterroot, chapterprefab).GetComponent<CallChapter>();
+            cc.ShowChapterName(i, GamePlayer.LocalPlayer.level >= DataSet.world.level_chapter_open_level[i - 1]);
+            if (i == currentcp)
+            {
+                cc.OnClick();
+            }
+        }
+        chapterroot.GetComponent<UIGrid>().Reposition();
+    }
+
+    void OnBack(GameObject go)
+    {
+        Close();
+        MainTable.Open();
+    }
+
+    void OnDestroy()
+    {
+        Instance = null;
+    }
+
+    /// <summary>
+    /// Chapter 0 opens the chapter of the newest level not yet cleared at this difficulty, or the
+    /// last chapter when all are cleared.
+    /// </summary>
+    public static void Open(int chapter, int type, int gate)
+    {
+        if (Instance != null)
+        {
+            return;
+        }
+        Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, Resources.Load("UIFighting") as GameObject).GetComponent<UIFighting>();
+        if (chapter == 0)
+        {
+            int newest = GamePlayer.LocalPlayer.GetNewLevelID(type);
+            chapter = newest > 0 ? DataSet.GetLevel(newest).chapter : DataSet.GetMaxChapters();
+        }
+        Instance.currentcp = chapter;
+        Instance.Selectchapter = chapter;
+        Instance.Selectdifficulty = type;
+        Instance.jumpgate = gate;
+    }
+
+    public static void OpenFromFB(int chapter, int difficulty, int levelId)
+    {
+        Open(chapter, difficulty, levelId);
+    }
+
+    public static void Close()
+    {
+        if (Instance == null)
+        {
+            return;
+        }
+        Destroy(Instance.gameObject);
+        Instance = null;
+    }
+}

@@ -1,0 +1,4 @@
+public static class Uibool
+{
+    public static bool boo;
+}

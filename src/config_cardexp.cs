@@ -1,0 +1,4 @@
+public class config_cardexp
+{
+    public int type1;
+}

@@ -1,0 +1,5 @@
+public class config_def_level
+{
+    public int defId;
+    public string enemy;
+}

@@ -1,0 +1,7 @@
+public class config_defense
+{
+    public int id;
+    public int level;
+    public string playerStart;
+    public string bgs;
+}

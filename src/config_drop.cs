@@ -1,0 +1,4 @@
+public class config_drop
+{
+    public int group;
+}

@@ -1,0 +1,3 @@
+public class config_guide_detail
+{
+}

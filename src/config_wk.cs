@@ -1,0 +1,4 @@
+public class config_wk
+{
+    public string enemys;
+}

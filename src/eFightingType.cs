@@ -1,0 +1,6 @@
+// The difficulty of config_level.
+public enum eFightingType
+{
+    Normal,
+    Elite,
+}

@@ -1,0 +1,8 @@
+// Stand-in for AnySDK's push callback codes.
+namespace anysdk
+{
+    public enum AnySDKPushStatusCode
+    {
+        kGetPublishInfoSucess
+    }
+}

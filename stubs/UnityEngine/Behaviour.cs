@@ -1,0 +1,17 @@
+// Part of the stand-in for the Unity engine: a component that can be enabled and disabled.
+
+namespace UnityEngine {
+
+public class Behaviour : Component {
+    private bool m_Enabled = true;
+
+    public bool enabled {
+        get { return m_Enabled; }
+        set {
+            if (m_Enabled == value) return;
+            m_Enabled = value;
+            if (this is MonoBehaviour mb && m_GameObject != null) EngineLoop.Refresh(mb);
+        }
+    }
+}
+}
