@@ -26,6 +26,7 @@ public class Client
     bool _result;
     string _why;
     byte[] _buffer = new byte[64 * 1024];
+    Queue<Msg> _received = new Queue<Msg>();
     int _count;
 
     public Client()
@@ -122,24 +123,21 @@ public class Client
         if (!_connected)
             return;
 
-        List<Msg> received = new List<Msg>();
         try
         {
-            if (_broken)
-                throw new IOException("connection lost");
-            while (_socket.Poll(0, SelectMode.SelectRead))
+            while (!_broken && _socket.Poll(0, SelectMode.SelectRead))
             {
                 if (_count == _buffer.Length)
                     Array.Resize(ref _buffer, _buffer.Length * 2);
                 int n = _socket.Receive(_buffer, _count, _buffer.Length - _count, SocketFlags.None);
                 if (n == 0)
-                    throw new IOException("connection closed by the server");
+                    _broken = true;
                 _count += n;
             }
             int offset = 0;
             Msg msg;
             while ((msg = Msg.Decode(_buffer, ref offset, _count)) != null)
-                received.Add(msg);
+                _received.Enqueue(msg);
             Buffer.BlockCopy(_buffer, offset, _buffer, 0, _count - offset);
             _count -= offset;
         }
@@ -151,12 +149,12 @@ public class Client
             throw e as IOException ?? new IOException(e.Message, e);
         }
 
-        int generation = _generation;
-        foreach (Msg msg in received)
+        while (_received.Count > 0)
+            callback.ProcessNetMessage(_received.Dequeue());
+        if (_broken)
         {
-            if (generation != _generation)
-                break;
-            callback.ProcessNetMessage(msg);
+            Disconnect();
+            throw new IOException("connection lost");
         }
     }
 
@@ -173,6 +171,7 @@ public class Client
         _connected = false;
         _broken = false;
         _count = 0;
+        _received.Clear();
         if (socket != null)
             socket.Close();
     }

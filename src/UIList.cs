@@ -1,5 +1,5 @@
 // Indexes of UIManager.UIList.
 public static class UIList
 {
-    public const int PageGroup = 44;
+    public const int PageGroup = 11;
 }

@@ -1,9 +1,9 @@
 // Indexes of UIManager.UIList.
 public enum UIType
 {
+    UITASK = 4,
+    TOPUP = 5,
+    PopBuyPanel = 6,
+    PopVFightChoiceDifficultyPanel = 8,
     TYPE_LOGIN = 37,
-    UITASK = 38,
-    TOPUP = 39,
-    PopBuyPanel = 40,
-    PopVFightChoiceDifficultyPanel = 41,
 }

@@ -1,6 +1,6 @@
 // Indexes of UIManager.UIList.
 public enum UIWindowType
 {
-    UISharePanel = 42,
-    UISpaceStation = 43,
+    UISharePanel = 9,
+    UISpaceStation = 10,
 }
