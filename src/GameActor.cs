@@ -13,7 +13,7 @@ public class GameActor : ObjectBase
     public int d;
     public GameMap map;
 
-    protected Animator anim;
+    Animator anim;
 
     /// <summary>
     /// Actors built from the server's battle document get the live map here.
@@ -69,6 +69,14 @@ public class GameActor : ObjectBase
         if (anim != null && !string.IsNullOrEmpty(name))
         {
             anim.Play(Animator.StringToHash("Base Layer." + name));
+        }
+    }
+
+    protected void SetEva(bool eva)
+    {
+        if (anim != null)
+        {
+            anim.SetBool("eva", eva);
         }
     }
 

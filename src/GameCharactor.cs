@@ -62,18 +62,8 @@ public class GameCharactor : GameBattler
         NotifyMoveEnd();
     }
 
-    public override void ActionAnimation(string animName)
-    {
-        PlayAnimation(animName);
-    }
-
-    public override void SetEvaState(bool evaState)
-    {
-        if (anim != null)
-        {
-            anim.SetBool("eva", evaState);
-        }
-    }
+    public override void ActionAnimation(string animName) { PlayAnimation(animName); }
+    public override void SetEvaState(bool evaState) { SetEva(evaState); }
 
     public override void OnSerialize(bool load, Serialize owner, Document.SNode node)
     {

@@ -23,11 +23,11 @@ public class PopSetGroupPanel : MonoBehaviour {
 
     public static PopSetGroupPanel Instance;
 
-    void Start()
+    protected virtual void Start()
     {
         UIEventListener.Get(btnback.gameObject).onClick = OnBack;
         UIEventListener.VoidDelegate[] sets = { OnSet1, OnSet2, OnSet3, OnSet4, OnSet5 };
-        for (int i = 0; i < robotset.Length; i++)
+        for (int i = 0; i < robotset.Length && i < sets.Length; i++)
         {
             UIEventListener.Get(robotset[i].gameObject).onClick = sets[i];
         }
@@ -43,7 +43,7 @@ public class PopSetGroupPanel : MonoBehaviour {
         RefreshGroup();
     }
 
-    public void OnBack(GameObject go)
+    public virtual void OnBack(GameObject go)
     {
         Close();
     }
@@ -78,7 +78,7 @@ public class PopSetGroupPanel : MonoBehaviour {
         }
     }
 
-    void SlotShow(int p, config_card cc, int level)
+    protected void SlotShow(int p, config_card cc, int level)
     {
         if (p >= kuang.Length)
             return;

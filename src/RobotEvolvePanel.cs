@@ -9,7 +9,6 @@ public class RobotEvolvePanel : MonoBehaviour
     public UITexture ssimage;
     public UILabel ssnum;
     public UIImageButton closebtn;
-    public GameCard card;
 
     void Start()
     {
@@ -23,7 +22,6 @@ public class RobotEvolvePanel : MonoBehaviour
 
     public void CardInfo(GameCard c)
     {
-        card = c;
         int have = GamePlayer.LocalPlayer.Package.ItemNumber(c.GetCardSS());
         ssimage.mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(c.GetCardSS()).icon);
         ssnum.text = c.star() < c.GetCardMaxStar() ? string.Format("{0}/{1}", have, c.GetAddStarItemCount()) : have.ToString();

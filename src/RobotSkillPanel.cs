@@ -8,7 +8,6 @@ public class RobotSkillPanel : MonoBehaviour
     public UILabel[] skillname;
     public UILabel[] skilllevel;
     public UIImageButton closebtn;
-    public GameCard card;
 
     void Start()
     {
@@ -22,7 +21,6 @@ public class RobotSkillPanel : MonoBehaviour
 
     public void CardInfo(GameCard c)
     {
-        card = c;
         Skill[] skills = { c.skill1(), c.skill2(), c.skill3(), c.skill4() };
         for (int i = 0; i < 4; i++)
         {

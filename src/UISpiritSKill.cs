@@ -1,16 +1,6 @@
-using UnityEngine;
-
 /// <summary>
 /// An entry of the action menu's spirit skill list; a click selects its skill on the map.
 /// </summary>
-public class UISpiritSKill : MonoBehaviour
+public class UISpiritSKill : UISkill
 {
-    public UILabel name;
-    public Skill skill;
-
-    public void Init(GameBattler battler, Skill s)
-    {
-        skill = s;
-        name.text = s.valid ? s.name() : string.Empty;
-    }
 }
