@@ -378,7 +378,7 @@ public class Login : MonoBehaviour
             // decode
             NetSerialize s = new NetSerialize();
             // The first decoded object must be the GamePlayer.
-            s.fromJSONString(Util.bytesToString(recv.playerData));
+            s.fromJSONString(recv.playerData.bytesToString());
             GamePlayer.LocalPlayer = (GamePlayer)s.Objects[0];
 
             if (!relogin)

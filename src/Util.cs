@@ -23,7 +23,7 @@ public static class Util
         return Encoding.UTF8.GetBytes(ToString(obj));
     }
 
-    public static string bytesToString(byte[] data)
+    public static string bytesToString(this byte[] data)
     {
         return Encoding.UTF8.GetString(data);
     }
