@@ -5,8 +5,6 @@ using UnityEngine;
 /// </summary>
 public class DropBox : MonoBehaviour
 {
-    public int item;
-
     public static DropBox Create()
     {
         GameObject prefab = battle.BattleResourceCache.LoadResource<GameObject>("DropBox");
@@ -15,7 +13,6 @@ public class DropBox : MonoBehaviour
 
     public void Init(int itemId, Vector3 pos)
     {
-        item = itemId;
         transform.position = pos;
     }
 }

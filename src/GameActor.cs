@@ -16,7 +16,7 @@ public class GameActor : ObjectBase
     Animator anim;
 
     /// <summary>
-    /// Actors built from the server's battle document get the live map here.
+    /// Actors placed in the scene get the live map here.
     /// </summary>
     public virtual void Start()
     {
@@ -85,6 +85,9 @@ public class GameActor : ObjectBase
         base.OnSerialize(load, owner, node);
         if (load)
         {
+            // The document's map exists before any object loads, and its Start may use the
+            // actors' groups before their own Start runs.
+            map = GameMap.Instance;
             x = node.get("x", x);
             y = node.get("y", y);
             d = node.get("d", d);

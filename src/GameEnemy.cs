@@ -48,7 +48,6 @@ public class GameEnemy : GameBattler
         _level = soldier;
         _card = pickcard;
         _star = rarity;
-        _skills = null;
         group = map.GetGroup(map.groups.Count);
         alise = string.Empty;
         Reset();

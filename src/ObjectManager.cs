@@ -25,7 +25,6 @@ public static class ObjectManager
         switch (classType)
         {
             case ClassType.GamePlayer: obj = new GamePlayer(); break;
-            case ClassType.GameWorld: obj = new GameWorld(); break;
             case ClassType.GamePackage: obj = new GamePackage(); break;
             case ClassType.GameCard: obj = new GameCard(); break;
             case ClassType.GameShop: obj = new GameShop(); break;

@@ -13,8 +13,7 @@ public class PopFightPanel : PopSetGroupPanel {
 
     protected override void Start()
     {
-        if (robotset.Length > 5)
-            UIEventListener.Get(robotset[5].gameObject).onClick = OnSet6;
+        UIEventListener.Get(robotset[5].gameObject).onClick = OnSet6;
         power.text = lvpower.ToString();
         base.Start();
     }

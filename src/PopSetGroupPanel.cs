@@ -27,7 +27,7 @@ public class PopSetGroupPanel : MonoBehaviour {
     {
         UIEventListener.Get(btnback.gameObject).onClick = OnBack;
         UIEventListener.VoidDelegate[] sets = { OnSet1, OnSet2, OnSet3, OnSet4, OnSet5 };
-        for (int i = 0; i < robotset.Length && i < sets.Length; i++)
+        for (int i = 0; i < sets.Length; i++)
         {
             UIEventListener.Get(robotset[i].gameObject).onClick = sets[i];
         }
@@ -80,8 +80,6 @@ public class PopSetGroupPanel : MonoBehaviour {
 
     protected void SlotShow(int p, config_card cc, int level)
     {
-        if (p >= kuang.Length)
-            return;
         kuang[p].gameObject.SetActive(cc != null);
         kuang[p].color = cc != null ? Util.quality_color(cc.quality) : Color.white;
         image[p].mainTexture = cc != null ? ResourceManager.LoadIcon(cc.icon1) : null;

@@ -2,6 +2,6 @@ using UnityEngine;
 
 public class PopStoragePanel : MonoBehaviour
 {
-    // Storage filter in use when the popup opened: 0 all, 1 parts, 2 equipments, 3 props, 4 gems.
+    // Storage filter last chosen in StoragePanel: 0 all, 1 parts, 2 equipments, 3 props, 4 gems.
     public int sltclassfiy;
 }

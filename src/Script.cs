@@ -18,7 +18,7 @@ public class Script
 
     public bool Trigger(config_script.ConditionType condition)
     {
-        if (_line >= 0 || (int)_data.condition != (int)condition)
+        if (_line >= 0 || _data.condition != condition)
         {
             return false;
         }

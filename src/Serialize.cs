@@ -47,15 +47,9 @@ public abstract class Document
 		{
 			object d = dfV;
 			if (d is int) return (T)(object)get(key, (int)d);
-			if (d is long) return (T)(object)get(key, (long)d);
-			if (d is double) return (T)(object)get(key, (double)d);
-			if (d is bool) return (T)(object)get(key, (bool)d);
-			if (typeof(T) == typeof(string)) return (T)(object)get(key, (string)d);
 			if (typeof(T) == typeof(int[])) return (T)(object)get(key, (int[])d);
-			if (typeof(T) == typeof(long[])) return (T)(object)get(key, (long[])d);
-			if (typeof(T) == typeof(double[])) return (T)(object)get(key, (double[])d);
 			if (typeof(T) == typeof(bool[])) return (T)(object)get(key, (bool[])d);
-			return (T)(object)get(key, (string[])d);
+			return (T)(object)get(key, (string)d);
 		}
 
 		public abstract SNode getChild(string key);

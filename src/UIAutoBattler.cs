@@ -7,11 +7,9 @@ public class UIAutoBattler : MonoBehaviour
 {
     public UITexture icon;
     public UILabel name;
-    public GameBattler battler;
 
     public void Init(GameBattler b)
     {
-        battler = b;
         icon.mainTexture = ResourceManager.LoadIcon(b.icon1());
         name.text = b.name();
     }

@@ -25,9 +25,9 @@ public class UIPanelLoading : MonoBehaviour
         }
     }
 
-    public static UIPanelLoading Open()
+    public static void Open()
     {
-        return Open<UIPanelLoading>("UIPanelLoading");
+        Open<UIPanelLoading>("UIPanelLoading");
     }
 
     protected static UIPanelLoading Open<T>(string prefab) where T : UIPanelLoading

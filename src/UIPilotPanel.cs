@@ -6,14 +6,12 @@ public class UIPilotPanel : MonoBehaviour {
     public UISprite pilotdegree;
     public UILabel degreename;
     public UILabel robotname;
-    public GameDriver pilot;
 
     /// <summary>
     /// Shows gd as the selected pilot, as its CallPilot row does.
     /// </summary>
     public void UIPilotInfo(GameDriver gd)
     {
-        pilot = gd;
         pilotimage.mainTexture = ResourceManager.LoadIcon(gd.icon());
         pilotname.text = gd.name();
         pilotdegree.spriteName = gd.GetMR().icon;

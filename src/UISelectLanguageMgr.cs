@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Language choice of the first start, kept in the user setting; none means not chosen yet.
 /// </summary>

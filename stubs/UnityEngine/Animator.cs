@@ -1,13 +1,8 @@
-// Part of the stand-in for the Unity engine: the animation state machine; it keeps the state and parameters set.
-using System.Collections.Generic;
+// Part of the stand-in for the Unity engine: the animation state machine; nothing is animated, so it keeps no state.
 
 namespace UnityEngine {
 
 public class Animator : Behaviour {
-    readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
-    public int stateHash { get; private set; }
-
     public static int StringToHash(string name) {
         unchecked {
             int h = (int)2166136261;
@@ -16,11 +11,9 @@ public class Animator : Behaviour {
         }
     }
 
-    public void Play(int stateNameHash) { stateHash = stateNameHash; }
+    public void Play(int stateNameHash) { }
 
-    public void SetBool(string name, bool value) { parameters[name] = value; }
-    public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
-    public void SetFloat(string name, float value) { parameters[name] = value; }
-    public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) ? (float)v : 0f; }
+    public void SetBool(string name, bool value) { }
+    public void SetFloat(string name, float value) { }
 }
 }

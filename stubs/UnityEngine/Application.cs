@@ -16,8 +16,6 @@ public static class Application {
         set { m_PersistentDataPath = value; }
     }
     public static bool runInBackground { get; set; }
-    public static string loadedLevelName { get; private set; } = "";
-    public static int loadedLevel { get; private set; }
 
     public static void LoadLevel(string name) {
         EngineLoop.endOfFrame.Add(() => Load(name));
@@ -35,18 +33,16 @@ public static class Application {
     static void Load(string name) {
         foreach (GameObject go in EngineLoop.sceneObjects.ToArray())
             if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroy) EngineLoop.DestroyNow(go);
+        // A level's index is its place in the order of first loads, after the start scene (0).
         if (!levels.Contains(name)) levels.Add(name);
-        loadedLevel = levels.IndexOf(name) + 1;
-        loadedLevelName = name;
+        int level = levels.IndexOf(name) + 1;
         if (EngineLoop.LevelLoader != null) EngineLoop.LevelLoader(name);
         foreach (MonoBehaviour mb in EngineLoop.behaviours.ToArray())
-            if (!mb.m_Destroyed && mb.m_EnabledState) EngineLoop.CallMessage(mb, "OnLevelWasLoaded", loadedLevel);
+            if (!mb.m_Destroyed && mb.m_EnabledState) EngineLoop.CallMessage(mb, "OnLevelWasLoaded", level);
     }
 
     internal static void ResetLevels() {
         levels.Clear();
-        loadedLevel = 0;
-        loadedLevelName = "";
     }
 
     public static void OpenURL(string url) {

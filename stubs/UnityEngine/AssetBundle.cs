@@ -8,7 +8,6 @@ namespace UnityEngine {
 
 public class AssetBundle : Object {
     readonly Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
-    readonly List<string> order = new List<string>();
     Object m_MainAsset;
 
     public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) {
@@ -19,12 +18,11 @@ public class AssetBundle : Object {
                 MemoryStream ms = new MemoryStream();
                 using (Stream s = e.Open()) s.CopyTo(ms);
                 string key = Path.ChangeExtension(e.FullName, null);
-                bundle.entries[e.FullName] = ms.ToArray();
+                // The bundle takes the name of its first asset, its main asset.
+                if (bundle.name == null) bundle.name = key;
                 bundle.entries[key] = ms.ToArray();
-                bundle.order.Add(key);
             }
         }
-        bundle.name = bundle.order.Count > 0 ? bundle.order[0] : "";
         return new AssetBundleCreateRequest(bundle);
     }
 
@@ -35,14 +33,10 @@ public class AssetBundle : Object {
         }
     }
 
-    public Object Load(string name) {
-        return Load(name, typeof(Object));
-    }
-
+    // The scripts load only the tables, as TextAssets.
     public Object Load(string name, Type type) {
         if (m_Destroyed || !entries.TryGetValue(name, out byte[] data)) return null;
-        if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset { name = Path.GetFileNameWithoutExtension(name), m_Bytes = data };
-        return Resources.Blank(name, type);
+        return new TextAsset { name = Path.GetFileNameWithoutExtension(name), m_Bytes = data };
     }
 
     public void Unload(bool unloadAllLoadedObjects) {

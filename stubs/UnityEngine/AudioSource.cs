@@ -5,10 +5,8 @@ namespace UnityEngine {
 public class AudioSource : Behaviour {
     public AudioClip clip { get; set; }
     public bool loop { get; set; }
-    public bool isPlaying { get; private set; }
 
-    public void Play() { isPlaying = true; }
-    public void Stop() { isPlaying = false; }
+    public void Play() { }
     public void PlayOneShot(AudioClip clip) { }
 }
 }

@@ -6,10 +6,11 @@ using System.Reflection;
 namespace UnityEngine {
 
 internal static class Cloner {
-    internal static GameObject Clone(GameObject original, Component wanted, out Component mapped) {
+    internal static GameObject Clone(GameObject original) {
         Dictionary<Object, Object> map = new Dictionary<Object, Object>();
         List<(Component, Component)> pairs = new List<(Component, Component)>();
         GameObject root = CopyTree(original, null, map, pairs);
+        root.name = original.name + "(Clone)";
         foreach ((Component from, Component to) in pairs)
             foreach (FieldInfo f in Serialization.Fields(from.GetType()))
                 f.SetValue(to, Serialization.Copy(f.GetValue(from), map, 0));
@@ -17,7 +18,6 @@ internal static class Cloner {
         foreach ((Component from, Component to) in pairs)
             if (to is MonoBehaviour mb) EngineLoop.behaviours.Add(mb);
         EngineLoop.RefreshTree(root.m_Transform);
-        mapped = wanted != null && map.TryGetValue(wanted, out Object m) ? (Component)m : null;
         return root;
     }
 

@@ -21,13 +21,6 @@ public struct Color {
     public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
     public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
     public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-    public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-    public static Color Lerp(Color a, Color b, float t) {
-        t = Mathf.Clamp01(t);
-        return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-    }
-
 
     public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 

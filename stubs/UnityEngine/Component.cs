@@ -8,26 +8,18 @@ public class Component : Object {
 
     public GameObject gameObject { get { return m_GameObject; } }
     public Transform transform { get { return m_GameObject.m_Transform; } }
-    public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
     internal override string GetName() { return m_GameObject.name; }
     internal override void SetName(string value) { m_GameObject.name = value; }
 
     public Renderer renderer { get { return GetComponent<Renderer>(); } }
     public Animation animation { get { return GetComponent<Animation>(); } }
-    public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
     public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
     public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-    public T[] GetComponents<T>() where T : Component { return m_GameObject.GetComponents<T>(); }
     public T GetComponentInChildren<T>() where T : Component { return m_GameObject.GetComponentInChildren<T>(); }
     public T[] GetComponentsInChildren<T>() where T : Component { return m_GameObject.GetComponentsInChildren<T>(); }
-    public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-    public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 
-    public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName, null); }
     public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-    public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName, null); }
-    public void BroadcastMessage(string methodName, object value) { m_GameObject.BroadcastMessage(methodName, value); }
 }
 }

@@ -55,7 +55,6 @@ public static class EngineLoop {
         invokes.Clear();
         destroyQueue.Clear();
         endOfFrame.Clear();
-        PlayerPrefs.DeleteAll();
         Resources.cache.Clear();
         Time.ResetTime();
         Application.ResetLevels();

@@ -15,8 +15,6 @@ public sealed class GameObject : Object {
     public int layer { get; set; }
     public string tag { get; set; } = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
-
     public GameObject(string name) : this(name, false) { }
 
     internal GameObject(string name, bool asset) {
@@ -46,8 +44,6 @@ public sealed class GameObject : Object {
     public Renderer renderer { get { return GetComponent<Renderer>(); } }
     public Animation animation { get { return GetComponent<Animation>(); } }
     public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-
-    public bool CompareTag(string tag) { return this.tag == tag; }
 
     public void SetActive(bool value) {
         if (m_Active == value) return;
@@ -155,13 +151,6 @@ public sealed class GameObject : Object {
         if (!activeInHierarchy) return;
         foreach (Component c in m_Components.ToArray())
             if (c is MonoBehaviour mb && !mb.m_Destroyed) EngineLoop.CallMessage(mb, methodName, value);
-    }
-
-    public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null); }
-
-    public void BroadcastMessage(string methodName, object value) {
-        SendMessage(methodName, value);
-        foreach (Transform child in m_Transform.m_Children.ToArray()) child.m_GameObject.BroadcastMessage(methodName, value);
     }
 }
 }

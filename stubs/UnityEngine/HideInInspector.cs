@@ -1,11 +1,8 @@
-// Part of the stand-in for the Unity engine: field attributes read by the inspector and by serialization.
+// Part of the stand-in for the Unity engine: a field the inspector does not show.
 using System;
 
 namespace UnityEngine {
 
 [AttributeUsage(AttributeTargets.Field)]
 public sealed class HideInInspector : Attribute { }
-
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class SerializeField : Attribute { }
 }

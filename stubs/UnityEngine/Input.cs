@@ -2,27 +2,18 @@
 
 namespace UnityEngine {
 
-public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-public enum KeyCode { None = 0, Escape = 27 }
-
-public struct Touch {
-    public TouchPhase phase { get; set; }
-    public Vector2 position { get; set; }
-}
+public enum KeyCode { Escape = 27 }
 
 public static class Input {
     public static bool multiTouchEnabled { get; set; }
     public static int touchCount { get { return 0; } }
     public static Vector3 acceleration { get { return Vector3.zero; } }
-    public static Vector3 mousePosition { get { return Vector3.zero; } }
 
     public static Touch GetTouch(int index) {
         throw new System.ArgumentOutOfRangeException(nameof(index), "Index out of bounds.");
     }
 
     public static bool GetKeyDown(KeyCode key) { return false; }
-    public static bool GetKey(KeyCode key) { return false; }
     public static bool GetMouseButtonDown(int button) { return false; }
 }
 }

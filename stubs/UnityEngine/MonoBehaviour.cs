@@ -19,17 +19,5 @@ public class MonoBehaviour : Behaviour {
     public void Invoke(string methodName, float time) {
         EngineLoop.invokes.Add(new EngineLoop.Invocation { owner = this, method = methodName, due = Time.time + time });
     }
-
-    public void CancelInvoke() {
-        EngineLoop.invokes.RemoveAll(i => i.owner == this);
-    }
-
-    public void CancelInvoke(string methodName) {
-        EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-    }
-
-    public bool IsInvoking(string methodName) {
-        return EngineLoop.invokes.Exists(i => i.owner == this && i.method == methodName);
-    }
 }
 }

@@ -20,13 +20,8 @@ public class Object {
         if (!ReferenceEquals(obj, null) && !obj.m_Destroyed) EngineLoop.destroyQueue.Add(obj);
     }
 
-    public static void DestroyImmediate(Object obj) {
-        if (!ReferenceEquals(obj, null)) EngineLoop.DestroyNow(obj);
-    }
-
     public static void DontDestroyOnLoad(Object target) {
-        GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-        if (go != null) go.transform.root.gameObject.m_DontDestroy = true;
+        ((GameObject)target).transform.root.gameObject.m_DontDestroy = true;
     }
 
     public static Object Instantiate(Object original) {
@@ -34,12 +29,9 @@ public class Object {
     }
 
     public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-        Object copy = Clone(original);
-        Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-        if (t != null) {
-            t.position = position;
-            t.rotation = rotation;
-        }
+        GameObject copy = Clone(original);
+        copy.transform.position = position;
+        copy.transform.rotation = rotation;
         return copy;
     }
 
@@ -52,13 +44,9 @@ public class Object {
             if (go.m_Destroyed || !go.activeInHierarchy) continue;
             if (type.IsInstanceOfType(go)) return go;
             foreach (Component c in go.m_Components)
-                if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) return c;
+                if (type.IsInstanceOfType(c)) return c;
         }
         return null;
-    }
-
-    public static T[] FindObjectsOfType<T>() where T : Object {
-        return FindObjectsOfType<T>(false);
     }
 
     public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object {
@@ -72,22 +60,10 @@ public class Object {
         return found.ToArray();
     }
 
-    static Object Clone(Object original) {
+    // The scripts instantiate GameObjects only.
+    static GameObject Clone(Object original) {
         if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-        if (original is GameObject go) {
-            GameObject copy = Cloner.Clone(go, null, out _);
-            copy.name = go.name + "(Clone)";
-            return copy;
-        }
-        if (original is Component comp) {
-            GameObject copy = Cloner.Clone(comp.gameObject, comp, out Component mapped);
-            copy.name = comp.gameObject.name + "(Clone)";
-            return mapped;
-        }
-        Object o = (Object)original.MemberwiseClone();
-        o.m_Destroyed = false;
-        o.m_Name = original.name + "(Clone)";
-        return o;
+        return Cloner.Clone((GameObject)original);
     }
 
     public override string ToString() {

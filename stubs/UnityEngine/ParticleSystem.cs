@@ -1,10 +1,8 @@
-// Part of the stand-in for the Unity engine: a particle system; it keeps whether it plays and draws nothing.
+// Part of the stand-in for the Unity engine: a particle system; it draws nothing.
 
 namespace UnityEngine {
 
 public class ParticleSystem : Component {
-    public bool isPlaying { get; private set; }
-
-    public void Play() { isPlaying = true; }
+    public void Play() { }
 }
 }

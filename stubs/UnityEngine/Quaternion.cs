@@ -48,7 +48,6 @@ public struct Quaternion {
             }
             return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
         }
-        set { this = Euler(value); }
     }
 
     static float Wrap(float a) { return a < 0f ? a + 360f : a; }
@@ -97,12 +96,6 @@ public struct Quaternion {
         Vector3 t = Vector3.Cross(u, v) * 2f;
         return v + t * q.w + Vector3.Cross(u, t);
     }
-
-    public static bool operator ==(Quaternion a, Quaternion b) {
-        return Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.999999f;
-    }
-
-    public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
     public override bool Equals(object o) { return o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w; }
     public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }

@@ -10,8 +10,6 @@ public static class Random {
 
     public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
-    public static float Range(float min, float max) { return min + (max - min) * value; }
-
     public static Vector2 insideUnitCircle {
         get {
             double a = rng.NextDouble() * 2 * Math.PI, r = Math.Sqrt(rng.NextDouble());

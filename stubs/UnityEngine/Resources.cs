@@ -18,9 +18,7 @@ public static class Resources {
     public static Object Load(string path, Type type) {
         if (cache.TryGetValue((path, type), out Object o) && o != null) return o;
         string name = path.Substring(path.LastIndexOf('/') + 1);
-        if (type == typeof(Object) || type == typeof(GameObject)) o = Placeholders.Prefab(name);
-        else if (typeof(Component).IsAssignableFrom(type)) o = ((GameObject)Load(path, typeof(GameObject))).GetComponent(type);
-        else if (type != typeof(TextAsset)) o = Blank(name, type);
+        o = type == typeof(GameObject) ? Placeholders.Prefab(name) : Blank(name, type);
         cache[(path, type)] = o;
         return o;
     }

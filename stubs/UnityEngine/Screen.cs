@@ -7,9 +7,4 @@ public static class Screen {
     public static int height { get { return 640; } }
     public static int sleepTimeout { get; set; }
 }
-
-public sealed class SleepTimeout {
-    public const int NeverSleep = -1;
-    public const int SystemSetting = -2;
-}
 }

@@ -7,6 +7,5 @@ public class TextAsset : Object {
     internal byte[] m_Bytes = new byte[0];
 
     public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-    public byte[] bytes { get { return m_Bytes; } }
 }
 }

@@ -6,7 +6,6 @@ public static class Time {
     public static float deltaTime { get; private set; }
     public static float time { get; private set; }
     public static float unscaledDeltaTime { get; private set; }
-    public static float realtimeSinceStartup { get; private set; }
     public static int frameCount { get; private set; }
     public static float timeScale { get; set; } = 1f;
     public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -16,11 +15,10 @@ public static class Time {
         unscaledDeltaTime = frame;
         deltaTime = frame * timeScale;
         time += deltaTime;
-        realtimeSinceStartup += frame;
     }
 
     internal static void ResetTime() {
-        deltaTime = time = unscaledDeltaTime = realtimeSinceStartup = 0f;
+        deltaTime = time = unscaledDeltaTime = 0f;
         frameCount = 0;
         timeScale = 1f;
         fixedDeltaTime = 0.02f;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-public enum Space { World, Self }
+public enum Space { Self }
 
 public class Transform : Component, IEnumerable {
     internal Transform m_Parent;
@@ -31,13 +31,6 @@ public class Transform : Component, IEnumerable {
         get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
     }
 
-    public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-    public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-
-    public Vector3 forward { get { return rotation * Vector3.forward; } }
-    public Vector3 up { get { return rotation * Vector3.up; } }
-    public Vector3 right { get { return rotation * Vector3.right; } }
-
     public Transform parent {
         get { return m_Parent; }
         set { SetParent(value, true); }
@@ -50,8 +43,6 @@ public class Transform : Component, IEnumerable {
             return t;
         }
     }
-
-    public void SetParent(Transform p) { SetParent(p, true); }
 
     public void SetParent(Transform p, bool worldPositionStays) {
         if (p == m_Parent) return;
@@ -75,12 +66,6 @@ public class Transform : Component, IEnumerable {
     public int childCount { get { return m_Children.Count; } }
 
     public Transform GetChild(int index) { return m_Children[index]; }
-
-    public bool IsChildOf(Transform p) {
-        for (Transform t = this; t != null; t = t.m_Parent)
-            if (t == p) return true;
-        return false;
-    }
 
     public Transform Find(string name) {
         Transform t = this;
@@ -117,8 +102,7 @@ public class Transform : Component, IEnumerable {
     public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
     public void Rotate(Vector3 axis, float angle, Space relativeTo) {
-        if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-        else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
     }
 
     public IEnumerator GetEnumerator() {

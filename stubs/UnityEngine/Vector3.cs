@@ -49,8 +49,6 @@ public struct Vector3 {
         return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     }
 
-
-
     public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
     public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -62,7 +60,6 @@ public struct Vector3 {
     public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
     public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-    public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
     public override bool Equals(object o) {
         return o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);

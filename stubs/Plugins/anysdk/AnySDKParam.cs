@@ -1,13 +1,10 @@
-// Stand-in for AnySDK's AnySDKParam: a value handed to a plugin function.
+// Stand-in for AnySDK's AnySDKParam: a value handed to a plugin function; no plugin is present to read it.
 namespace anysdk
 {
     public class AnySDKParam
     {
-        public int value;
-
         public AnySDKParam(int value)
         {
-            this.value = value;
         }
     }
 }

@@ -1,0 +1,14 @@
+// Part of the stand-in for the Unity engine: a ray, from an origin along a direction.
+
+namespace UnityEngine {
+
+public struct Ray {
+    public Vector3 origin;
+    public Vector3 direction;
+
+    public Ray(Vector3 origin, Vector3 direction) {
+        this.origin = origin;
+        this.direction = direction.normalized;
+    }
+}
+}
