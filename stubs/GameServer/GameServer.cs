@@ -1,4 +1,4 @@
-// Stand-in for the game server: accounts and players in memory, login, role creation and ping over TCP on 127.0.0.1.
+// Stand-in for the game server: accounts and players in memory, login, role creation, ping and the start screens' requests over TCP on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +26,7 @@ public class GameServer
     readonly TcpListener listener;
     readonly PlayerBuilder builder;
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+    readonly List<TcpClient> sessions = new List<TcpClient>();
 
     public GameServer(int port, string dataDir)
     {
@@ -41,6 +42,20 @@ public class GameServer
         listener.Stop();
     }
 
+    /// <summary>
+    /// Ends every open connection, as a server restart would; new connections are still accepted.
+    /// </summary>
+    public void DropSessions()
+    {
+        lock (sessions)
+        {
+            foreach (TcpClient client in sessions)
+            {
+                client.Client.Shutdown(SocketShutdown.Both);
+            }
+        }
+    }
+
     void Serve()
     {
         while (true)
@@ -53,6 +68,10 @@ public class GameServer
             catch (Exception)
             {
                 return;
+            }
+            lock (sessions)
+            {
+                sessions.Add(client);
             }
             // A session blocks on its socket, so it has a thread of its own.
             new Thread(() => Session(client)) { IsBackground = true }.Start();
@@ -99,6 +118,10 @@ public class GameServer
             catch (IOException)
             {
             }
+            lock (sessions)
+            {
+                sessions.Remove(client);
+            }
         }
     }
 
@@ -109,10 +132,9 @@ public class GameServer
         {
             Received.Add(msg);
         }
-        // Only the world (id 1) is answered here.
         if (msg.ID != 1)
         {
-            return null;
+            return account != null && account.player != null ? AnswerObject(msg, ClassOf(account.player, msg.ID)) : null;
         }
         switch ((GameWorld.MsgType)msg.Type)
         {
@@ -126,8 +148,60 @@ public class GameServer
                     return null;
                 }
                 return new Msg(msg.ID, (int)GameWorld.MsgType.eMT_s2c_CreatePlayerAck, CreatePlayer(msg.BodyToObject<GameWorld.Msg_c2s_CreatePlayer>(), account));
+            case GameWorld.MsgType.eMT_c2s_GetTurnInfo:
+                GameWorld.Msg_c2s_TurnInfoAck turn = new GameWorld.Msg_c2s_TurnInfoAck();
+                turn.zhuanpan_reward_record = new int[0];
+                return new Msg(msg.ID, (int)GameWorld.MsgType.eMT_s2c_GetTurnInfoAck, turn);
         }
         return null;
+    }
+
+    /// <summary>
+    /// Requests to the player's own objects: the friend manager's lists are empty, the player has
+    /// no news, and any language setting is taken.
+    /// </summary>
+    Msg AnswerObject(Msg msg, int classType)
+    {
+        if (classType == ClassType.GameFriendMgr)
+        {
+            switch ((GameFriendMgr.MsgType)msg.Type)
+            {
+                case GameFriendMgr.MsgType.eMT_c2s_GetFriendList:
+                case GameFriendMgr.MsgType.eMT_c2s_GetAskList:
+                case GameFriendMgr.MsgType.eMT_c2s_GetBlackList:
+                case GameFriendMgr.MsgType.eMT_c2s_GetAskOtherList:
+                    GameFriendMgr.Msg_s2c_GetPlayerInfoList list = new GameFriendMgr.Msg_s2c_GetPlayerInfoList();
+                    list.pi = new GameFriendMgr.Friend[0];
+                    return new Msg(msg.ID, msg.Type + 1, list);
+            }
+        }
+        else if (classType == ClassType.GamePlayer)
+        {
+            switch ((GamePlayer.MsgType)msg.Type)
+            {
+                case GamePlayer.MsgType.eMT_c2s_CheckNewInfo:
+                    GamePlayer.Msg_s2c_CheckNewInfoAck news = new GamePlayer.Msg_s2c_CheckNewInfoAck();
+                    news.pay_reward = new int[0];
+                    return new Msg(msg.ID, (int)GamePlayer.MsgType.eMT_s2c_CheckNewInfoAck, news);
+                case GamePlayer.MsgType.eMT_c2s_SettingLanguage:
+                    GamePlayer.Msg_c2s_SettingLanguageAck language = new GamePlayer.Msg_c2s_SettingLanguageAck();
+                    language.error = string.Empty;
+                    return new Msg(msg.ID, (int)GamePlayer.MsgType.eMT_s2c_SettingLanguageAck, language);
+            }
+        }
+        return null;
+    }
+
+    static int ClassOf(JSDocument.JSNode player, long id)
+    {
+        foreach (Document.SNode node in player.getChildren("classTypes"))
+        {
+            if (node.get("__id", (long)0) == id)
+            {
+                return node.get("__type", 0);
+            }
+        }
+        return 0;
     }
 
     GameWorld.Msg_s2c_LoginAck Login(GameWorld.Msg_c2s_Login req, ref Account account)

@@ -48,12 +48,12 @@ public class StartTests : IDisposable
     }
 
     /// <summary>
-    /// Runs frames until done, at most 300 (10 s of game time, the waiting screen's limit),
-    /// leaving a socket round trip between two frames.
+    /// Runs frames until done, at most 300 (10 s of game time, the waiting screen's limit) or the
+    /// given count, leaving a socket round trip between two frames.
     /// </summary>
-    static void RunUntil(Func<bool> done)
+    static void RunUntil(Func<bool> done, int frames = 300)
     {
-        for (int i = 0; i < 300 && !done(); i++)
+        for (int i = 0; i < frames && !done(); i++)
         {
             EngineLoop.Step();
             Thread.Sleep(5);
@@ -171,6 +171,46 @@ public class StartTests : IDisposable
         Assert.Equal(1, GamePlayer.LocalPlayer.Package.cards[0].baseId);
         // The first level was never passed, so the main screen sends the player back into it.
         RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_EnterLevel) == 2);
+    }
+
+    [Fact]
+    public void WrongPasswordIsRefused()
+    {
+        LogIn("dave", "pw");
+        Wait(() => UICreatRole.Instance);
+
+        NewClient();
+        LogIn("dave", "wrong");
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.GetErrorString("error_password"), UIDialog.Instance.labelText.text);
+        EngineLoop.Run(10);
+        Assert.NotNull(UIPanelCreateAccount.Instance);
+        Assert.Null(UICreatRole.Instance);
+        Assert.Null(MainTable.Instance);
+    }
+
+    [Fact]
+    public void LostConnectionLogsInAgainWithTheSamePlayer()
+    {
+        LogIn("erin", "pw");
+        UICreatRole role = Wait(() => UICreatRole.Instance);
+        role.rolename.value = "Erin";
+        Click(role.btnconfirm);
+        RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_EnterLevel) == 1);
+        GamePlayer player = GamePlayer.LocalPlayer;
+        long card = player.Package.cards[0].GetID();
+
+        // Well within the waiting screen's time-out, which would open the same dialog.
+        game.DropSessions();
+        RunUntil(() => UIDialog.Instance != null, 30);
+        Assert.Equal(DataSet.text("client_engine_6"), UIDialog.Instance.labelText.text);
+        ClickDialog();
+        RunUntil(() => GamePlayer.LocalPlayer != player);
+        Assert.Equal(2, Received(GameWorld.MsgType.eMT_c2s_Login));
+        Assert.True(Login.relogin);
+        Assert.Equal(player.GetID(), GamePlayer.LocalPlayer.GetID());
+        Assert.Equal("Erin", GamePlayer.LocalPlayer.name);
+        Assert.Equal(card, GamePlayer.LocalPlayer.Package.cards[0].GetID());
     }
 
     [Fact]
