@@ -1,40 +1,87 @@
-// Stand-in for the game server: accounts and players in memory, login, role creation, ping and the start screens' requests over TCP on 127.0.0.1.
+// Stand-in for the game server: accounts and players in memory, over TCP on 127.0.0.1; the answers are in the *Requests classes beside it.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 
 /// <summary>
-/// Reads frames [int32 length][int64 object id][int32 message type][UTF-8 JSON body] and answers
-/// on the same object id with type + 1. A message it has no answer for is logged and kept in
-/// Received.
+/// Reads frames [int32 length][int64 object id][int32 message type][UTF-8 JSON body] and hands
+/// each to the handler registered for the target's class and the message type; the answer goes
+/// to the same object id, with type + 1 unless the handler says otherwise, after the syncs. A
+/// message it has no answer for is logged and kept in Received. Every class named *Requests
+/// registers its handlers through a static Register(GameServer).
 /// </summary>
 public class GameServer
 {
-    class Account
+    public delegate object Handler(Request req);
+
+    /// <summary>
+    /// One client's connection and the player logged in on it.
+    /// </summary>
+    public class Connection
     {
-        public int id;
-        public string password;
-        public JSDocument.JSNode player;
+        public readonly TcpClient client;
+        public ServerPlayer player;
+
+        public Connection(TcpClient client)
+        {
+            this.client = client;
+        }
+
+        public void Write(List<Msg> frames)
+        {
+            lock (this)
+            {
+                try
+                {
+                    foreach (Msg m in frames)
+                    {
+                        byte[] frame = m.Encode();
+                        client.GetStream().Write(frame, 0, frame.Length);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
     }
 
     public readonly int Port;
     public readonly List<Msg> Received = new List<Msg>();
+    public readonly Tables tables;
+    public readonly PlayerBuilder builder;
+    public readonly Dictionary<string, ServerPlayer> accounts = new Dictionary<string, ServerPlayer>();
+    /// <summary>
+    /// Objects that belong to no single player (a union, the world boss), by id.
+    /// </summary>
+    public readonly Dictionary<long, ServerObject> shared = new Dictionary<long, ServerObject>();
+    readonly Dictionary<long, Handler> handlers = new Dictionary<long, Handler>();
     readonly TcpListener listener;
-    readonly PlayerBuilder builder;
-    readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
-    readonly List<TcpClient> sessions = new List<TcpClient>();
+    readonly List<Connection> sessions = new List<Connection>();
 
     public GameServer(int port, string dataDir)
     {
-        builder = new PlayerBuilder(dataDir);
+        tables = new Tables(dataDir);
+        builder = new PlayerBuilder(tables);
+        foreach (Type t in typeof(GameServer).Assembly.GetTypes())
+        {
+            if (t.Name.EndsWith("Requests"))
+            {
+                t.GetMethod("Register").Invoke(null, new object[] { this });
+            }
+        }
         listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Port = ((IPEndPoint)listener.LocalEndpoint).Port;
         new Thread(Serve) { IsBackground = true }.Start();
+    }
+
+    public void On(int classType, int msgType, Handler handler)
+    {
+        handlers[((long)classType << 32) | (uint)msgType] = handler;
     }
 
     public void Stop()
@@ -49,11 +96,38 @@ public class GameServer
     {
         lock (sessions)
         {
-            foreach (TcpClient client in sessions)
+            foreach (Connection c in sessions)
             {
-                client.Client.Shutdown(SocketShutdown.Both);
+                c.client.Client.Shutdown(SocketShutdown.Both);
             }
         }
+    }
+
+    /// <summary>
+    /// Sends to another player what its objects' changes and the given frame make, if connected.
+    /// </summary>
+    public void Push(ServerPlayer p, long id, int type, object body)
+    {
+        List<Msg> frames = new List<Msg>();
+        p.Flush(frames);
+        if (type >= 0)
+        {
+            frames.Add(new Msg(id, type, body));
+        }
+        if (p.connection != null)
+        {
+            p.connection.Write(frames);
+        }
+    }
+
+    public ServerObject Find(ServerPlayer p, long id)
+    {
+        ServerObject o = p != null ? p.Get(id) : null;
+        if (o == null)
+        {
+            shared.TryGetValue(id, out o);
+        }
+        return o;
     }
 
     void Serve()
@@ -69,25 +143,25 @@ public class GameServer
             {
                 return;
             }
+            Connection c = new Connection(client);
             lock (sessions)
             {
-                sessions.Add(client);
+                sessions.Add(c);
             }
             // A session blocks on its socket, so it has a thread of its own.
-            new Thread(() => Session(client)) { IsBackground = true }.Start();
+            new Thread(() => Session(c)) { IsBackground = true }.Start();
         }
     }
 
-    void Session(TcpClient client)
+    void Session(Connection c)
     {
-        Account account = null;
         byte[] buf = new byte[65536];
         int count = 0;
-        using (client)
+        using (c.client)
         {
             try
             {
-                NetworkStream stream = client.GetStream();
+                NetworkStream stream = c.client.GetStream();
                 int n;
                 while ((n = stream.Read(buf, count, buf.Length - count)) > 0)
                 {
@@ -96,16 +170,12 @@ public class GameServer
                     Msg msg;
                     while ((msg = Msg.Decode(buf, ref offset, count)) != null)
                     {
-                        Msg reply;
+                        List<Msg> frames;
                         lock (accounts)
                         {
-                            reply = Answer(msg, ref account);
+                            frames = Answer(msg, c);
                         }
-                        if (reply != null)
-                        {
-                            byte[] frame = reply.Encode();
-                            stream.Write(frame, 0, frame.Length);
-                        }
+                        c.Write(frames);
                     }
                     Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
                     count -= offset;
@@ -118,130 +188,49 @@ public class GameServer
             catch (IOException)
             {
             }
+            lock (accounts)
+            {
+                if (c.player != null && c.player.connection == c)
+                {
+                    c.player.connection = null;
+                }
+            }
             lock (sessions)
             {
-                sessions.Remove(client);
+                sessions.Remove(c);
             }
         }
     }
 
-    Msg Answer(Msg msg, ref Account account)
+    List<Msg> Answer(Msg msg, Connection c)
     {
         Console.WriteLine("recv id={0} type={1} {2}", msg.ID, msg.Type, msg.Body);
         lock (Received)
         {
             Received.Add(msg);
         }
+        Request req = new Request(this, c, msg);
+        int classType = ClassType.GameWorld;
         if (msg.ID != 1)
         {
-            return account != null && account.player != null ? AnswerObject(msg, ClassOf(account.player, msg.ID)) : null;
+            ServerObject target = c.player != null && c.player.Player != null ? Find(c.player, msg.ID) : null;
+            classType = target != null ? target.type : 0;
         }
-        switch ((GameWorld.MsgType)msg.Type)
+        Handler handler;
+        if (!handlers.TryGetValue(((long)classType << 32) | (uint)msg.Type, out handler))
         {
-            case GameWorld.MsgType.eMT_c2s_Ping:
-                return new Msg(msg.ID, (int)GameWorld.MsgType.eMT_s2c_PingAck, null);
-            case GameWorld.MsgType.eMT_c2s_Login:
-                return new Msg(msg.ID, (int)GameWorld.MsgType.eMT_s2c_LoginAck, Login(msg.BodyToObject<GameWorld.Msg_c2s_Login>(), ref account));
-            case GameWorld.MsgType.eMT_c2s_CreatePlayer:
-                if (account == null)
-                {
-                    return null;
-                }
-                return new Msg(msg.ID, (int)GameWorld.MsgType.eMT_s2c_CreatePlayerAck, CreatePlayer(msg.BodyToObject<GameWorld.Msg_c2s_CreatePlayer>(), account));
-            case GameWorld.MsgType.eMT_c2s_GetTurnInfo:
-                GameWorld.Msg_c2s_TurnInfoAck turn = new GameWorld.Msg_c2s_TurnInfoAck();
-                turn.zhuanpan_reward_record = new int[0];
-                return new Msg(msg.ID, (int)GameWorld.MsgType.eMT_s2c_GetTurnInfoAck, turn);
+            Console.WriteLine("no answer for class {0} type {1}", classType, msg.Type);
+            return req.frames;
         }
-        return null;
-    }
-
-    /// <summary>
-    /// Requests to the player's own objects: the friend manager's lists are empty, the player has
-    /// no news, and any language setting is taken.
-    /// </summary>
-    Msg AnswerObject(Msg msg, int classType)
-    {
-        if (classType == ClassType.GameFriendMgr)
+        object ack = handler(req);
+        if (c.player != null && c.player.Player != null)
         {
-            switch ((GameFriendMgr.MsgType)msg.Type)
-            {
-                case GameFriendMgr.MsgType.eMT_c2s_GetFriendList:
-                case GameFriendMgr.MsgType.eMT_c2s_GetAskList:
-                case GameFriendMgr.MsgType.eMT_c2s_GetBlackList:
-                case GameFriendMgr.MsgType.eMT_c2s_GetAskOtherList:
-                    GameFriendMgr.Msg_s2c_GetPlayerInfoList list = new GameFriendMgr.Msg_s2c_GetPlayerInfoList();
-                    list.pi = new GameFriendMgr.Friend[0];
-                    return new Msg(msg.ID, msg.Type + 1, list);
-            }
+            c.player.Flush(req.frames);
         }
-        else if (classType == ClassType.GamePlayer)
+        if (ack != null)
         {
-            switch ((GamePlayer.MsgType)msg.Type)
-            {
-                case GamePlayer.MsgType.eMT_c2s_CheckNewInfo:
-                    GamePlayer.Msg_s2c_CheckNewInfoAck news = new GamePlayer.Msg_s2c_CheckNewInfoAck();
-                    news.pay_reward = new int[0];
-                    return new Msg(msg.ID, (int)GamePlayer.MsgType.eMT_s2c_CheckNewInfoAck, news);
-                case GamePlayer.MsgType.eMT_c2s_SettingLanguage:
-                    GamePlayer.Msg_c2s_SettingLanguageAck language = new GamePlayer.Msg_c2s_SettingLanguageAck();
-                    language.error = string.Empty;
-                    return new Msg(msg.ID, (int)GamePlayer.MsgType.eMT_s2c_SettingLanguageAck, language);
-            }
+            req.frames.Add(new Msg(msg.ID, req.ackType, ack));
         }
-        return null;
-    }
-
-    static int ClassOf(JSDocument.JSNode player, long id)
-    {
-        foreach (Document.SNode node in player.getChildren("classTypes"))
-        {
-            if (node.get("__id", (long)0) == id)
-            {
-                return node.get("__type", 0);
-            }
-        }
-        return 0;
-    }
-
-    GameWorld.Msg_s2c_LoginAck Login(GameWorld.Msg_c2s_Login req, ref Account account)
-    {
-        GameWorld.Msg_s2c_LoginAck ack = new GameWorld.Msg_s2c_LoginAck();
-        string name = req.visitor ? req.visitor_name : req.user;
-        Account a;
-        if (!accounts.TryGetValue(name, out a))
-        {
-            a = new Account();
-            a.id = accounts.Count + 1;
-            a.password = req.password;
-            accounts[name] = a;
-        }
-        else if (!req.visitor && a.password != req.password)
-        {
-            ack.result = "error_password";
-            return ack;
-        }
-        account = a;
-        ack.account_id = a.id;
-        ack.visitor = req.visitor;
-        // No player data: a new account, and the client goes on to role creation.
-        if (a.player != null)
-        {
-            ack.playerData = Encoding.UTF8.GetBytes(a.player.toJSONString());
-        }
-        return ack;
-    }
-
-    GameWorld.Msg_s2c_CreatePlayerAck CreatePlayer(GameWorld.Msg_c2s_CreatePlayer req, Account account)
-    {
-        GameWorld.Msg_s2c_CreatePlayerAck ack = new GameWorld.Msg_s2c_CreatePlayerAck();
-        if (account.player != null)
-        {
-            ack.result = "error_player_exists";
-            return ack;
-        }
-        account.player = builder.Build(account.id, req);
-        ack.playerData = Encoding.UTF8.GetBytes(account.player.toJSONString());
-        return ack;
+        return req.frames;
     }
 }

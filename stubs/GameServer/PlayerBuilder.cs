@@ -1,7 +1,6 @@
-// Stand-in for the game server's player creation: builds a new player as a NetSerialize document.
+// Part of the stand-in game server: builds a new role's player, and the cards it is given later.
+using System;
 using System.Collections.Generic;
-using System.IO;
-using fastJSON;
 
 /// <summary>
 /// A new player as the client decodes it (classTypes with __id/__type, then one node an object,
@@ -11,135 +10,167 @@ using fastJSON;
 /// </summary>
 public class PlayerBuilder
 {
-    const int PLAYER = 0, PACKAGE = 1, SHOP0 = 2, MAILBOX = 8, ARENA = 9, MIRROR = 10, ANTI = 11, FRIEND = 12, CARD = 13, DRIVER = 16;
-    static readonly int[] types = {
-        ClassType.GamePlayer, ClassType.GamePackage,
-        ClassType.GameShop, ClassType.GameShop, ClassType.GameShop, ClassType.GameShop, ClassType.GameShop, ClassType.GameShop,
-        ClassType.GameMailBox, ClassType.ClassType_GameArenaMember, ClassType.GameMirrorSystem,
-        ClassType.ClassType_GameAntiAddiction, ClassType.GameFriendMgr,
-        ClassType.GameCard, ClassType.Skill, ClassType.Skill, ClassType.GameDriver, ClassType.Skill, ClassType.Skill,
-    };
+    readonly Tables tables;
+    /// <summary>
+    /// What a new role starts with, item id to count (the server's "stock" setting).
+    /// </summary>
+    public Dictionary<int, int> Stock = ParseStock("1:100000,2:10000");
 
-    readonly string dataDir;
-    long nextId = 1000;
-
-    public PlayerBuilder(string dataDir)
+    public PlayerBuilder(Tables tables)
     {
-        this.dataDir = dataDir;
+        this.tables = tables;
     }
 
-    string Read(string table)
+    /// <summary>
+    /// "id:count,id:count" as the setting writes it.
+    /// </summary>
+    public static Dictionary<int, int> ParseStock(string text)
     {
-        return File.ReadAllText(Path.Combine(dataDir, table + ".json"));
+        Dictionary<int, int> stock = new Dictionary<int, int>();
+        foreach (string pair in text.Split(',', StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] kv = pair.Split(':');
+            stock[int.Parse(kv[0])] = int.Parse(kv[1]);
+        }
+        return stock;
     }
 
-    int Count(string table)
-    {
-        return ((List<object>)JSON.Parse(Read(table))).Count;
-    }
-
-    public JSDocument.JSNode Build(int accountId, GameWorld.Msg_c2s_CreatePlayer req)
+    public void Build(ServerPlayer sp, GameWorld.Msg_c2s_CreatePlayer req)
     {
         // The two robots of role creation are the first two cards of the table.
         int cardId = req.actorIndex + 1;
-        config_card card = JSON.ToObject<List<config_card>>(Read("config_card"))[cardId - 1];
-        config_driver driver = JSON.ToObject<List<config_driver>>(Read("config_driver")).Find(d => d.id == card.driver_id);
-        config_commander commander = JSON.ToObject<List<config_commander>>(Read("config_commander"))[0];
+        config_commander commander = tables.Get<config_commander>("config_commander")[0];
 
-        JSDocument.JSNode root = new JSDocument.JSNode("root");
-        Document.SNode[] head = root.putChildren("classTypes", types.Length);
-        long[] ids = new long[types.Length];
-        for (int i = 0; i < types.Length; i++)
-        {
-            ids[i] = nextId++;
-            head[i].put("__id", ids[i]);
-            head[i].put("__type", types[i]);
-        }
-        Document.SNode[] o = root.putChildren("objects", types.Length);
-
-        Document.SNode p = o[PLAYER];
-        p.put("accountId", accountId);
-        p.put("guid", (int)ids[PLAYER]);
-        p.put("name", req.name);
-        p.put("icon", req.icon);
-        p.put("level", 1);
-        p.put("Package", ids[PACKAGE]);
+        ServerObject p = sp.Create(ClassType.GamePlayer);
+        ServerObject package = sp.Create(ClassType.GamePackage);
+        ServerObject[] shops = new ServerObject[6];
         for (int i = 0; i < 6; i++)
         {
-            p.put("Shop" + i, ids[SHOP0 + i]);
-            o[SHOP0 + i].put("Owner", ids[PLAYER]);
-            o[SHOP0 + i].put("type", i);
-            o[SHOP0 + i].put("goods", new int[0]);
-            o[SHOP0 + i].put("sold", new bool[0]);
+            shops[i] = sp.Create(ClassType.GameShop);
         }
-        p.put("MailBox", ids[MAILBOX]);
-        p.put("ArenaMember", ids[ARENA]);
-        p.put("MirrorSystem", ids[MIRROR]);
-        p.put("AntiAddiction", ids[ANTI]);
-        p.put("groups", new long[] { ids[CARD], 0, 0, 0, 0, 0 });
-        int levels = Count("config_level");
-        p.put("score", new int[levels]);
-        p.put("count", new int[levels]);
-        p.put("level_reset_count", new int[levels]);
-        p.put("planes", new long[0]);
-        p.put("def_battle_reward", new bool[GamePlayer.MAX_DEF_LEVEL_COUNT]);
-        p.put("guides", new bool[Count("config_guide")]);
-        int activities = Count("config_activity");
-        p.put("activity_buy_count", new int[activities]);
-        p.put("activity_battle_count", new int[activities]);
-        p.put("activity_open_state", new bool[activities]);
-        p.put("open_states", new bool[(int)GamePlayer.Functions.Count]);
-        int wk = Count("config_wk");
-        p.put("wk_state", new int[wk]);
-        p.put("wk_count", new int[wk]);
-        p.put("pay_item_count", new int[Count("config_order")]);
-        p.put("my_key", string.Empty);
+        ServerObject mailbox = sp.Create(ClassType.GameMailBox);
+        ServerObject arena = sp.Create(ClassType.ClassType_GameArenaMember);
+        ServerObject mirror = sp.Create(ClassType.GameMirrorSystem);
+        ServerObject anti = sp.Create(ClassType.ClassType_GameAntiAddiction);
+        ServerObject friend = sp.Create(ClassType.GameFriendMgr);
 
-        // items[id - 1] is the count of item id; a new player starts with full power.
-        int[] items = new int[Count("config_item")];
+        p["accountId"] = sp.accountId;
+        p["guid"] = (int)p.id;
+        p["name"] = req.name;
+        p["icon"] = req.icon;
+        p["level"] = 1;
+        p["exp"] = 0;
+        p["vipLevel"] = 0;
+        p["vipExp"] = 0;
+        p["Package"] = package.id;
+        for (int i = 0; i < 6; i++)
+        {
+            p["Shop" + i] = shops[i].id;
+            shops[i]["Owner"] = p.id;
+            shops[i]["type"] = i;
+            shops[i]["goods"] = new int[0];
+            shops[i]["sold"] = new bool[0];
+        }
+        p["MailBox"] = mailbox.id;
+        p["ArenaMember"] = arena.id;
+        p["MirrorSystem"] = mirror.id;
+        p["AntiAddiction"] = anti.id;
+        int levels = tables.Count("config_level");
+        p["score"] = new int[levels];
+        p["count"] = new int[levels];
+        p["level_reset_count"] = new int[levels];
+        p["planes"] = new long[0];
+        p["def_battle_reward"] = new bool[GamePlayer.MAX_DEF_LEVEL_COUNT];
+        p["guides"] = new bool[tables.Count("config_guide")];
+        int activities = tables.Count("config_activity");
+        p["activity_buy_count"] = new int[activities];
+        p["activity_battle_count"] = new int[activities];
+        p["activity_open_state"] = new bool[activities];
+        p["open_states"] = new bool[(int)GamePlayer.Functions.Count];
+        int wk = tables.Count("config_wk");
+        p["wk_state"] = new int[wk];
+        p["wk_count"] = new int[wk];
+        p["pay_item_count"] = new int[tables.Count("config_order")];
+        p["my_key"] = string.Empty;
+
+        // items[id - 1] is the count of item id; a new player starts with full power and the stock.
+        int[] items = new int[tables.Count("config_item")];
         items[GamePlayer.ITEM_PWOER_ID - 1] = commander.maxPower;
-        o[PACKAGE].put("items", items);
-        o[PACKAGE].put("cards", new long[] { ids[CARD] });
+        foreach (KeyValuePair<int, int> s in Stock)
+        {
+            items[s.Key - 1] += s.Value;
+        }
+        package["owner"] = p.id;
+        package["items"] = items;
+        ServerObject card = Card(sp, cardId);
+        package["cards"] = new long[] { card.id };
+        p["groups"] = new long[] { card.id, 0, 0, 0, 0, 0 };
 
-        o[MAILBOX].put("owner", ids[PLAYER]);
-        o[MAILBOX].put("mails", new long[0]);
-        o[ARENA].put("player", ids[PLAYER]);
-        o[ARENA].put("logs", new long[0]);
-        o[ARENA].put("cards", new long[] { ids[CARD], 0, 0, 0, 0 });
-        o[ARENA].put("real_cards", new long[5]);
-        o[MIRROR].put("owner", ids[PLAYER]);
-        o[MIRROR].put("msg", new string[0]);
-        o[FRIEND].put("Owner", ids[PLAYER]);
-
-        Document.SNode c = o[CARD];
-        c.put("owner", ids[PLAYER]);
-        c.put("baseId", cardId);
-        c.put("level", 1);
-        c.put("star", 1);
-        c.put("skill1", ids[CARD + 1]);
-        c.put("skill2", ids[CARD + 2]);
-        c.put("driver", ids[DRIVER]);
-        c.put("equips", new int[4]);
-        c.putChildren("slots", 0);
-        Skill(o[CARD + 1], card.skill1, true);
-        Skill(o[CARD + 2], card.skill2, true);
-
-        Document.SNode d = o[DRIVER];
-        d.put("card", ids[CARD]);
-        d.put("id", driver.id);
-        d.put("level", 1);
-        d.put("skill1", ids[DRIVER + 1]);
-        d.put("skill2", ids[DRIVER + 2]);
-        // Pilot skills are learnt as GameDriver.InitCreate sets them: when the table's hd is 0.
-        Skill(o[DRIVER + 1], driver.skill1, driver.hd1 == 0);
-        Skill(o[DRIVER + 2], driver.skill2, driver.hd2 == 0);
-        return root;
+        mailbox["owner"] = p.id;
+        mailbox["mails"] = new long[0];
+        arena["player"] = p.id;
+        arena["logs"] = new long[0];
+        arena["cards"] = new long[] { card.id, 0, 0, 0, 0 };
+        arena["real_cards"] = new long[5];
+        mirror["owner"] = p.id;
+        mirror["msg"] = new string[0];
+        friend["Owner"] = p.id;
+        OpenStates(sp);
     }
 
-    static void Skill(Document.SNode node, int baseId, bool learn)
+    /// <summary>
+    /// The functions open at the player's level, from world.player_functions_open_level; a change
+    /// goes out with the player's next sync.
+    /// </summary>
+    public void OpenStates(ServerPlayer sp)
     {
-        node.put("baseId", baseId);
-        node.put("level", 1);
-        node.put("learn", learn);
+        int[] open = tables.world.player_functions_open_level ?? new int[0];
+        bool[] states = sp.Player.Get<bool[]>("open_states");
+        for (int i = 0; i < states.Length; i++)
+        {
+            bool state = i < open.Length && sp.Player.Int("level") >= open[i];
+            if (states[i] != state)
+            {
+                states[i] = state;
+                sp.Changed(sp.Player);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A new card of the player's with its two skills and its pilot with two skills.
+    /// </summary>
+    public ServerObject Card(ServerPlayer sp, int cardId)
+    {
+        config_card row = tables.Row<config_card>("config_card", cardId);
+        config_driver driver = tables.Get<config_driver>("config_driver").Find(d => d.id == row.driver_id);
+        ServerObject c = sp.Create(ClassType.GameCard);
+        ServerObject d = sp.Create(ClassType.GameDriver);
+        c["owner"] = sp.Player.id;
+        c["baseId"] = cardId;
+        c["level"] = 1;
+        c["exp"] = 0;
+        c["star"] = 1;
+        c["skill1"] = Skill(sp, row.skill1, true).id;
+        c["skill2"] = Skill(sp, row.skill2, true).id;
+        c["driver"] = d.id;
+        c["equips"] = new int[4];
+        c["slots"] = new List<object>();
+        d["card"] = c.id;
+        d["id"] = driver.id;
+        d["level"] = 1;
+        // Pilot skills are learnt as GameDriver.InitCreate sets them: when the table's hd is 0.
+        d["skill1"] = Skill(sp, driver.skill1, driver.hd1 == 0).id;
+        d["skill2"] = Skill(sp, driver.skill2, driver.hd2 == 0).id;
+        return c;
+    }
+
+    static ServerObject Skill(ServerPlayer sp, int baseId, bool learn)
+    {
+        ServerObject s = sp.Create(ClassType.Skill);
+        s["baseId"] = baseId;
+        s["level"] = 1;
+        s["learn"] = learn;
+        return s;
     }
 }

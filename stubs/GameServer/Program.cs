@@ -7,7 +7,8 @@ using System.Threading;
 /// Settings, as "--name value" arguments or GAMESERVER_NAME environment variables:
 /// http-port (8080), game-port (9100), data (the tables folder, ./data), files (the folder served
 /// under Android/, where Data.unity3d is packed from data), version (the client version the
-/// server list asks for, 1.0.0).
+/// server list asks for, 1.0.0), stock (what a new role starts with, item id:count pairs,
+/// 1:100000,2:10000: gold and diamonds).
 /// </summary>
 public static class Program
 {
@@ -26,6 +27,7 @@ public static class Program
         DataBundle.Pack(data, Path.Combine(files, "Data.unity3d"));
 
         GameServer game = new GameServer(int.Parse(Setting(args, "game-port", "9100")), data);
+        game.builder.Stock = PlayerBuilder.ParseStock(Setting(args, "stock", "1:100000,2:10000"));
         UpdateServer update = new UpdateServer(int.Parse(Setting(args, "http-port", "8080")), files, UpdateServer.LocalServer(game.Port, Setting(args, "version", "1.0.0")));
         Console.WriteLine("update server http://127.0.0.1:{0}, game server 127.0.0.1:{1}", update.Port, game.Port);
         Thread.Sleep(Timeout.Infinite);

@@ -1,0 +1,93 @@
+// Part of the stand-in game server: the start path's answers (ping, login, role creation) and the requests the client sends on login.
+using System.Collections.Generic;
+
+/// <summary>
+/// Login finds or makes the account, role creation builds the player; the friend lists start
+/// empty, the turn table is closed and any language setting is taken.
+/// </summary>
+public static class StartRequests
+{
+    public static void Register(GameServer server)
+    {
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Ping, req => new object());
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Login, Login);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, CreatePlayer);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetTurnInfo, req =>
+        {
+            GameWorld.Msg_c2s_TurnInfoAck turn = new GameWorld.Msg_c2s_TurnInfoAck();
+            turn.zhuanpan_reward_record = new int[0];
+            return turn;
+        });
+        foreach (GameFriendMgr.MsgType t in new[] { GameFriendMgr.MsgType.eMT_c2s_GetFriendList, GameFriendMgr.MsgType.eMT_c2s_GetAskList, GameFriendMgr.MsgType.eMT_c2s_GetBlackList, GameFriendMgr.MsgType.eMT_c2s_GetAskOtherList })
+        {
+            server.On(ClassType.GameFriendMgr, (int)t, req =>
+            {
+                GameFriendMgr.Msg_s2c_GetPlayerInfoList list = new GameFriendMgr.Msg_s2c_GetPlayerInfoList();
+                list.pi = new GameFriendMgr.Friend[0];
+                return list;
+            });
+        }
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, req =>
+        {
+            GamePlayer.Msg_s2c_CheckNewInfoAck news = new GamePlayer.Msg_s2c_CheckNewInfoAck();
+            news.pay_reward = new int[0];
+            return news;
+        });
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SettingLanguage, req =>
+        {
+            GamePlayer.Msg_c2s_SettingLanguageAck language = new GamePlayer.Msg_c2s_SettingLanguageAck();
+            language.error = string.Empty;
+            return language;
+        });
+    }
+
+    static object Login(Request req)
+    {
+        GameWorld.Msg_c2s_Login body = req.Body<GameWorld.Msg_c2s_Login>();
+        GameWorld.Msg_s2c_LoginAck ack = new GameWorld.Msg_s2c_LoginAck();
+        string name = body.visitor ? body.visitor_name : body.user;
+        Dictionary<string, ServerPlayer> accounts = req.server.accounts;
+        ServerPlayer a;
+        if (!accounts.TryGetValue(name, out a))
+        {
+            a = new ServerPlayer();
+            a.accountId = accounts.Count + 1;
+            a.account = name;
+            a.password = body.password;
+            accounts[name] = a;
+        }
+        else if (!body.visitor && a.password != body.password)
+        {
+            ack.result = "error_password";
+            return ack;
+        }
+        req.connection.player = a;
+        a.connection = req.connection;
+        ack.account_id = a.accountId;
+        ack.visitor = body.visitor;
+        // No player data: a new account, and the client goes on to role creation.
+        if (a.Player != null)
+        {
+            ack.playerData = a.PlayerData();
+        }
+        return ack;
+    }
+
+    static object CreatePlayer(Request req)
+    {
+        GameWorld.Msg_s2c_CreatePlayerAck ack = new GameWorld.Msg_s2c_CreatePlayerAck();
+        ServerPlayer a = req.player;
+        if (a == null)
+        {
+            return null;
+        }
+        if (a.Player != null)
+        {
+            ack.result = "error_player_exists";
+            return ack;
+        }
+        req.server.builder.Build(a, req.Body<GameWorld.Msg_c2s_CreatePlayer>());
+        ack.playerData = a.PlayerData();
+        return ack;
+    }
+}
