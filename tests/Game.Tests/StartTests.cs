@@ -6,109 +6,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start of the program (J1-J3) against the stand-in servers, started here on free ports.
+/// The start of the program (J1-J3).
 /// </summary>
 [Collection("EngineLoop")]
-public class StartTests : IDisposable
+public class StartTests : ClientTest
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-    readonly string data;
-    readonly GameServer game;
-    readonly UpdateServer update;
-
-    public StartTests()
-    {
-        data = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../data"));
-        game = new GameServer(0, data);
-        DataBundle.Pack(data, Path.Combine(dir, "files", "Data.unity3d"));
-        update = new UpdateServer(0, Path.Combine(dir, "files"), UpdateServer.LocalServer(game.Port, "1.0.0"));
-        update.Notice = "notice";
-        NewClient();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Client.Instance.Disconnect();
-        game.Stop();
-        update.Stop();
-        Directory.Delete(dir, true);
-    }
-
-    void NewClient()
-    {
-        if (Client.Instance != null)
-        {
-            Client.Instance.Disconnect();
-        }
-        EngineLoop.Reset();
-        GamePlayer.LocalPlayer = null;
-        Application.persistentDataPath = Path.Combine(dir, "client");
-        Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");
-    }
-
-    /// <summary>
-    /// Runs frames until done, at most 300 (10 s of game time, the waiting screen's limit) or the
-    /// given count, leaving a socket round trip between two frames.
-    /// </summary>
-    static void RunUntil(Func<bool> done, int frames = 300)
-    {
-        for (int i = 0; i < frames && !done(); i++)
-        {
-            EngineLoop.Step();
-            Thread.Sleep(5);
-        }
-        Assert.True(done());
-    }
-
-    /// <summary>
-    /// Waits for a panel, then one frame more for its Start to wire its buttons.
-    /// </summary>
-    static T Wait<T>(Func<T> panel) where T : MonoBehaviour
-    {
-        RunUntil(() => panel() != null);
-        EngineLoop.Step();
-        return panel();
-    }
-
-    static void Click(Component button)
-    {
-        UIEventListener.Get(button.gameObject).onClick(button.gameObject);
-    }
-
-    static void ClickDialog()
-    {
-        GameObject button = UIDialog.Instance.btnRoot.transform.GetChild(0).gameObject;
-        UIEventListener.Get(button).onClick(button);
-    }
-
-    int Received(GameWorld.MsgType type)
-    {
-        lock (game.Received)
-        {
-            return game.Received.FindAll(m => m.ID == 1 && m.Type == (int)type).Count;
-        }
-    }
-
-    Login ToLogin()
-    {
-        RunUntil(() => UISelectLanguagePanel.Instance != null || Login.Instance != null);
-        if (UISelectLanguagePanel.Instance != null)
-        {
-            Click(Wait(() => UISelectLanguagePanel.Instance).btnenglish);
-        }
-        return Wait(() => Login.Instance);
-    }
-
-    void LogIn(string account, string password)
-    {
-        Click(ToLogin().loginBtn);
-        UIPanelCreateAccount panel = Wait(() => UIPanelCreateAccount.Instance);
-        panel.account.value = account;
-        panel.password.value = password;
-        Click(panel.btnlogin);
-    }
-
     [Fact]
     public void StartUpDownloadsTheDataAndLoadsTheTables()
     {
