@@ -1,0 +1,352 @@
+// Part of the stand-in game server: the campaign battle's answers (enter a level, pass a level).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// W 18 builds the battle's map document from the player's team and the level's enemy waves; P 58
+/// settles it: score, count and power, then gold, exp and card exp from the level's row (its
+/// server-only keys gold, exp, card_exp) and the items the enemies carried, one random pick each
+/// from the row's drops (0 drops nothing). A battle is settled once: a repeated P 58 gets the
+/// same answer again.
+/// </summary>
+public static class BattleRequests
+{
+    // Battle objects live on the client beside the player's, whose ids count up from 1000.
+    static long nextMapId = 1000000000;
+    static readonly Random random = new Random();
+    static readonly Dictionary<ServerPlayer, int> entered = new Dictionary<ServerPlayer, int>();
+    static readonly Dictionary<ServerPlayer, long[]> teams = new Dictionary<ServerPlayer, long[]>();
+    static readonly Dictionary<ServerPlayer, List<int>> drops = new Dictionary<ServerPlayer, List<int>>();
+    static readonly Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck> settled = new Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck>();
+
+    const int Width = 8;
+    const int Height = 8;
+
+    public static void Register(GameServer server)
+    {
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, EnterLevel);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassLevel, PassLevel);
+    }
+
+    static object EnterLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        if (sp == null || sp.Player == null)
+        {
+            return null;
+        }
+        GameWorld.Msg_c2s_EnterLevel body = req.Body<GameWorld.Msg_c2s_EnterLevel>();
+        GameWorld.Msg_s2c_EnterLevelAck ack = new GameWorld.Msg_s2c_EnterLevelAck();
+        Tables tables = req.server.tables;
+        config_level lv = tables.Row<config_level>("config_level", body.levelId);
+        if (lv == null)
+        {
+            ack.result = "error_level_not_exist";
+            return ack;
+        }
+        int[] score = sp.Player.Get<int[]>("score");
+        if (score[lv.id - 1] == 0 && !PreviousCleared(tables, score, lv))
+        {
+            ack.result = "error_level_not_open";
+            return ack;
+        }
+        if (sp.Item(GamePlayer.ITEM_PWOER_ID) < lv.power)
+        {
+            ack.result = "error_not_enough_power";
+            return ack;
+        }
+        List<long> team = new List<long>();
+        foreach (long id in body.group ?? new long[0])
+        {
+            ServerObject card = sp.Get(id);
+            if (card != null && card.type == ClassType.GameCard)
+            {
+                team.Add(id);
+            }
+        }
+        if (team.Count == 0)
+        {
+            ack.result = "error_group_empty";
+            return ack;
+        }
+
+        entered[sp] = lv.id;
+        teams[sp] = team.ToArray();
+        drops[sp] = new List<int>();
+        settled.Remove(sp);
+        ack.result = string.Empty;
+        ack.static_map = lv.staticMap;
+        ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(Map(req, lv, team)));
+        return ack;
+    }
+
+    /// <summary>
+    /// A level is open once the one before it of the same difficulty, in table order, is cleared;
+    /// the first of each difficulty is always open.
+    /// </summary>
+    static bool PreviousCleared(Tables tables, int[] score, config_level lv)
+    {
+        List<config_level> levels = tables.Get<config_level>("config_level");
+        for (int i = lv.id - 2; i >= 0; i--)
+        {
+            if (levels[i].difficulty == lv.difficulty)
+            {
+                return score[i] > 0;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The map first, then one GameCharactor a team card, then one GameEnemy an entry of
+    /// enemyGroup1 and enemyGroup2 ("monster,level,card,star"); the player's side is group 1.
+    /// </summary>
+    static List<ServerObject> Map(Request req, config_level lv, List<long> team)
+    {
+        ServerPlayer sp = req.player;
+        Tables tables = req.server.tables;
+        List<ServerObject> list = new List<ServerObject>();
+        ServerObject map = new ServerObject(nextMapId++, ClassType.GameMapFB);
+        list.Add(map);
+
+        List<object> groups = new List<object>();
+        groups.Add(Group(1, 0, sp.Player.Get<string>("name")));
+        groups.Add(Group(2, 1, "enemy"));
+        map["groups"] = groups;
+        map["Tuns"] = 1;
+        map["width"] = Width;
+        map["height"] = Height;
+        map["PlayCamp"] = 1;
+        int[] pass = new int[Width * Height];
+        for (int i = 0; i < pass.Length; i++)
+        {
+            pass[i] = 1;
+        }
+        map["passtable"] = pass;
+        map["level"] = lv.id;
+        map["scripts"] = new int[0];
+
+        List<long> actors = new List<long>();
+        for (int i = 0; i < team.Count; i++)
+        {
+            ServerObject card = sp.Get(team[i]);
+            config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
+            ServerObject c = new ServerObject(nextMapId++, ClassType.GameCharactor);
+            Place(c, 2, 2 + i, 1);
+            c["hp"] = MaxHp(sp, tables, card, row);
+            c["sp"] = row.sp;
+            c["group_id"] = 1;
+            c["card"] = card.id;
+            list.Add(c);
+            actors.Add(c.id);
+        }
+        map["actors"] = actors.ToArray();
+
+        List<long> enemys = new List<long>();
+        int[] pool = LevelKeys(tables, lv.id).Get<int[]>("drops") ?? new int[0];
+        string[] waves = { lv.enemyGroup1, lv.enemyGroup2 };
+        for (int w = 0; w < waves.Length; w++)
+        {
+            string[] entries = (waves[w] ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < entries.Length; i++)
+            {
+                int[] f = Array.ConvertAll(entries[i].Split(','), int.Parse);
+                config_card row = tables.Row<config_card>("config_card", f[2]);
+                ServerObject e = new ServerObject(nextMapId++, ClassType.GameEnemy);
+                Place(e, Width - 2 + w, 2 + i, 3);
+                e["hp"] = (int)((row.maxHp1 + (f[1] - 1) * row.maxHp2) * (1 + (f[3] - 1) * tables.world.card_star_hp_rate));
+                e["sp"] = row.sp;
+                e["group_id"] = 2;
+                e["monster"] = f[0];
+                e["card"] = f[2];
+                e["level"] = f[1];
+                e["star"] = f[3];
+                int item = pool.Length > 0 ? pool[random.Next(pool.Length)] : 0;
+                e["items"] = item != 0 ? new int[] { item } : new int[0];
+                if (item != 0)
+                {
+                    drops[sp].Add(item);
+                }
+                list.Add(e);
+                enemys.Add(e.id);
+            }
+        }
+        map["enemys"] = enemys.ToArray();
+        return list;
+    }
+
+    static Dictionary<string, object> Group(int id, int groupId, string name)
+    {
+        Dictionary<string, object> g = new Dictionary<string, object>();
+        g["id"] = id;
+        g["group_id"] = groupId;
+        g["name"] = name;
+        g["icon"] = string.Empty;
+        return g;
+    }
+
+    static void Place(ServerObject o, int x, int y, int d)
+    {
+        o["x"] = x;
+        o["y"] = y;
+        o["d"] = d;
+    }
+
+    /// <summary>
+    /// GameCard.maxhp: the level's and star's base, plus each learnt skill's share of it.
+    /// </summary>
+    static int MaxHp(ServerPlayer sp, Tables tables, ServerObject card, config_card row)
+    {
+        int r = (int)((row.maxHp1 + (card.Int("level") - 1) * row.maxHp2) * (1 + (card.Int("star") - 1) * tables.world.card_star_hp_rate));
+        int total = r;
+        ServerObject driver = sp.Get(card.Link("driver"));
+        long[] skills = { card.Link("skill1"), card.Link("skill2"), driver != null ? driver.Link("skill1") : 0, driver != null ? driver.Link("skill2") : 0 };
+        foreach (long id in skills)
+        {
+            ServerObject s = sp.Get(id);
+            config_skill skill = s != null ? tables.Row<config_skill>("config_skill", s.Int("baseId")) : null;
+            if (skill != null && (bool)s["learn"])
+            {
+                total += (int)(r * skill.maxhpF);
+            }
+        }
+        return total;
+    }
+
+    /// <summary>
+    /// The level's row with the keys only the server reads.
+    /// </summary>
+    static ServerObject LevelKeys(Tables tables, int id)
+    {
+        List<object> rows = (List<object>)fastJSON.JSON.Parse(tables.Read("config_level"));
+        ServerObject o = new ServerObject(id, 0);
+        foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)rows[id - 1])
+        {
+            List<object> l = kv.Value as List<object>;
+            o[kv.Key] = l != null ? l.ConvertAll(Convert.ToInt32).ToArray() : kv.Value;
+        }
+        return o;
+    }
+
+    static object PassLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_c2s_PassLevel body = req.Body<GamePlayer.Msg_c2s_PassLevel>();
+        GamePlayer.Msg_s2c_PassLevelAck ack;
+        int levelId;
+        if (!entered.TryGetValue(sp, out levelId) || (body.level_id != 0 && body.level_id != levelId))
+        {
+            ack = new GamePlayer.Msg_s2c_PassLevelAck();
+            ack.error = "error_level_not_entered";
+            return ack;
+        }
+        ServerObject p = sp.Player;
+        if (settled.TryGetValue(sp, out ack))
+        {
+            req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, Score(p, levelId));
+            return ack;
+        }
+        Tables tables = req.server.tables;
+        config_level lv = tables.Row<config_level>("config_level", levelId);
+        ServerObject keys = LevelKeys(tables, levelId);
+        ack = new GamePlayer.Msg_s2c_PassLevelAck();
+        ack.error = string.Empty;
+        ack.level_id = levelId;
+        ack.star = body.result ? Math.Max(1, Math.Min(3, body.star)) : 0;
+        ack.cards = new long[0];
+        ack.items = new int[0];
+        int oldLevel = p.Int("level");
+        List<ServerObject> changedCards = new List<ServerObject>();
+        if (body.result)
+        {
+            int[] score = p.Get<int[]>("score");
+            score[levelId - 1] = Math.Max(score[levelId - 1], ack.star);
+            p.Get<int[]>("count")[levelId - 1] += 1;
+            int[] items = sp.Package.Get<int[]>("items");
+            items[GamePlayer.ITEM_PWOER_ID - 1] = Math.Max(0, items[GamePlayer.ITEM_PWOER_ID - 1] - lv.power);
+            ack.gold = keys.Int("gold");
+            items[0] += ack.gold;
+            ack.items = drops[sp].ToArray();
+            foreach (int item in ack.items)
+            {
+                items[item - 1] += 1;
+            }
+            ack.player_exp = keys.Int("exp");
+            GainExp(tables, p, ack.player_exp);
+            ack.exp = keys.Int("card_exp");
+            ack.cards = teams[sp];
+            foreach (long id in ack.cards)
+            {
+                changedCards.Add(sp.Get(id));
+                CardExp(tables, sp.Get(id), ack.exp, tables.Row<config_commander>("config_commander", p.Int("level")).maxCard);
+            }
+        }
+        settled[sp] = ack;
+
+        // The score and exp frames go out before the objects' syncs, so the client sees the level
+        // change (and opens the level-up popup on the main screen).
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, Score(p, levelId));
+        GamePlayer.Msg_s2c_SyncExpLevel exp = new GamePlayer.Msg_s2c_SyncExpLevel();
+        exp.exp = p.Int("exp");
+        exp.level = p.Int("level");
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, exp);
+        sp.Changed(p);
+        sp.Changed(sp.Package);
+        foreach (ServerObject card in changedCards)
+        {
+            sp.Changed(card);
+        }
+        if (p.Int("level") != oldLevel)
+        {
+            req.server.builder.OpenStates(sp);
+        }
+        return ack;
+    }
+
+    static GamePlayer.Msg_s2c_SyncScore Score(ServerObject p, int levelId)
+    {
+        GamePlayer.Msg_s2c_SyncScore s = new GamePlayer.Msg_s2c_SyncScore();
+        s.levelId = levelId;
+        s.score = p.Get<int[]>("score")[levelId - 1];
+        s.count = p.Get<int[]>("count")[levelId - 1];
+        s.reset = p.Get<int[]>("level_reset_count")[levelId - 1];
+        return s;
+    }
+
+    /// <summary>
+    /// The player levels up at config_commander[level - 1].exp, keeping what is over, up to the
+    /// table's last row.
+    /// </summary>
+    static void GainExp(Tables tables, ServerObject p, int gain)
+    {
+        List<config_commander> rows = tables.Get<config_commander>("config_commander");
+        int level = p.Int("level");
+        int exp = p.Int("exp") + gain;
+        while (level < rows.Count && exp >= rows[level - 1].exp)
+        {
+            exp -= rows[level - 1].exp;
+            level++;
+        }
+        p["level"] = level;
+        p["exp"] = exp;
+    }
+
+    /// <summary>
+    /// A card levels up at config_cardexp[level - 1].type1, no higher than the player's
+    /// config_commander maxCard (GameCard.maxLevel).
+    /// </summary>
+    static void CardExp(Tables tables, ServerObject card, int gain, int maxLevel)
+    {
+        List<config_cardexp> rows = tables.Get<config_cardexp>("config_cardexp");
+        int level = card.Int("level");
+        int exp = card.Int("exp") + gain;
+        while (level < maxLevel && level <= rows.Count && exp >= rows[level - 1].type1)
+        {
+            exp -= rows[level - 1].type1;
+            level++;
+        }
+        card["level"] = level;
+        card["exp"] = exp;
+    }
+}
