@@ -29,18 +29,34 @@ internal static class Placeholders {
         try {
             foreach (FieldInfo f in Serialization.Fields(c.GetType())) {
                 Type type = f.FieldType;
+                if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType())) {
+                    FillArray(c, f);
+                    continue;
+                }
                 if (!typeof(Object).IsAssignableFrom(type) || type.IsAssignableFrom(c.GetType()) || f.IsDefined(typeof(HideInInspector), false)) continue;
                 if (c.GetType().Namespace == "UnityEngine" || (Object)f.GetValue(c) != null) continue;
-                object value;
-                if (type == typeof(GameObject)) value = Child(c.m_GameObject, f.Name);
-                else if (type == typeof(Transform)) value = Child(c.m_GameObject, f.Name).m_Transform;
-                else if (typeof(Component).IsAssignableFrom(type)) value = type.IsAbstract ? null : Child(c.m_GameObject, f.Name).GetComponent(type);
-                else value = Resources.Blank(f.Name, type);
-                f.SetValue(c, value);
+                f.SetValue(c, Blank(c, type, f.Name));
             }
         } finally {
             depth--;
         }
+    }
+
+    // An inspector array named in the prefab table gets that many blank elements, each a child named after the field and its index.
+    static void FillArray(Component c, FieldInfo f) {
+        Array array = (Array)f.GetValue(c);
+        if (!Resources.PrefabArrays.TryGetValue(c.GetType().Name + "." + f.Name, out int length) || (array != null && array.Length > 0)) return;
+        Type type = f.FieldType.GetElementType();
+        array = Array.CreateInstance(type, length);
+        for (int i = 0; i < length; i++) array.SetValue(Blank(c, type, f.Name + "[" + i + "]"), i);
+        f.SetValue(c, array);
+    }
+
+    static object Blank(Component c, Type type, string name) {
+        if (type == typeof(GameObject)) return Child(c.m_GameObject, name);
+        if (type == typeof(Transform)) return Child(c.m_GameObject, name).m_Transform;
+        if (typeof(Component).IsAssignableFrom(type)) return type.IsAbstract ? null : Child(c.m_GameObject, name).GetComponent(type);
+        return Resources.Blank(name, type);
     }
 }
 }

@@ -6,6 +6,8 @@ namespace UnityEngine {
 
 public static class Resources {
     internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+    // The prefab table: for "Class.field", the length of that inspector array on a placeholder; the host fills it.
+    public static readonly Dictionary<string, int> PrefabArrays = new Dictionary<string, int>();
 
     public static Object Load(string path) {
         return Load(path, typeof(GameObject));
