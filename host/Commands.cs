@@ -1,0 +1,165 @@
+// The player's input for the host: taps and typing as command lines, applied between frames, and the screen's text.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// One command a line: "click name" taps the active object whose hierarchy path ends with name as
+/// NGUI's UICamera does, "type name text" sets that UIInput's value, "show" prints the screen,
+/// "wait seconds" lets that much game time run before the next command.
+/// </summary>
+public class Commands
+{
+    /// <summary>
+    /// Frames the game must stay idle before the next command: one for a new screen's Start to
+    /// wire its buttons, and a few more to spare.
+    /// </summary>
+    const int IdleFrames = 3;
+    int idle;
+    int resumeFrame;
+
+    /// <summary>
+    /// The game is idle enough for the next command when the waiting screen has been hidden (and
+    /// the loading screen closed, unless a dialog asks something over it) for a few frames since
+    /// the previous command, and a wait has run out.
+    /// </summary>
+    public bool Ready
+    {
+        get { return idle >= IdleFrames && Time.frameCount >= resumeFrame; }
+    }
+
+    /// <summary>
+    /// Runs one frame and counts the idle frames.
+    /// </summary>
+    public void Step()
+    {
+        EngineLoop.Step();
+        bool waiting = UIWaiting.Instance != null && UIWaiting.Instance.gameObject.activeInHierarchy;
+        bool loading = UIPanelLoading.Instance != null && UIDialog.Instance == null;
+        idle = waiting || loading ? 0 : idle + 1;
+    }
+
+    public void Apply(string line, TextWriter output)
+    {
+        idle = 0;
+        string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+        {
+            return;
+        }
+        GameObject go;
+        switch (parts[0])
+        {
+            case "click":
+                go = parts.Length > 1 ? Find(parts[1], output) : null;
+                if (go != null)
+                {
+                    go.SendMessage("OnPress", true);
+                    go.SendMessage("OnPress", false);
+                    go.SendMessage("OnClick");
+                }
+                return;
+            case "type":
+                go = parts.Length > 1 ? Find(parts[1], output) : null;
+                if (go == null)
+                {
+                    return;
+                }
+                UIInput[] inputs = go.GetComponents<UIInput>();
+                if (inputs.Length == 0)
+                {
+                    output.WriteLine("not an input: " + parts[1]);
+                    return;
+                }
+                inputs[0].value = parts.Length > 2 ? parts[2] : string.Empty;
+                return;
+            case "show":
+                Show(output);
+                return;
+            case "wait":
+                float seconds;
+                if (parts.Length > 1 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                {
+                    resumeFrame = Time.frameCount + (int)Math.Ceiling(seconds / EngineLoop.FrameTime);
+                    return;
+                }
+                break;
+        }
+        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, show, wait <seconds>)");
+    }
+
+    static List<GameObject> Active()
+    {
+        List<GameObject> list = new List<GameObject>();
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>(false))
+        {
+            list.Add(t.gameObject);
+        }
+        return list;
+    }
+
+    static string Path(Transform t)
+    {
+        return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+
+    static GameObject Find(string name, TextWriter output)
+    {
+        List<GameObject> found = Active().FindAll(go =>
+        {
+            string path = Path(go.transform);
+            return path == name || path.EndsWith("/" + name);
+        });
+        if (found.Count == 1)
+        {
+            return found[0];
+        }
+        output.WriteLine((found.Count == 0 ? "no such object: " : "ambiguous name: ") + name);
+        foreach (GameObject go in found)
+        {
+            output.WriteLine("  " + Path(go.transform));
+        }
+        return null;
+    }
+
+    static void Show(TextWriter output)
+    {
+        foreach (GameObject go in Active())
+        {
+            foreach (UILabel label in go.GetComponents<UILabel>())
+            {
+                output.WriteLine("label  " + Path(go.transform) + ": " + label.text);
+            }
+            if (Tappable(go))
+            {
+                output.WriteLine("button " + Path(go.transform));
+            }
+        }
+        if (UIDialog.Instance != null)
+        {
+            output.WriteLine("dialog: " + UIDialog.Instance.labelText.text);
+        }
+    }
+
+    static bool Tappable(GameObject go)
+    {
+        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+        {
+            UIEventListener listener = mb as UIEventListener;
+            if (listener != null ? listener.onClick != null || listener.onPress != null : mb is UIButtonColor || mb is UIImageButton)
+            {
+                return true;
+            }
+            foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (listener == null && (m.Name == "OnClick" || m.Name == "OnPress"))
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The player's commands as the host applies them, against the stand-in servers started here on
+/// free ports.
+/// </summary>
+[Collection("EngineLoop")]
+public class HostTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer game;
+    readonly UpdateServer update;
+    readonly Commands commands = new Commands();
+    readonly StringWriter output = new StringWriter();
+
+    public HostTests()
+    {
+        string data = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../data"));
+        game = new GameServer(0, data);
+        DataBundle.Pack(data, Path.Combine(dir, "files", "Data.unity3d"));
+        update = new UpdateServer(0, Path.Combine(dir, "files"), UpdateServer.LocalServer(game.Port, "1.0.0"));
+        EngineLoop.Reset();
+        GamePlayer.LocalPlayer = null;
+        Application.persistentDataPath = Path.Combine(dir, "client");
+        Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Client.Instance.Disconnect();
+        game.Stop();
+        update.Stop();
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>
+    /// Applies a command line once the game is ready for it, as the host does, and gives what it
+    /// printed.
+    /// </summary>
+    string Do(string line)
+    {
+        for (int i = 0; i < 300 && !commands.Ready; i++)
+        {
+            commands.Step();
+            Thread.Sleep(5);
+        }
+        Assert.True(commands.Ready);
+        output.GetStringBuilder().Clear();
+        commands.Apply(line, output);
+        return output.ToString();
+    }
+
+    GameWorld.Msg_c2s_CreatePlayer CreatePlayer()
+    {
+        lock (game.Received)
+        {
+            Msg msg = game.Received.Find(m => m.ID == 1 && m.Type == (int)GameWorld.MsgType.eMT_c2s_CreatePlayer);
+            return msg == null ? null : msg.BodyToObject<GameWorld.Msg_c2s_CreatePlayer>();
+        }
+    }
+
+    [Fact]
+    public void StartPathIsPlayedByTapsAndTyping()
+    {
+        Do("click btnenglish");
+        Do("click loginBtn");
+        Do("type account alice");
+        Do("type password pw");
+        Do("click btnlogin");
+        Do("click btnrobot[1]");
+        Do("click seltimage");
+        Do("click btnrole[5]");
+        Do("type rolename Alice");
+        Assert.Contains("/robotname: " + DataSet.text("ui_role2_n"), Do("show"));
+        Do("click btnconfirm");
+        for (int i = 0; i < 300 && CreatePlayer() == null; i++)
+        {
+            commands.Step();
+            Thread.Sleep(5);
+        }
+        GameWorld.Msg_c2s_CreatePlayer request = CreatePlayer();
+        Assert.Equal(1, request.actorIndex);
+        Assert.Equal("03创建界面_头像6", request.icon);
+        Assert.Equal("Alice", request.name);
+    }
+
+    [Fact]
+    public void UnknownNameChangesNothing()
+    {
+        string screen = Do("show");
+        Assert.Contains("btnenglish", screen);
+        Assert.Equal("no such object: btnfrench" + Environment.NewLine, Do("click btnfrench"));
+        Assert.Equal(screen, Do("show"));
+        Assert.NotNull(UISelectLanguagePanel.Instance);
+    }
+}
