@@ -8,7 +8,8 @@ using UnityEngine;
 /// <summary>
 /// One command a line: "click name" taps the active object whose hierarchy path ends with name as
 /// NGUI's UICamera does, "type name text" sets that UIInput's value, "show" prints the screen,
-/// "wait seconds" lets that much game time run before the next command.
+/// "wait seconds" lets that much game time run before the next command, "tap x y" touches that
+/// screen point (a battle's grid cell, as "show" gives them).
 /// </summary>
 public class Commands
 {
@@ -38,7 +39,7 @@ public class Commands
         EngineLoop.Step();
         bool waiting = UIWaiting.Instance != null && UIWaiting.Instance.gameObject.activeInHierarchy;
         bool loading = UIPanelLoading.Instance != null && UIDialog.Instance == null;
-        idle = waiting || loading ? 0 : idle + 1;
+        idle = waiting || loading || BattleScene.Busy ? 0 : idle + 1;
     }
 
     public void Apply(string line, TextWriter output)
@@ -75,6 +76,14 @@ public class Commands
                 }
                 inputs[0].value = parts.Length > 2 ? parts[2] : string.Empty;
                 return;
+            case "tap":
+                float x, y;
+                if (parts.Length > 2 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x) && float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+                {
+                    Input.Tap(new Vector2(x, y));
+                    return;
+                }
+                break;
             case "show":
                 Show(output);
                 return;
@@ -87,7 +96,7 @@ public class Commands
                 }
                 break;
         }
-        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, show, wait <seconds>)");
+        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, tap <x> <y>, show, wait <seconds>)");
     }
 
     static List<GameObject> Active()
@@ -137,6 +146,7 @@ public class Commands
                 output.WriteLine("button " + Path(go.transform));
             }
         }
+        BattleScene.Show(output);
         if (UIDialog.Instance != null)
         {
             output.WriteLine("dialog: " + UIDialog.Instance.labelText.text);

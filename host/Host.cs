@@ -78,13 +78,18 @@ public static class Host
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;
+        BattleScene.Prefabs(engine);
         return engine;
     }
 
     static void LoadLevel(string name)
     {
         if (name != "Main")
+        {
+            if (name != "Factory")
+                BattleScene.Load(name);
             return;
+        }
         UIManager ui = Resources.Placeholder("UIManager").AddComponent<UIManager>();
         ui.UIList = new GameObject[38];
         for (int i = 0; i < ui.UIList.Length; i++)

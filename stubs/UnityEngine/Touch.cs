@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: a finger on the touch screen (none is ever down).
+// Part of the stand-in for the Unity engine: a finger on the touch screen.
 
 namespace UnityEngine {
 

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The campaign battle: the first level's map from the server, played by taps on the grid to its
+/// result, the rewards and the way back to the main screen.
+/// </summary>
+[Collection("EngineLoop")]
+public class BattleTests : ClientTest
+{
+    static List<GameBattler> Battlers(GameMapFB map, bool player)
+    {
+        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
+    }
+
+    /// <summary>
+    /// Runs the frames until the player may act again, or the battle has ended.
+    /// </summary>
+    static void Idle()
+    {
+        RunUntil(() => !BattleScene.Busy, 2000);
+    }
+
+    static void Tap(int x, int y)
+    {
+        Input.Tap(BattleScene.ScreenPoint(x, y));
+        EngineLoop.Run(3);
+        Idle();
+    }
+
+    static bool Over()
+    {
+        return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf
+            || UIPanelBattleFailed.Instance != null && UIPanelBattleFailed.Instance.gameObject.activeSelf;
+    }
+
+    /// <summary>
+    /// On each of the player's turns the robot walks next to the nearest enemy and strikes it.
+    /// </summary>
+    static void Fight(GameMapFB map)
+    {
+        for (int turn = 0; turn < 30 && !Over(); turn++)
+        {
+            Idle();
+            List<GameBattler> robots = Battlers(map, true);
+            List<GameBattler> enemys = Battlers(map, false);
+            if (Over() || robots.Count == 0 || enemys.Count == 0)
+            {
+                continue;
+            }
+            GameBattler robot = robots[0];
+            GameBattler enemy = enemys.OrderBy(e => battle.BattleAStar.Distance(robot, e)).First();
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
+                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
+                Tap(x, y);
+            }
+            Tap(enemy.x, enemy.y);
+        }
+        RunUntil(Over, 2000);
+    }
+
+    GameMapFB FirstLevel(string account)
+    {
+        NewRole(account, account);
+        GameMapFB map = null;
+        RunUntil(() => (map = GameMap.Instance as GameMapFB) != null && UIPanelSkillList.Instance != null && UIPanelSkillList.Instance.gameObject.activeSelf, 600);
+        Idle();
+        return map;
+    }
+
+    [Fact]
+    public void FirstLevelIsWonByTapsAndTheMainScreenFollows()
+    {
+        GameMapFB map = FirstLevel("ann");
+        Assert.Equal(2, Battlers(map, false).Count);
+        GameBattler robot = Battlers(map, true).Single();
+        Assert.Equal(robot.maxhp(), robot.hp);
+
+        Tap(robot.x, robot.y);
+        Assert.Same(robot, map.target);
+        GameBattler enemy = Battlers(map, false)[0];
+        Tap(enemy.x - 1, enemy.y);
+        Assert.Equal(enemy.x - 1, robot.x);
+        Assert.Equal(enemy.y, robot.y);
+        int hp = enemy.hp;
+        Tap(enemy.x, enemy.y);
+        Assert.True(enemy.hp < hp);
+
+        Fight(map);
+        Assert.True(UIPanelBattleSuccess.Instance.gameObject.activeSelf);
+        UIPanelBattleSuccess success = UIPanelBattleSuccess.Instance;
+        RunUntil(() => success.gold.text != null && success.gold.text.EndsWith("+100"));
+        Assert.Equal("[00ff00]+100", success.exp.text);
+        Assert.Equal(3, GamePlayer.LocalPlayer.score[0]);
+        Assert.Equal(2, GamePlayer.LocalPlayer.level);
+        Assert.Equal(100000 + 100, GamePlayer.LocalPlayer.Package.items[0]);
+
+        EngineLoop.Run(40);
+        Click(success.btnReturn.transform);
+        MainTable main = Wait(() => MainTable.Instance);
+        Assert.True(GamePlayer.LocalPlayer.score[0] > 0);
+        Assert.Equal(1, Received(GameWorld.MsgType.eMT_c2s_EnterLevel));
+        RunUntil(() => LevelupControl.Instance != null, 60);
+        Assert.Equal(1, LevelupControl.Instance.lv[0].number);
+        Assert.Equal(2, LevelupControl.Instance.lv[1].number);
+        RunUntil(() => LevelupControl.Instance == null, 120);
+    }
+}
