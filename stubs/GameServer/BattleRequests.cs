@@ -274,6 +274,12 @@ public static class BattleRequests
             }
             ack.player_exp = keys.Int("exp");
             GainExp(tables, p, ack.player_exp);
+            // Each level gained adds the power of the commander row left (LevelupControl shows
+            // the power before as power less that row's addPower).
+            for (int l = oldLevel; l < p.Int("level"); l++)
+            {
+                items[GamePlayer.ITEM_PWOER_ID - 1] += tables.Row<config_commander>("config_commander", l).addPower;
+            }
             ack.exp = keys.Int("card_exp");
             ack.cards = teams[sp];
             foreach (long id in ack.cards)

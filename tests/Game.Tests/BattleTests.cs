@@ -98,6 +98,8 @@ public class BattleTests : ClientTest
         Assert.Equal(3, GamePlayer.LocalPlayer.score[0]);
         Assert.Equal(2, GamePlayer.LocalPlayer.level);
         Assert.Equal(100000 + 100, GamePlayer.LocalPlayer.Package.items[0]);
+        // Full power (60) less the level's 6, then 5 more for the level gained.
+        Assert.Equal(59, GamePlayer.LocalPlayer.power);
 
         EngineLoop.Run(40);
         Click(success.btnReturn.transform);
@@ -108,5 +110,65 @@ public class BattleTests : ClientTest
         Assert.Equal(1, LevelupControl.Instance.lv[0].number);
         Assert.Equal(2, LevelupControl.Instance.lv[1].number);
         RunUntil(() => LevelupControl.Instance == null, 120);
+    }
+
+    [Fact]
+    public void LostBattleShowsTheFailedPanelAndGivesNothing()
+    {
+        PastFirstLevel("fay", "Fay");
+        ServerObject player = game.accounts["fay"].Player;
+        lock (game.accounts)
+        {
+            player.Get<int[]>("score")[1] = 1;
+        }
+        int gold = GamePlayer.LocalPlayer.Package.items[0];
+        // The main screen's own request, for the third level, whose guard outmatches the robot.
+        GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+        enter.levelId = 3;
+        enter.group = GamePlayer.LocalPlayer.Group;
+        Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+        UIPanelSkillList skills = null;
+        RunUntil(() => (skills = UIPanelSkillList.Instance) != null && skills.gameObject.activeSelf, 600);
+        for (int turn = 0; turn < 30 && !Over(); turn++)
+        {
+            Idle();
+            if (skills.gameObject.activeSelf)
+            {
+                Click(skills.btnWait);
+            }
+            EngineLoop.Run(3);
+        }
+        RunUntil(Over, 2000);
+        Assert.True(UIPanelBattleFailed.Instance.gameObject.activeSelf);
+        Assert.False(UIPanelBattleSuccess.Instance.gameObject.activeSelf);
+        RunUntil(() => !UIWaiting.Instance.gameObject.activeSelf);
+        Assert.Equal(0, GamePlayer.LocalPlayer.score[2]);
+        Assert.Equal(0, GamePlayer.LocalPlayer.count[2]);
+        Assert.Equal(gold, GamePlayer.LocalPlayer.Package.items[0]);
+        Assert.Equal(1, GamePlayer.LocalPlayer.level);
+    }
+
+    [Fact]
+    public void ReloginAfterTheBattleEndedSendsTheResultAgain()
+    {
+        GameMapFB map = FirstLevel("gus");
+        game.DropSessions();
+        RunUntil(() => UIDialog.Instance != null, 30);
+        Assert.Equal(DataSet.text("client_engine_6"), UIDialog.Instance.labelText.text);
+
+        // The battle goes on offline; its result cannot reach the server.
+        Fight(map);
+        Assert.True(UIPanelBattleSuccess.Instance.gameObject.activeSelf);
+        GamePlayer before = GamePlayer.LocalPlayer;
+        ClickDialog();
+        RunUntil(() => GamePlayer.LocalPlayer != before);
+        UIPanelBattleSuccess success = UIPanelBattleSuccess.Instance;
+        RunUntil(() => success.gold.text != null && success.gold.text.EndsWith("+100"));
+        Assert.Equal(3, GamePlayer.LocalPlayer.score[0]);
+        lock (game.Received)
+        {
+            Assert.Single(game.Received.FindAll(m => m.Type == (int)GamePlayer.MsgType.eMT_c2s_PassLevel));
+        }
+        Assert.Equal(100000 + 100, game.accounts["gus"].Item(1));
     }
 }
