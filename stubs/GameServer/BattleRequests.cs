@@ -154,7 +154,8 @@ public static class BattleRequests
                 int[] f = Array.ConvertAll(entries[i].Split(','), int.Parse);
                 config_card row = tables.Row<config_card>("config_card", f[2]);
                 ServerObject e = new ServerObject(nextMapId++, ClassType.GameEnemy);
-                Place(e, Width - 2 + w, 2 + i, 3);
+                // The second wave has no cell: it is summoned where GameEnemy.OnSummon finds room.
+                Place(e, w == 0 ? Width - 2 : 0, w == 0 ? 2 + i : 0, 3);
                 e["hp"] = (int)((row.maxHp1 + (f[1] - 1) * row.maxHp2) * (1 + (f[3] - 1) * tables.world.card_star_hp_rate));
                 e["sp"] = row.sp;
                 e["group_id"] = 2;
