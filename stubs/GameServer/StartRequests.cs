@@ -27,12 +27,6 @@ public static class StartRequests
                 return list;
             });
         }
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, req =>
-        {
-            GamePlayer.Msg_s2c_CheckNewInfoAck news = new GamePlayer.Msg_s2c_CheckNewInfoAck();
-            news.pay_reward = new int[0];
-            return news;
-        });
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SettingLanguage, req =>
         {
             GamePlayer.Msg_c2s_SettingLanguageAck language = new GamePlayer.Msg_c2s_SettingLanguageAck();
