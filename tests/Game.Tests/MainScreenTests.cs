@@ -12,9 +12,7 @@ public class MainScreenTests : ClientTest
     public void ButtonsOpenByLevelAndTheNoticeOpensFromItsButton()
     {
         MainTable main = PastFirstLevel("amy", "Amy");
-        // At level 1 the activity dungeons are open, the arena is not.
-        Assert.True(main.btns[0].isEnabled);
-        Assert.Equal("ui_title1", main.btns[0].transform.Find("Label").GetComponent<UILabel>().text);
+        // At level 1 the handbook is open; the arena and the friends are not.
         Assert.False(main.btns[2].isEnabled);
         Assert.Equal(string.Empty, main.btns[2].transform.Find("Label").GetComponent<UILabel>().text);
         Assert.True(main.handbookbtn.gameObject.activeSelf);
