@@ -75,6 +75,8 @@ public static class Host
         }
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
+        // So is the activity dungeons' difficulty panel; a dungeon's row shows it.
+        ((GameObject)Resources.Load("UICarbonPanel")).GetComponent<UICarbon>().popdifpanel.gameObject.SetActive(false);
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;

@@ -2,18 +2,28 @@ using UnityEngine;
 
 /// <summary>
 /// Team popup of a level, opened from NewCallGate: the slots of PopSetGroupPanel, plus slot 5 for a
-/// borrowed alliance mech (CallUnionrobot rows), as in PopVFightingSetGroup6.
+/// borrowed alliance mech (CallUnionrobot rows), as in PopVFightingSetGroup6. A cleared level is
+/// swept once or ten times (W 20; three times on an elite level, as UILaboratory counts the
+/// replies) and its attempts reset (P 53).
 /// </summary>
 public class PopFightPanel : PopSetGroupPanel {
     public UILabel power;
     public CardInfo barracksrobotinfo;
     public int lvpower;
+    public UIImageButton btnsweep;
+    public UIImageButton btnsweep10;
+    public UIImageButton btnreset;
+    int sweeps;
+    int sweepindex;
 
     public static new PopFightPanel Instance;
 
     protected override void Start()
     {
         UIEventListener.Get(robotset[5].gameObject).onClick = OnSet6;
+        UIEventListener.Get(btnsweep.gameObject).onClick = OnSweep;
+        UIEventListener.Get(btnsweep10.gameObject).onClick = OnSweep10;
+        UIEventListener.Get(btnreset.gameObject).onClick = OnReset;
         power.text = lvpower.ToString();
         base.Start();
     }
@@ -21,6 +31,47 @@ public class PopFightPanel : PopSetGroupPanel {
     public override void OnBack(GameObject go)
     {
         Close();
+    }
+
+    void OnSweep(GameObject go) { Sweep(1); }
+
+    void OnSweep10(GameObject go) { Sweep(DataSet.GetLevel(UIFighting.Instance.Selectgateid).difficulty == 1 ? 3 : 10); }
+
+    void Sweep(int n)
+    {
+        sweeps = n;
+        sweepindex = 0;
+        GameWorld.Msg_c2s_SweepLevel m = new GameWorld.Msg_c2s_SweepLevel();
+        m.levelId = UIFighting.Instance.Selectgateid;
+        for (int i = 0; i < n; i++)
+            Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_SweepLevel, m);
+        Engine.ShowWaitingUI();
+    }
+
+    public void OnQuickBattleAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GameWorld.Msg_s2c_SweepLevelAck ack = msg.BodyToObject<GameWorld.Msg_s2c_SweepLevelAck>();
+        if (!string.IsNullOrEmpty(ack.result))
+            UIDialog.Open(DataSet.GetErrorString(ack.result));
+        else if (sweeps > 1)
+            PopQuickBattleGainPanel.Open().TenBattleShow(ack.items, ack.ext_items, ack.exp, ack.gold, sweepindex++);
+        else
+            PopQuickBattleGainPanel.Open().QuickBattleResultInfo(ack.items, ack.ext_items, ack.exp, ack.gold);
+    }
+
+    void OnReset(GameObject go)
+    {
+        GamePlayer.Msg_c2s_BuyLevelTicket m = new GamePlayer.Msg_c2s_BuyLevelTicket();
+        m.level_id = UIFighting.Instance.Selectgateid;
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_BuyLevelTicket, m);
+        Engine.ShowWaitingUI();
+    }
+
+    public void OnBuyLevelTicketAck(GamePlayer.Msg_s2c_BuyLevelTicketAck msg)
+    {
+        Engine.HideWaitingUI();
+        UIDialog.Open(string.IsNullOrEmpty(msg.error) ? DataSet.text("ui_bss") : DataSet.GetErrorString(msg.error));
     }
 
     public void OnSet6(GameObject go)

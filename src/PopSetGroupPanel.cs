@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Team popup of the activity, mirror and arena battles: five slots of the player's own mechs
 /// (CallRobot rows), as in PopVFightingSetGroup6. rtid is GamePlayer.Group itself. A non-zero
-/// typelimit lists only the mechs of that type.
+/// typelimit lists only the mechs of that type. Enter fights the activity difficulty picked in
+/// UICarbon (P 44) with the team, on the battle map the server answers.
 /// </summary>
 public class PopSetGroupPanel : MonoBehaviour {
     public GameObject father;
@@ -12,6 +13,7 @@ public class PopSetGroupPanel : MonoBehaviour {
     public ArrayList robotObj = new ArrayList();
 
     public UIImageButton btnback;
+    public UIImageButton btnenter;
     public UIImageButton[] robotset;
     public UISprite[] kuang;
     public UITexture[] image;
@@ -20,12 +22,14 @@ public class PopSetGroupPanel : MonoBehaviour {
     public long[] rtid = new long[6];
     public GameCard card;
     public int typelimit;
+    byte[] mapData;
 
     public static PopSetGroupPanel Instance;
 
     protected virtual void Start()
     {
         UIEventListener.Get(btnback.gameObject).onClick = OnBack;
+        UIEventListener.Get(btnenter.gameObject).onClick = OnEnter;
         UIEventListener.VoidDelegate[] sets = { OnSet1, OnSet2, OnSet3, OnSet4, OnSet5 };
         for (int i = 0; i < sets.Length; i++)
         {
@@ -46,6 +50,47 @@ public class PopSetGroupPanel : MonoBehaviour {
     public virtual void OnBack(GameObject go)
     {
         Close();
+    }
+
+    void OnEnter(GameObject go)
+    {
+        if (UICarbon.Instance != null)
+        {
+            GamePlayer.Msg_c2s_EnterActivityLevel m = new GamePlayer.Msg_c2s_EnterActivityLevel();
+            m.activity_level_id = UICarbon.Instance.popdifpanel.actid;
+            m.group = rtid;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, m);
+            Engine.ShowWaitingUI();
+        }
+    }
+
+    public void OnEnterActivityLevelAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GamePlayer.Msg_s2c_EnterActivityLevelAck a = msg.BodyToObject<GamePlayer.Msg_s2c_EnterActivityLevelAck>();
+        if (!string.IsNullOrEmpty(a.error))
+        {
+            UIDialog.Open(DataSet.GetErrorString(a.error), null, null);
+            return;
+        }
+        Close();
+        UICarbon.Close();
+        // The ack names no scene: the activity battles are fought on the arena's map scene.
+        LoadBattle(DataSet.world.arena_static_map, a.scene);
+    }
+
+    protected void LoadBattle(string scene, byte[] map)
+    {
+        mapData = map;
+        Engine.Instance.LoadLevelAsync(scene, OnLoadSceneFinish);
+    }
+
+    void OnLoadSceneFinish()
+    {
+        NetSerialize nr = new NetSerialize();
+        nr.fromJSONString(Util.bytesToString(mapData));
+        mapData = null;
+        if (GameMap.Instance != null) GameMap.Instance.CacheAllBattleSkillResource();
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ public static class BattleRequests
     static readonly Random random = new Random();
     static readonly Dictionary<ServerPlayer, int> entered = new Dictionary<ServerPlayer, int>();
     static readonly Dictionary<ServerPlayer, long[]> teams = new Dictionary<ServerPlayer, long[]>();
-    static readonly Dictionary<ServerPlayer, List<int>> drops = new Dictionary<ServerPlayer, List<int>>();
+    public static readonly Dictionary<ServerPlayer, List<int>> drops = new Dictionary<ServerPlayer, List<int>>();
     static readonly Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck> settled = new Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck>();
 
     const int Width = 8;
@@ -102,12 +102,12 @@ public static class BattleRequests
     /// The map first, then one GameCharactor a team card, then one GameEnemy an entry of
     /// enemyGroup1 and enemyGroup2 ("monster,level,card,star"); the player's side is group 1.
     /// </summary>
-    static List<ServerObject> Map(Request req, config_level lv, List<long> team)
+    public static List<ServerObject> Map(Request req, config_level lv, List<long> team, int type = ClassType.GameMapFB, int[] pool = null)
     {
         ServerPlayer sp = req.player;
         Tables tables = req.server.tables;
         List<ServerObject> list = new List<ServerObject>();
-        ServerObject map = new ServerObject(nextMapId++, ClassType.GameMapFB);
+        ServerObject map = new ServerObject(nextMapId++, type);
         list.Add(map);
 
         List<object> groups = new List<object>();
@@ -144,7 +144,7 @@ public static class BattleRequests
         map["actors"] = actors.ToArray();
 
         List<long> enemys = new List<long>();
-        int[] pool = LevelKeys(tables, lv.id).Get<int[]>("drops") ?? new int[0];
+        pool = pool ?? LevelKeys(tables, lv.id).Get<int[]>("drops") ?? new int[0];
         string[] waves = { lv.enemyGroup1, lv.enemyGroup2 };
         for (int w = 0; w < waves.Length; w++)
         {
@@ -311,7 +311,7 @@ public static class BattleRequests
         return ack;
     }
 
-    static GamePlayer.Msg_s2c_SyncScore Score(ServerObject p, int levelId)
+    public static GamePlayer.Msg_s2c_SyncScore Score(ServerObject p, int levelId)
     {
         GamePlayer.Msg_s2c_SyncScore s = new GamePlayer.Msg_s2c_SyncScore();
         s.levelId = levelId;
@@ -325,7 +325,7 @@ public static class BattleRequests
     /// The player levels up at config_commander[level - 1].exp, keeping what is over, up to the
     /// table's last row.
     /// </summary>
-    static void GainExp(Tables tables, ServerObject p, int gain)
+    public static void GainExp(Tables tables, ServerObject p, int gain)
     {
         List<config_commander> rows = tables.Get<config_commander>("config_commander");
         int level = p.Int("level");

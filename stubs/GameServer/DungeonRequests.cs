@@ -1,0 +1,390 @@
+// Part of the stand-in game server: the dungeons' answers (activity dungeons, sweeping and
+// resetting a campaign level).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// A campaign level is swept (W 20) once it has three stars, for its power and one sweep ticket
+/// (item 41), giving the level's gold, exp and one random pick of its drops; an elite level counts
+/// its daily battles, which a reset (P 53) clears for diamonds. An activity is open from the level
+/// of its first difficulty; each has ACTIVITY_MAX_BATTLE_COUNT battles a day plus those bought
+/// (P 55) with diamonds, up to the VIP row's allowance. Entering (P 44) takes a battle and builds
+/// the map as the campaign's battle does; a win (P 60) marks the difficulty passed and gives its
+/// server-only keys exp and drops, which a sweep (P 95) then gives for a battle and a ticket.
+/// </summary>
+public static class DungeonRequests
+{
+    public const int SweepTicket = 41;
+    static readonly Random random = new Random();
+    static readonly Dictionary<ServerPlayer, int> activityEntered = new Dictionary<ServerPlayer, int>();
+    static readonly Dictionary<ServerPlayer, HashSet<int>> activityPassed = new Dictionary<ServerPlayer, HashSet<int>>();
+
+    public static void Register(GameServer server)
+    {
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_SweepLevel, SweepLevel);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyLevelTicket, BuyLevelTicket);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckActivityLevel, CheckActivityLevel);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepKeJi, IsSweep);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyActivityTicket, BuyActivityTicket);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMt_s2c_OnPassActivityKeJi, SweepActivity);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, EnterActivityLevel);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassActivityLevel, PassActivityLevel);
+    }
+
+    /// <summary>
+    /// A table row with every key, the server-only ones too.
+    /// </summary>
+    public static ServerObject Keys(Tables tables, string table, int id)
+    {
+        List<object> rows = (List<object>)fastJSON.JSON.Parse(tables.Read(table));
+        ServerObject o = new ServerObject(id, 0);
+        foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)rows[id - 1])
+        {
+            List<object> l = kv.Value as List<object>;
+            o[kv.Key] = l != null ? l.ConvertAll(Convert.ToInt32).ToArray() : kv.Value;
+        }
+        return o;
+    }
+
+    /// <summary>
+    /// One random pick of the row's drops, 0 drops nothing.
+    /// </summary>
+    static int[] Drop(ServerObject keys)
+    {
+        int[] pool = keys.Get<int[]>("drops") ?? new int[0];
+        int item = pool.Length > 0 ? pool[random.Next(pool.Length)] : 0;
+        return item != 0 ? new int[] { item } : new int[0];
+    }
+
+    static object SweepLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameWorld.Msg_c2s_SweepLevel body = req.Body<GameWorld.Msg_c2s_SweepLevel>();
+        GameWorld.Msg_s2c_SweepLevelAck ack = new GameWorld.Msg_s2c_SweepLevelAck();
+        Tables tables = req.server.tables;
+        config_level lv = tables.Row<config_level>("config_level", body.levelId);
+        ServerObject p = sp.Player;
+        if (lv == null)
+        {
+            ack.result = "error_level_not_exist";
+        }
+        else if (p.Get<int[]>("score")[lv.id - 1] < 3)
+        {
+            ack.result = "error_level_not_three_star";
+        }
+        else if (sp.Item(GamePlayer.ITEM_PWOER_ID) < lv.power)
+        {
+            ack.result = "error_not_enough_power";
+        }
+        else if (lv.difficulty == 1 && p.Get<int[]>("count")[lv.id - 1] >= tables.world.instance_elite_max_battle_count)
+        {
+            ack.result = "error_no_battle_count";
+        }
+        else if (sp.Item(SweepTicket) < 1)
+        {
+            ack.result = "error_not_enough_sweep_ticket";
+        }
+        if (ack.result != null)
+        {
+            return ack;
+        }
+        ack.result = string.Empty;
+        ServerObject keys = Keys(tables, "config_level", lv.id);
+        sp.AddItem(GamePlayer.ITEM_PWOER_ID, -lv.power);
+        sp.AddItem(SweepTicket, -1);
+        ack.gold = keys.Int("gold");
+        sp.AddItem(GamePlayer.ITEM_GOLD_ID, ack.gold);
+        ack.exp = keys.Int("exp");
+        ack.items = Drop(keys);
+        ack.ext_items = new int[0];
+        Reward(req, ack.exp, ack.items);
+        p.Get<int[]>("count")[lv.id - 1] += 1;
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, BattleRequests.Score(p, lv.id));
+        return ack;
+    }
+
+    /// <summary>
+    /// Gives the exp (with the commander rows' power of each level gained) and the items.
+    /// </summary>
+    static void Reward(Request req, int exp, int[] items)
+    {
+        ServerPlayer sp = req.player;
+        ServerObject p = sp.Player;
+        Tables tables = req.server.tables;
+        int oldLevel = p.Int("level");
+        BattleRequests.GainExp(tables, p, exp);
+        for (int l = oldLevel; l < p.Int("level"); l++)
+        {
+            sp.AddItem(GamePlayer.ITEM_PWOER_ID, tables.Row<config_commander>("config_commander", l).addPower);
+        }
+        foreach (int item in items)
+        {
+            sp.AddItem(item, 1);
+        }
+        GamePlayer.Msg_s2c_SyncExpLevel sync = new GamePlayer.Msg_s2c_SyncExpLevel();
+        sync.exp = p.Int("exp");
+        sync.level = p.Int("level");
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, sync);
+        sp.Changed(p);
+        sp.Changed(sp.Package);
+        if (p.Int("level") != oldLevel)
+        {
+            req.server.builder.OpenStates(sp);
+        }
+    }
+
+    static object BuyLevelTicket(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_c2s_BuyLevelTicket body = req.Body<GamePlayer.Msg_c2s_BuyLevelTicket>();
+        GamePlayer.Msg_s2c_BuyLevelTicketAck ack = new GamePlayer.Msg_s2c_BuyLevelTicketAck();
+        ack.level_id = body.level_id;
+        Tables tables = req.server.tables;
+        if (tables.Row<config_level>("config_level", body.level_id) == null)
+        {
+            ack.error = "error_level_not_exist";
+            return ack;
+        }
+        ServerObject p = sp.Player;
+        int[] reset = p.Get<int[]>("level_reset_count");
+        int[] costs = tables.world.instance_elite_buy_cost;
+        int cost = costs[Math.Min(reset[body.level_id - 1], costs.Length - 1)];
+        if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < cost)
+        {
+            ack.error = "error_not_enough_diamond";
+            return ack;
+        }
+        sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -cost);
+        p.Get<int[]>("count")[body.level_id - 1] = 0;
+        reset[body.level_id - 1] += 1;
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, BattleRequests.Score(p, body.level_id));
+        ack.error = string.Empty;
+        return ack;
+    }
+
+    /// <summary>
+    /// The activity's difficulties, in table order (the client takes them as consecutive ids).
+    /// </summary>
+    static List<config_activity_level> Levels(Tables tables, int activityId)
+    {
+        return tables.Get<config_activity_level>("config_activity_level").FindAll(l => l.activityId == activityId);
+    }
+
+    static bool Open(Request req, int activityId)
+    {
+        List<config_activity_level> levels = Levels(req.server.tables, activityId);
+        return levels.Count > 0 && req.player.Player.Int("level") >= levels[0].level;
+    }
+
+    static void SyncActivity(Request req, int activityId)
+    {
+        ServerObject p = req.player.Player;
+        GamePlayer.Msg_s2c_SyncActivity sync = new GamePlayer.Msg_s2c_SyncActivity();
+        sync.activity_id = activityId;
+        sync.count = p.Get<int[]>("activity_battle_count")[activityId - 1];
+        sync.buy_count = p.Get<int[]>("activity_buy_count")[activityId - 1];
+        sync.open_state = p.Get<bool[]>("activity_open_state")[activityId - 1];
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncActivity, sync);
+    }
+
+    static int BattlesLeft(ServerObject p, int activityId)
+    {
+        return GamePlayer.ACTIVITY_MAX_BATTLE_COUNT + p.Get<int[]>("activity_buy_count")[activityId - 1] - p.Get<int[]>("activity_battle_count")[activityId - 1];
+    }
+
+    static HashSet<int> Passed(ServerPlayer sp)
+    {
+        HashSet<int> passed;
+        if (!activityPassed.TryGetValue(sp, out passed))
+        {
+            activityPassed[sp] = passed = new HashSet<int>();
+        }
+        return passed;
+    }
+
+    static object CheckActivityLevel(Request req)
+    {
+        GamePlayer.Msg_s2c_CheckActivityLevelAck ack = new GamePlayer.Msg_s2c_CheckActivityLevelAck();
+        bool[] state = req.player.Player.Get<bool[]>("activity_open_state");
+        List<int> open = new List<int>();
+        for (int i = 0; i < state.Length; i++)
+        {
+            state[i] = Open(req, i + 1);
+            SyncActivity(req, i + 1);
+            if (state[i])
+            {
+                open.Add(i + 1);
+            }
+        }
+        ack.error = string.Empty;
+        ack.openActivityLevelIds = open.ToArray();
+        return ack;
+    }
+
+    static object IsSweep(Request req)
+    {
+        GamePlayer.Msg_c2s_SweepKeJi body = req.Body<GamePlayer.Msg_c2s_SweepKeJi>();
+        GamePlayer.Msy_s2c_Issweep ack = new GamePlayer.Msy_s2c_Issweep();
+        int[] ids = body.activity_level_id ?? new int[0];
+        ack.isSweep = new bool[ids.Length];
+        for (int i = 0; i < ids.Length; i++)
+        {
+            ack.isSweep[i] = Passed(req.player).Contains(ids[i]);
+        }
+        req.ackType = (int)GamePlayer.MsgType.eMt_s2c_IsSweep;
+        return ack;
+    }
+
+    static object BuyActivityTicket(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_c2s_BuyActivityTicket body = req.Body<GamePlayer.Msg_c2s_BuyActivityTicket>();
+        GamePlayer.Msg_s2c_BuyActivityTicketAck ack = new GamePlayer.Msg_s2c_BuyActivityTicketAck();
+        ack.activity_id = body.activity_id;
+        Tables tables = req.server.tables;
+        int[] bought = sp.Player.Get<int[]>("activity_buy_count");
+        config_vip vip = tables.Row<config_vip>("config_vip", sp.Player.Int("vipLevel") + 1);
+        if (body.activity_id < 1 || body.activity_id > bought.Length)
+        {
+            ack.error = "error_activity_not_exist";
+        }
+        else if (bought[body.activity_id - 1] >= vip.buy_activity_count_everyday)
+        {
+            ack.error = "error_no_buy_count";
+        }
+        else if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < tables.world.activity_buy_cost)
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -tables.world.activity_buy_cost);
+            bought[body.activity_id - 1] += 1;
+            ack.error = string.Empty;
+            ack.buy_count = bought[body.activity_id - 1];
+        }
+        return ack;
+    }
+
+    static object SweepActivity(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_s2c_OnPassActivityKeJi body = req.Body<GamePlayer.Msg_s2c_OnPassActivityKeJi>();
+        GamePlayer.Msg_s2c_PassActivityLevelAck ack = new GamePlayer.Msg_s2c_PassActivityLevelAck();
+        ack.activity_level_id = body.activity_level_id;
+        req.ackType = (int)GamePlayer.MsgType.eMt_s2c_OnPassActivityKeJi;
+        Tables tables = req.server.tables;
+        config_activity_level al = tables.Row<config_activity_level>("config_activity_level", body.activity_level_id);
+        if (al == null || !Passed(sp).Contains(al.id))
+        {
+            ack.error = "error_level_not_passed";
+        }
+        else if (BattlesLeft(sp.Player, al.activityId) <= 0)
+        {
+            ack.error = "error_no_battle_count";
+        }
+        else if (sp.Item(SweepTicket) < 1)
+        {
+            ack.error = "error_not_enough_sweep_ticket";
+        }
+        if (ack.error != null)
+        {
+            return ack;
+        }
+        sp.AddItem(SweepTicket, -1);
+        sp.Player.Get<int[]>("activity_battle_count")[al.activityId - 1] += 1;
+        SyncActivity(req, al.activityId);
+        Win(req, al, ack, null);
+        return ack;
+    }
+
+    /// <summary>
+    /// The difficulty's exp and the items: a battle's, those its enemies carried; a sweep's, one
+    /// pick of its drops.
+    /// </summary>
+    static void Win(Request req, config_activity_level al, GamePlayer.Msg_s2c_PassActivityLevelAck ack, int[] items)
+    {
+        ServerObject keys = Keys(req.server.tables, "config_activity_level", al.id);
+        ack.error = string.Empty;
+        ack.result = true;
+        ack.exp = keys.Int("exp");
+        ack.items = items ?? Drop(keys);
+        Reward(req, ack.exp, ack.items);
+    }
+
+    static object EnterActivityLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_c2s_EnterActivityLevel body = req.Body<GamePlayer.Msg_c2s_EnterActivityLevel>();
+        GamePlayer.Msg_s2c_EnterActivityLevelAck ack = new GamePlayer.Msg_s2c_EnterActivityLevelAck();
+        Tables tables = req.server.tables;
+        config_activity_level al = tables.Row<config_activity_level>("config_activity_level", body.activity_level_id);
+        List<long> team = new List<long>();
+        foreach (long id in body.group ?? new long[0])
+        {
+            ServerObject card = sp.Get(id);
+            if (card != null && card.type == ClassType.GameCard)
+            {
+                team.Add(id);
+            }
+        }
+        if (al == null)
+        {
+            ack.error = "error_level_not_exist";
+        }
+        else if (!Open(req, al.activityId) || sp.Player.Int("level") < al.level)
+        {
+            ack.error = "error_activity_not_open";
+        }
+        else if (BattlesLeft(sp.Player, al.activityId) <= 0)
+        {
+            ack.error = "error_no_battle_count";
+        }
+        else if (team.Count == 0)
+        {
+            ack.error = "error_group_empty";
+        }
+        if (ack.error != null)
+        {
+            return ack;
+        }
+        int[] count = sp.Player.Get<int[]>("activity_battle_count");
+        count[al.activityId - 1] += 1;
+        SyncActivity(req, al.activityId);
+        activityEntered[sp] = al.id;
+        BattleRequests.drops[sp] = new List<int>();
+        config_level lv = new config_level();
+        lv.id = al.id;
+        lv.enemyGroup1 = al.enemyGroup;
+        ServerObject keys = Keys(tables, "config_activity_level", al.id);
+        ack.error = string.Empty;
+        ack.activity_id = al.activityId;
+        ack.count = count[al.activityId - 1];
+        ack.scene = Encoding.UTF8.GetBytes(ServerPlayer.Document(BattleRequests.Map(req, lv, team, ClassType.GameMapActivity, keys.Get<int[]>("drops"))));
+        return ack;
+    }
+
+    static object PassActivityLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_c2s_PassActivityLevel body = req.Body<GamePlayer.Msg_c2s_PassActivityLevel>();
+        GamePlayer.Msg_s2c_PassActivityLevelAck ack = new GamePlayer.Msg_s2c_PassActivityLevelAck();
+        int id;
+        if (!activityEntered.TryGetValue(sp, out id) || (body.activity_level_id != 0 && body.activity_level_id != id))
+        {
+            ack.error = "error_level_not_entered";
+            return ack;
+        }
+        activityEntered.Remove(sp);
+        ack.activity_level_id = id;
+        if (!body.result)
+        {
+            ack.error = string.Empty;
+            return ack;
+        }
+        Passed(sp).Add(id);
+        Win(req, req.server.tables.Row<config_activity_level>("config_activity_level", id), ack, BattleRequests.drops[sp].ToArray());
+        return ack;
+    }
+}
