@@ -27,7 +27,9 @@ public static class BattleScene
         }
         GameObject map = (GameObject)Resources.Load("GameMapFB");
         map.GetComponent<GameMapFB>();
-        engine.ObjectList = new GameObject[] { map };
+        GameObject activity = (GameObject)Resources.Load("GameMapActivity");
+        activity.GetComponent<GameMapActivity>();
+        engine.ObjectList = new GameObject[] { map, activity };
         // The level-up popup's root is the parent of its LevelupControl, which Close destroys.
         ((GameObject)Resources.Load("UILevelUp")).transform.Find("LevelUp").GetComponent<LevelupControl>();
     }

@@ -121,6 +121,11 @@ public class GameMapActivity : GameMapHand
             }
         }
 
+        // The waiting enemies get their AI now, as GameMapFB's do: a summon only places them.
+        foreach (GameEnemy enemy in enemys)
+        {
+            enemy.BindAI();
+        }
         if (eids.Count > 0)
             ActionSummon(eids.ToArray());
 

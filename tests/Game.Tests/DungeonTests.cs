@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -49,6 +50,131 @@ public class DungeonTests : ClientTest
         Wait(() => UIFighting.Instance).Selectgateid = level;
         PopFightPanel.Open();
         return Wait(() => PopFightPanel.Instance);
+    }
+
+    static List<GameBattler> Battlers(GameMapHand map, bool player)
+    {
+        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
+    }
+
+    static void Idle()
+    {
+        RunUntil(() => !BattleScene.Busy, 2000);
+    }
+
+    static void Tap(int x, int y)
+    {
+        Input.Tap(BattleScene.ScreenPoint(x, y));
+        EngineLoop.Run(3);
+        Idle();
+    }
+
+    static bool Over()
+    {
+        return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf
+            || UIPanelBattleFailed.Instance != null && UIPanelBattleFailed.Instance.gameObject.activeSelf;
+    }
+
+    /// <summary>
+    /// As the campaign battle's test: on each turn the robot walks next to the nearest enemy and
+    /// strikes it.
+    /// </summary>
+    static void Fight(GameMapHand map)
+    {
+        for (int turn = 0; turn < 30 && !Over(); turn++)
+        {
+            Idle();
+            List<GameBattler> robots = Battlers(map, true);
+            List<GameBattler> enemys = Battlers(map, false);
+            if (Over() || robots.Count == 0 || enemys.Count == 0)
+            {
+                continue;
+            }
+            GameBattler robot = robots[0];
+            GameBattler enemy = enemys.OrderBy(e => battle.BattleAStar.Distance(robot, e)).First();
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
+                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
+                Tap(x, y);
+            }
+            Tap(enemy.x, enemy.y);
+        }
+        RunUntil(Over, 2000);
+    }
+
+    /// <summary>
+    /// The activity dungeons' screen from the main screen's button, and a dungeon's difficulty
+    /// panel from its row.
+    /// </summary>
+    static PopChoiceDifficultyPanel Dungeon(MainTable main, int actid)
+    {
+        Click(main.btns[actid == 1 ? 0 : 13]);
+        return Row(actid);
+    }
+
+    static PopChoiceDifficultyPanel Row(int actid)
+    {
+        UICarbon carbon = Wait(() => UICarbon.Instance);
+        // The first dungeon opens at level 1: its state comes with the others' before the answer.
+        RunUntil(() => GamePlayer.LocalPlayer.activity_open_state[0] && !UIWaiting.Instance.gameObject.activeSelf);
+        carbon.father.GetComponentsInChildren<CallCarbon>(true).Single(c => c.actid == actid).OnClick();
+        EngineLoop.Run(3);
+        return carbon.popdifpanel;
+    }
+
+    static UIImageButton SweepButton(PopChoiceDifficultyPanel panel, int difficulty)
+    {
+        return panel.difficultybtn[difficulty].transform.Find("Saodan").GetComponent<UIImageButton>();
+    }
+
+    [Fact]
+    public void ActivityDungeonIsBoughtFoughtAndSwept()
+    {
+        MainTable main = Role("ada", sp =>
+        {
+            sp.Player["level"] = 5;
+            SetItem(sp, 41, 1);
+        });
+        GamePlayer p = GamePlayer.LocalPlayer;
+        PopChoiceDifficultyPanel panel = Dungeon(main, 1);
+        Assert.True(panel.gameObject.activeSelf);
+        EngineLoop.Run(10);
+        Assert.False(SweepButton(panel, 0).isEnabled);
+        Assert.Equal(string.Empty, panel.lvlimit[0].text);
+        Assert.False(panel.difficultybtn[1].isEnabled);
+
+        int diamond = p.diamond;
+        Click(panel.btnBuyCount);
+        ClickDialog();
+        RunUntil(() => p.activity_buy_count[0] == 1);
+        Assert.Equal(diamond - 20, p.diamond);
+
+        Click(panel.difficultybtn[0]);
+        Click(Wait(() => PopSetGroupPanel.Instance).btnenter);
+        GameMapActivity map = null;
+        RunUntil(() => (map = GameMap.Instance as GameMapActivity) != null && UIPanelSkillList.Instance != null && UIPanelSkillList.Instance.gameObject.activeSelf, 600);
+        Assert.Equal(1, p.activity_battle_count[0]);
+        Idle();
+        Assert.Equal(2, Battlers(map, false).Count);
+        Fight(map);
+        UIPanelBattleSuccess success = UIPanelBattleSuccess.Instance;
+        Assert.True(success.gameObject.activeSelf);
+        RunUntil(() => success.exp.text == "[00ff00]+40");
+
+        EngineLoop.Run(40);
+        Click(success.btnReturn.transform);
+        panel = Row(1);
+        UIImageButton sweep = SweepButton(panel, 0);
+        RunUntil(() => sweep.isEnabled);
+        int exp = p.exp;
+        Click(sweep);
+        PopQuickBattleGainPanel gain = Wait(() => PopQuickBattleGainPanel.Instance);
+        Assert.Equal("X40", gain.sweeplist.rewardsexp.text);
+        RunUntil(() => p.Package.ItemNumber(41) == 0);
+        Assert.Equal(exp + 40, p.exp);
+        Assert.Equal(2, p.activity_battle_count[0]);
+        Assert.Equal("X 0", panel.transform.Find("Saodangquan/QuickAttack/Label").GetComponent<UILabel>().text);
     }
 
     [Fact]
