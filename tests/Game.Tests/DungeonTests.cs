@@ -178,6 +178,36 @@ public class DungeonTests : ClientTest
     }
 
     [Fact]
+    public void ClosedDungeonSpentAttemptsAndMissingDiamondsAreRefused()
+    {
+        MainTable main = Role("bea", sp =>
+        {
+            sp.Player["level"] = 5;
+            sp.Player.Get<int[]>("activity_battle_count")[0] = GamePlayer.ACTIVITY_MAX_BATTLE_COUNT;
+            SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 19);
+        });
+        GamePlayer p = GamePlayer.LocalPlayer;
+        // The second dungeon opens at level 8.
+        PopChoiceDifficultyPanel panel = Dungeon(main, 2);
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.Equal(DataSet.text("ui_act_not_open"), Dialog());
+        Assert.False(p.activity_open_state[1]);
+
+        Click(UICarbon.Instance.btnback);
+        panel = Dungeon(Wait(() => MainTable.Instance), 1);
+        Click(panel.difficultybtn[0]);
+        Click(Wait(() => PopSetGroupPanel.Instance).btnenter);
+        Assert.Equal("error_no_battle_count", Dialog());
+        Assert.Null(GameMap.Instance);
+
+        Click(panel.btnBuyCount);
+        ClickDialog();
+        Assert.Equal("error_not_enough_diamond", Dialog());
+        Assert.Equal(0, p.activity_buy_count[0]);
+        Assert.Equal(19, p.diamond);
+    }
+
+    [Fact]
     public void ClearedLevelIsSweptOnceAndTenTimesThenReset()
     {
         MainTable main = Role("sam", sp => { SetItem(sp, 41, 11); SetItem(sp, GamePlayer.ITEM_PWOER_ID, 100); });
