@@ -1,5 +1,5 @@
-// Part of the stand-in game server: the dungeons' answers (activity dungeons, sweeping and
-// resetting a campaign level).
+// Part of the stand-in game server: the dungeons' answers (activity dungeons, the world boss,
+// sweeping and resetting a campaign level).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -12,6 +12,10 @@ using System.Text;
 /// (P 55) with diamonds, up to the VIP row's allowance. Entering (P 44) takes a battle and builds
 /// the map as the campaign's battle does; a win (P 60) marks the difficulty passed and gives its
 /// server-only keys exp and drops, which a sweep (P 95) then gives for a battle and a ticket.
+/// The world boss is one for the whole server (the world table's server-only boss_* keys): an
+/// attack deals the team's attack, raised a tenth a buff, and gives a tenth of it in gold; then the
+/// player waits boss_cd seconds, or pays to reset it; auto attack, paid once, attacks whenever the
+/// player asks for the boss and the cooldown is over.
 /// </summary>
 public static class DungeonRequests
 {
@@ -30,6 +34,11 @@ public static class DungeonRequests
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMt_s2c_OnPassActivityKeJi, SweepActivity);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, EnterActivityLevel);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassActivityLevel, PassActivityLevel);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetBossInfo, GetBossInfo);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AttackBoss, AttackBoss);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AddBuff, AddBuff);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ResetCD, ResetCD);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_autoAttackBoss, AutoAttackBoss);
     }
 
     /// <summary>
@@ -385,6 +394,234 @@ public static class DungeonRequests
         }
         Passed(sp).Add(id);
         Win(req, req.server.tables.Row<config_activity_level>("config_activity_level", id), ack, BattleRequests.drops[sp].ToArray());
+        return ack;
+    }
+
+    class Boss
+    {
+        public int hp;
+        public int maxhp;
+        public DateTime end;
+        public readonly Dictionary<ServerPlayer, int> damage = new Dictionary<ServerPlayer, int>();
+        public readonly Dictionary<ServerPlayer, long[]> team = new Dictionary<ServerPlayer, long[]>();
+        public readonly Dictionary<ServerPlayer, DateTime> cd = new Dictionary<ServerPlayer, DateTime>();
+        public readonly Dictionary<ServerPlayer, int> buff = new Dictionary<ServerPlayer, int>();
+    }
+
+    static readonly Dictionary<GameServer, Boss> bosses = new Dictionary<GameServer, Boss>();
+
+    static int WorldKey(Tables tables, string key)
+    {
+        return Convert.ToInt32(((Dictionary<string, object>)fastJSON.JSON.Parse(tables.Read("config_world")))[key]);
+    }
+
+    /// <summary>
+    /// The boss of the server; a new one comes once the last one's time is over.
+    /// </summary>
+    static Boss TheBoss(Request req)
+    {
+        Boss boss;
+        if (!bosses.TryGetValue(req.server, out boss) || DateTime.Now >= boss.end)
+        {
+            boss = new Boss();
+            boss.hp = boss.maxhp = WorldKey(req.server.tables, "boss_hp");
+            boss.end = DateTime.Now.AddSeconds(WorldKey(req.server.tables, "boss_time"));
+            bosses[req.server] = boss;
+        }
+        return boss;
+    }
+
+    static double Cooldown(Boss boss, ServerPlayer sp)
+    {
+        DateTime cd;
+        return boss.cd.TryGetValue(sp, out cd) && cd > DateTime.Now ? (cd - DateTime.Now).TotalSeconds : 0;
+    }
+
+    static bool Pay(ServerPlayer sp, int diamonds)
+    {
+        if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < diamonds)
+        {
+            return false;
+        }
+        sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -diamonds);
+        return true;
+    }
+
+    static object GetBossInfo(Request req)
+    {
+        ServerPlayer sp = req.player;
+        Boss boss = TheBoss(req);
+        object auto = sp.Player["autoAttackBoss"];
+        if (auto is bool && (bool)auto && Cooldown(boss, sp) == 0 && boss.hp > 0)
+        {
+            Attack(req, boss, sp.Player.Get<long[]>("groups"));
+        }
+        GameWorld.Msg_s2c_GetBossInfoAck ack = new GameWorld.Msg_s2c_GetBossInfoAck();
+        ack.error = string.Empty;
+        ack.boss_hp = boss.hp;
+        ack.boss_maxhp = boss.maxhp;
+        List<KeyValuePair<ServerPlayer, int>> rank = new List<KeyValuePair<ServerPlayer, int>>(boss.damage);
+        rank.Sort((a, b) => b.Value.CompareTo(a.Value));
+        ack.rank = new GameWorld.PlayerDamageInfo[rank.Count];
+        for (int i = 0; i < rank.Count; i++)
+        {
+            ServerPlayer other = rank[i].Key;
+            GameWorld.PlayerDamageInfo d = new GameWorld.PlayerDamageInfo();
+            d.player = new PlayerInfo();
+            d.player.id = other.Player.id;
+            d.player.name = other.Player.Get<string>("name");
+            d.damage = rank[i].Value;
+            d.cards = new CardInfo[6];
+            long[] team = boss.team[other];
+            for (int c = 0; c < team.Length && c < 6; c++)
+            {
+                ServerObject card = other.Get(team[c]);
+                if (card != null)
+                {
+                    d.cards[c] = new CardInfo();
+                    d.cards[c].id = card.id;
+                    d.cards[c].baseId = card.Int("baseId");
+                    d.cards[c].level = card.Int("level");
+                    d.cards[c].star = card.Int("star");
+                    d.cards[c].fc = Atk(req.server.tables, card);
+                }
+            }
+            ack.rank[i] = d;
+            if (other == sp)
+            {
+                ack.my_rank = i + 1;
+                ack.my_damage = d.damage;
+            }
+        }
+        ack.my_cd = (float)Cooldown(boss, sp);
+        int buff;
+        boss.buff.TryGetValue(sp, out buff);
+        ack.my_buff = string.Format("+{0}%", buff * 10);
+        ack.time_left = (float)(boss.end - DateTime.Now).TotalSeconds;
+        return ack;
+    }
+
+    static int Atk(Tables tables, ServerObject card)
+    {
+        config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
+        return (int)((row.atk1 + (card.Int("level") - 1) * row.atk2) * (1 + (card.Int("star") - 1) * tables.world.card_star_atk_rate));
+    }
+
+    /// <summary>
+    /// The team's attack, raised a tenth a buff, no more than the hp left; a tenth of it in gold.
+    /// </summary>
+    static int Attack(Request req, Boss boss, long[] group)
+    {
+        ServerPlayer sp = req.player;
+        Tables tables = req.server.tables;
+        List<long> team = new List<long>();
+        int atk = 0;
+        foreach (long id in group ?? new long[0])
+        {
+            ServerObject card = sp.Get(id);
+            if (card != null && card.type == ClassType.GameCard)
+            {
+                team.Add(id);
+                atk += Atk(tables, card);
+            }
+        }
+        int buff;
+        boss.buff.TryGetValue(sp, out buff);
+        int damage = Math.Min(boss.hp, atk * (10 + buff) / 10);
+        boss.hp -= damage;
+        int total;
+        boss.damage.TryGetValue(sp, out total);
+        boss.damage[sp] = total + damage;
+        boss.team[sp] = team.ToArray();
+        boss.cd[sp] = DateTime.Now.AddSeconds(WorldKey(tables, "boss_cd"));
+        sp.AddItem(GamePlayer.ITEM_GOLD_ID, damage / 10);
+        return damage / 10;
+    }
+
+    static object AttackBoss(Request req)
+    {
+        GameWorld.Msg_c2s_AttackBoss body = req.Body<GameWorld.Msg_c2s_AttackBoss>();
+        GameWorld.Msg_s2c_AttackBossAck ack = new GameWorld.Msg_s2c_AttackBossAck();
+        Boss boss = TheBoss(req);
+        if (boss.hp <= 0)
+        {
+            ack.error = "error_boss_dead";
+        }
+        else if (Cooldown(boss, req.player) > 0)
+        {
+            ack.error = "error_boss_cd";
+        }
+        else
+        {
+            ack.error = string.Empty;
+            ack.gold = Attack(req, boss, body.group);
+        }
+        return ack;
+    }
+
+    static object AddBuff(Request req)
+    {
+        GameWorld.Msg_s2c_AddBuffAck ack = new GameWorld.Msg_s2c_AddBuffAck();
+        Boss boss = TheBoss(req);
+        int buff;
+        boss.buff.TryGetValue(req.player, out buff);
+        if (buff >= WorldKey(req.server.tables, "boss_buff_max"))
+        {
+            ack.error = "error_boss_buff_max";
+        }
+        else if (!Pay(req.player, WorldKey(req.server.tables, "boss_buff_cost")))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            boss.buff[req.player] = buff + 1;
+            ack.error = string.Empty;
+            ack.success = true;
+        }
+        return ack;
+    }
+
+    static object ResetCD(Request req)
+    {
+        GameWorld.Msg_s2c_ResetCDAck ack = new GameWorld.Msg_s2c_ResetCDAck();
+        Boss boss = TheBoss(req);
+        if (Cooldown(boss, req.player) == 0)
+        {
+            ack.error = "error_boss_no_cd";
+        }
+        else if (!Pay(req.player, WorldKey(req.server.tables, "boss_reset_cd_cost")))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            boss.cd.Remove(req.player);
+            ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    static object AutoAttackBoss(Request req)
+    {
+        GameWorld.Msg_s2c_AutoAttackBossAck ack = new GameWorld.Msg_s2c_AutoAttackBossAck();
+        ServerObject p = req.player.Player;
+        object auto = p["autoAttackBoss"];
+        if (auto is bool && (bool)auto)
+        {
+            ack.error = string.Empty;
+        }
+        else if (!Pay(req.player, WorldKey(req.server.tables, "boss_auto_cost")))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            p["autoAttackBoss"] = true;
+            p["autoAttackBossCostDimond"] = true;
+            req.player.Changed(p);
+            ack.error = string.Empty;
+        }
         return ack;
     }
 }

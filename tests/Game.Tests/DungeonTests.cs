@@ -208,6 +208,45 @@ public class DungeonTests : ClientTest
     }
 
     [Fact]
+    public void WorldBossIsAttackedBuffedAndResetAndRanksTheDamage()
+    {
+        MainTable main = Role("cal", sp => SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 100));
+        GamePlayer p = GamePlayer.LocalPlayer;
+        int gold = p.gold;
+        Click(main.worldbossbtn);
+        UIWorldBoss boss = Wait(() => UIWorldBoss.Instance);
+        RunUntil(() => boss.bosshp.text == "5000/5000");
+        Assert.Empty(boss.father.GetComponentsInChildren<CallBossDamageRank>(true));
+
+        // Robot 1 at level 1: attack 60, 66 with a buff.
+        Click(boss.btnbuff);
+        RunUntil(() => boss.mybuff.text == "+10%");
+        Assert.Equal(90, p.diamond);
+        Click(boss.btnattack);
+        Assert.Equal(string.Format(DataSet.text("ui_boss_gold"), 6), Dialog());
+        RunUntil(() => boss.bosshp.text == "4934/5000");
+        Assert.Equal("66", boss.mydamage.text);
+        Assert.Equal("1", boss.myrank.text);
+        Assert.InRange(int.Parse(boss.mycd.text), 55, 60);
+        Assert.Equal(gold + 6, p.gold);
+        CallBossDamageRank row = boss.father.GetComponentsInChildren<CallBossDamageRank>(true).Single();
+        Assert.Equal("cal", row.name.text);
+        Assert.Equal("66", row.damage.text);
+
+        Click(boss.btnattack);
+        Assert.Equal("error_boss_cd", Dialog());
+        Click(boss.btnresetcd);
+        RunUntil(() => boss.mycd.text == "0");
+        Assert.Equal(85, p.diamond);
+        Click(boss.btnauto);
+        RunUntil(() => boss.bosshp.text == "4868/5000");
+        Assert.Equal(35, p.diamond);
+        Assert.Equal("132", boss.mydamage.text);
+        Click(boss.btnresetcd);
+        RunUntil(() => boss.bosshp.text == "4802/5000");
+    }
+
+    [Fact]
     public void ClearedLevelIsSweptOnceAndTenTimesThenReset()
     {
         MainTable main = Role("sam", sp => { SetItem(sp, 41, 11); SetItem(sp, GamePlayer.ITEM_PWOER_ID, 100); });
