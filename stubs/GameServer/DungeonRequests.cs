@@ -1,5 +1,5 @@
 // Part of the stand-in game server: the dungeons' answers (activity dungeons, the world boss,
-// sweeping and resetting a campaign level).
+// relics, sweeping and resetting a campaign level).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -16,6 +16,11 @@ using System.Text;
 /// attack deals the team's attack, raised a tenth a buff, and gives a tenth of it in gold; then the
 /// player waits boss_cd seconds, or pays to reset it; auto attack, paid once, attacks whenever the
 /// player asks for the boss and the cooldown is over.
+/// A relic level (config_wk) is fought in order for a key (item 13): the stronger side wins (the
+/// sum of hp times attack of each side's cards; the enemies are "card,level" entries). A win
+/// clears it (wk_state 1, wk_count + 1), gives its gold and holds a mystery badge, one pick of
+/// its badges pool; a reset (diamonds) uncovers all levels, and a sweep clears again those cleared
+/// before, giving their gold and drops.
 /// </summary>
 public static class DungeonRequests
 {
@@ -39,6 +44,11 @@ public static class DungeonRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AddBuff, AddBuff);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ResetCD, ResetCD);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_autoAttackBoss, AutoAttackBoss);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_WK_Battle, WKBattle);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetWKReward, GetWKReward);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepWK, SweepWK);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_ResetWK, ResetWK);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyYaoShiWk, BuyYaoShiWK);
     }
 
     /// <summary>
@@ -620,6 +630,203 @@ public static class DungeonRequests
             p["autoAttackBoss"] = true;
             p["autoAttackBossCostDimond"] = true;
             req.player.Changed(p);
+            ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    static readonly Dictionary<ServerPlayer, int> badges = new Dictionary<ServerPlayer, int>();
+
+    /// <summary>
+    /// A side's strength: the sum of each card's max hp times its attack, at its level.
+    /// </summary>
+    static long Strength(Tables tables, int baseId, int level, int star)
+    {
+        config_card row = tables.Row<config_card>("config_card", baseId);
+        double rate = 1 + (star - 1) * tables.world.card_star_hp_rate;
+        return (long)((row.maxHp1 + (level - 1) * row.maxHp2) * rate * (row.atk1 + (level - 1) * row.atk2) * rate);
+    }
+
+    static void SyncWK(Request req, int level)
+    {
+        GamePlayer.Msg_s2c_SyncWKLevelState sync = new GamePlayer.Msg_s2c_SyncWKLevelState();
+        sync.level = level;
+        sync.state = req.player.Player.Get<int[]>("wk_state")[level - 1];
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncWKLevelState, sync);
+    }
+
+    static object WKBattle(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameWorld.Msg_c2s_WK_Battle body = req.Body<GameWorld.Msg_c2s_WK_Battle>();
+        GameWorld.Msg_s2c_WK_BattleAck ack = new GameWorld.Msg_s2c_WK_BattleAck();
+        Tables tables = req.server.tables;
+        int[] state = sp.Player.Get<int[]>("wk_state");
+        ack.level = body.level;
+        long team = 0;
+        foreach (long id in body.group ?? new long[0])
+        {
+            ServerObject card = sp.Get(id);
+            if (card != null && card.type == ClassType.GameCard)
+            {
+                team += Strength(tables, card.Int("baseId"), card.Int("level"), card.Int("star"));
+            }
+        }
+        if (body.level < 1 || body.level > state.Length || state[body.level - 1] != 0 || Array.IndexOf(state, 0) != body.level - 1)
+        {
+            ack.error = "error_level_not_open";
+        }
+        else if (team == 0)
+        {
+            ack.error = "error_group_empty";
+        }
+        else if (sp.Item(GamePlayer.ITEM_ID_YS) < 1)
+        {
+            ack.error = "error_not_enough_key";
+        }
+        if (ack.error != null)
+        {
+            return ack;
+        }
+        sp.AddItem(GamePlayer.ITEM_ID_YS, -1);
+        long enemys = 0;
+        foreach (string entry in tables.Row<config_wk>("config_wk", body.level).enemys.Split('|'))
+        {
+            int[] f = Array.ConvertAll(entry.Split(','), int.Parse);
+            enemys += Strength(tables, f[0], f[1], 1);
+        }
+        ack.error = string.Empty;
+        if (team > enemys)
+        {
+            state[body.level - 1] = 1;
+            sp.Player.Get<int[]>("wk_count")[body.level - 1] += 1;
+            ServerObject keys = Keys(tables, "config_wk", body.level);
+            sp.AddItem(GamePlayer.ITEM_GOLD_ID, keys.Int("gold"));
+            int[] pool = keys.Get<int[]>("badges") ?? new int[0];
+            ack.items = pool.Length > 0;
+            if (ack.items)
+            {
+                badges[sp] = body.level;
+            }
+            sp.Changed(sp.Player);
+            SyncWK(req, body.level);
+        }
+        return ack;
+    }
+
+    static object GetWKReward(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameWorld.Msg_c2s_GetWKReward body = req.Body<GameWorld.Msg_c2s_GetWKReward>();
+        GameWorld.Msg_s2c_GetWKRewardAck ack = new GameWorld.Msg_s2c_GetWKRewardAck();
+        int level;
+        if (!badges.TryGetValue(sp, out level) || level != body.level)
+        {
+            ack.error = "error_no_wk_reward";
+            return ack;
+        }
+        badges.Remove(sp);
+        ServerObject keys = Keys(req.server.tables, "config_wk", level);
+        int[] pool = keys.Get<int[]>("badges");
+        ack.error = string.Empty;
+        ack.gold = keys.Int("badge_gold");
+        ack.items = new int[] { pool[random.Next(pool.Length)] };
+        sp.AddItem(GamePlayer.ITEM_GOLD_ID, ack.gold);
+        sp.AddItem(ack.items[0], 1);
+        return ack;
+    }
+
+    static object SweepWK(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_s2c_SweepWKAck ack = new GamePlayer.Msg_s2c_SweepWKAck();
+        int[] state = sp.Player.Get<int[]>("wk_state");
+        int[] count = sp.Player.Get<int[]>("wk_count");
+        Dictionary<int, int> items = new Dictionary<int, int>();
+        for (int i = 0; i < state.Length; i++)
+        {
+            if (state[i] != 0)
+            {
+                continue;
+            }
+            if (count[i] == 0)
+            {
+                break;
+            }
+            state[i] = 1;
+            ServerObject keys = Keys(req.server.tables, "config_wk", i + 1);
+            int gold = keys.Int("gold");
+            items[GamePlayer.ITEM_GOLD_ID] = (items.ContainsKey(GamePlayer.ITEM_GOLD_ID) ? items[GamePlayer.ITEM_GOLD_ID] : 0) + gold;
+            foreach (int item in Drop(keys))
+            {
+                items[item] = (items.ContainsKey(item) ? items[item] : 0) + 1;
+            }
+            ack.sweep_now_level = i + 1;
+            SyncWK(req, i + 1);
+        }
+        if (ack.sweep_now_level == 0)
+        {
+            ack.error = "error_nothing_to_sweep";
+            return ack;
+        }
+        foreach (KeyValuePair<int, int> kv in items)
+        {
+            sp.AddItem(kv.Key, kv.Value);
+        }
+        ack.error = string.Empty;
+        ack.item_ids = new List<int>(items.Keys).ToArray();
+        ack.item_counts = new List<int>(items.Values).ToArray();
+        sp.Changed(sp.Player);
+        return ack;
+    }
+
+    static object ResetWK(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_s2c_ResetWKAck ack = new GamePlayer.Msg_s2c_ResetWKAck();
+        int[] state = sp.Player.Get<int[]>("wk_state");
+        if (Array.IndexOf(state, 1) < 0)
+        {
+            ack.error = "error_nothing_to_reset";
+        }
+        else if (!Pay(sp, WorldKey(req.server.tables, "wk_reset_cost")))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            for (int i = 0; i < state.Length; i++)
+            {
+                state[i] = 0;
+                SyncWK(req, i + 1);
+            }
+            sp.Player["reset_count_today"] = sp.Player.Int("reset_count_today") + 1;
+            sp.Changed(sp.Player);
+            ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    /// <summary>
+    /// wk_key_count keys for wk_key_cost diamonds, no more than the commander row's maxYs.
+    /// </summary>
+    static object BuyYaoShiWK(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_s2c_BuyYaoShiAck ack = new GamePlayer.Msg_s2c_BuyYaoShiAck();
+        Tables tables = req.server.tables;
+        int add = WorldKey(tables, "wk_key_count");
+        if (sp.Item(GamePlayer.ITEM_ID_YS) + add > tables.Row<config_commander>("config_commander", sp.Player.Int("level")).maxYs)
+        {
+            ack.error = "error_key_max";
+        }
+        else if (!Pay(sp, WorldKey(tables, "wk_key_cost")))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            sp.AddItem(GamePlayer.ITEM_ID_YS, add);
             ack.error = string.Empty;
         }
         return ack;

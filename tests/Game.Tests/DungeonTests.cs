@@ -247,6 +247,59 @@ public class DungeonTests : ClientTest
     }
 
     [Fact]
+    public void RelicsAreFoughtForKeysThenResetAndSwept()
+    {
+        Role("eve", sp =>
+        {
+            SetItem(sp, GamePlayer.ITEM_ID_YS, 2);
+            SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 100);
+        });
+        GamePlayer p = GamePlayer.LocalPlayer;
+        int gold = p.gold;
+        // The main screen's button opens them at level 24 (MainScreenTests); the screen itself.
+        MainTable.Close();
+        UIRelics relics = Wait(() => UIRelics.Open());
+        Assert.Equal("1 Not cleared: Drone, Drone", relics.levels[0].text);
+        Assert.Equal("3 Not cleared: Guard", relics.levels[2].text);
+
+        Click(relics.btnfight);
+        Assert.Equal("Victory", Dialog());
+        Assert.Equal("1 Cleared: Drone, Drone", relics.levels[0].text);
+        Assert.Equal("1/100", relics.keys.text);
+        Assert.True(relics.btnbadge.gameObject.activeSelf);
+        Click(relics.btnbadge);
+        PopQuickBattleGainPanel gain = Wait(() => PopQuickBattleGainPanel.Instance);
+        Assert.Equal("X30", gain.sweeplist.rewardsgold.text);
+        RunUntil(() => p.gold == gold + 80);
+        Assert.Equal(1, p.Package.ItemNumber(12));
+        Click(gain.btnback);
+
+        Click(relics.btnfight);
+        Assert.Equal("Victory", Dialog());
+        Click(relics.btnfight);
+        Assert.Equal("error_not_enough_key", Dialog());
+        Click(relics.btnbuykey);
+        RunUntil(() => relics.keys.text == "5/100");
+        Assert.Equal(90, p.diamond);
+        // The guard outmatches the robot: a key spent, nothing cleared.
+        Click(relics.btnfight);
+        Assert.Equal("Defeat", Dialog());
+        Assert.Equal(new[] { 1, 1, 0 }, p.wk_state);
+        Assert.Equal("4/100", relics.keys.text);
+
+        Click(relics.btnreset);
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(new[] { 0, 0, 0 }, p.wk_state);
+        Assert.Equal(70, p.diamond);
+        int before = p.gold;
+        Click(relics.btnsweep);
+        gain = Wait(() => PopQuickBattleGainPanel.Instance);
+        RunUntil(() => p.gold == before + 130);
+        Assert.Equal(new[] { 1, 1, 0 }, p.wk_state);
+        Assert.Equal("2 Cleared: Drone, Drone", relics.levels[1].text);
+    }
+
+    [Fact]
     public void ClearedLevelIsSweptOnceAndTenTimesThenReset()
     {
         MainTable main = Role("sam", sp => { SetItem(sp, 41, 11); SetItem(sp, GamePlayer.ITEM_PWOER_ID, 100); });
