@@ -29,7 +29,9 @@ public static class BattleScene
         map.GetComponent<GameMapFB>();
         GameObject activity = (GameObject)Resources.Load("GameMapActivity");
         activity.GetComponent<GameMapActivity>();
-        engine.ObjectList = new GameObject[] { map, activity };
+        GameObject mirror = (GameObject)Resources.Load("GameMapMirrorLevel");
+        mirror.GetComponent<GameMapMirrorLevel>();
+        engine.ObjectList = new GameObject[] { map, activity, mirror };
         // The level-up popup's root is the parent of its LevelupControl, which Close destroys.
         ((GameObject)Resources.Load("UILevelUp")).transform.Find("LevelUp").GetComponent<LevelupControl>();
     }

@@ -75,8 +75,13 @@ public static class Host
         }
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
-        // So is the activity dungeons' difficulty panel; a dungeon's row shows it.
+        // So are the activity dungeons' difficulty panel, shown by a dungeon's row, and the super
+        // mirror's bless, rule and drop popups.
         ((GameObject)Resources.Load("UICarbonPanel")).GetComponent<UICarbon>().popdifpanel.gameObject.SetActive(false);
+        UISuperMirrorPanel mirror = ((GameObject)Resources.Load("UISuperMirrorPanel")).GetComponent<UISuperMirrorPanel>();
+        mirror.popblesspanel.gameObject.SetActive(false);
+        mirror.poprulepanel.gameObject.SetActive(false);
+        mirror.bubble.SetActive(false);
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;

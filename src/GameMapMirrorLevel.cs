@@ -17,6 +17,8 @@ public class GameMapMirrorLevel : GameMapHand
         base.Start();
         UpdatePlayerController();
         AutoUseSkill();
+        // The first battler of the side to play is picked, as GameMapDefense does.
+        target = SelectTarget();
     }
 
     public override bool Judge()

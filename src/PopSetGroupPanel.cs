@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// Team popup of the activity, mirror and arena battles: five slots of the player's own mechs
 /// (CallRobot rows), as in PopVFightingSetGroup6. rtid is GamePlayer.Group itself. A non-zero
-/// typelimit lists only the mechs of that type. Enter fights the activity difficulty picked in
-/// UICarbon (P 44) with the team, on the battle map the server answers.
+/// typelimit lists only the mechs of that type. Enter fights with the team, on the battle map the
+/// server answers: the activity difficulty picked in UICarbon (P 44), or the super mirror level of
+/// the card picked in UISuperMirrorPanel (M 4); after the mirror's sweep button it sweeps (P 75).
 /// </summary>
 public class PopSetGroupPanel : MonoBehaviour {
     public GameObject father;
@@ -62,6 +63,35 @@ public class PopSetGroupPanel : MonoBehaviour {
             Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, m);
             Engine.ShowWaitingUI();
         }
+        else if (UISuperMirrorPanel.Instance != null && UISuperMirrorPanel.Instance.CombatType)
+        {
+            GamePlayer.Msg_c2s_PassMirrorLevel m = new GamePlayer.Msg_c2s_PassMirrorLevel();
+            m.win = true;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassMirrorLevel, m);
+            Engine.ShowWaitingUI();
+        }
+        else if (UISuperMirrorPanel.Instance != null)
+        {
+            GameMirrorSystem.Msg_c2s_Battle m = new GameMirrorSystem.Msg_c2s_Battle();
+            m.card = UISuperMirrorPanel.Instance.mirrorid;
+            m.group = rtid;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.mirrorSystem.GetID(), (int)GameMirrorSystem.MsgType.eMT_c2s_Battle, m);
+            Engine.ShowWaitingUI();
+        }
+    }
+
+    public void SuperMirrorFightAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GameMirrorSystem.Msg_s2c_BattleAck a = msg.BodyToObject<GameMirrorSystem.Msg_s2c_BattleAck>();
+        if (!string.IsNullOrEmpty(a.result))
+        {
+            UIDialog.Open(DataSet.GetErrorString(a.result), null, null);
+            return;
+        }
+        Close();
+        UISuperMirrorPanel.Close();
+        LoadBattle(DataSet.world.arena_static_map, System.Text.Encoding.UTF8.GetBytes(a.scene));
     }
 
     public void OnEnterActivityLevelAck(Msg msg)
@@ -75,7 +105,7 @@ public class PopSetGroupPanel : MonoBehaviour {
         }
         Close();
         UICarbon.Close();
-        // The ack names no scene: the activity battles are fought on the arena's map scene.
+        // The acks name no scene: these battles are fought on the arena's map scene.
         LoadBattle(DataSet.world.arena_static_map, a.scene);
     }
 

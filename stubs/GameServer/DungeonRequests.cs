@@ -1,5 +1,5 @@
-// Part of the stand-in game server: the dungeons' answers (activity dungeons, the world boss,
-// relics, sweeping and resetting a campaign level).
+// Part of the stand-in game server: the dungeons' answers (activity dungeons, super mirror, the
+// world boss, relics, sweeping and resetting a campaign level).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -21,6 +21,11 @@ using System.Text;
 /// clears it (wk_state 1, wk_count + 1), gives its gold and holds a mystery badge, one pick of
 /// its badges pool; a reset (diamonds) uncovers all levels, and a sweep clears again those cleared
 /// before, giving their gold and drops.
+/// A super mirror level (the chosen card's mirror_level_id) takes one of the day's battles
+/// (mirror_battle_count, more bought with diamonds up to the VIP row's allowance); its enemies are
+/// the row's server-only enemyGroup, fought on a GameMapMirrorLevel; a win gives one pick of the
+/// row's prob_item_1..3. A bless (once, its row's diamonds) opens sweeping: P 75 outside a battle
+/// sweeps the last level won, for a battle and a sweep ticket, answered with P 97.
 /// </summary>
 public static class DungeonRequests
 {
@@ -49,6 +54,10 @@ public static class DungeonRequests
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepWK, SweepWK);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_ResetWK, ResetWK);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyYaoShiWk, BuyYaoShiWK);
+        server.On(ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_SetBlessLevel, SetBlessLevel);
+        server.On(ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_BuyBattleTicket, BuyBattleTicket);
+        server.On(ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_Battle, MirrorBattle);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassMirrorLevel, PassMirrorLevel);
     }
 
     /// <summary>
@@ -420,7 +429,7 @@ public static class DungeonRequests
 
     static readonly Dictionary<GameServer, Boss> bosses = new Dictionary<GameServer, Boss>();
 
-    static int WorldKey(Tables tables, string key)
+    public static int WorldKey(Tables tables, string key)
     {
         return Convert.ToInt32(((Dictionary<string, object>)fastJSON.JSON.Parse(tables.Read("config_world")))[key]);
     }
@@ -828,6 +837,179 @@ public static class DungeonRequests
         {
             sp.AddItem(GamePlayer.ITEM_ID_YS, add);
             ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    static readonly Dictionary<ServerPlayer, int> mirrorEntered = new Dictionary<ServerPlayer, int>();
+    static readonly Dictionary<ServerPlayer, int> mirrorWon = new Dictionary<ServerPlayer, int>();
+
+    static ServerObject Mirror(ServerPlayer sp)
+    {
+        return sp.Get(sp.Player.Link("MirrorSystem"));
+    }
+
+    static object SetBlessLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameMirrorSystem.Msg_c2s_SetBlessLevel body = req.Body<GameMirrorSystem.Msg_c2s_SetBlessLevel>();
+        GameMirrorSystem.Msg_s2c_SetBlessLevelAck ack = new GameMirrorSystem.Msg_s2c_SetBlessLevelAck();
+        ServerObject mirror = Mirror(sp);
+        config_mirror_bless bless = req.server.tables.Row<config_mirror_bless>("config_mirror_bless", body.level);
+        if (bless == null || mirror.Int("bless_level") != 0)
+        {
+            ack.error = "error_bless_level";
+        }
+        else if (!Pay(sp, bless.diamond))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            mirror["bless_level"] = body.level;
+            sp.Changed(mirror);
+            ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    static object BuyBattleTicket(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameMirrorSystem.Msg_s2c_BuyBattleTicketAck ack = new GameMirrorSystem.Msg_s2c_BuyBattleTicketAck();
+        Tables tables = req.server.tables;
+        ServerObject mirror = Mirror(sp);
+        int bought = mirror.Int("buy_ticket_count");
+        int[] costs = tables.world.mirror_system_buy_ticket_cost;
+        if (bought >= costs.Length || bought >= tables.Row<config_vip>("config_vip", sp.Player.Int("vipLevel") + 1).buy_mirror_level_count_everyday)
+        {
+            ack.error = "error_no_buy_count";
+        }
+        else if (!Pay(sp, costs[bought]))
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            mirror["buy_ticket_count"] = bought + 1;
+            mirror["battle_left_count"] = mirror.Int("battle_left_count") + 1;
+            sp.Changed(mirror);
+            ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    static object MirrorBattle(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameMirrorSystem.Msg_c2s_Battle body = req.Body<GameMirrorSystem.Msg_c2s_Battle>();
+        GameMirrorSystem.Msg_s2c_BattleAck ack = new GameMirrorSystem.Msg_s2c_BattleAck();
+        Tables tables = req.server.tables;
+        ServerObject mirror = Mirror(sp);
+        ServerObject card = sp.Get(body.card);
+        config_card row = card != null && card.type == ClassType.GameCard ? tables.Row<config_card>("config_card", card.Int("baseId")) : null;
+        List<long> team = new List<long>();
+        foreach (long id in body.group ?? new long[0])
+        {
+            ServerObject c = sp.Get(id);
+            if (c != null && c.type == ClassType.GameCard)
+            {
+                team.Add(id);
+            }
+        }
+        if (row == null || row.type == 0 || row.mirror_level_id == 0)
+        {
+            ack.result = "error_level_not_exist";
+        }
+        else if (mirror.Int("battle_left_count") <= 0)
+        {
+            ack.result = "error_no_battle_count";
+        }
+        else if (team.Count == 0)
+        {
+            ack.result = "error_group_empty";
+        }
+        if (ack.result != null)
+        {
+            return ack;
+        }
+        mirror["battle_left_count"] = mirror.Int("battle_left_count") - 1;
+        sp.Changed(mirror);
+        mirrorEntered[sp] = row.mirror_level_id;
+        BattleRequests.drops[sp] = new List<int>();
+        config_level lv = new config_level();
+        lv.id = row.mirror_level_id;
+        lv.enemyGroup1 = Keys(tables, "config_mirror_level", row.mirror_level_id).Get<string>("enemyGroup");
+        List<ServerObject> objects = BattleRequests.Map(req, lv, team, ClassType.GameMapMirrorLevel, new int[0]);
+        // The mirror map keeps no reserve: its enemies stand on the map from the start.
+        ServerObject map = objects[0];
+        List<long> actors = new List<long>(map.Get<long[]>("actors"));
+        actors.AddRange(map.Get<long[]>("enemys"));
+        map["actors"] = actors.ToArray();
+        map["enemys"] = new long[0];
+        ack.result = string.Empty;
+        ack.scene = ServerPlayer.Document(objects);
+        return ack;
+    }
+
+    static int[] MirrorItems(Tables tables, int level)
+    {
+        config_mirror_level row = tables.Row<config_mirror_level>("config_mirror_level", level);
+        List<int> pool = new List<int>(new int[] { row.prob_item_1, row.prob_item_2, row.prob_item_3 }).FindAll(i => i != 0);
+        return pool.Count > 0 ? new int[] { pool[random.Next(pool.Count)] } : new int[0];
+    }
+
+    static object PassMirrorLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_c2s_PassMirrorLevel body = req.Body<GamePlayer.Msg_c2s_PassMirrorLevel>();
+        GamePlayer.Msg_s2c_PassMirrorLevelAck ack = new GamePlayer.Msg_s2c_PassMirrorLevelAck();
+        Tables tables = req.server.tables;
+        int level;
+        if (mirrorEntered.TryGetValue(sp, out level))
+        {
+            mirrorEntered.Remove(sp);
+            ack.error = string.Empty;
+            ack.items = new int[0];
+            if (body.win)
+            {
+                mirrorWon[sp] = level;
+                ack.items = MirrorItems(tables, level);
+            }
+        }
+        else
+        {
+            req.ackType = (int)GamePlayer.MsgType.eMT_s2c_SweepMirrorLevelAck;
+            ServerObject mirror = Mirror(sp);
+            if (!mirrorWon.TryGetValue(sp, out level))
+            {
+                ack.error = "error_level_not_passed";
+            }
+            else if (mirror.Int("bless_level") < tables.world.mirror_saodan_min_zhufu_value)
+            {
+                ack.error = "error_bless_level";
+            }
+            else if (mirror.Int("battle_left_count") <= 0)
+            {
+                ack.error = "error_no_battle_count";
+            }
+            else if (sp.Item(SweepTicket) < 1)
+            {
+                ack.error = "error_not_enough_sweep_ticket";
+            }
+            if (ack.error != null)
+            {
+                return ack;
+            }
+            sp.AddItem(SweepTicket, -1);
+            mirror["battle_left_count"] = mirror.Int("battle_left_count") - 1;
+            sp.Changed(mirror);
+            ack.error = string.Empty;
+            ack.items = MirrorItems(tables, level);
+        }
+        foreach (int item in ack.items)
+        {
+            sp.AddItem(item, 1);
         }
         return ack;
     }

@@ -114,6 +114,10 @@ public class PlayerBuilder
         arena["real_cards"] = new long[5];
         mirror["owner"] = p.id;
         mirror["msg"] = new string[0];
+        mirror["battle_left_count"] = DungeonRequests.WorldKey(tables, "mirror_battle_count");
+        mirror["buy_ticket_count"] = 0;
+        mirror["bless_level"] = 0;
+        mirror["current_bless_player_count"] = 0;
         friend["Owner"] = p.id;
         OpenStates(sp);
     }

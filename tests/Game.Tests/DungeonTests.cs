@@ -299,6 +299,77 @@ public class DungeonTests : ClientTest
         Assert.Equal("2 Cleared: Drone, Drone", relics.levels[1].text);
     }
 
+    /// <summary>
+    /// The super mirror of a role owning a super robot (type 1, mirror level 1).
+    /// </summary>
+    UISuperMirrorPanel Mirror(string account, int diamonds)
+    {
+        Role(account, sp =>
+        {
+            ServerObject card = game.builder.Card(sp, 5);
+            sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], card.id };
+            SetItem(sp, 41, 1);
+            SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, diamonds);
+        });
+        // The main screen's button opens it at level 26; the screen itself.
+        MainTable.Close();
+        UISuperMirrorPanel mirror = Wait(() => UISuperMirrorPanel.Open());
+        mirror.father.GetComponentInChildren<CallSuperIcon>().gameObject.SendMessage("OnClick");
+        return mirror;
+    }
+
+    [Fact]
+    public void SuperMirrorIsBlessedBoughtFoughtAndSwept()
+    {
+        UISuperMirrorPanel mirror = Mirror("fin", 100);
+        GameMirrorSystem ms = GamePlayer.LocalPlayer.mirrorSystem;
+        Assert.Equal(3, ms.battle_left_count);
+        Assert.True(mirror.fightbtn.isEnabled);
+        Assert.False(mirror.SaoDangBtn.isEnabled);
+        Assert.True(mirror.drops[0].gameObject.activeSelf);
+
+        Click(mirror.blessbtn);
+        Assert.True(mirror.popblesspanel.gameObject.activeSelf);
+        // The slider at its left end: the first bless level.
+        mirror.popblesspanel.bar.value = 0;
+        EngineLoop.Run(2);
+        Click(mirror.popblesspanel.confirmbtn);
+        Assert.Equal(DataSet.text("ui_bless_success"), Dialog());
+        Assert.Equal(1, ms.bless_level);
+        Assert.Equal(90, GamePlayer.LocalPlayer.diamond);
+
+        Click(mirror.buybtn);
+        ClickDialog();
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(4, ms.battle_left_count);
+        Assert.Equal(80, GamePlayer.LocalPlayer.diamond);
+
+        Click(mirror.fightbtn);
+        Click(Wait(() => PopSetGroupPanel.Instance).btnenter);
+        GameMapMirrorLevel map = null;
+        RunUntil(() => (map = GameMap.Instance as GameMapMirrorLevel) != null && UIPanelSkillList.Instance != null && UIPanelSkillList.Instance.gameObject.activeSelf, 600);
+        Assert.Equal(3, ms.battle_left_count);
+        Idle();
+        Assert.Equal(2, Battlers(map, false).Count);
+        Fight(map);
+        UIPanelBattleSuccess success = UIPanelBattleSuccess.Instance;
+        Assert.True(success.gameObject.activeSelf);
+        RunUntil(() => GamePlayer.LocalPlayer.Package.ItemNumber(12) == 1);
+        EngineLoop.Run(40);
+        Click(success.btnReturn.transform);
+
+        mirror = Wait(() => UISuperMirrorPanel.Instance);
+        mirror.father.GetComponentInChildren<CallSuperIcon>().gameObject.SendMessage("OnClick");
+        Assert.True(mirror.SaoDangBtn.isEnabled);
+        Click(mirror.SaoDangBtn);
+        Click(Wait(() => PopSetGroupPanel.Instance).btnenter);
+        Wait(() => PopQuickBattleGainPanel.Instance);
+        RunUntil(() => GamePlayer.LocalPlayer.Package.ItemNumber(12) == 2);
+        Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(41));
+        Assert.Equal(2, ms.battle_left_count);
+        Assert.Null(PopSetGroupPanel.Instance);
+    }
+
     [Fact]
     public void ClearedLevelIsSweptOnceAndTenTimesThenReset()
     {
