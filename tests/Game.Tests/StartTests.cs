@@ -102,7 +102,8 @@ public class StartTests : ClientTest
         GamePlayer player = GamePlayer.LocalPlayer;
         long card = player.Package.cards[0].GetID();
 
-        // Well within the waiting screen's time-out, which would open the same dialog.
+        // In the first level's battle: a dialog opened while its scene loads goes with the old scene.
+        RunUntil(() => GameMap.Instance != null);
         game.DropSessions();
         RunUntil(() => UIDialog.Instance != null, 30);
         Assert.Equal(DataSet.text("client_engine_6"), UIDialog.Instance.labelText.text);
