@@ -258,7 +258,6 @@ public static class BattleRequests
         ack.cards = new long[0];
         ack.items = new int[0];
         int oldLevel = p.Int("level");
-        List<ServerObject> changedCards = new List<ServerObject>();
         if (body.result)
         {
             int[] score = p.Get<int[]>("score");
@@ -285,7 +284,6 @@ public static class BattleRequests
             ack.cards = teams[sp];
             foreach (long id in ack.cards)
             {
-                changedCards.Add(sp.Get(id));
                 CardExp(tables, sp.Get(id), ack.exp, tables.Row<config_commander>("config_commander", p.Int("level")).maxCard);
             }
         }
@@ -294,19 +292,22 @@ public static class BattleRequests
         // The score and exp frames go out before the objects' syncs, so the client sees the level
         // change (and opens the level-up popup on the main screen).
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, Score(p, levelId));
-        GamePlayer.Msg_s2c_SyncExpLevel exp = new GamePlayer.Msg_s2c_SyncExpLevel();
-        exp.exp = p.Int("exp");
-        exp.level = p.Int("level");
-        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, exp);
-        sp.Changed(p);
-        sp.Changed(sp.Package);
-        foreach (ServerObject card in changedCards)
+        if (body.result)
         {
-            sp.Changed(card);
-        }
-        if (p.Int("level") != oldLevel)
-        {
-            req.server.builder.OpenStates(sp);
+            GamePlayer.Msg_s2c_SyncExpLevel exp = new GamePlayer.Msg_s2c_SyncExpLevel();
+            exp.exp = p.Int("exp");
+            exp.level = p.Int("level");
+            req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, exp);
+            sp.Changed(p);
+            sp.Changed(sp.Package);
+            foreach (long id in ack.cards)
+            {
+                sp.Changed(sp.Get(id));
+            }
+            if (p.Int("level") != oldLevel)
+            {
+                req.server.builder.OpenStates(sp);
+            }
         }
         return ack;
     }

@@ -63,6 +63,17 @@ public class BattleTests : ClientTest
         RunUntil(Over, 2000);
     }
 
+    /// <summary>
+    /// The main screen's own request for a level, with the player's team; MainTable answers it.
+    /// </summary>
+    static void EnterLevel(int id)
+    {
+        GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+        enter.levelId = id;
+        enter.group = GamePlayer.LocalPlayer.Group;
+        Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+    }
+
     GameMapFB FirstLevel(string account)
     {
         NewRole(account, account);
@@ -122,11 +133,8 @@ public class BattleTests : ClientTest
             player.Get<int[]>("score")[1] = 1;
         }
         int gold = GamePlayer.LocalPlayer.Package.items[0];
-        // The main screen's own request, for the third level, whose guard outmatches the robot.
-        GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
-        enter.levelId = 3;
-        enter.group = GamePlayer.LocalPlayer.Group;
-        Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+        // The third level, whose guard outmatches the robot.
+        EnterLevel(3);
         UIPanelSkillList skills = null;
         RunUntil(() => (skills = UIPanelSkillList.Instance) != null && skills.gameObject.activeSelf, 600);
         for (int turn = 0; turn < 30 && !Over(); turn++)
@@ -170,5 +178,29 @@ public class BattleTests : ClientTest
             Assert.Single(game.Received.FindAll(m => m.Type == (int)GamePlayer.MsgType.eMT_c2s_PassLevel));
         }
         Assert.Equal(100000 + 100, game.accounts["gus"].Item(1));
+    }
+
+    [Fact]
+    public void LockedLevelAndMissingPowerAreRefused()
+    {
+        PastFirstLevel("hal", "Hal");
+        EnterLevel(3);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.GetErrorString("error_level_not_open"), UIDialog.Instance.labelText.text);
+        Click(UIDialog.Instance);
+        // The closed dialog goes at the end of the frame (its OnDestroy clears Instance).
+        EngineLoop.Step();
+        Assert.Null(UIDialog.Instance);
+
+        lock (game.accounts)
+        {
+            game.accounts["hal"].Package.Get<int[]>("items")[GamePlayer.ITEM_PWOER_ID - 1] = 5;
+        }
+        EnterLevel(2);
+        RunUntil(() => UIDialog.Instance != null || GameMap.Instance != null);
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_power"), UIDialog.Instance.labelText.text);
+        EngineLoop.Run(10);
+        Assert.Null(GameMap.Instance);
+        Assert.NotNull(MainTable.Instance);
     }
 }
