@@ -17,6 +17,10 @@ public static class Input {
         tapFrame = Time.frameCount + 1;
     }
 
+    internal static void ResetTouches() {
+        tapFrame = -1;
+    }
+
     public static int touchCount {
         get { return Time.frameCount == tapFrame || Time.frameCount == tapFrame + 1 ? 1 : 0; }
     }
