@@ -377,7 +377,7 @@ public class TaskPanel : MonoBehaviour
 
     }
 
-    public void OnGetRewardAck(Msg msg)
+    public void OnGetTaskRewardAck(Msg msg)
     {
         Engine.HideWaitingUI();
         var response = msg.BodyToObject<Msg_s2c_GetTaskRewardAck>();

@@ -294,7 +294,7 @@ public class UIFuliPanel : MonoBehaviour {
     /// After a claim succeeds, the current tab is fetched again to refresh the states, and the
     /// money labels are updated.
     /// </summary>
-    public void OnGetRewardAck(Msg msg)
+    public void OnGetTaskRewardAck(Msg msg)
     {
         Engine.HideWaitingUI();
         Msg_s2c_GetTaskRewardAck tskreward = msg.BodyToObject<Msg_s2c_GetTaskRewardAck>();

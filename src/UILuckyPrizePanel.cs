@@ -49,7 +49,7 @@ public class UILuckyPrizePanel : MonoBehaviour {
 	
 	}
 
-    public void OnLuckyChouJiangInfoAck(Msg msg)
+    public void OnGetLuckyChouJiangInfoAck(Msg msg)
     {
         Engine.HideWaitingUI();
         GameWorld.Msg_s2c_GetLuckyChouJiangInfoAck tmp = msg.BodyToObject<GameWorld.Msg_s2c_GetLuckyChouJiangInfoAck>();
@@ -204,7 +204,7 @@ public class UILuckyPrizePanel : MonoBehaviour {
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)Msg.Message.MSG_GET_LUCKYCHOUJIANGINFO, null);
     }
 
-    public void OnGetSelfChouJiangLogsAck(Msg msg)
+    public void GetSelfChouJiangLogsAck(Msg msg)
     {
         Engine.HideWaitingUI();
         Msg_s2c_GetSelfChouJiangLogsAck tmp = msg.BodyToObject<Msg_s2c_GetSelfChouJiangLogsAck>();

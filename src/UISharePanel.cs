@@ -23,7 +23,7 @@ public class UISharePanel : MonoBehaviour {
     void Start()
     {
         // Both task lists are requested at once; each reply arrives separately through
-        // OnGetTaskListAck.
+        // OnTaskListAck.
         SendUpdateTaskState();
 
         UIEventListener.Get(btnClose.gameObject).onClick = OnClose;
@@ -103,7 +103,7 @@ public class UISharePanel : MonoBehaviour {
     }
 
 
-    public void OnGetTaskListAck(Msg msg)
+    public void OnTaskListAck(Msg msg)
     {
         Engine.HideWaitingUI();
 

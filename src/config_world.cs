@@ -53,6 +53,8 @@ public class config_world
     public long turn_start_time;
     public long turn_end_time;
     public int[] Turn_pan_count;
+    public int holiday_chouka_diamond;
+    public string holiday_end_time;
     public int mirror_saodan_min_zhufu_value;
     public int[] mirror_system_buy_ticket_cost;
     public int[] id_guide_battle_scene;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Login finds or makes the account, role creation builds the player; the friend lists start
-/// empty, the turn table is closed and any language setting is taken.
+/// empty and any language setting is taken.
 /// </summary>
 public static class StartRequests
 {
@@ -12,12 +12,6 @@ public static class StartRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Ping, req => new object());
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Login, Login);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, CreatePlayer);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetTurnInfo, req =>
-        {
-            GameWorld.Msg_c2s_TurnInfoAck turn = new GameWorld.Msg_c2s_TurnInfoAck();
-            turn.zhuanpan_reward_record = new int[0];
-            return turn;
-        });
         foreach (GameFriendMgr.MsgType t in new[] { GameFriendMgr.MsgType.eMT_c2s_GetFriendList, GameFriendMgr.MsgType.eMT_c2s_GetAskList, GameFriendMgr.MsgType.eMT_c2s_GetBlackList, GameFriendMgr.MsgType.eMT_c2s_GetAskOtherList })
         {
             server.On(ClassType.GameFriendMgr, (int)t, req =>

@@ -36,6 +36,9 @@ internal static class Placeholders {
                 if (!typeof(Object).IsAssignableFrom(type) || type.IsAssignableFrom(c.GetType()) || f.IsDefined(typeof(HideInInspector), false)) continue;
                 if (c.GetType().Namespace == "UnityEngine" || (Object)f.GetValue(c) != null) continue;
                 f.SetValue(c, Blank(c, type, f.Name));
+                // A GameObject named in the prefab table holds that many blank children, each named after the field and its index.
+                if (type == typeof(GameObject) && Resources.PrefabArrays.TryGetValue(c.GetType().Name + "." + f.Name, out int count))
+                    for (int i = 0; i < count; i++) Child((GameObject)f.GetValue(c), f.Name + "[" + i + "]");
             }
         } finally {
             depth--;

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Tasks, welfare, share, lucky draw, lucky wheel, holiday event and sign-in (J18-J22, J41, J42).
+/// </summary>
+[Collection("EngineLoop")]
+public class RewardTests : ClientTest
+{
+    ServerPlayer Account(string account)
+    {
+        lock (game.accounts)
+        {
+            return game.accounts[account];
+        }
+    }
+
+    /// <summary>
+    /// Sends a request as the game does, then a task list, and waits for that list's reply: the
+    /// server answers in order, so the first request's answer has arrived.
+    /// </summary>
+    void SendAndWait(long id, int type, object body)
+    {
+        int before = TaskPanel.Instance.TaskObj.Count;
+        TaskPanel.Instance.TaskObj.Clear();
+        Client.Instance.SendMessage(id, type, body);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, new GamePlayer.Msg_c2s_GetTaskList());
+        RunUntil(() => TaskPanel.Instance.TaskObj.Count > 0);
+    }
+
+    TaskPanel OpenTasks(string account)
+    {
+        MainTable main = PastFirstLevel(account, account);
+        Click(main.btns[8]);
+        TaskPanel panel = Wait(() => TaskPanel.Instance);
+        RunUntil(() => panel.tasklist[4] != null && panel.TaskObj.Count > 0);
+        EngineLoop.Step();
+        return panel;
+    }
+
+    [Fact]
+    public void TasksCountTheLevelPassedAndAClaimGivesTheReward()
+    {
+        TaskPanel panel = OpenTasks("tina");
+        CallTask pass = panel.TaskObj.Find(t => t.taskData.id == 1);
+        Assert.Equal("Pass a level", pass.rewardname.text);
+        Assert.Equal("1/1", pass.progress.text);
+        Assert.Equal("0/1", panel.TaskObj.Find(t => t.taskData.id == 2).progress.text);
+        Assert.True(panel.canbemark[0].activeSelf);
+        Assert.False(panel.canbemark[1].activeSelf);
+
+        Click(panel.leveltaskbtn);
+        RunUntil(() => panel.TaskObj.Count > 0 && panel.TaskObj[0].taskData.id == 3);
+        Assert.Equal("1/2", panel.TaskObj[0].progress.text);
+
+        Click(panel.dailytaskbtn);
+        RunUntil(() => panel.TaskObj.Count > 0 && panel.TaskObj[0].taskData.id == 1);
+        EngineLoop.Step();
+        int gold = GamePlayer.LocalPlayer.gold;
+        Click(panel.TaskObj[0].GetAwardBtn);
+        RunUntil(() => GamePlayer.LocalPlayer.gold == gold + 1000 && panel.TaskObj.Count == 1);
+        Assert.Equal(2, panel.TaskObj[0].taskData.id);
+        Assert.Equal((gold + 1000).ToString(), panel.gold.text);
+        Assert.Equal(20, GamePlayer.LocalPlayer.exp);
+        Assert.False(panel.canbemark[0].activeSelf);
+    }
+
+    [Fact]
+    public void ATaskNotDoneOrClaimedGivesNothing()
+    {
+        TaskPanel panel = OpenTasks("tom");
+        ServerPlayer sp = Account("tom");
+        int diamonds = sp.Item(GamePlayer.ITEM_DIAMOND_ID);
+        GamePlayer.Msg_c2s_GetTaskReward claim = new GamePlayer.Msg_c2s_GetTaskReward();
+        claim.taskId = 2;
+        SendAndWait(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskReward, claim);
+        Assert.Equal(diamonds, sp.Item(GamePlayer.ITEM_DIAMOND_ID));
+
+        int gold = sp.Item(GamePlayer.ITEM_GOLD_ID);
+        claim.taskId = 1;
+        SendAndWait(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskReward, claim);
+        SendAndWait(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskReward, claim);
+        Assert.Equal(gold + 1000, sp.Item(GamePlayer.ITEM_GOLD_ID));
+    }
+}
