@@ -84,4 +84,55 @@ public class RewardTests : ClientTest
         SendAndWait(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskReward, claim);
         Assert.Equal(gold + 1000, sp.Item(GamePlayer.ITEM_GOLD_ID));
     }
+
+    [Fact]
+    public void LuckyDrawTakesDiamondsGivesAnItemAndLogsIt()
+    {
+        MainTable main = PastFirstLevel("lucy", "Lucy");
+        Click(main.ChouJiang);
+        UILuckyPrizePanel panel = Wait(() => UILuckyPrizePanel.Instance);
+        RunUntil(() => panel.superegg_diamond.text == "0");
+        Assert.Equal("[00ff00]50", panel.price[0].text);
+        Assert.Equal("900", panel.price[1].text);
+        int diamonds = GamePlayer.LocalPlayer.diamond;
+
+        Click(panel.buyone);
+        RunUntil(() => panel.luckierlogs.text.StartsWith("Lucy "), 200);
+        ServerPlayer sp = Account("lucy");
+        int got = sp.Item(GamePlayer.ITEM_DIAMOND_ID) - (diamonds - 50);
+        // A draw of diamonds wins the jackpot, which then holds nothing.
+        Assert.Equal(got > 0 ? "0" : "50", panel.superegg_diamond.text);
+        Assert.Equal(1, GamePlayer.LocalPlayer.onsale_choujiang_count_today);
+        Assert.Equal("100", panel.price[0].text);
+
+        Click(panel.mybuylog);
+        RunUntil(() => panel.mylogspanel.gameObject.activeSelf && panel.mylogspanel.logs.text == panel.luckierlogs.text);
+    }
+
+    [Fact]
+    public void LuckyDrawRefusesShortDiamondsAndAnEventOver()
+    {
+        MainTable main = PastFirstLevel("luke", "Luke");
+        Click(main.ChouJiang);
+        UILuckyPrizePanel panel = Wait(() => UILuckyPrizePanel.Instance);
+        RunUntil(() => panel.superegg_diamond.text == "0");
+        ServerPlayer sp = Account("luke");
+        lock (game.accounts)
+        {
+            sp.Package.Get<int[]>("items")[GamePlayer.ITEM_DIAMOND_ID - 1] = 40;
+        }
+        Click(panel.buyone);
+        RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_GetLuckyChouJiangInfo) == 2, 200);
+        Assert.Equal(40, sp.Item(GamePlayer.ITEM_DIAMOND_ID));
+
+        lock (game.accounts)
+        {
+            sp.Package.Get<int[]>("items")[GamePlayer.ITEM_DIAMOND_ID - 1] = 1000;
+            game.tables.world.luckyprize_end_time = "2020-01-01";
+        }
+        Click(panel.buyone);
+        RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_GetLuckyChouJiangInfo) == 3, 200);
+        Assert.Equal(1000, sp.Item(GamePlayer.ITEM_DIAMOND_ID));
+        Assert.Equal(string.Empty, panel.luckierlogs.text);
+    }
 }
