@@ -135,4 +135,65 @@ public class RewardTests : ClientTest
         Assert.Equal(1000, sp.Item(GamePlayer.ITEM_DIAMOND_ID));
         Assert.Equal(string.Empty, panel.luckierlogs.text);
     }
+
+    UIWheelsPrizePanel OpenWheel(string account)
+    {
+        MainTable main = PastFirstLevel(account, account);
+        RunUntil(() => main.NewReward.activeSelf);
+        Click(main.NewReward.transform);
+        return Wait(() => UIWheelsPrizePanel.Instance);
+    }
+
+    [Fact]
+    public void WheelTurnWinsACellAndNextTurnsCostCoupons()
+    {
+        UIWheelsPrizePanel panel = OpenWheel("wendy");
+        Assert.Equal("本次免费", panel.ChouquNeed.text);
+        Assert.Equal("0/15", panel.TimesLabel.text);
+        Assert.Equal(15, panel.prizepanel.transform.childCount);
+
+        int[] items = (int[])GamePlayer.LocalPlayer.Package.items.Clone();
+        Click(panel.GETBtn);
+        RunUntil(() => panel.TimesLabel.text == "1/15");
+        Assert.Equal("1", panel.ChouquNeed.text);
+        int won = Account("wendy").Player.Get<int[]>("zhuanpan_reward_record")[0];
+        // The lights run round the wheel and stop on the cell won, which is then marked.
+        GameObject cell = panel.prizepanel.transform.GetChild(won - 1).gameObject;
+        RunUntil(() => cell.transform.Find("BeGet").gameObject.activeSelf, 600);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIPanelGetItem>());
+        config_turn prize = DataSet.GetchoukaPic(won - 1);
+        if (prize.cardId != 0)
+        {
+            Assert.Equal(prize.cardId, GamePlayer.LocalPlayer.Package.cards[1].baseId);
+        }
+        else
+        {
+            Assert.Equal(items[prize.itemId - 1] + prize.number, GamePlayer.LocalPlayer.Package.ItemNumber(prize.itemId));
+        }
+        Assert.True(panel.GETBtn.isEnabled);
+        Assert.False(panel.ChaAllBtn.isEnabled);
+    }
+
+    [Fact]
+    public void WheelWithoutCouponsRefusesAndBuyingThemIsUnpaid()
+    {
+        UIWheelsPrizePanel panel = OpenWheel("walt");
+        lock (game.accounts)
+        {
+            Account("walt").Player.Get<int[]>("zhuanpan_reward_record")[0] = 1;
+        }
+        Click(panel.GETBtn);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "ui_coupon_not_enough");
+        Assert.True(panel.GETBtn.isEnabled);
+        Assert.Equal(1, Array.FindAll(Account("walt").Player.Get<int[]>("zhuanpan_reward_record"), id => id != 0).Length);
+
+        Click(panel.AddCoupons);
+        GameObject buy = panel.transform.Find("PopBuyCoupons").gameObject;
+        Assert.True(buy.activeSelf);
+        EngineLoop.Step();
+        Click(buy.transform.Find("Panel/Buy1"));
+        EngineLoop.Step();
+        Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(14));
+        Assert.Equal(0, Account("walt").Item(14));
+    }
 }
