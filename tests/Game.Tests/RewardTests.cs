@@ -196,4 +196,31 @@ public class RewardTests : ClientTest
         Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(14));
         Assert.Equal(0, Account("walt").Item(14));
     }
+
+    [Fact]
+    public void WelfareCountsDiamondsSpentAndTopUpStaysUnpaid()
+    {
+        MainTable main = PastFirstLevel("fred", "Fred");
+        GameWorld.Msg_c2s_LuckyChouJiang ten = new GameWorld.Msg_c2s_LuckyChouJiang();
+        ten.type = 1;
+        Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_LuckyChouJiang, ten);
+        Click(main.topupcost);
+        UIFuliPanel panel = Wait(() => UIFuliPanel.Instance);
+        RunUntil(() => panel.tasklist[1] != null && panel.father.GetComponentsInChildren<CallTask>().Length == 1);
+        CallTask topup = panel.father.GetComponentsInChildren<CallTask>()[0];
+        Assert.Equal("0/100", topup.progress.text);
+        Assert.False(panel.canbemark[0].activeSelf);
+        Assert.True(panel.canbemark[1].activeSelf);
+
+        Click(panel.cost);
+        RunUntil(() => panel.father.GetComponentsInChildren<CallTask>().Length == 2);
+        CallTask[] rows = panel.father.GetComponentsInChildren<CallTask>();
+        Assert.Equal("100/100", rows[0].progress.text);
+        Assert.Equal("500/500", rows[1].progress.text);
+        EngineLoop.Step();
+        int gold = GamePlayer.LocalPlayer.gold;
+        Click(rows[0].GetAwardBtn);
+        RunUntil(() => panel.gold.text == (gold + 10000).ToString() && panel.father.GetComponentsInChildren<CallTask>().Length == 1);
+        Assert.Equal(10, panel.father.GetComponentsInChildren<CallTask>()[0].taskData.id);
+    }
 }
