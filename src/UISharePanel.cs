@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using anysdk;
 
 /// <summary>
 /// Singleton share panel: one fixed share-zone task plus a grid of invite tasks rebuilt from each
@@ -46,6 +47,24 @@ public class UISharePanel : MonoBehaviour {
 
     void OnShareZone(GameObject go)
     {
+        Dictionary<string, string> info = new Dictionary<string, string>();
+        info["text"] = "Key:" + GamePlayer.LocalPlayer.my_key;
+        AnySDKShare.getInstance().setListener(this, "ShareExternalCall");
+        AnySDKShare.getInstance().share(info);
+    }
+
+
+    /// <summary>
+    /// A share that went out is told to the server, which counts it for the share task.
+    /// </summary>
+    void ShareExternalCall(string msg)
+    {
+        Dictionary<string, string> result = AnySDKUtil.stringToDictionary(msg);
+        if (int.Parse(result["code"]) == (int)AnySDKShareResultCode.kShareSuccess)
+        {
+            Engine.ShowWaitingUI();
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_ShareZone, null);
+        }
     }
 
 

@@ -23,6 +23,11 @@ public static class RewardRequests
     {
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, TaskList);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_GetTaskReward, TaskReward);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_ShareZone, req =>
+        {
+            Count(req.player, "share_zone_count", 1);
+            return new object();
+        });
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetLuckyChouJiangInfo, LuckyInfo);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_LuckyChouJiang, LuckyDraw);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_GetSelfChouJiangLogs, LuckyLogs);
@@ -173,6 +178,12 @@ public static class RewardRequests
         // The share panel shows claimed rows greyed; the other lists leave them out, since their
         // rows claim whatever is not state 0.
         bool share = body.show_type == (int)Task.showType_enum.BeforeActive || body.show_type == (int)Task.showType_enum.AppStore;
+        if (share && string.IsNullOrEmpty((string)req.player.Player["my_key"]))
+        {
+            // The player's invite key, made when the share panel first asks.
+            req.player.Player["my_key"] = "K" + req.player.accountId.ToString("D5");
+            req.player.Changed(req.player.Player);
+        }
         List<GamePlayer.TaskData> list = new List<GamePlayer.TaskData>();
         foreach (config_task t in req.server.tables.Get<config_task>("config_task"))
         {

@@ -185,7 +185,7 @@ public class RewardTests : ClientTest
         Click(panel.GETBtn);
         RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "ui_coupon_not_enough");
         Assert.True(panel.GETBtn.isEnabled);
-        Assert.Equal(1, Array.FindAll(Account("walt").Player.Get<int[]>("zhuanpan_reward_record"), id => id != 0).Length);
+        Assert.Single(Array.FindAll(Account("walt").Player.Get<int[]>("zhuanpan_reward_record"), id => id != 0));
 
         Click(panel.AddCoupons);
         GameObject buy = panel.transform.Find("PopBuyCoupons").gameObject;
@@ -222,5 +222,39 @@ public class RewardTests : ClientTest
         Click(rows[0].GetAwardBtn);
         RunUntil(() => panel.gold.text == (gold + 10000).ToString() && panel.father.GetComponentsInChildren<CallTask>().Length == 1);
         Assert.Equal(10, panel.father.GetComponentsInChildren<CallTask>()[0].taskData.id);
+    }
+
+    [Fact]
+    public void ShareShowsTheKeyAndAShareToTheZoneIsRewarded()
+    {
+        MainTable main = PastFirstLevel("sam", "Sam");
+        Click(main.btnShare.transform);
+        UISharePanel panel = Wait(() => UISharePanel.Instance);
+        RunUntil(() => panel.taskShareZone.taskData != null && panel.taskInviteRoot.GetComponentsInChildren<UIShareTask>().Length == 1);
+        Assert.Equal("Invite a friend", panel.taskInviteRoot.GetComponentsInChildren<UIShareTask>()[0].labelMsg.text);
+        Assert.Equal("Share to zone", panel.taskShareZone.labelMsg.text);
+        Assert.Equal("0/1", panel.taskShareZone.labelNum[0].text);
+        Click(panel.btnShareSession);
+        Assert.Equal("Key:" + Account("sam").Player["my_key"], UIDialog.Instance.labelText.text);
+        Assert.NotEqual("Key:", UIDialog.Instance.labelText.text);
+
+        // The share goes through the SDK, whose stand-in fails unless the test lets it succeed.
+        Click(panel.btnShareZone);
+        Assert.Equal(0, Account("sam").Player.Int("share_zone_count"));
+        anysdk.AnySDKShare.Succeed = true;
+        try
+        {
+            Click(panel.btnShareZone);
+        }
+        finally
+        {
+            anysdk.AnySDKShare.Succeed = false;
+        }
+        RunUntil(() => panel.taskShareZone.taskState.state == 1);
+        Assert.Equal("1/1", panel.taskShareZone.labelNum[0].text);
+        int diamonds = GamePlayer.LocalPlayer.diamond;
+        Click(panel.taskShareZone.btnGet);
+        RunUntil(() => GamePlayer.LocalPlayer.diamond == diamonds + 10 && panel.taskShareZone.taskState.state == 2);
+        Assert.False(panel.taskShareZone.EnableButton);
     }
 }
