@@ -250,7 +250,7 @@ public static class RewardRequests
         }
     }
 
-    static void AddCard(Request req, int cardId)
+    static ServerObject AddCard(Request req, int cardId)
     {
         ServerObject card = req.server.builder.Card(req.player, cardId);
         ServerObject package = req.player.Package;
@@ -258,6 +258,7 @@ public static class RewardRequests
         cards.Add(card.id);
         package["cards"] = cards.ToArray();
         req.player.Changed(package);
+        return card;
     }
 
     /// <summary>
@@ -565,10 +566,8 @@ public static class RewardRequests
         ack.data = new GamePlayer.LotteryData[draws];
         for (int i = 0; i < draws; i++)
         {
-            int cardId = random.Next(cards) + 1;
-            AddCard(req, cardId);
             ack.data[i] = new GamePlayer.LotteryData();
-            ack.data[i].cardId = cardId;
+            ack.data[i].cardId = AddCard(req, random.Next(cards) + 1).id;
             ack.data[i].cardStar = 1;
         }
         sp.AddItem(GamePlayer.ITEM_HOLIDAY_SCORE_ID, draws);

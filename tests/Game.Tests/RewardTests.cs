@@ -257,4 +257,60 @@ public class RewardTests : ClientTest
         RunUntil(() => GamePlayer.LocalPlayer.diamond == diamonds + 10 && panel.taskShareZone.taskState.state == 2);
         Assert.False(panel.taskShareZone.EnableButton);
     }
+
+    [Fact]
+    public void HolidayDrawsRaiseTheScoreAndRankAndItsRewardsAreGiven()
+    {
+        // Another player draws ten first.
+        PastFirstLevel("hank", "Hank");
+        GameWorld.Msg_c2s_HolidayChouka ten = new GameWorld.Msg_c2s_HolidayChouka();
+        ten.type = 1;
+        Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_HolidayChouka, ten);
+        RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == 11);
+
+        NewClient();
+        LogIn("holly", "pw");
+        UICreatRole role = Wait(() => UICreatRole.Instance);
+        role.rolename.value = "Holly";
+        Click(role.btnconfirm);
+        RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_EnterLevel) == 2);
+        lock (game.accounts)
+        {
+            Account("holly").Player.Get<int[]>("score")[0] = 3;
+        }
+        NewClient();
+        LogIn("holly", "pw");
+        MainTable main = Wait(() => MainTable.Instance);
+        Click(main.actbtn);
+        NationalDay panel = Wait(() => NationalDay.Instance);
+        RunUntil(() => panel.myrank.text == "2");
+        Assert.Equal("0", panel.myscore.text);
+        Assert.Equal("ui_free", panel.freetime.text);
+        Assert.Equal("1 Hank 10\n2 Holly 0\n", panel.ranklist.text);
+
+        int diamonds = GamePlayer.LocalPlayer.diamond;
+        Click(panel.onebtn);
+        RunUntil(() => panel.myscore.text == "1");
+        Assert.Equal(diamonds, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(2, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.NotEqual("ui_free", panel.freetime.text);
+        Click(panel.tenbtn);
+        RunUntil(() => panel.myscore.text == "11");
+        Assert.Equal("1", panel.myrank.text);
+        Assert.Equal(diamonds - 450, GamePlayer.LocalPlayer.diamond);
+
+        Click(panel.rewardbtn);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "ui_get_success");
+        Assert.Equal(diamonds - 440, GamePlayer.LocalPlayer.diamond);
+        Click(panel.rewardbtn);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "error_no_reward");
+
+        lock (game.accounts)
+        {
+            game.tables.world.holiday_end_time = "2020-01-01";
+        }
+        Click(panel.tenbtn);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "error_activity_over");
+        Assert.Equal("11", panel.myscore.text);
+    }
 }
