@@ -313,4 +313,26 @@ public class RewardTests : ClientTest
         RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "error_activity_over");
         Assert.Equal("11", panel.myscore.text);
     }
+
+    [Fact]
+    public void SignInBadgeFollowsTheServerAndThePanelOpensAndCloses()
+    {
+        game.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, req =>
+        {
+            GamePlayer.Msg_s2c_CheckNewInfoAck news = new GamePlayer.Msg_s2c_CheckNewInfoAck();
+            news.new_login = true;
+            news.pay_reward = new int[0];
+            return news;
+        });
+        MainTable main = PastFirstLevel("sid", "Sid");
+        // The answer has come when the task badge, flagged off, is hidden.
+        RunUntil(() => !main.taskmark.gameObject.activeSelf);
+        Assert.True(main.daysignmark.gameObject.activeSelf);
+        Click(main.signupbtn);
+        Assert.Null(MainTable.Instance);
+        UIDaySignPanel panel = Wait(() => UIDaySignPanel.Instance);
+        Click(panel.backbtn);
+        Assert.Null(UIDaySignPanel.Instance);
+        Assert.NotNull(MainTable.Instance);
+    }
 }
