@@ -5,9 +5,9 @@ using System.Globalization;
 
 /// <summary>
 /// Tasks are the config_task rows of the show type asked for, their progress counted from the
-/// player's state (levels passed, draws, level, VIP, diamonds spent, invites, holiday score); a
-/// daily task counts what was done since it was last claimed, and is claimed once a day, the
-/// others once. The lucky draw and the holiday draws pick at random from their pools and charge
+/// player's state (levels passed, draws, level, VIP, top-up, diamonds spent, invites, shares,
+/// holiday score); a daily task counts what was done since it was last claimed, and is claimed
+/// once a day, the others once. The lucky draw and the holiday draws pick at random from their pools and charge
 /// diamonds; the wheel picks a cell not yet won this round and charges coupons (item 14).
 /// </summary>
 public static class RewardRequests
@@ -65,7 +65,8 @@ public static class RewardRequests
     }
 
     /// <summary>
-    /// Takes diamonds, counting them for the spending tiers; false when the player has too few.
+    /// Takes diamonds (ServerPlayer counts them for the spending tiers); false when the player
+    /// has too few.
     /// </summary>
     static bool Spend(ServerPlayer sp, int diamonds)
     {
@@ -74,7 +75,6 @@ public static class RewardRequests
             return false;
         }
         sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -diamonds);
-        Count(sp, "diamond_spent", diamonds);
         return true;
     }
 
@@ -105,8 +105,9 @@ public static class RewardRequests
         switch (t.showType)
         {
             case 1: return p.Int("level");
+            // VIP exp is what the player paid, in diamonds.
             case 3:
-            case 10: return p.Int("paid");
+            case 10: return p.Int("vipExp");
             case 4: return p.Int("vipLevel");
             case 11: return p.Int("diamond_spent");
             case (int)Task.showType_enum.BeforeActive: return sp.Item(GamePlayer.ITEM_ID_INVITE);

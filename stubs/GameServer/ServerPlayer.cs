@@ -73,6 +73,12 @@ public class ServerPlayer
     {
         Package.Get<int[]>("items")[id - 1] += count;
         Changed(Package);
+        // Diamonds taken are counted for the spending rewards.
+        if (id == GamePlayer.ITEM_DIAMOND_ID && count < 0)
+        {
+            Player["diamond_spent"] = Player.Int("diamond_spent") - count;
+            Changed(Player);
+        }
     }
 
     /// <summary>
