@@ -65,6 +65,13 @@ public class RewardTests : ClientTest
         Assert.Equal((gold + 1000).ToString(), panel.gold.text);
         Assert.Equal(20, GamePlayer.LocalPlayer.exp);
         Assert.False(panel.canbemark[0].activeSelf);
+
+        // A task not done leads to where it is done.
+        Assert.Equal("ui_goto", panel.TaskObj[0].GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text);
+        EngineLoop.Step();
+        Click(panel.TaskObj[0].GetAwardBtn);
+        Assert.Null(TaskPanel.Instance);
+        Assert.NotNull(GainCardPanel.Instance);
     }
 
     [Fact]
