@@ -3,10 +3,11 @@ using System;
 
 /// <summary>
 /// The flags the main screen shows as badges and event buttons. Each follows what the server
-/// keeps: the first top-up rewards the player's payments, the lucky draw the world table's dates.
-/// The features that keep no state here answer false: tasks (new_task, new_day_task), sign-in
-/// (new_login), the holiday event (holiday, holiday_free), the world boss (boss; its guide needs
-/// the guide table too) and the top-up and spending rewards (topupcost).
+/// keeps: the first top-up rewards the player's payments, the lucky draw the world table's dates,
+/// the task badge a task to claim and the top-up and spending rewards their tiers (RewardRequests).
+/// The features that keep no state here answer false: the daily tasks' own badge (new_day_task),
+/// sign-in (new_login), the holiday event (holiday, holiday_free) and the world boss (boss; its
+/// guide needs the guide table too).
 /// </summary>
 public static class MainRequests
 {
@@ -31,6 +32,8 @@ public static class MainRequests
         {
             news.pay_reward[i] = paid ? 1 : 0;
         }
+        news.new_task = RewardRequests.ToClaim(req, 0, 1, 2, 3, 4);
+        news.topupcost = RewardRequests.Listed(req, 10, 11);
         config_world world = req.server.tables.world;
         DateTime start, end;
         news.choujiang = DateTime.TryParse(world.luckyprize_start_time, out start) && DateTime.TryParse(world.luckyprize_end_time, out end)

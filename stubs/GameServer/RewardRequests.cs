@@ -170,6 +170,22 @@ public static class RewardRequests
         return d;
     }
 
+    /// <summary>
+    /// Whether a task of these show types can be claimed: the main screen's task badge.
+    /// </summary>
+    public static bool ToClaim(Request req, params int[] showTypes)
+    {
+        return req.server.tables.Get<config_task>("config_task").Exists(t => Array.IndexOf(showTypes, t.showType) >= 0 && State(req, t).state == 1);
+    }
+
+    /// <summary>
+    /// Whether the table lists tasks of these show types: the main screen's welfare button.
+    /// </summary>
+    public static bool Listed(Request req, params int[] showTypes)
+    {
+        return req.server.tables.Get<config_task>("config_task").Exists(t => Array.IndexOf(showTypes, t.showType) >= 0);
+    }
+
     static object TaskList(Request req)
     {
         GamePlayer.Msg_c2s_GetTaskList body = req.Body<GamePlayer.Msg_c2s_GetTaskList>();

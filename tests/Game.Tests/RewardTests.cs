@@ -33,6 +33,9 @@ public class RewardTests : ClientTest
     TaskPanel OpenTasks(string account)
     {
         MainTable main = PastFirstLevel(account, account);
+        // The news have come when the sign-in badge, flagged off, is hidden.
+        RunUntil(() => !main.daysignmark.gameObject.activeSelf);
+        Assert.True(main.taskmark.gameObject.activeSelf);
         Click(main.btns[8]);
         TaskPanel panel = Wait(() => TaskPanel.Instance);
         RunUntil(() => panel.tasklist[4] != null && panel.TaskObj.Count > 0);
@@ -211,6 +214,8 @@ public class RewardTests : ClientTest
         GameWorld.Msg_c2s_LuckyChouJiang ten = new GameWorld.Msg_c2s_LuckyChouJiang();
         ten.type = 1;
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_LuckyChouJiang, ten);
+        RunUntil(() => !main.daysignmark.gameObject.activeSelf);
+        Assert.True(main.topupcost.gameObject.activeSelf);
         Click(main.topupcost);
         UIFuliPanel panel = Wait(() => UIFuliPanel.Instance);
         RunUntil(() => panel.tasklist[1] != null && panel.father.GetComponentsInChildren<CallTask>().Length == 1);
