@@ -45,12 +45,11 @@ public static class RewardRequests
     }
 
     /// <summary>
-    /// A counter of the player's kept in a key of the player object; a "today" counter starts
-    /// again each day.
+    /// A counter of the player's kept in a key of the player object that starts again each day.
     /// </summary>
-    static int Counter(ServerPlayer sp, string key, bool today)
+    static int CountToday(ServerPlayer sp, string key)
     {
-        if (today && sp.Player.Int(key + "_day") != Today)
+        if (sp.Player.Int(key + "_day") != Today)
         {
             sp.Player[key + "_day"] = Today;
             sp.Player[key] = 0;
@@ -293,12 +292,14 @@ public static class RewardRequests
             exp -= commander[level - 1].exp;
             level++;
         }
-        p["exp"] = exp;
-        p["level"] = level;
         GamePlayer.Msg_s2c_SyncExpLevel sync = new GamePlayer.Msg_s2c_SyncExpLevel();
         sync.exp = exp;
         sync.level = level;
+        // Sent before the player's sync carries the new level, so the client sees it change.
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, sync);
+        p["exp"] = exp;
+        p["level"] = level;
+        req.player.Changed(p);
         req.server.builder.OpenStates(req.player);
     }
 
@@ -331,7 +332,7 @@ public static class RewardRequests
     static void SyncChouJiang(Request req)
     {
         GamePlayer.Msg_s2c_SyncChouJiang sync = new GamePlayer.Msg_s2c_SyncChouJiang();
-        sync.onsale_choujiang_count_today = Counter(req.player, "onsale_choujiang_count_today", true);
+        sync.onsale_choujiang_count_today = CountToday(req.player, "onsale_choujiang_count_today");
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncChouJiang, sync);
     }
 
@@ -364,7 +365,7 @@ public static class RewardRequests
         int type = req.Body<GameWorld.Msg_c2s_LuckyChouJiang>().type;
         GameWorld.Msg_s2c_LuckyChouJiangAck ack = new GameWorld.Msg_s2c_LuckyChouJiangAck();
         ServerPlayer sp = req.player;
-        int half = Counter(sp, "onsale_choujiang_count_today", true);
+        int half = CountToday(sp, "onsale_choujiang_count_today");
         int price = type == 1 ? world.luckyprize_choujiang_diamond * 9 : half < world.choujiang_max_half_diamond_count ? world.luckyprize_choujiang_diamond / 2 : world.luckyprize_choujiang_diamond;
         if (Over(world.luckyprize_end_time))
         {
