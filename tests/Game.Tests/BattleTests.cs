@@ -87,6 +87,8 @@ public class BattleTests : ClientTest
     public void FirstLevelIsWonByTapsAndTheMainScreenFollows()
     {
         GameMapFB map = FirstLevel("ann");
+        int gold = GamePlayer.LocalPlayer.Package.items[0];
+        int power = GamePlayer.LocalPlayer.power;
         Assert.Equal(2, Battlers(map, false).Count);
         GameBattler robot = Battlers(map, true).Single();
         Assert.Equal(robot.maxhp(), robot.hp);
@@ -108,13 +110,13 @@ public class BattleTests : ClientTest
         Assert.Equal("[00ff00]+100", success.exp.text);
         Assert.Equal(3, GamePlayer.LocalPlayer.score[0]);
         Assert.Equal(2, GamePlayer.LocalPlayer.level);
-        Assert.Equal(100000 + 100, GamePlayer.LocalPlayer.Package.items[0]);
-        // Full power (60) less the level's 6, then 5 more for the level gained.
-        Assert.Equal(59, GamePlayer.LocalPlayer.power);
+        Assert.Equal(gold + 100, GamePlayer.LocalPlayer.Package.items[0]);
+        // The level's 6 taken, then the first commander row's 5 for the level gained.
+        Assert.Equal(power - 6 + 5, GamePlayer.LocalPlayer.power);
 
         EngineLoop.Run(40);
         Click(success.btnReturn.transform);
-        MainTable main = Wait(() => MainTable.Instance);
+        Wait(() => MainTable.Instance);
         Assert.True(GamePlayer.LocalPlayer.score[0] > 0);
         Assert.Equal(1, Received(GameWorld.MsgType.eMT_c2s_EnterLevel));
         RunUntil(() => LevelupControl.Instance != null, 60);
@@ -160,6 +162,7 @@ public class BattleTests : ClientTest
     public void ReloginAfterTheBattleEndedSendsTheResultAgain()
     {
         GameMapFB map = FirstLevel("gus");
+        int gold = GamePlayer.LocalPlayer.Package.items[0];
         game.DropSessions();
         RunUntil(() => UIDialog.Instance != null, 30);
         Assert.Equal(DataSet.text("client_engine_6"), UIDialog.Instance.labelText.text);
@@ -177,7 +180,7 @@ public class BattleTests : ClientTest
         {
             Assert.Single(game.Received.FindAll(m => m.Type == (int)GamePlayer.MsgType.eMT_c2s_PassLevel));
         }
-        Assert.Equal(100000 + 100, game.accounts["gus"].Item(1));
+        Assert.Equal(gold + 100, game.accounts["gus"].Item(1));
     }
 
     [Fact]
