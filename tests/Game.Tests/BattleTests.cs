@@ -63,6 +63,17 @@ public class BattleTests : ClientTest
         RunUntil(Over, 2000);
     }
 
+    /// <summary>
+    /// The main screen's own request for a level, with the player's team; MainTable answers it.
+    /// </summary>
+    static void EnterLevel(int id)
+    {
+        GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+        enter.levelId = id;
+        enter.group = GamePlayer.LocalPlayer.Group;
+        Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+    }
+
     GameMapFB FirstLevel(string account)
     {
         NewRole(account, account);
@@ -76,6 +87,8 @@ public class BattleTests : ClientTest
     public void FirstLevelIsWonByTapsAndTheMainScreenFollows()
     {
         GameMapFB map = FirstLevel("ann");
+        int gold = GamePlayer.LocalPlayer.Package.items[0];
+        int power = GamePlayer.LocalPlayer.power;
         Assert.Equal(2, Battlers(map, false).Count);
         GameBattler robot = Battlers(map, true).Single();
         Assert.Equal(robot.maxhp(), robot.hp);
@@ -97,13 +110,13 @@ public class BattleTests : ClientTest
         Assert.Equal("[00ff00]+100", success.exp.text);
         Assert.Equal(3, GamePlayer.LocalPlayer.score[0]);
         Assert.Equal(2, GamePlayer.LocalPlayer.level);
-        Assert.Equal(100000 + 100, GamePlayer.LocalPlayer.Package.items[0]);
-        // Full power (60) less the level's 6, then 5 more for the level gained.
-        Assert.Equal(59, GamePlayer.LocalPlayer.power);
+        Assert.Equal(gold + 100, GamePlayer.LocalPlayer.Package.items[0]);
+        // The level's 6 taken, then the first commander row's 5 for the level gained.
+        Assert.Equal(power - 6 + 5, GamePlayer.LocalPlayer.power);
 
         EngineLoop.Run(40);
         Click(success.btnReturn.transform);
-        MainTable main = Wait(() => MainTable.Instance);
+        Wait(() => MainTable.Instance);
         Assert.True(GamePlayer.LocalPlayer.score[0] > 0);
         Assert.Equal(1, Received(GameWorld.MsgType.eMT_c2s_EnterLevel));
         RunUntil(() => LevelupControl.Instance != null, 60);
@@ -122,11 +135,8 @@ public class BattleTests : ClientTest
             player.Get<int[]>("score")[1] = 1;
         }
         int gold = GamePlayer.LocalPlayer.Package.items[0];
-        // The main screen's own request, for the third level, whose guard outmatches the robot.
-        GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
-        enter.levelId = 3;
-        enter.group = GamePlayer.LocalPlayer.Group;
-        Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+        // The third level, whose guard outmatches the robot.
+        EnterLevel(3);
         UIPanelSkillList skills = null;
         RunUntil(() => (skills = UIPanelSkillList.Instance) != null && skills.gameObject.activeSelf, 600);
         for (int turn = 0; turn < 30 && !Over(); turn++)
@@ -152,6 +162,7 @@ public class BattleTests : ClientTest
     public void ReloginAfterTheBattleEndedSendsTheResultAgain()
     {
         GameMapFB map = FirstLevel("gus");
+        int gold = GamePlayer.LocalPlayer.Package.items[0];
         game.DropSessions();
         RunUntil(() => UIDialog.Instance != null, 30);
         Assert.Equal(DataSet.text("client_engine_6"), UIDialog.Instance.labelText.text);
@@ -169,6 +180,30 @@ public class BattleTests : ClientTest
         {
             Assert.Single(game.Received.FindAll(m => m.Type == (int)GamePlayer.MsgType.eMT_c2s_PassLevel));
         }
-        Assert.Equal(100000 + 100, game.accounts["gus"].Item(1));
+        Assert.Equal(gold + 100, game.accounts["gus"].Item(1));
+    }
+
+    [Fact]
+    public void LockedLevelAndMissingPowerAreRefused()
+    {
+        PastFirstLevel("hal", "Hal");
+        EnterLevel(3);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.GetErrorString("error_level_not_open"), UIDialog.Instance.labelText.text);
+        Click(UIDialog.Instance);
+        // The closed dialog goes at the end of the frame (its OnDestroy clears Instance).
+        EngineLoop.Step();
+        Assert.Null(UIDialog.Instance);
+
+        lock (game.accounts)
+        {
+            game.accounts["hal"].Package.Get<int[]>("items")[GamePlayer.ITEM_PWOER_ID - 1] = 5;
+        }
+        EnterLevel(2);
+        RunUntil(() => UIDialog.Instance != null || GameMap.Instance != null);
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_power"), UIDialog.Instance.labelText.text);
+        EngineLoop.Run(10);
+        Assert.Null(GameMap.Instance);
+        Assert.NotNull(MainTable.Instance);
     }
 }
