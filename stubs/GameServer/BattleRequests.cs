@@ -273,13 +273,7 @@ public static class BattleRequests
                 items[item - 1] += 1;
             }
             ack.player_exp = keys.Int("exp");
-            GainExp(tables, p, ack.player_exp);
-            // Each level gained adds the power of the commander row left (LevelupControl shows
-            // the power before as power less that row's addPower).
-            for (int l = oldLevel; l < p.Int("level"); l++)
-            {
-                items[GamePlayer.ITEM_PWOER_ID - 1] += tables.Row<config_commander>("config_commander", l).addPower;
-            }
+            GainExp(tables, sp, ack.player_exp);
             ack.exp = keys.Int("card_exp");
             ack.cards = teams[sp];
             foreach (long id in ack.cards)
@@ -324,16 +318,19 @@ public static class BattleRequests
 
     /// <summary>
     /// The player levels up at config_commander[level - 1].exp, keeping what is over, up to the
-    /// table's last row.
+    /// table's last row. Each level gained adds the power of the commander row left
+    /// (LevelupControl shows the power before as power less that row's addPower).
     /// </summary>
-    static void GainExp(Tables tables, ServerObject p, int gain)
+    public static void GainExp(Tables tables, ServerPlayer sp, int gain)
     {
+        ServerObject p = sp.Player;
         List<config_commander> rows = tables.Get<config_commander>("config_commander");
         int level = p.Int("level");
         int exp = p.Int("exp") + gain;
         while (level < rows.Count && exp >= rows[level - 1].exp)
         {
             exp -= rows[level - 1].exp;
+            sp.Package.Get<int[]>("items")[GamePlayer.ITEM_PWOER_ID - 1] += rows[level - 1].addPower;
             level++;
         }
         p["level"] = level;

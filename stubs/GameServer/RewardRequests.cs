@@ -278,28 +278,19 @@ public static class RewardRequests
     }
 
     /// <summary>
-    /// Exp raises the level by config_commander (a row a level; the last row's level is the cap);
-    /// P 22 tells the client, which shows the level-up.
+    /// Exp raises the level as a battle's does; P 22 tells the client, which shows the level-up.
     /// </summary>
     static void AddExp(Request req, int exp)
     {
         ServerObject p = req.player.Player;
-        List<config_commander> commander = req.server.tables.Get<config_commander>("config_commander");
-        int level = p.Int("level");
-        exp += p.Int("exp");
-        while (level < commander.Count && exp >= commander[level - 1].exp)
-        {
-            exp -= commander[level - 1].exp;
-            level++;
-        }
+        BattleRequests.GainExp(req.server.tables, req.player, exp);
         GamePlayer.Msg_s2c_SyncExpLevel sync = new GamePlayer.Msg_s2c_SyncExpLevel();
-        sync.exp = exp;
-        sync.level = level;
+        sync.exp = p.Int("exp");
+        sync.level = p.Int("level");
         // Sent before the player's sync carries the new level, so the client sees it change.
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, sync);
-        p["exp"] = exp;
-        p["level"] = level;
         req.player.Changed(p);
+        req.player.Changed(req.player.Package);
         req.server.builder.OpenStates(req.player);
     }
 
