@@ -139,13 +139,8 @@ public static class DungeonRequests
     {
         ServerPlayer sp = req.player;
         ServerObject p = sp.Player;
-        Tables tables = req.server.tables;
         int oldLevel = p.Int("level");
-        BattleRequests.GainExp(tables, p, exp);
-        for (int l = oldLevel; l < p.Int("level"); l++)
-        {
-            sp.AddItem(GamePlayer.ITEM_PWOER_ID, tables.Row<config_commander>("config_commander", l).addPower);
-        }
+        BattleRequests.GainExp(req.server.tables, sp, exp);
         foreach (int item in items)
         {
             sp.AddItem(item, 1);

@@ -197,12 +197,12 @@ public class DungeonTests : ClientTest
         panel = Dungeon(Wait(() => MainTable.Instance), 1);
         Click(panel.difficultybtn[0]);
         Click(Wait(() => PopSetGroupPanel.Instance).btnenter);
-        Assert.Equal("error_no_battle_count", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_no_battle_count"), Dialog());
         Assert.Null(GameMap.Instance);
 
         Click(panel.btnBuyCount);
         ClickDialog();
-        Assert.Equal("error_not_enough_diamond", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_diamond"), Dialog());
         Assert.Equal(0, p.activity_buy_count[0]);
         Assert.Equal(19, p.diamond);
     }
@@ -234,7 +234,7 @@ public class DungeonTests : ClientTest
         Assert.Equal("66", row.damage.text);
 
         Click(boss.btnattack);
-        Assert.Equal("error_boss_cd", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_boss_cd"), Dialog());
         Click(boss.btnresetcd);
         RunUntil(() => boss.mycd.text == "0");
         Assert.Equal(85, p.diamond);
@@ -277,7 +277,7 @@ public class DungeonTests : ClientTest
         Click(relics.btnfight);
         Assert.Equal("Victory", Dialog());
         Click(relics.btnfight);
-        Assert.Equal("error_not_enough_key", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_key"), Dialog());
         Click(relics.btnbuykey);
         RunUntil(() => relics.keys.text == "5/100");
         Assert.Equal(90, p.diamond);
@@ -398,7 +398,7 @@ public class DungeonTests : ClientTest
         Click(gain.btnback);
 
         Click(panel.btnsweep);
-        Assert.Equal("error_not_enough_sweep_ticket", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_sweep_ticket"), Dialog());
         Assert.Equal(0, PopQuickBattleGainPanel.Instance == null ? 0 : 1);
 
         int diamond = p.diamond;
@@ -421,14 +421,14 @@ public class DungeonTests : ClientTest
         });
         PopFightPanel panel = LevelPopup(main, 2);
         Click(panel.btnsweep);
-        Assert.Equal("error_level_not_three_star", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_level_not_three_star"), Dialog());
         PopFightPanel.Close();
         UIFighting.Instance.Selectgateid = 1;
         panel = Wait(() => PopFightPanel.Open());
         Click(panel.btnsweep);
-        Assert.Equal("error_not_enough_power", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_power"), Dialog());
         Click(panel.btnreset);
-        Assert.Equal("error_not_enough_diamond", Dialog());
+        Assert.Equal(DataSet.GetErrorString("error_not_enough_diamond"), Dialog());
         Assert.Equal(5, GamePlayer.LocalPlayer.Package.ItemNumber(41));
         Assert.Equal(5, GamePlayer.LocalPlayer.diamond);
     }
