@@ -210,13 +210,20 @@ public class DungeonTests : ClientTest
     [Fact]
     public void WorldBossIsAttackedBuffedAndResetAndRanksTheDamage()
     {
+        // Another player strikes first: the boss and its rank are the server's, shared.
+        UIWorldBoss boss = Boss(Role("dan", sp => { }));
+        RunUntil(() => boss.bosshp.text == "5000/5000");
+        Assert.Empty(boss.father.GetComponentsInChildren<CallBossDamageRank>(true));
+        Click(boss.btnattack);
+        Dialog();
+        NewClient();
+
         MainTable main = Role("cal", sp => SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 100));
         GamePlayer p = GamePlayer.LocalPlayer;
         int gold = p.gold;
-        Click(main.worldbossbtn);
-        UIWorldBoss boss = Wait(() => UIWorldBoss.Instance);
-        RunUntil(() => boss.bosshp.text == "5000/5000");
-        Assert.Empty(boss.father.GetComponentsInChildren<CallBossDamageRank>(true));
+        boss = Boss(main);
+        RunUntil(() => boss.bosshp.text == "4940/5000");
+        Assert.Equal("dan", boss.father.GetComponentsInChildren<CallBossDamageRank>(true).Single().name.text);
 
         // Robot 1 at level 1: attack 60, 66 with a buff.
         Click(boss.btnbuff);
@@ -224,14 +231,14 @@ public class DungeonTests : ClientTest
         Assert.Equal(90, p.diamond);
         Click(boss.btnattack);
         Assert.Equal(string.Format(DataSet.text("ui_boss_gold"), 6), Dialog());
-        RunUntil(() => boss.bosshp.text == "4934/5000");
+        RunUntil(() => boss.bosshp.text == "4874/5000");
         Assert.Equal("66", boss.mydamage.text);
         Assert.Equal("1", boss.myrank.text);
         Assert.InRange(int.Parse(boss.mycd.text), 55, 60);
         Assert.Equal(gold + 6, p.gold);
-        CallBossDamageRank row = boss.father.GetComponentsInChildren<CallBossDamageRank>(true).Single();
-        Assert.Equal("cal", row.name.text);
-        Assert.Equal("66", row.damage.text);
+        CallBossDamageRank[] rows = boss.father.GetComponentsInChildren<CallBossDamageRank>(true).OrderBy(r => r.index).ToArray();
+        Assert.Equal(new[] { "cal", "dan" }, rows.Select(r => r.name.text));
+        Assert.Equal(new[] { "66", "60" }, rows.Select(r => r.damage.text));
 
         Click(boss.btnattack);
         Assert.Equal(DataSet.GetErrorString("error_boss_cd"), Dialog());
@@ -239,11 +246,19 @@ public class DungeonTests : ClientTest
         RunUntil(() => boss.mycd.text == "0");
         Assert.Equal(85, p.diamond);
         Click(boss.btnauto);
-        RunUntil(() => boss.bosshp.text == "4868/5000");
+        RunUntil(() => boss.bosshp.text == "4808/5000");
         Assert.Equal(35, p.diamond);
         Assert.Equal("132", boss.mydamage.text);
         Click(boss.btnresetcd);
-        RunUntil(() => boss.bosshp.text == "4802/5000");
+        RunUntil(() => boss.bosshp.text == "4742/5000");
+    }
+
+    static UIWorldBoss Boss(MainTable main)
+    {
+        // The main screen's boss button, which it shows when P 49 says the boss is up (the
+        // server's P 49 says not, for want of the boss guide's rows).
+        Click(main.worldbossbtn);
+        return Wait(() => UIWorldBoss.Instance);
     }
 
     [Fact]
