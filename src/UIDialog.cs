@@ -161,7 +161,9 @@ public class UIDialog : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        // A dialog closed in the frame another opened must not forget the new one.
+        if (Instance == this)
+            Instance = null;
     }
 
     public static UIDialog Open(string text)

@@ -36,28 +36,68 @@ public static class DungeonRequests
 
     public static void Register(GameServer server)
     {
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_SweepLevel, SweepLevel);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyLevelTicket, BuyLevelTicket);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckActivityLevel, CheckActivityLevel);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepKeJi, IsSweep);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyActivityTicket, BuyActivityTicket);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMt_s2c_OnPassActivityKeJi, SweepActivity);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, EnterActivityLevel);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassActivityLevel, PassActivityLevel);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetBossInfo, GetBossInfo);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AttackBoss, AttackBoss);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AddBuff, AddBuff);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ResetCD, ResetCD);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_autoAttackBoss, AutoAttackBoss);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_WK_Battle, WKBattle);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetWKReward, GetWKReward);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepWK, SweepWK);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_ResetWK, ResetWK);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyYaoShiWk, BuyYaoShiWK);
-        server.On(ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_SetBlessLevel, SetBlessLevel);
-        server.On(ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_BuyBattleTicket, BuyBattleTicket);
-        server.On(ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_Battle, MirrorBattle);
-        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassMirrorLevel, PassMirrorLevel);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_SweepLevel, SweepLevel);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyLevelTicket, BuyLevelTicket);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckActivityLevel, CheckActivityLevel);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepKeJi, IsSweep);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyActivityTicket, BuyActivityTicket);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMt_s2c_OnPassActivityKeJi, SweepActivity);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, EnterActivityLevel);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassActivityLevel, PassActivityLevel);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetBossInfo, GetBossInfo);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AttackBoss, AttackBoss);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AddBuff, AddBuff);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ResetCD, ResetCD);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_autoAttackBoss, AutoAttackBoss);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_WK_Battle, WKBattle);
+        On(server, ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetWKReward, GetWKReward);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SweepWK, SweepWK);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_ResetWK, ResetWK);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_BuyYaoShiWk, BuyYaoShiWK);
+        On(server, ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_SetBlessLevel, SetBlessLevel);
+        On(server, ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_BuyBattleTicket, BuyBattleTicket);
+        On(server, ClassType.GameMirrorSystem, (int)GameMirrorSystem.MsgType.eMT_c2s_Battle, MirrorBattle);
+        On(server, ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_PassMirrorLevel, PassMirrorLevel);
+    }
+
+    static void On(GameServer server, int classType, int msgType, GameServer.Handler handler)
+    {
+        server.On(classType, msgType, req => { NewDay(req); return handler(req); });
+    }
+
+    /// <summary>
+    /// The day's counters start again on a new day (the day of the last dungeon request is kept
+    /// in the player): the activity dungeons' battles and buys, the mirror's battles, buys and
+    /// bless, the relics' resets.
+    /// </summary>
+    static void NewDay(Request req)
+    {
+        ServerObject p = req.player != null ? req.player.Player : null;
+        string today = DateTime.Today.ToString("yyyy-MM-dd");
+        if (p == null || p.Get<string>("dungeon_day") == today)
+        {
+            return;
+        }
+        bool first = p["dungeon_day"] == null;
+        p["dungeon_day"] = today;
+        if (first)
+        {
+            return;
+        }
+        int[] battles = p.Get<int[]>("activity_battle_count");
+        for (int i = 0; i < battles.Length; i++)
+        {
+            battles[i] = 0;
+            p.Get<int[]>("activity_buy_count")[i] = 0;
+            SyncActivity(req, i + 1);
+        }
+        ServerObject mirror = Mirror(req.player);
+        mirror["battle_left_count"] = WorldKey(req.server.tables, "mirror_battle_count");
+        mirror["buy_ticket_count"] = 0;
+        mirror["bless_level"] = 0;
+        req.player.Changed(mirror);
+        p["reset_count_today"] = 0;
+        req.player.Changed(p);
     }
 
     /// <summary>

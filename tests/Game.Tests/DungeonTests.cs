@@ -17,6 +17,13 @@ public class DungeonTests : ClientTest
     MainTable Role(string account, Action<ServerPlayer> set)
     {
         NewRole(account, account);
+        RunUntil(() =>
+        {
+            lock (game.accounts)
+            {
+                return game.accounts.ContainsKey(account) && game.accounts[account].Player != null;
+            }
+        });
         lock (game.accounts)
         {
             game.accounts[account].Player.Get<int[]>("score")[0] = 3;
@@ -34,7 +41,7 @@ public class DungeonTests : ClientTest
 
     static string Dialog()
     {
-        RunUntil(() => UIDialog.Instance != null, 60);
+        RunUntil(() => UIDialog.Instance != null);
         string text = UIDialog.Instance.labelText.text;
         Click(UIDialog.Instance);
         EngineLoop.Step();
@@ -383,6 +390,24 @@ public class DungeonTests : ClientTest
         Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(41));
         Assert.Equal(2, ms.battle_left_count);
         Assert.Null(PopSetGroupPanel.Instance);
+    }
+
+    [Fact]
+    public void ANewDayGivesTheDaysBattlesBack()
+    {
+        MainTable main = Role("gus", sp =>
+        {
+            sp.Player["level"] = 5;
+            sp.Player["dungeon_day"] = "2000-01-01";
+            sp.Player.Get<int[]>("activity_battle_count")[0] = GamePlayer.ACTIVITY_MAX_BATTLE_COUNT;
+            sp.Player.Get<int[]>("activity_buy_count")[0] = 2;
+            sp.Get(sp.Player.Link("MirrorSystem"))["battle_left_count"] = 0;
+        });
+        Assert.Equal(2, GamePlayer.LocalPlayer.activity_buy_count[0]);
+        Dungeon(main, 1);
+        Assert.Equal(0, GamePlayer.LocalPlayer.activity_battle_count[0]);
+        Assert.Equal(0, GamePlayer.LocalPlayer.activity_buy_count[0]);
+        Assert.Equal(3, GamePlayer.LocalPlayer.mirrorSystem.battle_left_count);
     }
 
     [Fact]
