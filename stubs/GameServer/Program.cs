@@ -8,7 +8,7 @@ using System.Threading;
 /// http-port (8080), game-port (9100), data (the tables folder, ./data), files (the folder served
 /// under Android/, where Data.unity3d is packed from data), version (the client version the
 /// server list asks for, 1.0.0), stock (what a new role starts with, item id:count pairs,
-/// 1:100000,2:10000: gold and diamonds).
+/// 1:100000,2:10000: gold and diamonds). Standard input takes the operators' commands.
 /// </summary>
 public static class Program
 {
@@ -30,6 +30,15 @@ public static class Program
         game.builder.Stock = PlayerBuilder.ParseStock(Setting(args, "stock", "1:100000,2:10000"));
         UpdateServer update = new UpdateServer(int.Parse(Setting(args, "http-port", "8080")), files, UpdateServer.LocalServer(game.Port, Setting(args, "version", "1.0.0")));
         Console.WriteLine("update server http://127.0.0.1:{0}, game server 127.0.0.1:{1}", update.Port, game.Port);
+        // The operators' commands, one a line (see SocialRequests.Command).
+        string line;
+        while ((line = Console.In.ReadLine()) != null)
+        {
+            lock (game.accounts)
+            {
+                Console.WriteLine(SocialRequests.Command(game, line));
+            }
+        }
         Thread.Sleep(Timeout.Infinite);
     }
 }

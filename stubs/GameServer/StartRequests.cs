@@ -2,8 +2,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Login finds or makes the account, role creation builds the player; the friend lists start
-/// empty, the turn table is closed and any language setting is taken.
+/// Login finds or makes the account, role creation builds the player; the turn table is closed
+/// and any language setting is taken (the friend lists are answered in SocialRequests).
 /// </summary>
 public static class StartRequests
 {
@@ -18,15 +18,6 @@ public static class StartRequests
             turn.zhuanpan_reward_record = new int[0];
             return turn;
         });
-        foreach (GameFriendMgr.MsgType t in new[] { GameFriendMgr.MsgType.eMT_c2s_GetFriendList, GameFriendMgr.MsgType.eMT_c2s_GetAskList, GameFriendMgr.MsgType.eMT_c2s_GetBlackList, GameFriendMgr.MsgType.eMT_c2s_GetAskOtherList })
-        {
-            server.On(ClassType.GameFriendMgr, (int)t, req =>
-            {
-                GameFriendMgr.Msg_s2c_GetPlayerInfoList list = new GameFriendMgr.Msg_s2c_GetPlayerInfoList();
-                list.pi = new GameFriendMgr.Friend[0];
-                return list;
-            });
-        }
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, req =>
         {
             GamePlayer.Msg_s2c_CheckNewInfoAck news = new GamePlayer.Msg_s2c_CheckNewInfoAck();
