@@ -44,4 +44,161 @@ public class SocialTests : ClientTest
         Click(box.takebtn);
         Assert.Equal(DataSet.text("ui_mail_nothing"), UIDialog.Instance.labelText.text);
     }
+
+    /// <summary>
+    /// Another player: a raw client that logs in (W 12), makes its role (W 14) and keeps every
+    /// frame the server sends it.
+    /// </summary>
+    class Peer : IDisposable
+    {
+        readonly TcpClient tcp;
+        readonly List<Msg> got = new List<Msg>();
+        public readonly ServerPlayer player;
+
+        public Peer(GameServer game, string account, string name)
+        {
+            tcp = new TcpClient("127.0.0.1", game.Port);
+            new Thread(Read) { IsBackground = true }.Start();
+            GameWorld.Msg_c2s_Login login = new GameWorld.Msg_c2s_Login();
+            login.user = account;
+            login.password = "pw";
+            Send(1, (int)GameWorld.MsgType.eMT_c2s_Login, login);
+            Wait(1, (int)GameWorld.MsgType.eMT_s2c_LoginAck);
+            GameWorld.Msg_c2s_CreatePlayer role = new GameWorld.Msg_c2s_CreatePlayer();
+            role.name = name;
+            role.icon = "icon";
+            Send(1, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, role);
+            Wait(1, (int)GameWorld.MsgType.eMT_s2c_CreatePlayerAck);
+            lock (game.accounts)
+            {
+                player = game.accounts[account];
+            }
+        }
+
+        public long Id(int classType)
+        {
+            return player.objects.Find(o => o.type == classType).id;
+        }
+
+        public void Send(long id, int type, object body)
+        {
+            byte[] frame = new Msg(id, type, body).Encode();
+            tcp.GetStream().Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>
+        /// The next frame of that id and type not yet taken, within five seconds.
+        /// </summary>
+        public Msg Wait(long id, int type)
+        {
+            for (int i = 0; i < 500; i++)
+            {
+                lock (got)
+                {
+                    Msg m = got.Find(f => f.ID == id && f.Type == type);
+                    if (m != null)
+                    {
+                        got.Remove(m);
+                        return m;
+                    }
+                }
+                Thread.Sleep(10);
+            }
+            throw new TimeoutException("no frame " + id + " " + type);
+        }
+
+        void Read()
+        {
+            byte[] buf = new byte[1 << 20];
+            int count = 0, n;
+            try
+            {
+                while ((n = tcp.GetStream().Read(buf, count, buf.Length - count)) > 0)
+                {
+                    count += n;
+                    int offset = 0;
+                    Msg m;
+                    while ((m = Msg.Decode(buf, ref offset, count)) != null)
+                    {
+                        lock (got)
+                        {
+                            got.Add(m);
+                        }
+                    }
+                    Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
+                    count -= offset;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
+        }
+    }
+
+    [Fact]
+    public void FriendsFindAskAcceptAndBless()
+    {
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            MainTable main = PastFirstLevel("ann", "Ann");
+            Click(main.friendsbtn);
+            UIFriendsPanel panel = Wait(() => UIFriendsPanel.Instance);
+            panel.searchinput.value = "Bob";
+            Click(panel.searchbtn);
+            RunUntil(() => panel.tab == UIFriendsPanel.Tab.Others);
+            EngineLoop.Step();
+            Transform row = panel.grid.transform.Find("friend0");
+            Assert.Equal("Bob", row.Find("Name").GetComponent<UILabel>().text);
+            Click(row.Find("Ask"));
+            RunUntil(() => GamePlayer.LocalPlayer.Friend.ask_others.Count == 1);
+            GameFriendMgr.Msg_s2c_Add ask = bob.Wait(bob.Id(ClassType.GameFriendMgr), (int)GameFriendMgr.MsgType.eMT_s2c_AddAsk).BodyToObject<GameFriendMgr.Msg_s2c_Add>();
+            Assert.Equal("Ann", ask.pi.player.name);
+
+            GameFriendMgr.Msg_c2s_AcceptPlayer accept = new GameFriendMgr.Msg_c2s_AcceptPlayer();
+            accept.player_id = ask.pi.player.id;
+            accept.accept = true;
+            bob.Send(bob.Id(ClassType.GameFriendMgr), (int)GameFriendMgr.MsgType.eMT_c2s_Accept, accept);
+            RunUntil(() => GamePlayer.LocalPlayer.Friend.myfriends.Count == 1);
+            Assert.Empty(GamePlayer.LocalPlayer.Friend.ask_others);
+
+            Click(panel.tabs[(int)UIFriendsPanel.Tab.Friends]);
+            Assert.Equal("1/30", panel.count.text);
+            int power = bob.player.Item(GamePlayer.ITEM_PWOER_ID);
+            Click(panel.grid.transform.Find("friend0/Bless"));
+            RunUntil(() => GamePlayer.LocalPlayer.Friend.myfriends[0].blessed);
+            bob.Wait(bob.player.Player.id, (int)GamePlayer.MsgType.eMI_s2c_SyncObject);
+            Assert.Equal(power + SocialRequests.BlessPower, bob.player.Item(GamePlayer.ITEM_PWOER_ID));
+            EngineLoop.Step();
+            Assert.False(panel.grid.transform.Find("friend0/Bless").gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void UnknownNameAndFullListAreRefused()
+    {
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            MainTable main = PastFirstLevel("ann", "Ann");
+            Click(main.friendsbtn);
+            UIFriendsPanel panel = Wait(() => UIFriendsPanel.Instance);
+            panel.searchinput.value = "Nobody";
+            Click(panel.searchbtn);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.GetErrorString("error_player_not_found"), UIDialog.Instance.labelText.text);
+            Click(UIDialog.Instance);
+
+            game.tables.world.player_max_friends = 0;
+            Click(panel.tabs[(int)UIFriendsPanel.Tab.Others]);
+            RunUntil(() => panel.grid.transform.childCount == 1);
+            Click(panel.grid.transform.Find("friend0/Ask"));
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.GetErrorString("error_friend_full"), UIDialog.Instance.labelText.text);
+            Assert.Empty(GamePlayer.LocalPlayer.Friend.ask_others);
+        }
+    }
 }
