@@ -201,4 +201,48 @@ public class SocialTests : ClientTest
             Assert.Empty(GamePlayer.LocalPlayer.Friend.ask_others);
         }
     }
+
+    [Fact]
+    public void ChatOnTheWorldAndPrivateChannels()
+    {
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            MainTable main = PastFirstLevel("ann", "Ann");
+            PopCommunicationPanel chat = main.com;
+            Click(chat.smallcommunity.transform);
+            chat.input.value = "hello all";
+            Click(chat.sendbtn);
+            GameWorld.Msg_s2c_Chat heard = bob.Wait(1, (int)GameWorld.MsgType.eMT_s2c_ChatAck).BodyToObject<GameWorld.Msg_s2c_Chat>();
+            Assert.Equal("Ann", heard.name);
+            Assert.Equal("hello all", heard.content);
+            RunUntil(() => PopCommunicationPanel.worldcommunicatelist.Count == 1);
+            Assert.Equal(SocialRequests.FreeWorldTalk - 1, GamePlayer.LocalPlayer.free_worldtalk_count);
+            Assert.Equal("hello all", chat.grid.transform.Find("chat0").GetComponent<CallCommunity>().content1.text);
+            Assert.Equal("[00ffff]Ann:[ffffff]hello all", chat.smallshowmsg.text);
+
+            GameWorld.Msg_c2s_Chat whisper = new GameWorld.Msg_c2s_Chat();
+            whisper.channel = (int)GameWorld.ChannelType.Private;
+            whisper.name = "Ann";
+            whisper.content = "hi Ann";
+            bob.Send(1, (int)GameWorld.MsgType.eMT_c2s_Chat, whisper);
+            Assert.Equal("hi Ann", bob.Wait(1, (int)GameWorld.MsgType.eMT_s2c_ChatAck).BodyToObject<GameWorld.Msg_s2c_Chat>().content);
+            RunUntil(() => PopCommunicationPanel.personalcommunicatelist.Count == 1);
+            Click(chat.personalchannel.transform);
+            EngineLoop.Step();
+            CallCommunity row = chat.grid.transform.Find("chat0").GetComponent<CallCommunity>();
+            Assert.Equal("hi Ann", row.content1.text);
+
+            // The sender's name offers a private answer, written "name:text".
+            Click(row.name);
+            Click(Wait(() => PopNameClickBtns.Instance).personaltalk);
+            Assert.Equal("Bob:", chat.input.value);
+            Click(chat.sendbtn);
+            Assert.Equal(DataSet.text("ui_chat_empty"), UIDialog.Instance.labelText.text);
+            chat.input.value = "Bob: hi Bob";
+            Click(chat.sendbtn);
+            heard = bob.Wait(1, (int)GameWorld.MsgType.eMT_s2c_ChatAck).BodyToObject<GameWorld.Msg_s2c_Chat>();
+            Assert.Equal((int)GameWorld.ChannelType.Private, heard.channel);
+            Assert.Equal("hi Bob", heard.content);
+        }
+    }
 }
