@@ -245,4 +245,82 @@ public class SocialTests : ClientTest
             Assert.Equal("hi Bob", heard.content);
         }
     }
+
+    [Fact]
+    public void SettingsChangeThePlayerAndLogOutToAnotherAccount()
+    {
+        MainTable main = PastFirstLevel("ann", "Ann");
+        Click(main.set);
+        SystemSetPanel set = Wait(() => SystemSetPanel.Instance);
+        Click(set.soundbtn);
+        Assert.False(Engine.Setting.sound);
+        Assert.Equal(0, AudioListener.volume);
+        Click(set.languagebtns[(int)UserSetting.Langulage.traditional_chinese]);
+        Assert.Equal(UserSetting.Langulage.traditional_chinese, Engine.Setting.langulage);
+        RunUntil(() => game.Received.Exists(m => m.Type == (int)GamePlayer.MsgType.eMT_c2s_SettingLanguage && m.Body.Contains("1")));
+
+        Click(set.iconbtns[2]);
+        RunUntil(() => GamePlayer.LocalPlayer.icon == "03创建界面_头像3");
+        set.nameinput.value = "Annie";
+        Click(set.namebtn);
+        RunUntil(() => set.playername.text == "Annie");
+        Assert.Equal("Annie", GamePlayer.LocalPlayer.name);
+        Click(UIDialog.Instance);
+
+        set.questiontitle.value = "bug";
+        set.questioninput.value = "the boss is too strong";
+        Click(set.questionbtn);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.text("ui_send_question_success"), UIDialog.Instance.labelText.text);
+        Click(UIDialog.Instance);
+
+        Assert.Equal("code GIFT made", Operator("code GIFT 2 50"));
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        set.codeinput.value = "GIFT";
+        Click(set.codebtn);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.text("ui_get_reward_success"), UIDialog.Instance.labelText.text);
+        Assert.Equal(diamond + 50, GamePlayer.LocalPlayer.diamond);
+        Click(UIDialog.Instance);
+
+        Click(set.bindbtn);
+        UIBindAccount bind = Wait(() => UIBindAccount.Instance);
+        bind.inputQuestion.value = "pet";
+        bind.inputAnswer.value = "rex";
+        Click(bind.btnOK);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.text("ui_bound_success"));
+        Click(UIDialog.Instance);
+        UIBindAccount.Close();
+
+        Click(set.logoutbtn);
+        LogIn("cat", "pw");
+        Wait(() => UICreatRole.Instance);
+        Assert.Equal("Annie", (string)game.accounts["ann"].Player["name"]);
+    }
+
+    [Fact]
+    public void EmptyOrTakenNameAndWrongGiftCodeAreRefused()
+    {
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            MainTable main = PastFirstLevel("ann", "Ann");
+            Click(main.set);
+            SystemSetPanel set = Wait(() => SystemSetPanel.Instance);
+            set.nameinput.value = " ";
+            Click(set.namebtn);
+            Assert.Equal(DataSet.text("ui_no_empty_n"), UIDialog.Instance.labelText.text);
+            Click(UIDialog.Instance);
+            set.nameinput.value = "Bob";
+            Click(set.namebtn);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.GetErrorString("error_name_exists"), UIDialog.Instance.labelText.text);
+            Click(UIDialog.Instance);
+            Assert.Equal("Ann", GamePlayer.LocalPlayer.name);
+
+            set.codeinput.value = "WRONG";
+            Click(set.codebtn);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.GetErrorString("error_code"), UIDialog.Instance.labelText.text);
+        }
+    }
 }
