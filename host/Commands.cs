@@ -8,7 +8,8 @@ using UnityEngine;
 /// <summary>
 /// One command a line: "click name" taps the active object whose hierarchy path ends with name as
 /// NGUI's UICamera does, "type name text" sets that UIInput's value, "show" prints the screen,
-/// "wait seconds" lets that much game time run before the next command.
+/// "wait seconds" lets that much game time run before the next command, "back" presses the
+/// device's back key.
 /// </summary>
 public class Commands
 {
@@ -75,6 +76,9 @@ public class Commands
                 }
                 inputs[0].value = parts.Length > 2 ? parts[2] : string.Empty;
                 return;
+            case "back":
+                Input.PressKey(KeyCode.Escape);
+                return;
             case "show":
                 Show(output);
                 return;
@@ -87,7 +91,7 @@ public class Commands
                 }
                 break;
         }
-        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, show, wait <seconds>)");
+        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, back, show, wait <seconds>)");
     }
 
     static List<GameObject> Active()

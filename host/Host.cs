@@ -85,6 +85,8 @@ public static class Host
     {
         if (name != "Main")
             return;
+        // The SDK listener (AnySDK's callbacks, the back key) lives in the scene too.
+        new GameObject("SDK").AddComponent<SDK>();
         UIManager ui = Resources.Placeholder("UIManager").AddComponent<UIManager>();
         ui.UIList = new GameObject[38];
         for (int i = 0; i < ui.UIList.Length; i++)

@@ -57,6 +57,7 @@ public static class EngineLoop {
         endOfFrame.Clear();
         Resources.cache.Clear();
         Time.ResetTime();
+        Input.Reset();
         Application.ResetLevels();
         Quit = false;
     }

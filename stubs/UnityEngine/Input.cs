@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: input (no touch screen, keyboard or mouse is attached).
+// Part of the stand-in for the Unity engine: input (no touch screen, keyboard or mouse is attached; the host can press the back key).
 
 namespace UnityEngine {
 
@@ -13,7 +13,20 @@ public static class Input {
         throw new System.ArgumentOutOfRangeException(nameof(index), "Index out of bounds.");
     }
 
-    public static bool GetKeyDown(KeyCode key) { return false; }
+    static KeyCode pressed;
+    static int pressedFrame = -1;
+
+    // A key the host presses (the device's back key): down during the next frame only.
+    public static void PressKey(KeyCode key) {
+        pressed = key;
+        pressedFrame = Time.frameCount + 1;
+    }
+
+    internal static void Reset() {
+        pressedFrame = -1;
+    }
+
+    public static bool GetKeyDown(KeyCode key) { return key == pressed && Time.frameCount == pressedFrame; }
     public static bool GetMouseButtonDown(int button) { return false; }
 }
 }

@@ -323,4 +323,22 @@ public class SocialTests : ClientTest
             Assert.Equal(DataSet.GetErrorString("error_code"), UIDialog.Instance.labelText.text);
         }
     }
+
+    [Fact]
+    public void BackKeyAsksAndOkQuits()
+    {
+        PastFirstLevel("ann", "Ann");
+        Input.PressKey(KeyCode.Escape);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.text("client_engine_5"), UIDialog.Instance.labelText.text);
+        GameObject cancel = UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject;
+        UIEventListener.Get(cancel).onClick(cancel);
+        EngineLoop.Run(3);
+        Assert.False(EngineLoop.Quit);
+
+        Input.PressKey(KeyCode.Escape);
+        RunUntil(() => UIDialog.Instance != null);
+        ClickDialog();
+        Assert.True(EngineLoop.Quit);
+    }
 }
