@@ -12,6 +12,8 @@ public class GamePlane : NetObject
     /// </summary>
     public class PlaneInfo
     {
+        public long id;
+        public int flyTime;
     }
 
     public long[] cards = new long[0];

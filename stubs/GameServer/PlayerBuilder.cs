@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// A new player as the client decodes it (classTypes with __id/__type, then one node an object,
 /// links by id): the player, its package, six shops, mailbox, arena member, mirror system,
-/// anti-addiction and friend manager, and the starter card of the chosen robot with its two skills
+/// anti-addiction and friend manager, its caravans, and the starter card of the chosen robot with its two skills
 /// and its pilot with two skills. Arrays are sized to the tables of the data folder.
 /// </summary>
 public class PlayerBuilder
@@ -115,6 +115,7 @@ public class PlayerBuilder
         mirror["owner"] = p.id;
         mirror["msg"] = new string[0];
         friend["Owner"] = p.id;
+        SocialRequests.Launch(sp, tables);
         OpenStates(sp);
     }
 

@@ -20,6 +20,15 @@ public static class SocialRequests
     /// </summary>
     public const int FreeWorldTalk = 10;
     const int Recommended = 5;
+    /// <summary>
+    /// Seconds a caravan flies its trade route; it is made flying with the role (the code has no
+    /// message to send one).
+    /// </summary>
+    public const int TradeFlight = 7200;
+    /// <summary>
+    /// Searches for caravans a day.
+    /// </summary>
+    public const int SearchPerDay = 10;
 
     class Social
     {
@@ -34,7 +43,20 @@ public static class SocialRequests
         public readonly List<string> questions = new List<string>();
         public string question;
         public string answer;
+        public int searches;
+        public long found;
     }
+
+    /// <summary>
+    /// When a caravan lands, and whether it was robbed on this flight.
+    /// </summary>
+    class Flight
+    {
+        public DateTime end;
+        public bool robbed;
+    }
+
+    static readonly ConditionalWeakTable<ServerObject, Flight> flights = new ConditionalWeakTable<ServerObject, Flight>();
 
     static readonly ConditionalWeakTable<ServerPlayer, Social> socials = new ConditionalWeakTable<ServerPlayer, Social>();
     static readonly ConditionalWeakTable<GameServer, Dictionary<string, int[]>> giftCodes = new ConditionalWeakTable<GameServer, Dictionary<string, int[]>>();
@@ -61,6 +83,8 @@ public static class SocialRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_SendQuestion, SendQuestion);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetPlatformReward, GetPlatformReward);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_BindAccount, BindAccount);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_SearchPlane, SearchPlane);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_AttackPlane, AttackPlane);
     }
 
     static void On(GameServer server, GameFriendMgr.MsgType type, GameServer.Handler handler)
@@ -76,6 +100,7 @@ public static class SocialRequests
             s.day = DateTime.Today;
             s.blessed.Clear();
             s.worldTalk = FreeWorldTalk;
+            s.searches = 0;
         }
         return s;
     }
@@ -673,5 +698,159 @@ public static class SocialRequests
             S(req.player).answer = body.answer;
         }
         return ack;
+    }
+
+    /// <summary>
+    /// A new role's caravans, one a row of config_plane, each carrying the role's team and flying.
+    /// </summary>
+    public static void Launch(ServerPlayer sp, Tables tables)
+    {
+        List<long> planes = new List<long>();
+        List<long> cards = new List<long>(sp.Player.Get<long[]>("groups"));
+        cards.RemoveAll(c => c == 0);
+        for (int i = 0; i < tables.Count("config_plane"); i++)
+        {
+            ServerObject plane = sp.Create(ClassType.GamePlane);
+            plane["cards"] = cards.ToArray();
+            plane["flyTime"] = TradeFlight;
+            plane["logs"] = new long[0];
+            flights.Add(plane, new Flight { end = DateTime.Now.AddSeconds(TradeFlight) });
+            planes.Add(plane.id);
+        }
+        sp.Player["planes"] = planes.ToArray();
+    }
+
+    static int FlyTime(ServerObject plane)
+    {
+        Flight f;
+        int left = flights.TryGetValue(plane, out f) ? (int)Math.Ceiling((f.end - DateTime.Now).TotalSeconds) : 0;
+        plane["flyTime"] = Math.Max(0, left);
+        return plane.Int("flyTime");
+    }
+
+    static int Power(ServerPlayer p, ServerObject plane)
+    {
+        int power = 0;
+        foreach (long id in plane.Get<long[]>("cards"))
+        {
+            ServerObject c = p.Get(id);
+            power += c != null ? c.Int("level") * c.Int("star") : 0;
+        }
+        return power;
+    }
+
+    /// <summary>
+    /// Finds another player's caravan in flight and not yet robbed, at random, other than the one
+    /// found last; each search counts against the day's.
+    /// </summary>
+    static object SearchPlane(Request req)
+    {
+        GameWorld.Msg_s2c_SearchPlaneAck ack = new GameWorld.Msg_s2c_SearchPlaneAck();
+        Social me = S(req.player);
+        if (me.searches >= SearchPerDay)
+        {
+            ack.error = "error_search_count";
+            return ack;
+        }
+        List<KeyValuePair<ServerPlayer, ServerObject>> found = new List<KeyValuePair<ServerPlayer, ServerObject>>();
+        foreach (ServerPlayer p in Players(req.server))
+        {
+            foreach (long id in p == req.player ? new long[0] : p.Player.Get<long[]>("planes"))
+            {
+                ServerObject plane = p.Get(id);
+                Flight f;
+                if (FlyTime(plane) > 0 && flights.TryGetValue(plane, out f) && !f.robbed && (plane.id != me.found || found.Count == 0))
+                {
+                    found.Add(new KeyValuePair<ServerPlayer, ServerObject>(p, plane));
+                }
+            }
+        }
+        me.searches++;
+        req.player.Player["search_plane_count"] = me.searches;
+        req.player.Changed(req.player.Player);
+        ack.search_count = me.searches;
+        if (found.Count == 0)
+        {
+            ack.error = "error_no_plane";
+            return ack;
+        }
+        KeyValuePair<ServerPlayer, ServerObject> pick = found[Random.Shared.Next(found.Count)];
+        me.found = pick.Value.id;
+        ack.error = string.Empty;
+        ack.pi = new GamePlane.PlaneInfo();
+        ack.pi.id = pick.Value.id;
+        ack.pi.flyTime = pick.Value.Int("flyTime");
+        ack.playerInfo = Info(pick.Key, req.player).player;
+        ack.fc = Power(pick.Key, pick.Value);
+        return ack;
+    }
+
+    /// <summary>
+    /// One of the player's caravans attacks another player's caravan in flight: the stronger
+    /// team (levels times stars of the cards) wins, the defender on a tie. The winner takes a
+    /// tenth of the victim's gold; both caravans keep a record, pushed to the victim.
+    /// </summary>
+    static object AttackPlane(Request req)
+    {
+        GameWorld.Msg_c2s_AttackPlane body = req.Body<GameWorld.Msg_c2s_AttackPlane>();
+        GameWorld.Msg_s2c_AttackPlaneAck ack = new GameWorld.Msg_s2c_AttackPlaneAck();
+        ServerObject mine = req.player.Get(body.my_planeId);
+        ServerPlayer victim = null;
+        foreach (ServerPlayer p in Players(req.server))
+        {
+            if (p != req.player && p.Get(body.planeId) != null)
+            {
+                victim = p;
+            }
+        }
+        ServerObject target = victim != null ? victim.Get(body.planeId) : null;
+        Flight f;
+        if (mine == null || mine.type != ClassType.GamePlane || target == null || target.type != ClassType.GamePlane || FlyTime(target) == 0 || !flights.TryGetValue(target, out f))
+        {
+            ack.error = "error_no_plane";
+            return ack;
+        }
+        if (f.robbed)
+        {
+            ack.error = "error_plane_robbed";
+            return ack;
+        }
+        bool victory = Power(req.player, mine) > Power(victim, target);
+        if (victory)
+        {
+            f.robbed = true;
+            ack.gold = victim.Item(GamePlayer.ITEM_GOLD_ID) / 10;
+            victim.AddItem(GamePlayer.ITEM_GOLD_ID, -ack.gold);
+            req.player.AddItem(GamePlayer.ITEM_GOLD_ID, ack.gold);
+        }
+        Record(req.player, mine, req.player, victim, victory, true);
+        Record(victim, target, req.player, victim, victory, false);
+        req.server.Push(victim, 0, -1, null);
+        ack.error = string.Empty;
+        ack.scene = string.Empty;
+        ack.video = string.Empty;
+        return ack;
+    }
+
+    static void Record(ServerPlayer owner, ServerObject plane, ServerPlayer attacker, ServerPlayer target, bool victory, bool check)
+    {
+        ServerObject log = owner.Create(ClassType.ClassType_GameArenaLog);
+        log["attackerName"] = attacker.Player["name"];
+        log["attackerIcon"] = attacker.Player["icon"];
+        log["attackerLevel"] = attacker.Player.Int("level");
+        log["targetName"] = target.Player["name"];
+        log["targetIcon"] = target.Player["icon"];
+        log["targetLevel"] = target.Player.Int("level");
+        log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+        log["victory"] = victory;
+        log["rankShift"] = 0;
+        log["video"] = string.Empty;
+        log["scene"] = string.Empty;
+        log["check"] = check;
+        List<long> logs = new List<long>(plane.Get<long[]>("logs"));
+        logs.Insert(0, log.id);
+        plane["logs"] = logs.ToArray();
+        FlyTime(plane);
+        owner.Changed(plane);
     }
 }

@@ -20,6 +20,16 @@ public class SocialTests : ClientTest
         }
     }
 
+    /// <summary>
+    /// Waits for the dialog of that text and taps it away.
+    /// </summary>
+    static void CloseDialog(string text)
+    {
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.GetErrorString(text));
+        Click(UIDialog.Instance);
+        EngineLoop.Step();
+    }
+
     [Fact]
     public void MailIsReadAndItsAttachmentsTaken()
     {
@@ -260,36 +270,32 @@ public class SocialTests : ClientTest
         RunUntil(() => game.Received.Exists(m => m.Type == (int)GamePlayer.MsgType.eMT_c2s_SettingLanguage && m.Body.Contains("1")));
 
         Click(set.iconbtns[2]);
-        RunUntil(() => GamePlayer.LocalPlayer.icon == "03创建界面_头像3");
+        CloseDialog("ui_change_icon_success");
+        Assert.Equal("03创建界面_头像3", GamePlayer.LocalPlayer.icon);
         set.nameinput.value = "Annie";
         Click(set.namebtn);
-        RunUntil(() => set.playername.text == "Annie");
+        CloseDialog("ui_change_name_success");
         Assert.Equal("Annie", GamePlayer.LocalPlayer.name);
-        Click(UIDialog.Instance);
+        Assert.Equal("Annie", set.playername.text);
 
         set.questiontitle.value = "bug";
         set.questioninput.value = "the boss is too strong";
         Click(set.questionbtn);
-        RunUntil(() => UIDialog.Instance != null);
-        Assert.Equal(DataSet.text("ui_send_question_success"), UIDialog.Instance.labelText.text);
-        Click(UIDialog.Instance);
+        CloseDialog("ui_send_question_success");
 
         Assert.Equal("code GIFT made", Operator("code GIFT 2 50"));
         int diamond = GamePlayer.LocalPlayer.diamond;
         set.codeinput.value = "GIFT";
         Click(set.codebtn);
-        RunUntil(() => UIDialog.Instance != null);
-        Assert.Equal(DataSet.text("ui_get_reward_success"), UIDialog.Instance.labelText.text);
+        CloseDialog("ui_get_reward_success");
         Assert.Equal(diamond + 50, GamePlayer.LocalPlayer.diamond);
-        Click(UIDialog.Instance);
 
         Click(set.bindbtn);
         UIBindAccount bind = Wait(() => UIBindAccount.Instance);
         bind.inputQuestion.value = "pet";
         bind.inputAnswer.value = "rex";
         Click(bind.btnOK);
-        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.text("ui_bound_success"));
-        Click(UIDialog.Instance);
+        CloseDialog("ui_bound_success");
         UIBindAccount.Close();
 
         Click(set.logoutbtn);
@@ -340,5 +346,38 @@ public class SocialTests : ClientTest
         RunUntil(() => UIDialog.Instance != null);
         ClickDialog();
         Assert.True(EngineLoop.Quit);
+    }
+
+    [Fact]
+    public void CaravanFindsAndRobsAnotherPlayersCaravan()
+    {
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            MainTable main = PastFirstLevel("ann", "Ann");
+            lock (game.accounts)
+            {
+                ServerPlayer ann = game.accounts["ann"];
+                ann.Get(ann.Package.Get<long[]>("cards")[0])["level"] = 5;
+            }
+            Click(main.btns[12]);
+            TradePanel trade = Wait(() => TradePanel.Instance);
+            Assert.Equal(2, GamePlayer.LocalPlayer.Planes.Count);
+            Click(trade.searchbtn);
+            RunUntil(() => trade.robbtn.isEnabled);
+            Assert.Equal("Bob", trade.targetname.text);
+            Assert.Equal("1", trade.searchcount.text);
+
+            int gold = GamePlayer.LocalPlayer.gold;
+            int bobGold = bob.player.Item(GamePlayer.ITEM_GOLD_ID);
+            Click(trade.robbtn);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(gold + bobGold / 10, GamePlayer.LocalPlayer.gold);
+            Assert.Equal(bobGold - bobGold / 10, bob.player.Item(GamePlayer.ITEM_GOLD_ID));
+            GameArenaLog log = GamePlayer.LocalPlayer.Planes[0].logs[0];
+            Assert.Equal("Bob", log.targetName);
+            Assert.True(log.victory);
+            string created = bob.Wait(bob.player.Player.id, (int)GamePlayer.MsgType.eMT_s2c_CreateObject).BodyToObject<GamePlayer.Msg_s2c_CreateObject>().data;
+            Assert.Contains("\"attackerName\":\"Ann\"", created);
+        }
     }
 }
