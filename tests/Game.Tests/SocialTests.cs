@@ -380,4 +380,24 @@ public class SocialTests : ClientTest
             Assert.Contains("\"attackerName\":\"Ann\"", created);
         }
     }
+
+    [Fact]
+    public void MailWaitsForTheNextLoginAndNeedsAPlayer()
+    {
+        Assert.Equal("no player for account mia", Operator("mail mia Hello there"));
+        NewRole("mia", "Mia");
+        Client.Instance.Disconnect();
+        RunUntil(() => game.accounts["mia"].connection == null);
+        Assert.Equal("no item 99", Operator("mail mia Gift later 99 1"));
+        Assert.Equal("mail sent to mia", Operator("mail mia Gift later 2 5"));
+
+        NewClient();
+        LogIn("mia", "pw");
+        RunUntil(() => GamePlayer.LocalPlayer != null);
+        GameMail mail = GamePlayer.LocalPlayer.MailBox.mails[0];
+        Assert.Single(GamePlayer.LocalPlayer.MailBox.mails);
+        Assert.Equal("Gift", mail.title);
+        Assert.Equal(0, mail.state);
+        Assert.Equal(5, mail.items[0].count);
+    }
 }
