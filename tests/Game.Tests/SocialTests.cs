@@ -400,4 +400,31 @@ public class SocialTests : ClientTest
         Assert.Equal(0, mail.state);
         Assert.Equal(5, mail.items[0].count);
     }
+
+    [Fact]
+    public void BlackListEndsTheAskAndRefusesTheNext()
+    {
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            MainTable main = PastFirstLevel("ann", "Ann");
+            GameFriendMgr.Msg_c2s_Request ask = new GameFriendMgr.Msg_c2s_Request();
+            ask.player_id = GamePlayer.LocalPlayer.GetID();
+            long bobFriends = bob.Id(ClassType.GameFriendMgr);
+            bob.Send(bobFriends, (int)GameFriendMgr.MsgType.eMT_c2s_Ask, ask);
+            Assert.Equal(string.Empty, bob.Wait(bobFriends, (int)GameFriendMgr.MsgType.eMT_s2c_AskAck).BodyToObject<GameFriendMgr.Msg_s2c_Ack>().error);
+            RunUntil(() => GamePlayer.LocalPlayer.Friend.asks.Count == 1);
+
+            Click(main.friendsbtn);
+            UIFriendsPanel panel = Wait(() => UIFriendsPanel.Instance);
+            Click(panel.tabs[(int)UIFriendsPanel.Tab.Asks]);
+            EngineLoop.Step();
+            Click(panel.grid.transform.Find("friend0/Black"));
+            RunUntil(() => GamePlayer.LocalPlayer.Friend.blacks.Count == 1);
+            Assert.Empty(GamePlayer.LocalPlayer.Friend.asks);
+            bob.Wait(bobFriends, (int)GameFriendMgr.MsgType.eMT_s2c_RemoveAskOther);
+
+            bob.Send(bobFriends, (int)GameFriendMgr.MsgType.eMT_c2s_Ask, ask);
+            Assert.Equal("error_friend_black", bob.Wait(bobFriends, (int)GameFriendMgr.MsgType.eMT_s2c_AskAck).BodyToObject<GameFriendMgr.Msg_s2c_Ack>().error);
+        }
+    }
 }
