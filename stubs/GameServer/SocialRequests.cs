@@ -7,7 +7,8 @@ using System.Runtime.CompilerServices;
 /// Relations are kept per player: friends, asks received, black list, asks sent, and whom the
 /// player blessed today; each change is pushed to the other player's connection (F 20-27). Chat
 /// goes to every connected player of the channel. Mails come from the operators (the server's
-/// standard input) and their attachments are credited when read. A name must be unique.
+/// standard input) and their attachments are credited when read. A name must be unique. Caravans
+/// fly with the role; another player's caravan in flight can be searched for and robbed.
 /// </summary>
 public static class SocialRequests
 {
@@ -441,9 +442,13 @@ public static class SocialRequests
         if (body.channel == (int)GameWorld.ChannelType.Private)
         {
             ServerPlayer other = ByName(req.server, body.name);
+            if (other == req.player)
+            {
+                return ChatError("error_friend_self");
+            }
             if (other == null || other.connection == null)
             {
-                return ChatError(req, other == null ? "error_player_not_found" : "error_player_offline");
+                return ChatError(other == null ? "error_player_not_found" : "error_player_offline");
             }
             to.Add(other);
         }
@@ -460,7 +465,7 @@ public static class SocialRequests
             }
             else
             {
-                return ChatError(req, "error_diamond");
+                return ChatError("error_diamond");
             }
             GamePlayer.Msg_s2c_SyncWorldTalk talk = new GamePlayer.Msg_s2c_SyncWorldTalk();
             talk.free_worldtalk_count = me.worldTalk;
@@ -477,7 +482,7 @@ public static class SocialRequests
         else
         {
             // No union holds the player: union chat needs one (J29), and the system channel is the server's.
-            return ChatError(req, "error_no_union");
+            return ChatError("error_no_union");
         }
         foreach (ServerPlayer p in to)
         {
@@ -486,7 +491,7 @@ public static class SocialRequests
         return chat;
     }
 
-    static object ChatError(Request req, string error)
+    static object ChatError(string error)
     {
         GameWorld.Msg_s2c_Chat chat = new GameWorld.Msg_s2c_Chat();
         chat.channel = (int)GameWorld.ChannelType.System;
@@ -759,11 +764,15 @@ public static class SocialRequests
             {
                 ServerObject plane = p.Get(id);
                 Flight f;
-                if (FlyTime(plane) > 0 && flights.TryGetValue(plane, out f) && !f.robbed && (plane.id != me.found || found.Count == 0))
+                if (FlyTime(plane) > 0 && flights.TryGetValue(plane, out f) && !f.robbed)
                 {
                     found.Add(new KeyValuePair<ServerPlayer, ServerObject>(p, plane));
                 }
             }
+        }
+        if (found.Count > 1)
+        {
+            found.RemoveAll(kv => kv.Value.id == me.found);
         }
         me.searches++;
         req.player.Player["search_plane_count"] = me.searches;
