@@ -120,7 +120,11 @@ public class UIFriendsPanel : MonoBehaviour {
         btn.SetActive(show);
         UIEventListener.Get(btn).onClick = go =>
         {
-            Engine.ShowWaitingUI();
+            // The black list's answer goes to no handler: its pushes refresh the rows.
+            if (type != GameFriendMgr.MsgType.eMT_c2s_Black)
+            {
+                Engine.ShowWaitingUI();
+            }
             long id = GamePlayer.LocalPlayer.Friend.GetID();
             if (type == GameFriendMgr.MsgType.eMT_c2s_Accept)
             {
@@ -133,11 +137,6 @@ public class UIFriendsPanel : MonoBehaviour {
             GameFriendMgr.Msg_c2s_Request msg = new GameFriendMgr.Msg_c2s_Request();
             msg.player_id = f.player.id;
             Client.Instance.SendMessage(id, (int)type, msg);
-            if (type == GameFriendMgr.MsgType.eMT_c2s_Black)
-            {
-                // The black list's answer goes to no handler: its pushes refresh the rows.
-                Engine.HideWaitingUI();
-            }
         };
     }
 
