@@ -102,6 +102,9 @@ public static class SocialRequests
             s.blessed.Clear();
             s.worldTalk = FreeWorldTalk;
             s.searches = 0;
+            p.Player["free_worldtalk_count"] = FreeWorldTalk;
+            p.Player["search_plane_count"] = 0;
+            p.Changed(p.Player);
         }
         return s;
     }

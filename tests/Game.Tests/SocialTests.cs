@@ -198,16 +198,13 @@ public class SocialTests : ClientTest
             UIFriendsPanel panel = Wait(() => UIFriendsPanel.Instance);
             panel.searchinput.value = "Nobody";
             Click(panel.searchbtn);
-            RunUntil(() => UIDialog.Instance != null);
-            Assert.Equal(DataSet.GetErrorString("error_player_not_found"), UIDialog.Instance.labelText.text);
-            Click(UIDialog.Instance);
+            CloseDialog("error_player_not_found");
 
             game.tables.world.player_max_friends = 0;
             Click(panel.tabs[(int)UIFriendsPanel.Tab.Others]);
             RunUntil(() => panel.grid.transform.childCount == 1);
             Click(panel.grid.transform.Find("friend0/Ask"));
-            RunUntil(() => UIDialog.Instance != null);
-            Assert.Equal(DataSet.GetErrorString("error_friend_full"), UIDialog.Instance.labelText.text);
+            CloseDialog("error_friend_full");
             Assert.Empty(GamePlayer.LocalPlayer.Friend.ask_others);
         }
     }
@@ -314,19 +311,15 @@ public class SocialTests : ClientTest
             SystemSetPanel set = Wait(() => SystemSetPanel.Instance);
             set.nameinput.value = " ";
             Click(set.namebtn);
-            Assert.Equal(DataSet.text("ui_no_empty_n"), UIDialog.Instance.labelText.text);
-            Click(UIDialog.Instance);
+            CloseDialog("ui_no_empty_n");
             set.nameinput.value = "Bob";
             Click(set.namebtn);
-            RunUntil(() => UIDialog.Instance != null);
-            Assert.Equal(DataSet.GetErrorString("error_name_exists"), UIDialog.Instance.labelText.text);
-            Click(UIDialog.Instance);
+            CloseDialog("error_name_exists");
             Assert.Equal("Ann", GamePlayer.LocalPlayer.name);
 
             set.codeinput.value = "WRONG";
             Click(set.codebtn);
-            RunUntil(() => UIDialog.Instance != null);
-            Assert.Equal(DataSet.GetErrorString("error_code"), UIDialog.Instance.labelText.text);
+            CloseDialog("error_code");
         }
     }
 
