@@ -2,8 +2,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Login finds or makes the account, role creation builds the player; the turn table is closed
-/// and any language setting is taken (the friend lists are answered in SocialRequests).
+/// Login finds or makes the account, role creation builds the player; any language setting is
+/// taken (the friend lists are answered in SocialRequests).
 /// </summary>
 public static class StartRequests
 {
@@ -12,12 +12,6 @@ public static class StartRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Ping, req => new object());
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Login, Login);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, CreatePlayer);
-        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetTurnInfo, req =>
-        {
-            GameWorld.Msg_c2s_TurnInfoAck turn = new GameWorld.Msg_c2s_TurnInfoAck();
-            turn.zhuanpan_reward_record = new int[0];
-            return turn;
-        });
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SettingLanguage, req =>
         {
             GamePlayer.Msg_c2s_SettingLanguageAck language = new GamePlayer.Msg_c2s_SettingLanguageAck();
