@@ -250,6 +250,17 @@ public class SocialTests : ClientTest
             heard = bob.Wait(1, (int)GameWorld.MsgType.eMT_s2c_ChatAck).BodyToObject<GameWorld.Msg_s2c_Chat>();
             Assert.Equal((int)GameWorld.ChannelType.Private, heard.channel);
             Assert.Equal("hi Bob", heard.content);
+
+            // The name also asks the player to be a friend, the friends screen closed.
+            RunUntil(() => PopCommunicationPanel.personalcommunicatelist.Count == 2);
+            EngineLoop.Step();
+            row = chat.grid.transform.Find("chat1").GetComponent<CallCommunity>();
+            Assert.Equal("Bob", row.name.text);
+            Click(row.name);
+            Click(Wait(() => PopNameClickBtns.Instance).addfriend);
+            RunUntil(() => GamePlayer.LocalPlayer.Friend.ask_others.Count == 1);
+            bob.Wait(bob.Id(ClassType.GameFriendMgr), (int)GameFriendMgr.MsgType.eMT_s2c_AddAsk);
+            RunUntil(() => !UIWaiting.Instance.gameObject.activeSelf);
         }
     }
 
