@@ -688,12 +688,15 @@ public class UIUnion : MonoBehaviour {
         OnLandRow(landrows.Find(r => lands[r].level_id == ack.mc.level_id));
     }
 
+    /// <summary>
+    /// The picked mercenary leaves the picked land.
+    /// </summary>
     void OnUnguard(GameObject go)
     {
-        if (selectedmc == null || selectedmc.level_id == 0)
+        if (selectedland == null || selectedmc == null)
             return;
         GameUnion.Msg_c2s_CancelMercenaryFromLevel m = new GameUnion.Msg_c2s_CancelMercenaryFromLevel();
-        m.level_id = selectedmc.level_id;
+        m.level_id = selectedland.level_id;
         m.pos_index = System.Array.FindIndex(landcards, mc => mc != null && mc.card.id == selectedmc.card.id);
         Client.Instance.SendMessage(GameUnion.Instance.GetID(), (int)GameUnion.MsgType.eMT_c2s_CancelMercenaryFromLevel, m);
         Engine.ShowWaitingUI();

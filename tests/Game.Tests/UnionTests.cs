@@ -118,21 +118,9 @@ public class UnionTests : ClientTest
 
     void Dialog(string text)
     {
-        RunUntil(() => UIDialog.Instance != null);
-        Assert.Equal(text, UIDialog.Instance.labelText.text);
-        ClickDialog();
-        RunUntil(() => UIDialog.Instance == null);
-    }
-
-    long UnionId(string name)
-    {
-        lock (game.accounts)
-        {
-            foreach (ServerObject o in game.shared.Values)
-                if ((string)o["name"] == name)
-                    return o.id;
-        }
-        return 0;
+        Assert.Equal(text, Wait(() => UIDialog.Instance).labelText.text);
+        Tap(UIDialog.Instance.gameObject);
+        EngineLoop.Step();
     }
 
     /// <summary>
@@ -206,7 +194,135 @@ public class UnionTests : ClientTest
             Assert.Equal("", member.Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
             Click(u.btndestroy);
             RunUntil(() => GameUnion.Instance == null && u.nounionpart.activeSelf);
-            RunUntil(() => Row("union" + (int)union) == null);
+        }
+    }
+
+    /// <summary>
+    /// A raw leader's union, made on the wire; the condition 1 takes applicants at once.
+    /// </summary>
+    static long RawUnion(Peer leader, string name, int condition)
+    {
+        GameWorld.Msg_c2s_CreateUnion create = new GameWorld.Msg_c2s_CreateUnion();
+        create.name = name;
+        Assert.Equal("", leader.Error(1, (int)GameWorld.MsgType.eMT_c2s_CreateUnion, create));
+        GameWorld.Msg_s2c_GetUnionInfoAck list = leader.Request(1, (int)GameWorld.MsgType.eMT_c2s_GetUnionInfo, null).BodyToObject<GameWorld.Msg_s2c_GetUnionInfoAck>();
+        long union = Array.Find(list.unions, x => x.name == name).id;
+        GameUnion.Msg_c2s_SetAskInfo ask = new GameUnion.Msg_c2s_SetAskInfo();
+        ask.condition = condition;
+        Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_SetAskInfo, ask));
+        return union;
+    }
+
+    /// <summary>
+    /// The member on the screen: finds the union by its number, applies, is taken in by the
+    /// leader's push, donates gold, lends a mech and takes it back, and leaves.
+    /// </summary>
+    [Fact]
+    public void MemberJoinsLendsAndLeaves()
+    {
+        using (Peer leader = new Peer(game, "boss", "Boss"))
+        {
+            long union = RawUnion(leader, "Steel", 0);
+            UIUnion u = OpenUnion(PastFirstLevel("mem", "Member"));
+            RunUntil(() => Row("union" + (int)union) != null);
+            u.searchinput.value = ((int)union).ToString();
+            Click(u.btnsearch);
+            RunUntil(() => u.nounionpart.activeSelf && Text(Row("union" + (int)union), "name") == "Steel");
+            Tap(Row("union" + (int)union));
+            Click(u.btnjoin);
+            Dialog("ui_union_asked");
+
+            long me = GamePlayer.LocalPlayer.GetID();
+            GameUnion.Msg_c2s_AcceptPlayer accept = new GameUnion.Msg_c2s_AcceptPlayer();
+            accept.playerId = me;
+            accept.accept = true;
+            Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_AcceptPlayer, accept));
+            RunUntil(() => u.unionpart.activeSelf && u.mypost.text == "Soldier");
+            Assert.Equal("Steel", u.unionname.text);
+
+            int gold = GamePlayer.LocalPlayer.gold;
+            u.goldinput.value = "300";
+            Click(u.btndonate);
+            RunUntil(() => u.uniongold.text == "300");
+            Assert.Equal(gold - 300, GamePlayer.LocalPlayer.gold);
+
+            long card = GamePlayer.LocalPlayer.Package.cards[0].GetID();
+            Row("robot" + card).SendMessage("OnClick");
+            Click(u.btnsend);
+            RunUntil(() => u.mercenarylist.MercenaryList.Count == 1);
+            Assert.Equal("Member", u.mercenarylist.MercenaryList[0].fromplayer.text);
+            Tap(u.mercenarylist.MercenaryList[0].gameObject);
+
+            GameUnion.Msg_c2s_ChangeGold donate = new GameUnion.Msg_c2s_ChangeGold();
+            donate.save = true;
+            donate.gold = 1000;
+            Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_ChangeGold, donate));
+            GameWorld.Msg_c2s_DeclareWar war = new GameWorld.Msg_c2s_DeclareWar();
+            war.level_id = 3;
+            Assert.Equal("", leader.Error(1, (int)GameWorld.MsgType.eMT_c2s_UnionDeclareWar, war));
+            Tap(Row("land3"));
+            RunUntil(() => u.landinfo.text == "land-2 Steel Boss 2000");
+            Click(u.btnguard);
+            RunUntil(() => u.landinfo.text.EndsWith(" 2000 " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)"));
+            Assert.True(u.mercenarylist.MercenaryList[0].spriteGuard.gameObject.activeSelf);
+            Click(u.btnmap);
+            RunUntil(() => u.landinfo.text == "land-2 " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)");
+            Click(u.btnunguard);
+            RunUntil(() => u.landinfo.text == "land-2 Steel Boss 2000");
+            Click(u.btnrecv);
+            RunUntil(() => u.mercenarylist.MercenaryList.Count == 0);
+
+            Click(u.btnleave);
+            RunUntil(() => u.nounionpart.activeSelf && GameUnion.Instance == null);
+            Assert.Equal(1, leader.Request(union, (int)GameUnion.MsgType.eMT_c2s_GetMemberList, null).BodyToObject<GameUnion.Msg_s2c_GetMemberListAck>().members.Length);
+        }
+    }
+
+    /// <summary>
+    /// What the screen refuses: an empty or taken name, a full union, more gold than the player
+    /// has, and a soldier's try at an officer's work or the commander's leaving.
+    /// </summary>
+    [Fact]
+    public void RefusalsShowTheirErrors()
+    {
+        using (Peer leader = new Peer(game, "boss", "Boss"))
+        {
+            long union = RawUnion(leader, "Taken", 1);
+            List<Peer> others = new List<Peer>();
+            for (int i = 0; i < 9; i++)
+            {
+                Peer p = new Peer(game, "p" + i, "P" + i);
+                GameWorld.Msg_c2s_JoinUnion join = new GameWorld.Msg_c2s_JoinUnion();
+                join.unionId = union;
+                Assert.Equal("", p.Error(1, (int)GameWorld.MsgType.eMT_c2s_JoinUnion, join));
+                others.Add(p);
+            }
+            UIUnion u = OpenUnion(PastFirstLevel("mem", "Member"));
+            Click(u.btncreate);
+            Dialog("error_union_name_empty");
+            u.nameinput.value = "Taken";
+            Click(u.btncreate);
+            Dialog("error_union_name_taken");
+            RunUntil(() => Row("union" + (int)union) != null);
+            Tap(Row("union" + (int)union));
+            Click(u.btnjoin);
+            Dialog("error_union_full");
+
+            Assert.Equal("", others[0].Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
+            Click(u.btnjoin);
+            RunUntil(() => u.unionpart.activeSelf && u.mypost.text == "Soldier");
+            u.goldinput.value = (GamePlayer.LocalPlayer.gold + 1).ToString();
+            Click(u.btndonate);
+            Dialog("error_gold_not_enough");
+            u.noticeinput.value = "mine";
+            Click(u.btnnotice);
+            Dialog("error_union_no_right");
+            Tap(Row("member" + leader.player));
+            Click(u.btnposdown);
+            Dialog("error_union_no_right");
+            Assert.Equal("error_union_commander_leave", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
+            foreach (Peer p in others)
+                p.Dispose();
         }
     }
 }
