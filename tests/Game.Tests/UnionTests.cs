@@ -183,11 +183,12 @@ public class UnionTests : ClientTest
             Assert.Equal(member.card, fight.rtid[5]);
             PopFightPanel.Close();
 
-            RunUntil(() => Row("land2") != null);
-            Tap(Row("land2"));
-            RunUntil(() => u.landinfo.text.StartsWith("land-1"));
+            int land = DataSet.UnionLandIDList()[0];
+            RunUntil(() => Row("land" + land) != null);
+            Tap(Row("land" + land));
+            RunUntil(() => u.landinfo.text.StartsWith(DataSet.GetLevel(land).name));
             Click(u.btnwar);
-            RunUntil(() => Text(Row("land2"), "info").StartsWith("Iron Iron"));
+            RunUntil(() => Text(Row("land" + land), "info").StartsWith("Iron Iron"));
             RunUntil(() => u.uniongold.text == "500");
             Assert.Equal("1", u.landsinfo.text.Split(' ')[0]);
 
@@ -258,17 +259,18 @@ public class UnionTests : ClientTest
             donate.gold = 1000;
             Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_ChangeGold, donate));
             GameWorld.Msg_c2s_DeclareWar war = new GameWorld.Msg_c2s_DeclareWar();
-            war.level_id = 3;
+            war.level_id = DataSet.UnionLandIDList()[1];
+            string land = DataSet.GetLevel(war.level_id).name;
             Assert.Equal("", leader.Error(1, (int)GameWorld.MsgType.eMT_c2s_UnionDeclareWar, war));
-            Tap(Row("land3"));
-            RunUntil(() => u.landinfo.text == "land-2 Steel Boss 2000");
+            Tap(Row("land" + war.level_id));
+            RunUntil(() => u.landinfo.text == land + " Steel Boss 2000");
             Click(u.btnguard);
             RunUntil(() => u.landinfo.text.EndsWith(" 2000 " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)"));
             Assert.True(u.mercenarylist.MercenaryList[0].spriteGuard.gameObject.activeSelf);
             Click(u.btnmap);
-            RunUntil(() => u.landinfo.text == "land-2 " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)");
+            RunUntil(() => u.landinfo.text == land + " " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)");
             Click(u.btnunguard);
-            RunUntil(() => u.landinfo.text == "land-2 Steel Boss 2000");
+            RunUntil(() => u.landinfo.text == land + " Steel Boss 2000");
             Click(u.btnrecv);
             RunUntil(() => u.mercenarylist.MercenaryList.Count == 0);
 
