@@ -1,0 +1,330 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The alliance screen (J29), its mercenaries (J30) and lands (J31), with the other players as raw
+/// clients speaking the frames on the same server.
+/// </summary>
+[Collection("EngineLoop")]
+public class UnionTests : ClientTest
+{
+    /// <summary>
+    /// Another player: a role made with W 12 and W 14 on its own connection; every frame it gets is
+    /// kept in order.
+    /// </summary>
+    class Peer : IDisposable
+    {
+        readonly TcpClient tcp = new TcpClient();
+        readonly List<Msg> got = new List<Msg>();
+        byte[] buf = new byte[1 << 16];
+        int count;
+        public long player;
+        public long card;
+
+        public Peer(GameServer game, string account, string name)
+        {
+            tcp.Connect("127.0.0.1", game.Port);
+            tcp.ReceiveTimeout = 5000;
+            GameWorld.Msg_c2s_Login login = new GameWorld.Msg_c2s_Login();
+            login.user = account;
+            login.password = "pw";
+            Request(1, (int)GameWorld.MsgType.eMT_c2s_Login, login);
+            GameWorld.Msg_c2s_CreatePlayer create = new GameWorld.Msg_c2s_CreatePlayer();
+            create.name = name;
+            create.icon = string.Empty;
+            Request(1, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, create);
+            lock (game.accounts)
+            {
+                player = game.accounts[account].Player.id;
+                card = game.accounts[account].Package.Get<long[]>("cards")[0];
+            }
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
+        }
+
+        /// <summary>
+        /// The first frame got (earlier or now) that matches.
+        /// </summary>
+        public Msg Until(Func<Msg, bool> match)
+        {
+            while (true)
+            {
+                Msg m = got.Find(x => match(x));
+                if (m != null)
+                    return m;
+                int offset = 0;
+                while ((m = Msg.Decode(buf, ref offset, count)) == null)
+                {
+                    if (count == buf.Length)
+                        Array.Resize(ref buf, buf.Length * 2);
+                    int n = tcp.GetStream().Read(buf, count, buf.Length - count);
+                    Assert.True(n > 0);
+                    count += n;
+                }
+                Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
+                count -= offset;
+                got.Add(m);
+            }
+        }
+
+        public Msg Request(long id, int type, object body)
+        {
+            got.Clear();
+            byte[] frame = new Msg(id, type, body).Encode();
+            tcp.GetStream().Write(frame, 0, frame.Length);
+            return Until(m => m.ID == id && m.Type == type + 1);
+        }
+
+        public string Error(long id, int type, object body)
+        {
+            return fastJSON.JSON.Parse(Request(id, type, body).Body) is Dictionary<string, object> d ? (string)d["error"] : null;
+        }
+    }
+
+    UIUnion OpenUnion(MainTable main)
+    {
+        Click(main.btns[11]);
+        UIUnion u = Wait(() => UIUnion.Instance);
+        RunUntil(() => UIWaiting.Instance == null || !UIWaiting.Instance.gameObject.activeInHierarchy);
+        return u;
+    }
+
+    UIUnion Reopen(UIUnion u)
+    {
+        Click(u.btnback);
+        return OpenUnion(Wait(() => MainTable.Instance));
+    }
+
+    static GameObject Row(string name)
+    {
+        return GameObject.Find(name);
+    }
+
+    static string Text(GameObject row, string label)
+    {
+        return row.transform.Find(label).GetComponent<UILabel>().text;
+    }
+
+    static void Tap(GameObject go)
+    {
+        UIEventListener.Get(go).onClick(go);
+    }
+
+    void Dialog(string text)
+    {
+        Assert.Equal(text, Wait(() => UIDialog.Instance).labelText.text);
+        Tap(UIDialog.Instance.gameObject);
+        EngineLoop.Step();
+    }
+
+    /// <summary>
+    /// The leader on the screen, the member on the wire: create, find, apply and accept, notice,
+    /// promotion, gold, a lent mech hired for a level, war on a land, leave and disband.
+    /// </summary>
+    [Fact]
+    public void LeaderRunsTheUnion()
+    {
+        UIUnion u = OpenUnion(PastFirstLevel("lead", "Leader"));
+        int gold = GamePlayer.LocalPlayer.gold;
+        u.nameinput.value = "Iron";
+        u.declarationinput.value = "steel";
+        Click(u.btncreate);
+        RunUntil(() => u.unionpart.activeSelf && u.mypost.text == "Commander");
+        Assert.Equal("Iron", u.unionname.text);
+        Assert.Equal(gold - 10000, GamePlayer.LocalPlayer.gold);
+
+        using (Peer member = new Peer(game, "mem", "Member"))
+        {
+            GameWorld.Msg_c2s_SearchUnion search = new GameWorld.Msg_c2s_SearchUnion();
+            search.unionId = GameUnion.Instance.guid;
+            GameWorld.Msg_s2c_SearchUnionAck found = member.Request(1, (int)GameWorld.MsgType.eMT_c2s_SearchUnion, search).BodyToObject<GameWorld.Msg_s2c_SearchUnionAck>();
+            Assert.Equal("Iron", found.union.name);
+            GameWorld.Msg_c2s_JoinUnion join = new GameWorld.Msg_c2s_JoinUnion();
+            join.unionId = found.union.id;
+            Assert.Equal("", member.Error(1, (int)GameWorld.MsgType.eMT_c2s_JoinUnion, join));
+
+            u = Reopen(u);
+            RunUntil(() => Row("ask" + member.player) != null);
+            Tap(Row("ask" + member.player));
+            Click(u.btnaccept);
+            RunUntil(() => u.members.Length == 2);
+            long union = GameUnion.Instance.GetID();
+            member.Until(m => m.Type == (int)GamePlayer.MsgType.eMT_s2c_CreateObject && m.Body.Contains("Iron"));
+
+            u.noticeinput.value = "war at dawn";
+            Click(u.btnnotice);
+            RunUntil(() => u.unionnotice.text == "war at dawn");
+            member.Until(m => m.Type == (int)GamePlayer.MsgType.eMI_s2c_SyncObject && m.Body.Contains("war at dawn"));
+
+            Tap(Row("member" + member.player));
+            Click(u.btnposup);
+            RunUntil(() => Text(Row("member" + member.player), "info").StartsWith("Captain"));
+
+            GameUnion.Msg_c2s_ChangeGold donate = new GameUnion.Msg_c2s_ChangeGold();
+            donate.save = true;
+            donate.gold = 1500;
+            Assert.Equal(1500, member.Request(union, (int)GameUnion.MsgType.eMT_c2s_ChangeGold, donate).BodyToObject<GameUnion.Msg_s2c_ChangeGoldAck>().now_gold);
+            RunUntil(() => u.uniongold.text == "1500");
+
+            GameUnion.Msg_c2s_SendMercenary lend = new GameUnion.Msg_c2s_SendMercenary();
+            lend.cardId = member.card;
+            Assert.Equal(member.card, member.Request(union, (int)GameUnion.MsgType.eMT_c2s_SendMercenary, lend).BodyToObject<GameUnion.Msg_s2c_SendMercenaryAck>().mi.mercenary[0].card.id);
+            PopFightPanel fight = PopFightPanel.Open();
+            RunUntil(() => fight.unionrobotObj.Count == 1);
+            CallUnionrobot hire = (CallUnionrobot)fight.unionrobotObj[0];
+            Assert.Equal("Member", hire.fromplayer.text);
+            hire.gameObject.SendMessage("OnClick");
+            Assert.Equal(member.card, fight.rtid[5]);
+            PopFightPanel.Close();
+
+            int land = DataSet.UnionLandIDList()[0];
+            RunUntil(() => Row("land" + land) != null);
+            Tap(Row("land" + land));
+            RunUntil(() => u.landinfo.text.StartsWith(DataSet.GetLevel(land).name));
+            Click(u.btnwar);
+            RunUntil(() => Text(Row("land" + land), "info").StartsWith("Iron Iron"));
+            RunUntil(() => u.uniongold.text == "500");
+            Assert.Equal("1", u.landsinfo.text.Split(' ')[0]);
+
+            Assert.Equal("", member.Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
+            Click(u.btndestroy);
+            RunUntil(() => GameUnion.Instance == null && u.nounionpart.activeSelf);
+        }
+    }
+
+    /// <summary>
+    /// A raw leader's union, made on the wire; the condition 1 takes applicants at once.
+    /// </summary>
+    static long RawUnion(Peer leader, string name, int condition)
+    {
+        GameWorld.Msg_c2s_CreateUnion create = new GameWorld.Msg_c2s_CreateUnion();
+        create.name = name;
+        Assert.Equal("", leader.Error(1, (int)GameWorld.MsgType.eMT_c2s_CreateUnion, create));
+        GameWorld.Msg_s2c_GetUnionInfoAck list = leader.Request(1, (int)GameWorld.MsgType.eMT_c2s_GetUnionInfo, null).BodyToObject<GameWorld.Msg_s2c_GetUnionInfoAck>();
+        long union = Array.Find(list.unions, x => x.name == name).id;
+        GameUnion.Msg_c2s_SetAskInfo ask = new GameUnion.Msg_c2s_SetAskInfo();
+        ask.condition = condition;
+        Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_SetAskInfo, ask));
+        return union;
+    }
+
+    /// <summary>
+    /// The member on the screen: finds the union by its number, applies, is taken in by the
+    /// leader's push, donates gold, lends a mech and takes it back, and leaves.
+    /// </summary>
+    [Fact]
+    public void MemberJoinsLendsAndLeaves()
+    {
+        using (Peer leader = new Peer(game, "boss", "Boss"))
+        {
+            long union = RawUnion(leader, "Steel", 0);
+            UIUnion u = OpenUnion(PastFirstLevel("mem", "Member"));
+            RunUntil(() => Row("union" + (int)union) != null);
+            u.searchinput.value = ((int)union).ToString();
+            Click(u.btnsearch);
+            RunUntil(() => u.nounionpart.activeSelf && Text(Row("union" + (int)union), "name") == "Steel");
+            Tap(Row("union" + (int)union));
+            Click(u.btnjoin);
+            Dialog("ui_union_asked");
+
+            long me = GamePlayer.LocalPlayer.GetID();
+            GameUnion.Msg_c2s_AcceptPlayer accept = new GameUnion.Msg_c2s_AcceptPlayer();
+            accept.playerId = me;
+            accept.accept = true;
+            Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_AcceptPlayer, accept));
+            RunUntil(() => u.unionpart.activeSelf && u.mypost.text == "Soldier");
+            Assert.Equal("Steel", u.unionname.text);
+
+            int gold = GamePlayer.LocalPlayer.gold;
+            u.goldinput.value = "300";
+            Click(u.btndonate);
+            RunUntil(() => u.uniongold.text == "300");
+            Assert.Equal(gold - 300, GamePlayer.LocalPlayer.gold);
+
+            long card = GamePlayer.LocalPlayer.Package.cards[0].GetID();
+            Row("robot" + card).SendMessage("OnClick");
+            Click(u.btnsend);
+            RunUntil(() => u.mercenarylist.MercenaryList.Count == 1);
+            Assert.Equal("Member", u.mercenarylist.MercenaryList[0].fromplayer.text);
+            Tap(u.mercenarylist.MercenaryList[0].gameObject);
+
+            GameUnion.Msg_c2s_ChangeGold donate = new GameUnion.Msg_c2s_ChangeGold();
+            donate.save = true;
+            donate.gold = 1000;
+            Assert.Equal("", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_ChangeGold, donate));
+            GameWorld.Msg_c2s_DeclareWar war = new GameWorld.Msg_c2s_DeclareWar();
+            war.level_id = DataSet.UnionLandIDList()[1];
+            string land = DataSet.GetLevel(war.level_id).name;
+            Assert.Equal("", leader.Error(1, (int)GameWorld.MsgType.eMT_c2s_UnionDeclareWar, war));
+            Tap(Row("land" + war.level_id));
+            RunUntil(() => u.landinfo.text == land + " Steel Boss 2000");
+            Click(u.btnguard);
+            RunUntil(() => u.landinfo.text.EndsWith(" 2000 " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)"));
+            Assert.True(u.mercenarylist.MercenaryList[0].spriteGuard.gameObject.activeSelf);
+            Click(u.btnmap);
+            RunUntil(() => u.landinfo.text == land + " " + GamePlayer.LocalPlayer.Package.cards[0].GetName() + "(1)");
+            Click(u.btnunguard);
+            RunUntil(() => u.landinfo.text == land + " Steel Boss 2000");
+            Click(u.btnrecv);
+            RunUntil(() => u.mercenarylist.MercenaryList.Count == 0);
+
+            Click(u.btnleave);
+            RunUntil(() => u.nounionpart.activeSelf && GameUnion.Instance == null);
+            Assert.Equal(1, leader.Request(union, (int)GameUnion.MsgType.eMT_c2s_GetMemberList, null).BodyToObject<GameUnion.Msg_s2c_GetMemberListAck>().members.Length);
+        }
+    }
+
+    /// <summary>
+    /// What the screen refuses: an empty or taken name, a full union, more gold than the player
+    /// has, and a soldier's try at an officer's work or the commander's leaving.
+    /// </summary>
+    [Fact]
+    public void RefusalsShowTheirErrors()
+    {
+        using (Peer leader = new Peer(game, "boss", "Boss"))
+        {
+            long union = RawUnion(leader, "Taken", 1);
+            List<Peer> others = new List<Peer>();
+            for (int i = 0; i < 9; i++)
+            {
+                Peer p = new Peer(game, "p" + i, "P" + i);
+                GameWorld.Msg_c2s_JoinUnion join = new GameWorld.Msg_c2s_JoinUnion();
+                join.unionId = union;
+                Assert.Equal("", p.Error(1, (int)GameWorld.MsgType.eMT_c2s_JoinUnion, join));
+                others.Add(p);
+            }
+            UIUnion u = OpenUnion(PastFirstLevel("mem", "Member"));
+            Click(u.btncreate);
+            Dialog("error_union_name_empty");
+            u.nameinput.value = "Taken";
+            Click(u.btncreate);
+            Dialog("error_union_name_taken");
+            RunUntil(() => Row("union" + (int)union) != null);
+            Tap(Row("union" + (int)union));
+            Click(u.btnjoin);
+            Dialog("error_union_full");
+
+            Assert.Equal("", others[0].Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
+            Click(u.btnjoin);
+            RunUntil(() => u.unionpart.activeSelf && u.mypost.text == "Soldier");
+            u.goldinput.value = (GamePlayer.LocalPlayer.gold + 1).ToString();
+            Click(u.btndonate);
+            Dialog("error_gold_not_enough");
+            u.noticeinput.value = "mine";
+            Click(u.btnnotice);
+            Dialog("error_union_no_right");
+            Tap(Row("member" + leader.player));
+            Click(u.btnposdown);
+            Dialog("error_union_no_right");
+            Assert.Equal("error_union_commander_leave", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
+            foreach (Peer p in others)
+                p.Dispose();
+        }
+    }
+}
