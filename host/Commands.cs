@@ -9,7 +9,7 @@ using UnityEngine;
 /// One command a line: "click name" taps the active object whose hierarchy path ends with name as
 /// NGUI's UICamera does, "type name text" sets that UIInput's value, "show" prints the screen,
 /// "wait seconds" lets that much game time run before the next command, "tap x y" touches that
-/// screen point (a battle's grid cell, as "show" gives them).
+/// screen point (a battle's grid cell, as "show" gives them), "back" presses the device's back key.
 /// </summary>
 public class Commands
 {
@@ -84,6 +84,9 @@ public class Commands
                     return;
                 }
                 break;
+            case "back":
+                Input.PressKey(KeyCode.Escape);
+                return;
             case "show":
                 Show(output);
                 return;
@@ -96,7 +99,7 @@ public class Commands
                 }
                 break;
         }
-        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, tap <x> <y>, show, wait <seconds>)");
+        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, tap <x> <y>, back, show, wait <seconds>)");
     }
 
     static List<GameObject> Active()
