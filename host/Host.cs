@@ -75,6 +75,12 @@ public static class Host
         }
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
+        // The chapter screen's gates are numbered 1..n in its prefab (NewCallGate.index).
+        NewCallGate[] gates = ((GameObject)Resources.Load("UIFighting")).GetComponent<UIFighting>().gateObj;
+        for (int i = 0; i < gates.Length; i++)
+        {
+            gates[i].index = i + 1;
+        }
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;

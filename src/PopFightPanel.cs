@@ -2,25 +2,79 @@ using UnityEngine;
 
 /// <summary>
 /// Team popup of a level, opened from NewCallGate: the slots of PopSetGroupPanel, plus slot 5 for a
-/// borrowed alliance mech (CallUnionrobot rows), as in PopVFightingSetGroup6.
+/// borrowed alliance mech (CallUnionrobot rows), as in PopVFightingSetGroup6. Fight saves the team,
+/// then enters the level UIFighting selected with it (W 18), as MainTable enters the first level.
 /// </summary>
 public class PopFightPanel : PopSetGroupPanel {
     public UILabel power;
+    public UIImageButton btnfight;
     public CardInfo barracksrobotinfo;
     public int lvpower;
+    bool fighting;
+    byte[] mapData;
 
     public static new PopFightPanel Instance;
 
     protected override void Start()
     {
         UIEventListener.Get(robotset[5].gameObject).onClick = OnSet6;
+        UIEventListener.Get(btnfight.gameObject).onClick = OnFight;
         power.text = lvpower.ToString();
         base.Start();
     }
 
-    public override void OnBack(GameObject go)
+    void OnFight(GameObject go)
     {
-        Close();
+        fighting = true;
+        SaveGroup();
+    }
+
+    protected override void OnGroupSaved(int result)
+    {
+        Engine.HideWaitingUI();
+        if (result != 1)
+        {
+            fighting = false;
+            UIDialog.Open(DataSet.GetErrorString("error_group_empty"), null, null);
+        }
+        else if (!fighting)
+        {
+            Close();
+        }
+        else
+        {
+            GameWorld.Msg_c2s_EnterLevel m = new GameWorld.Msg_c2s_EnterLevel();
+            m.levelId = UIFighting.Instance.Selectgateid;
+            m.group = rtid;
+            Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_EnterLevel, m);
+            Engine.ShowWaitingUI();
+        }
+    }
+
+    public void OnEnterLevelAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        fighting = false;
+        GameWorld.Msg_s2c_EnterLevelAck a = msg.BodyToObject<GameWorld.Msg_s2c_EnterLevelAck>();
+        if (string.IsNullOrEmpty(a.result))
+        {
+            Close();
+            UIFighting.Close();
+            mapData = a.map;
+            Engine.Instance.LoadLevelAsync(a.static_map, OnLoadSceneFinish);
+        }
+        else
+        {
+            UIDialog.Open(DataSet.GetErrorString(a.result), null, null);
+        }
+    }
+
+    void OnLoadSceneFinish()
+    {
+        NetSerialize nr = new NetSerialize();
+        nr.fromJSONString(Util.bytesToString(mapData));
+        mapData = null;
+        if (GameMap.Instance != null) GameMap.Instance.CacheAllBattleSkillResource();
     }
 
     public void OnSet6(GameObject go)

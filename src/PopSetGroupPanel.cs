@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Team popup of the activity, mirror and arena battles: five slots of the player's own mechs
 /// (CallRobot rows), as in PopVFightingSetGroup6. rtid is GamePlayer.Group itself. A non-zero
-/// typelimit lists only the mechs of that type.
+/// typelimit lists only the mechs of that type. Back saves the team (P 3 GroupCard; from the arena
+/// screen W 49 ChangeBattleGroup) and closes on the server's answer.
 /// </summary>
 public class PopSetGroupPanel : MonoBehaviour {
     public GameObject father;
@@ -45,7 +46,46 @@ public class PopSetGroupPanel : MonoBehaviour {
 
     public virtual void OnBack(GameObject go)
     {
-        Close();
+        SaveGroup();
+    }
+
+    protected void SaveGroup()
+    {
+        if (UIJJC.Instance != null)
+        {
+            GameWorld.Msg_c2s_ChangeBattleGroup m = new GameWorld.Msg_c2s_ChangeBattleGroup();
+            m.group = rtid;
+            Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_ChangeBattleGroup, m);
+        }
+        else
+        {
+            GamePlayer.Msg_c2s_GroupCard m = new GamePlayer.Msg_c2s_GroupCard();
+            m.group = rtid;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GroupCard, m);
+        }
+        Engine.ShowWaitingUI();
+    }
+
+    public void OnGroupSetAck(Msg msg)
+    {
+        OnGroupSaved(msg.BodyToObject<GamePlayer.Msg_s2c_GroupCardAck>().result);
+    }
+
+    public void SetGroupAck(Msg msg)
+    {
+        OnGroupSaved(msg.BodyToObject<GameWorld.Msg_s2c_ChangeBattleGroupAck>().result);
+    }
+
+    /// <summary>
+    /// The server refuses a team without a mech of the player's (result 0).
+    /// </summary>
+    protected virtual void OnGroupSaved(int result)
+    {
+        Engine.HideWaitingUI();
+        if (result == 1)
+            Close();
+        else
+            UIDialog.Open(DataSet.GetErrorString("error_group_empty"), null, null);
     }
 
     /// <summary>

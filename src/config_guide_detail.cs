@@ -1,3 +1,4 @@
 public class config_guide_detail
 {
+    public string text;
 }
