@@ -23,6 +23,11 @@ public class PopFightPanel : PopSetGroupPanel {
         base.Start();
     }
 
+    protected override void OnDestroy()
+    {
+        Instance = null;
+    }
+
     void OnFight(GameObject go)
     {
         fighting = true;

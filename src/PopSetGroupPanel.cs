@@ -44,6 +44,11 @@ public class PopSetGroupPanel : MonoBehaviour {
         RefreshGroup();
     }
 
+    protected virtual void OnDestroy()
+    {
+        Instance = null;
+    }
+
     public virtual void OnBack(GameObject go)
     {
         SaveGroup();

@@ -11,6 +11,9 @@ public class UIFighting : MonoBehaviour
     public UIGrid Gateslist;
     public NewCallGate[] gateObj;
     public UIImageButton backbtn;
+    public UIImageButton normalbtn;
+    public UIImageButton elitebtn;
+    CallChapter[] chapters;
 
     public int Selectdifficulty;
     public int Selectchapter;
@@ -26,9 +29,13 @@ public class UIFighting : MonoBehaviour
     void Start()
     {
         UIEventListener.Get(backbtn.gameObject).onClick = OnBack;
+        UIEventListener.Get(normalbtn.gameObject).onClick = OnNormal;
+        UIEventListener.Get(elitebtn.gameObject).onClick = OnElite;
+        chapters = new CallChapter[DataSet.GetMaxChapters()];
         for (int i = 1, imax = DataSet.GetMaxChapters(); i <= imax; i++)
         {
             CallChapter cc = NGUITools.AddChild(chapterroot, chapterprefab).GetComponent<CallChapter>();
+            chapters[i - 1] = cc;
             cc.ShowChapterName(i, GamePlayer.LocalPlayer.level >= DataSet.world.level_chapter_open_level[i - 1]);
             if (i == currentcp)
             {
@@ -42,6 +49,18 @@ public class UIFighting : MonoBehaviour
     {
         Close();
         MainTable.Open();
+    }
+
+    void OnNormal(GameObject go)
+    {
+        Selectdifficulty = (int)eFightingType.Normal;
+        chapters[currentcp - 1].OnClick();
+    }
+
+    void OnElite(GameObject go)
+    {
+        Selectdifficulty = (int)eFightingType.Elite;
+        chapters[currentcp - 1].OnClick();
     }
 
     void OnDestroy()
@@ -71,9 +90,13 @@ public class UIFighting : MonoBehaviour
         Instance.jumpgate = gate;
     }
 
+    /// <summary>
+    /// Back from a battle, the arrow is on the next gate to play when it is in the same chapter.
+    /// </summary>
     public static void OpenFromFB(int chapter, int difficulty, int levelId)
     {
-        Open(chapter, difficulty, levelId);
+        int next = GamePlayer.LocalPlayer.GetNewLevelID(difficulty);
+        Open(chapter, difficulty, next > 0 && DataSet.GetLevel(next).chapter == chapter ? next : levelId);
     }
 
     public static void Close()
