@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +46,92 @@ public class CampaignTests : ClientTest
         {
             return game.Received.FindAll(m => m.ID == id && m.Type == type).ConvertAll(m => m.BodyToObject<T>());
         }
+    }
+
+    static List<GameBattler> Battlers(GameMapFB map, bool player)
+    {
+        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
+    }
+
+    static void Tap(int x, int y)
+    {
+        Input.Tap(BattleScene.ScreenPoint(x, y));
+        EngineLoop.Run(3);
+        RunUntil(() => !BattleScene.Busy, 2000);
+    }
+
+    static bool Won()
+    {
+        return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf;
+    }
+
+    /// <summary>
+    /// On each of the player's turns the robot to act walks next to the nearest enemy and strikes
+    /// it, as in the battle's tests.
+    /// </summary>
+    static void Fight(GameMapFB map)
+    {
+        for (int turn = 0; turn < 30 && !Won(); turn++)
+        {
+            RunUntil(() => !BattleScene.Busy, 2000);
+            List<GameBattler> robots = Battlers(map, true);
+            List<GameBattler> enemys = Battlers(map, false);
+            if (Won() || robots.Count == 0)
+            {
+                continue;
+            }
+            if (enemys.Count == 0)
+            {
+                // The next wave comes once the robots have waited out the turn.
+                Click(UIPanelSkillList.Instance.btnWait);
+                RunUntil(() => !BattleScene.Busy, 2000);
+                continue;
+            }
+            GameBattler robot = robots.Contains(map.target) ? map.target : robots[0];
+            GameBattler enemy = enemys.OrderBy(e => battle.BattleAStar.Distance(robot, e)).First();
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
+                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
+                Tap(x, y);
+                if (battle.BattleAStar.Distance(robot, enemy) > 1)
+                {
+                    // Out of reach: the robot waits for the enemy to come.
+                    Click(UIPanelSkillList.Instance.btnWait);
+                    RunUntil(() => !BattleScene.Busy, 2000);
+                    continue;
+                }
+            }
+            Tap(enemy.x, enemy.y);
+        }
+        RunUntil(Won, 2000);
+    }
+
+    [Fact]
+    public void ALevelPastTheFirstIsPlayedFromTheMapWithTheSavedTeam()
+    {
+        UIFighting map = OpenMap(Role("ivy", 1));
+        PopFightPanel pop = OpenGate(map, 1);
+        ((CallRobot)pop.robotObj[1]).OnClick();
+        long[] team = (long[])pop.rtid.Clone();
+        Click(pop.btnfight);
+        GameMapFB battle = null;
+        RunUntil(() => (battle = GameMap.Instance as GameMapFB) != null && UIPanelSkillList.Instance != null && UIPanelSkillList.Instance.gameObject.activeSelf, 600);
+        Assert.Null(UIFighting.Instance);
+        Assert.Equal(new[] { team[0], team[1] }, Battlers(battle, true).Select(b => ((GameCharactor)b).card.GetID()).OrderBy(id => id));
+        Assert.Equal(team, game.accounts["ivy"].Player.Get<long[]>("groups"));
+
+        Fight(battle);
+        UIPanelBattleSuccess success = UIPanelBattleSuccess.Instance;
+        RunUntil(() => GamePlayer.LocalPlayer.score[1] > 0);
+        EngineLoop.Run(40);
+        Click(success.btnReturn.transform);
+        // Back on the chapter, the arrow on the next gate, 1-3.
+        map = Wait(() => UIFighting.Instance);
+        Assert.Null(MainTable.Instance);
+        Assert.Equal(3, map.jumpgate);
+        Assert.True(map.gateObj[2].seobj.activeSelf);
+        Assert.True(map.gateObj[1].state[1].gameObject.activeSelf);
     }
 
     [Fact]
@@ -134,9 +221,20 @@ public class CampaignTests : ClientTest
     }
 
     [Fact]
-    public void AnEmptyTeamIsRefusedAndNothingIsEntered()
+    public void TheLevelIsNotEnteredWithAnEmptyTeamOrTooLittlePower()
     {
         PopFightPanel pop = OpenGate(OpenMap(Role("fay", 1)), 1);
+        lock (game.accounts)
+        {
+            game.accounts["fay"].Package.Get<int[]>("items")[GamePlayer.ITEM_PWOER_ID - 1] = 5;
+        }
+        Click(pop.btnfight);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal("Not enough power", UIDialog.Instance.labelText.text);
+        Assert.Same(pop, PopFightPanel.Instance);
+        Click(UIDialog.Instance);
+        EngineLoop.Step();
+
         int entered = Received(GameWorld.MsgType.eMT_c2s_EnterLevel);
         Click(pop.robotset[0]);
         Click(pop.btnfight);
