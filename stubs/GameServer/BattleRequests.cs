@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.Text;
 
 /// <summary>
-/// W 18 builds the battle's map document from the player's team and the level's enemy waves; P 58
-/// settles it: score, count and power, then gold, exp and card exp from the level's row (its
-/// server-only keys gold, exp, card_exp) and the items the enemies carried, one random pick each
-/// from the row's drops (0 drops nothing). A battle is settled once: a repeated P 58 gets the
-/// same answer again.
+/// W 18 builds the battle's map document from the player's team, the level's enemy waves and its
+/// story scripts (the row's server-only key scripts); P 58 settles it: score, count and power, then
+/// gold, exp and card exp from the level's row (its server-only keys gold, exp, card_exp) and the
+/// items the enemies carried, one random pick each from the row's drops (0 drops nothing). A battle
+/// is settled once: a repeated P 58 gets the same answer again.
 /// </summary>
 public static class BattleRequests
 {
@@ -125,7 +125,7 @@ public static class BattleRequests
         }
         map["passtable"] = pass;
         map["level"] = lv.id;
-        map["scripts"] = new int[0];
+        map["scripts"] = LevelKeys(tables, lv.id).Get<int[]>("scripts") ?? new int[0];
 
         List<long> actors = new List<long>();
         for (int i = 0; i < team.Count; i++)

@@ -283,4 +283,27 @@ public class CampaignTests : ClientTest
         }
         Assert.Null(UIPanelGuide.Instance);
     }
+
+    [Fact]
+    public void TheFirstLevelOfChapterTwoOpensWithItsStory()
+    {
+        Role("kim", 2);
+        lock (game.accounts)
+        {
+            ServerObject p = game.accounts["kim"].Player;
+            p.Get<int[]>("score")[1] = p.Get<int[]>("score")[2] = 1;
+            p.Get<bool[]>("guides")[0] = true;
+        }
+        NewClient();
+        LogIn("kim", "pw");
+        UIFighting map = OpenMap(Wait(() => MainTable.Instance));
+        Assert.Equal(7, map.gateObj[0].lvid);
+        Click(OpenGate(map, 0).btnfight);
+        RunUntil(() => UIPanelDialog.Instance != null && UIPanelDialog.Instance.gameObject.activeSelf, 600);
+        Assert.Equal("Chapter 2: the drones hold the bridge.", UIPanelDialog.Instance.text.text);
+        Click(UIPanelDialog.Instance);
+        RunUntil(() => UIPanelDialog.Instance.text.text == "Break through to the other side!");
+        Click(UIPanelDialog.Instance);
+        RunUntil(() => !UIPanelDialog.Instance.gameObject.activeSelf && UIPanelSkillList.Instance.gameObject.activeSelf);
+    }
 }
