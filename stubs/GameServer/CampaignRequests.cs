@@ -2,9 +2,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A team is saved when each of its ids is 0 or a card of the player's, none twice, and at least
-/// one is a card: P 3 keeps it as the player's groups (six slots, P 24 SyncGroup), W 49 as the
-/// arena member's cards (its first five). Either answers result 1, or 0 for a team refused. A
+/// A team is saved when each of its first five ids is 0 or a card of the player's, none twice, and
+/// at least one is a card: P 3 keeps them as the player's groups (P 24 SyncGroup; the sixth slot,
+/// a mech another player lends, is not kept), W 49 as the arena member's cards. Either answers result 1, or 0 for a team refused. A
 /// finished guide is kept in the player's guides.
 /// </summary>
 public static class CampaignRequests
@@ -19,10 +19,13 @@ public static class CampaignRequests
     static object GroupCard(Request req)
     {
         GamePlayer.Msg_s2c_GroupCardAck ack = new GamePlayer.Msg_s2c_GroupCardAck();
-        long[] team = Team(req.player, req.Body<GamePlayer.Msg_c2s_GroupCard>().group, 6);
+        long[] team = Team(req.player, req.Body<GamePlayer.Msg_c2s_GroupCard>().group, 5);
         if (team != null)
         {
-            req.player.Player["groups"] = team;
+            long[] groups = new long[6];
+            team.CopyTo(groups, 0);
+            req.player.Player["groups"] = groups;
+            // The sync leaves the sixth slot, a mech borrowed for the next battle, as it is.
             GamePlayer.Msg_s2c_SyncGroup sync = new GamePlayer.Msg_s2c_SyncGroup();
             sync.groupMembers = team;
             req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncGroup, sync);

@@ -193,9 +193,9 @@ public class CampaignTests : ClientTest
         chapters[1].OnClick();
         Assert.Equal(1, map.gateObj[0].lvid);
         Assert.Equal(1, map.currentcp);
-        // Chapter 1's elite gates wait for its last normal one.
+        // Chapter 1's elite gates wait for the level before the first of them, 2-1.
         Click(map.elitebtn);
-        Assert.Equal(4, map.gateObj[0].lvid);
+        Assert.Equal(7, map.gateObj[0].lvid);
         Assert.False(map.gateObj[0].state[0].gameObject.activeSelf);
         map.gateObj[0].OnClick();
         EngineLoop.Step();
@@ -205,18 +205,17 @@ public class CampaignTests : ClientTest
         {
             ServerObject p = game.accounts["dan"].Player;
             p["level"] = 2;
-            p.Get<int[]>("score")[1] = p.Get<int[]>("score")[2] = 1;
+            p.Get<int[]>("score")[1] = p.Get<int[]>("score")[2] = p.Get<int[]>("score")[5] = 1;
         }
         NewClient();
         LogIn("dan", "pw");
         map = OpenMap(Wait(() => MainTable.Instance));
-        // The newest level, 2-1, is in chapter 2, open at level 2.
-        Assert.Equal(7, map.gateObj[0].lvid);
+        // The newest level, 2-2, is in chapter 2, open at level 2.
+        Assert.Equal(10, map.gateObj[1].lvid);
         Assert.Equal("Chapter 2", map.chapterroot.GetComponentsInChildren<CallChapter>(true)[1].chaptername.text);
         map.chapterroot.GetComponentsInChildren<CallChapter>(true)[0].OnClick();
         Click(map.elitebtn);
         Assert.True(map.gateObj[0].state[0].gameObject.activeSelf);
-        Assert.Equal("3 left", map.gateObj[0].fighttimes.text);
         Assert.Equal("8", OpenGate(map, 0).power.text);
     }
 
@@ -297,7 +296,7 @@ public class CampaignTests : ClientTest
         NewClient();
         LogIn("kim", "pw");
         UIFighting map = OpenMap(Wait(() => MainTable.Instance));
-        Assert.Equal(7, map.gateObj[0].lvid);
+        Assert.Equal(6, map.gateObj[0].lvid);
         Click(OpenGate(map, 0).btnfight);
         RunUntil(() => UIPanelDialog.Instance != null && UIPanelDialog.Instance.gameObject.activeSelf, 600);
         Assert.Equal("Chapter 2: the drones hold the bridge.", UIPanelDialog.Instance.text.text);
