@@ -82,6 +82,12 @@ public static class Host
         mirror.popblesspanel.gameObject.SetActive(false);
         mirror.poprulepanel.gameObject.SetActive(false);
         mirror.bubble.SetActive(false);
+        // The chapter screen's gates are numbered 1..n in its prefab (NewCallGate.index).
+        NewCallGate[] gates = ((GameObject)Resources.Load("UIFighting")).GetComponent<UIFighting>().gateObj;
+        for (int i = 0; i < gates.Length; i++)
+        {
+            gates[i].index = i + 1;
+        }
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;

@@ -4,15 +4,19 @@ using UnityEngine;
 /// <summary>
 /// Team popup of a level, opened from NewCallGate: the slots of PopSetGroupPanel, plus slot 5 for a
 /// borrowed alliance mech (CallUnionrobot rows of the mechs other members lend), as in
-/// PopVFightingSetGroup6. A cleared level is swept once or ten times (W 20; three times on an elite
-/// level, as UILaboratory counts the replies) and its attempts reset (P 53).
+/// PopVFightingSetGroup6. Fight saves the team, then enters the level UIFighting selected with it
+/// (W 18), as MainTable enters the first level. A cleared level is swept once or ten times (W 20;
+/// three times on an elite level, as UILaboratory counts the replies) and its attempts reset (P 53).
 /// </summary>
 public class PopFightPanel : PopSetGroupPanel {
     public UILabel power;
+    public UIImageButton btnfight;
     public CardInfo barracksrobotinfo;
     public int lvpower;
     public GameObject son2;
     public ArrayList unionrobotObj = new ArrayList();
+    bool fighting;
+    byte[] mapData;
     public UIImageButton btnsweep;
     public UIImageButton btnsweep10;
     public UIImageButton btnreset;
@@ -24,6 +28,7 @@ public class PopFightPanel : PopSetGroupPanel {
     protected override void Start()
     {
         UIEventListener.Get(robotset[5].gameObject).onClick = OnSet6;
+        UIEventListener.Get(btnfight.gameObject).onClick = OnFight;
         UIEventListener.Get(btnsweep.gameObject).onClick = OnSweep;
         UIEventListener.Get(btnsweep10.gameObject).onClick = OnSweep10;
         UIEventListener.Get(btnreset.gameObject).onClick = OnReset;
@@ -52,9 +57,63 @@ public class PopFightPanel : PopSetGroupPanel {
         }
     }
 
-    public override void OnBack(GameObject go)
+    protected override void OnDestroy()
     {
-        Close();
+        Instance = null;
+    }
+
+    void OnFight(GameObject go)
+    {
+        fighting = true;
+        SaveGroup();
+    }
+
+    protected override void OnGroupSaved(int result)
+    {
+        Engine.HideWaitingUI();
+        if (result != 1)
+        {
+            fighting = false;
+            UIDialog.Open(DataSet.GetErrorString("error_group_empty"), null, null);
+        }
+        else if (!fighting)
+        {
+            Close();
+        }
+        else
+        {
+            GameWorld.Msg_c2s_EnterLevel m = new GameWorld.Msg_c2s_EnterLevel();
+            m.levelId = UIFighting.Instance.Selectgateid;
+            m.group = rtid;
+            Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_EnterLevel, m);
+            Engine.ShowWaitingUI();
+        }
+    }
+
+    public void OnEnterLevelAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        fighting = false;
+        GameWorld.Msg_s2c_EnterLevelAck a = msg.BodyToObject<GameWorld.Msg_s2c_EnterLevelAck>();
+        if (string.IsNullOrEmpty(a.result))
+        {
+            Close();
+            UIFighting.Close();
+            mapData = a.map;
+            Engine.Instance.LoadLevelAsync(a.static_map, OnLoadSceneFinish);
+        }
+        else
+        {
+            UIDialog.Open(DataSet.GetErrorString(a.result), null, null);
+        }
+    }
+
+    void OnLoadSceneFinish()
+    {
+        NetSerialize nr = new NetSerialize();
+        nr.fromJSONString(Util.bytesToString(mapData));
+        mapData = null;
+        if (GameMap.Instance != null) GameMap.Instance.CacheAllBattleSkillResource();
     }
 
     void OnSweep(GameObject go) { Sweep(1); }

@@ -49,13 +49,15 @@ public class DungeonTests : ClientTest
     }
 
     /// <summary>
-    /// The level popup of a campaign level, as its gate on the campaign map opens it.
+    /// The level popup of a campaign level of the first chapter, from its gate on the campaign map.
     /// </summary>
     static PopFightPanel LevelPopup(MainTable main, int level)
     {
-        Click(main.btns[1]);
-        Wait(() => UIFighting.Instance).Selectgateid = level;
-        PopFightPanel.Open();
+        if (main != null)
+        {
+            Click(main.btns[1]);
+        }
+        Wait(() => UIFighting.Instance).gateObj[level - 1].OnClick();
         return Wait(() => PopFightPanel.Instance);
     }
 
@@ -463,8 +465,8 @@ public class DungeonTests : ClientTest
         Click(panel.btnsweep);
         Assert.Equal(DataSet.GetErrorString("error_level_not_three_star"), Dialog());
         PopFightPanel.Close();
-        UIFighting.Instance.Selectgateid = 1;
-        panel = Wait(() => PopFightPanel.Open());
+        EngineLoop.Step();
+        panel = LevelPopup(null, 1);
         Click(panel.btnsweep);
         Assert.Equal(DataSet.GetErrorString("error_not_enough_power"), Dialog());
         Click(panel.btnreset);
