@@ -101,6 +101,7 @@ public static class BattleRequests
     /// <summary>
     /// The map first, then one GameCharactor a team card, then one GameEnemy an entry of
     /// enemyGroup1 and enemyGroup2 ("monster,level,card,star"); the player's side is group 1.
+    /// The dungeons' battles give their own map class and drops pool.
     /// </summary>
     public static List<ServerObject> Map(Request req, config_level lv, List<long> team, int type = ClassType.GameMapFB, int[] pool = null)
     {
