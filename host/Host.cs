@@ -83,6 +83,7 @@ public static class Host
 
     static void LoadLevel(string name)
     {
+        FactoryScene.Load(name);
         if (name != "Main")
             return;
         UIManager ui = Resources.Placeholder("UIManager").AddComponent<UIManager>();
