@@ -39,9 +39,40 @@ public class FactoryTests : ClientTest
         return Wait(() => UIFactory.Instance);
     }
 
-    void Answered(Component panel)
+    /// <summary>
+    /// Waits for the reply of the request that showed the waiting screen.
+    /// </summary>
+    static void Answered()
     {
         RunUntil(() => !UIWaiting.Instance.gameObject.activeSelf);
+    }
+
+    static void CloseDialog()
+    {
+        Click(UIDialog.Instance);
+        EngineLoop.Step();
+    }
+
+    static void Press(Component button, bool down)
+    {
+        UIEventListener.Get(button.gameObject).onPress(button.gameObject, down);
+    }
+
+    ServerObject ServerCard(int index)
+    {
+        lock (game.accounts)
+        {
+            ServerPlayer sp = game.accounts["ann"];
+            return sp.Get(sp.Package.Get<long[]>("cards")[index]);
+        }
+    }
+
+    int ServerItem(int id)
+    {
+        lock (game.accounts)
+        {
+            return game.accounts["ann"].Item(id);
+        }
     }
 
     [Fact]
@@ -62,5 +93,46 @@ public class FactoryTests : ClientTest
         Assert.Equal(factory.card, ((GameCharactor)((GameMapFactory)GameMap.Instance).attacker).card);
         Click(factory.btnback);
         Wait(() => MainTable.Instance);
+    }
+
+    [Fact]
+    public void HoldingAnExpItemFeedsItUntilReleased()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int> { { 42, 5 } });
+        Click(factory.btn1);
+        RobotUpLvPanel panel = Wait(() => factory.uplvpanel.gameObject.activeSelf ? factory.uplvpanel : null);
+        Press(panel.btnuse[0], true);
+        EngineLoop.Run(18);
+        Press(panel.btnuse[0], false);
+        Answered();
+        // Two items of 100 exp: level 1 takes 100, level 2 has 100 of its 200.
+        Assert.Equal(2, factory.card.level());
+        Assert.Equal(100, factory.card.exp);
+        Assert.Equal(2, ServerCard(0).Int("level"));
+        Assert.Equal(100, ServerCard(0).Int("exp"));
+        Assert.Equal(3, ServerItem(42));
+        Assert.Equal("3", panel.pillnum[0].text);
+        Assert.Equal(2, panel.level.number);
+        Assert.Null(UIDialog.Instance);
+    }
+
+    [Fact]
+    public void LevelUpNeedsTheItemAndStopsAtTheMaxLevel()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int> { { 43, 1 } });
+        Click(factory.btn1);
+        RobotUpLvPanel panel = Wait(() => factory.uplvpanel.gameObject.activeSelf ? factory.uplvpanel : null);
+        panel.GuideUseExp();
+        Answered();
+        Assert.Equal("error_item_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(1, factory.card.level());
+        CloseDialog();
+
+        factory.card._level = 20;
+        factory.card.exp = 2000;
+        Press(panel.btnuse[1], true);
+        Press(panel.btnuse[1], false);
+        Assert.Equal("ui_max_lv", UIDialog.Instance.labelText.text);
+        Assert.Equal(1, ServerItem(43));
     }
 }
