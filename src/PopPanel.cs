@@ -68,7 +68,8 @@ public class PopPanel : MonoBehaviour
 
 
 			id = 0;
-			btnequip.gameObject.SetActive (false);
+			have = 0;
+			btnequip.gameObject.SetActive (true);
 			btnequip.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_eq_out");
 			
 			eqname.text = string.Format(DataSet.text("ui_name_eq_have_in_1") , DataSet.GetItem(eqedID).name);

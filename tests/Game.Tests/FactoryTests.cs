@@ -135,4 +135,66 @@ public class FactoryTests : ClientTest
         Assert.Equal("ui_max_lv", UIDialog.Instance.labelText.text);
         Assert.Equal(1, ServerItem(43));
     }
+
+    /// <summary>
+    /// Opens the slot's list and taps the row of that item.
+    /// </summary>
+    static PopPanel ChooseEquipment(RobotEquipPanel panel, int slot, int item)
+    {
+        Click(panel.equipimage[slot]);
+        PopPanel pop = Wait(() => PopPanel.Instance);
+        pop.eqobj.Find(e => e.index == item).gameObject.SendMessage("OnClick");
+        return pop;
+    }
+
+    [Fact]
+    public void EquipmentIsPutOnReplacedAndTakenOff()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int> { { 48, 1 }, { 50, 1 } });
+        Click(factory.btn3);
+        RobotEquipPanel panel = Wait(() => factory.equippanel.gameObject.activeSelf ? factory.equippanel : null);
+        int atk = factory.card.atk();
+        Click(ChooseEquipment(panel, 0, 48).btnequip);
+        Answered();
+        Assert.Equal(48, factory.card.GetEquipID(0));
+        Assert.Equal(atk + 50, factory.card.atk());
+        Assert.Equal("ui_atk_p_2", factory.atk.text);
+        Assert.Equal(0, ServerItem(48));
+        Assert.Null(PopPanel.Instance);
+
+        Click(ChooseEquipment(panel, 0, 50).btnequip);
+        PopReplacePanel replace = Wait(() => PopReplacePanel.Instance);
+        Assert.Equal("beam sword", replace.oldname.text);
+        Click(replace.confirm);
+        Answered();
+        Assert.Equal(50, factory.card.GetEquipID(0));
+        Assert.Equal(atk + 20, factory.card.atk());
+        Assert.Equal(1, ServerItem(48));
+        Assert.Null(PopReplacePanel.Instance);
+
+        Click(panel.equipimage[0]);
+        PopPanel pop = Wait(() => PopPanel.Instance);
+        Click(pop.equipedbtn);
+        Click(pop.btnequip);
+        Answered();
+        Assert.Equal(0, factory.card.GetEquipID(0));
+        Assert.Equal(new[] { 0, 0, 0, 0 }, ServerCard(0).Get<int[]>("equips"));
+        Assert.Equal(1, ServerItem(50));
+        Assert.Equal("ui_atk_p_1", factory.atk.text);
+    }
+
+    [Fact]
+    public void EquipmentAboveTheRobotsLevelIsRefused()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int> { { 49, 1 } });
+        Click(factory.btn3);
+        RobotEquipPanel panel = Wait(() => factory.equippanel.gameObject.activeSelf ? factory.equippanel : null);
+        PopPanel pop = ChooseEquipment(panel, 1, 49);
+        Assert.True(pop.eqobj[0].beyondlv.gameObject.activeSelf);
+        Click(pop.btnequip);
+        Answered();
+        Assert.Equal("error_equip_level", UIDialog.Instance.labelText.text);
+        Assert.Equal(0, factory.card.GetEquipID(1));
+        Assert.Equal(1, ServerItem(49));
+    }
 }
