@@ -13,7 +13,7 @@ public class FactoryTests : ClientTest
     /// A role past the first level that was given, on the server, a second robot (Robot 2) and
     /// these items, logged in again on the main screen.
     /// </summary>
-    MainTable Player(Dictionary<int, int> items)
+    MainTable Player(Dictionary<int, int> items, int level = 1)
     {
         NewRole("ann", "Ann");
         lock (game.accounts)
@@ -22,6 +22,7 @@ public class FactoryTests : ClientTest
             sp.Player.Get<int[]>("score")[0] = 3;
             ServerObject second = game.builder.Card(sp, 2);
             sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], second.id };
+            sp.Get(sp.Package.Get<long[]>("cards")[0])["level"] = level;
             foreach (KeyValuePair<int, int> item in items)
             {
                 sp.AddItem(item.Key, item.Value);
@@ -32,9 +33,9 @@ public class FactoryTests : ClientTest
         return Wait(() => MainTable.Instance);
     }
 
-    UIFactory Factory(Dictionary<int, int> items)
+    UIFactory Factory(Dictionary<int, int> items, int level = 1)
     {
-        MainTable main = Player(items);
+        MainTable main = Player(items, level);
         Click(main.btns[6]);
         return Wait(() => UIFactory.Instance);
     }
@@ -196,5 +197,87 @@ public class FactoryTests : ClientTest
         Assert.Equal("error_equip_level", UIDialog.Instance.labelText.text);
         Assert.Equal(0, factory.card.GetEquipID(1));
         Assert.Equal(1, ServerItem(49));
+    }
+
+    RobotEvolvePanel Evolve(UIFactory factory)
+    {
+        Click(factory.btn2);
+        return Wait(() => factory.evolovepanel.gameObject.activeSelf ? factory.evolovepanel : null);
+    }
+
+    [Fact]
+    public void StarsTakeSoulStonesAndGoldAndAdvancingGivesStones()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int> { { 45, 5 }, { 51, 1 }, { 52, 1 } });
+        RobotEvolvePanel panel = Evolve(factory);
+        Assert.Equal("5/5", panel.ssnum.text);
+        int hp = factory.card.maxhp();
+        Click(panel.starbtn);
+        Answered();
+        Assert.Equal(2, factory.card.star());
+        Assert.Equal(2, ServerCard(0).Int("star"));
+        Assert.True(factory.stars[1].activeSelf);
+        Assert.True(factory.card.maxhp() > hp);
+        Assert.Equal("99000", factory.gold.text);
+        Assert.Equal("0/10", panel.ssnum.text);
+
+        Click(panel.advancebtn);
+        Answered();
+        Assert.Equal(0, ServerItem(51));
+        Assert.Equal("10/10", panel.ssnum.text);
+        Assert.Equal("97000", factory.gold.text);
+    }
+
+    [Fact]
+    public void AStarNeedsEnoughSoulStonesAndGold()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int> { { 45, 4 }, { 1, -99500 } });
+        RobotEvolvePanel panel = Evolve(factory);
+        Click(panel.starbtn);
+        Answered();
+        Assert.Equal("error_item_not_enough", UIDialog.Instance.labelText.text);
+        CloseDialog();
+        lock (game.accounts)
+        {
+            game.accounts["ann"].AddItem(45, 1);
+        }
+        Click(panel.starbtn);
+        Answered();
+        Assert.Equal("error_gold_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(1, factory.card.star());
+        Assert.Equal(5, ServerItem(45));
+    }
+
+    [Fact]
+    public void SkillsTakeSkillPointsUpToTheRobotsLevel()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int>(), 3);
+        Click(factory.btn4);
+        RobotSkillPanel panel = Wait(() => factory.robotskill.gameObject.activeSelf ? factory.robotskill : null);
+        Assert.Equal("Skill 1", panel.skillname[0].text);
+        Click(panel.btnup[0]);
+        Answered();
+        Assert.Equal("error_skill_point_not_enough", UIDialog.Instance.labelText.text);
+        CloseDialog();
+
+        Click(panel.resetbtn);
+        Answered();
+        Assert.Equal("10", panel.skillpoint.text);
+        Assert.Equal(10000 - 50, GamePlayer.LocalPlayer.diamond);
+        Click(panel.btnup[0]);
+        Answered();
+        Assert.Equal("2", panel.skilllevel[0].text);
+        Assert.Equal("9", panel.skillpoint.text);
+        Assert.Equal(100000 - 100, GamePlayer.LocalPlayer.gold);
+        Click(panel.btnup[0]);
+        Answered();
+        Assert.Equal("3", panel.skilllevel[0].text);
+        Click(panel.btnup[0]);
+        Answered();
+        Assert.Equal("error_skill_max_level", UIDialog.Instance.labelText.text);
+        lock (game.accounts)
+        {
+            Assert.Equal(3, game.accounts["ann"].Get(ServerCard(0).Link("skill1")).Int("level"));
+        }
     }
 }
