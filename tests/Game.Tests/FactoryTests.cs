@@ -280,4 +280,72 @@ public class FactoryTests : ClientTest
             Assert.Equal(3, game.accounts["ann"].Get(ServerCard(0).Link("skill1")).Int("level"));
         }
     }
+
+    [Fact]
+    public void TheHandbookListsEveryRobotAndShowsOne()
+    {
+        MainTable main = Player(new Dictionary<int, int>());
+        Click(main.handbookbtn);
+        UIHandBookPanel book = Wait(() => UIHandBookPanel.Instance);
+        Assert.Equal(3, book.rows.Count);
+        Assert.True(book.rows[0].gained_mark.gameObject.activeSelf);
+        Assert.False(book.rows[2].gained_mark.gameObject.activeSelf);
+        book.rows[2].gameObject.SendMessage("OnClick");
+        HandBookDetailPanel detail = Wait(() => HandBookDetailPanel.Instance);
+        Assert.Equal("Robot 3", detail.robotname.text);
+        Assert.Equal("Pilot 3", detail.politname.text);
+        Assert.Equal("Skill 9", detail.wskillname[1].text);
+        Assert.Equal("HP 1500[00ff00](60)", detail.hp.text);
+        RunUntil(() => UIActorModle.Instance.ActorRoot.childCount == 1);
+        Click(detail.backbtn);
+        Click(book.btnback);
+        Wait(() => MainTable.Instance);
+    }
+
+    UIPanelSuperEvolution SuperEvolution()
+    {
+        MainTable main = Player(new Dictionary<int, int>());
+        Click(main.handbookbtn);
+        Click(Wait(() => UIHandBookPanel.Instance).btnsuperevolution);
+        return Wait(() => UIPanelSuperEvolution.Instance);
+    }
+
+    [Fact]
+    public void SuperEvolutionTurnsTheMaterialIntoANewRobotOrItsStones()
+    {
+        UIPanelSuperEvolution panel = SuperEvolution();
+        Assert.Equal("Robot 3", panel.target_name.text);
+        Assert.True(panel.material_cards[0].gameObject.activeSelf);
+        Assert.False(panel.material_cards[1].gameObject.activeSelf);
+        Click(panel.btnSuperEvolution.transform);
+        Answered();
+        PopGetRobotPanel2 got = Wait(() => PopGetRobotPanel2.Instance);
+        Assert.Equal("Robot 3", got.robotname.text);
+        Assert.False(got.havetips.activeSelf);
+        List<GameCard> cards = GamePlayer.LocalPlayer.Package.cards;
+        Assert.Equal(new[] { 1, 3 }, cards.ConvertAll(c => c.baseId).ToArray());
+        Assert.Equal(90000, GamePlayer.LocalPlayer.gold);
+        Click(got.btnback);
+
+        Click(panel.btnSuperEvolution.transform);
+        Answered();
+        Assert.Equal("error_card_material", UIDialog.Instance.labelText.text);
+        CloseDialog();
+
+        lock (game.accounts)
+        {
+            ServerPlayer sp = game.accounts["ann"];
+            ServerObject again = game.builder.Card(sp, 2);
+            sp.Package["cards"] = new List<long>(sp.Package.Get<long[]>("cards")) { again.id }.ToArray();
+            sp.Changed(sp.Package);
+            game.Push(sp, 0, -1, null);
+        }
+        RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == 3);
+        Click(panel.btnSuperEvolution.transform);
+        Answered();
+        Assert.True(PopGetRobotPanel2.Instance.havetips.activeSelf);
+        Assert.Equal("10", PopGetRobotPanel2.Instance.stonenum.text);
+        Assert.Equal(2, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.Equal(10, GamePlayer.LocalPlayer.Package.ItemNumber(47));
+    }
 }
