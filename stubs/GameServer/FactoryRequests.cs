@@ -557,8 +557,8 @@ public static class FactoryRequests
     }
 
     /// <summary>
-    /// The break-through conditions of UIDiverBreakThroughPanel; the pilot becomes its tupoId with
-    /// that pilot's two skills.
+    /// The break-through conditions of UIDiverBreakThroughPanel; the pilot's skills become those of
+    /// its tupoId. The pilot keeps its id: OnTuPAck reads its tupoId after the syncs.
     /// </summary>
     static object TuPo(Request req)
     {
@@ -580,10 +580,8 @@ public static class FactoryRequests
         }
         else
         {
-            driver["id"] = next.id;
             skills[0]["baseId"] = next.skill1;
             skills[1]["baseId"] = next.skill2;
-            req.player.Changed(driver);
             req.player.Changed(skills[0]);
             req.player.Changed(skills[1]);
             ack.error = string.Empty;

@@ -348,4 +348,85 @@ public class FactoryTests : ClientTest
         Assert.Equal(2, GamePlayer.LocalPlayer.Package.cards.Count);
         Assert.Equal(10, GamePlayer.LocalPlayer.Package.ItemNumber(47));
     }
+
+    ServerObject ServerPlayerObject(long id)
+    {
+        lock (game.accounts)
+        {
+            return game.accounts["ann"].Get(id);
+        }
+    }
+
+    ServerObject ServerDriver()
+    {
+        lock (game.accounts)
+        {
+            return game.accounts["ann"].Get(ServerCard(0).Link("driver"));
+        }
+    }
+
+    [Fact]
+    public void PilotsTrainLearnSkillsAndArePromoted()
+    {
+        MainTable main = Player(new Dictionary<int, int> { { 53, 1 } });
+        Click(main.pilotsbtn);
+        UIPilotPanel panel = Wait(() => UIPilotPanel.Instance);
+        Assert.Equal(2, panel.rows.Count);
+        Assert.Equal("Pilot 1", panel.pilotname.text);
+        Assert.Equal("Ensign", panel.degreename.text);
+        Click(panel.btngoldtrain);
+        Answered();
+        Assert.Equal(99000, GamePlayer.LocalPlayer.gold);
+        Assert.Equal(ServerDriver().Int("tp_hit_plus"), panel.pilot.tp_hit_plus);
+        Click(panel.btnsave);
+        Answered();
+        Assert.Equal("0", panel.trains[2].text);
+        Assert.Equal(ServerDriver().Int("hit_plus").ToString(), panel.attributes[2].text);
+        Assert.Equal(ServerDriver().Int("hit_plus") * 10, panel.pilot.hit());
+
+        Assert.False(panel.pilot.skill2().learn());
+        Click(panel.btnskillup[1]);
+        Answered();
+        Assert.True(panel.pilot.skill2().learn());
+        Assert.Equal("Skill 6", panel.skillname[1].text);
+
+        Click(panel.btnpromote);
+        Answered();
+        Assert.Equal("Lieutenant", panel.degreename.text);
+        Assert.Equal(2, ServerDriver().Int("level"));
+        Click(panel.btnpromote);
+        Answered();
+        Assert.Equal("error_item_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(2, panel.pilot.level);
+    }
+
+    [Fact]
+    public void APilotBreaksThroughWhenItsConditionsAreMet()
+    {
+        NewRole("ann", "Ann");
+        lock (game.accounts)
+        {
+            ServerPlayer sp = game.accounts["ann"];
+            sp.Player.Get<int[]>("score")[0] = 3;
+            ServerObject card = sp.Get(sp.Package.Get<long[]>("cards")[0]);
+            card["star"] = 6;
+            ServerObject driver = sp.Get(card.Link("driver"));
+            driver["level"] = 3;
+            sp.Get(driver.Link("skill2"))["learn"] = true;
+            sp.AddItem(54, 1);
+        }
+        NewClient();
+        LogIn("ann", "pw");
+        Click(Wait(() => MainTable.Instance).pilotsbtn);
+        UIPilotPanel panel = Wait(() => UIPilotPanel.Instance);
+        Click(panel.btnbreak);
+        UIDiverBreakThroughPanel tupo = Wait(() => UIDiverBreakThroughPanel.Instance);
+        Assert.True(tupo.DiamondShopBtn.isEnabled);
+        Click(tupo.DiamondShopBtn);
+        Answered();
+        Assert.Equal("ui_Tupo_good", UIDialog.Instance.labelText.text);
+        Assert.Equal("Skill 11", panel.pilot.skill1().name());
+        Assert.Equal(11, ServerPlayerObject(ServerDriver().Link("skill1")).Int("baseId"));
+        Assert.Equal(0, ServerItem(54));
+    }
 }
