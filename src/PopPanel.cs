@@ -486,6 +486,7 @@ public class PopPanel : MonoBehaviour
 			eq.equipmentimage.mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(sakfhas[i]).icon);
 
 			eq.index = sakfhas[i];
+			eq.name = "Equipment" + sakfhas[i];
 
 
 

@@ -21,6 +21,7 @@ public class UIHandBookPanel : MonoBehaviour {
         {
             CallHandBook row = NGUITools.AddChild(grid, son.gameObject).GetComponent<CallHandBook>();
             row.HandInfo(DataSet.card[i].id);
+            row.name = "HandBook" + DataSet.card[i].id;
             rows.Add(row);
         }
         grid.GetComponent<UIGrid>().Reposition();

@@ -34,6 +34,7 @@ public class UIPilotPanel : MonoBehaviour {
         {
             CallPilot row = NGUITools.AddChild(grid, son.gameObject).GetComponent<CallPilot>();
             row.PilotInfo(c.driver);
+            row.name = "Pilot" + rows.Count;
             rows.Add(row);
         }
         grid.GetComponent<UIGrid>().Reposition();

@@ -159,7 +159,7 @@ public class FactoryTests : ClientTest
         Answered();
         Assert.Equal(48, factory.card.GetEquipID(0));
         Assert.Equal(atk + 50, factory.card.atk());
-        Assert.Equal("ui_atk_p_2", factory.atk.text);
+        Assert.Equal("ATK 200[00ff00]+50", factory.atk.text);
         Assert.Equal(0, ServerItem(48));
         Assert.Null(PopPanel.Instance);
 
@@ -181,7 +181,7 @@ public class FactoryTests : ClientTest
         Assert.Equal(0, factory.card.GetEquipID(0));
         Assert.Equal(new[] { 0, 0, 0, 0 }, ServerCard(0).Get<int[]>("equips"));
         Assert.Equal(1, ServerItem(50));
-        Assert.Equal("ui_atk_p_1", factory.atk.text);
+        Assert.Equal("ATK 200", factory.atk.text);
     }
 
     [Fact]
