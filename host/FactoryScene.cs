@@ -5,14 +5,14 @@ using UnityEngine;
 /// What the scripts find in the scene "Factory", as blank placeholders: the object "UIFactory"
 /// with its UIFactory, whose tabs and details panel the scene saves hidden (PopPanel opens under
 /// it); the UIManager with its Root (PopReplacePanel opens under it); the GameMapFactory that
-/// shows the chosen robot, with its target dummy (a battler of the first robot's row). The scene
-/// "Main" holds the model viewer (UIActorModle) that the handbook and super evolution use.
+/// shows the chosen robot, with its target dummy (a battler of the first robot's row). Both scenes
+/// hold the model viewer (UIActorModle) that the handbook, super evolution and RobotComparison use.
 /// </summary>
 public static class FactoryScene
 {
     public static void Load(string name)
     {
-        if (name == "Main")
+        if (name == "Main" || name == "Factory")
         {
             Resources.Placeholder("UIActorModle").AddComponent<UIActorModle>();
         }

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Factory tab for adding a star and advancing: the card's soul stone with the count held and the
 /// count the next star needs; the star button spends them (P 9), the advance button spends the
-/// card's suit parts (P 7).
+/// card's suit parts (P 7); a success shows the card before and after in RobotComparison.
 /// </summary>
 public class RobotEvolvePanel : MonoBehaviour
 {
@@ -14,6 +14,7 @@ public class RobotEvolvePanel : MonoBehaviour
     public UIImageButton advancebtn;
     public UILabel goldcost;
     public GameCard card;
+    CardValues before;
 
     void Start()
     {
@@ -37,8 +38,29 @@ public class RobotEvolvePanel : MonoBehaviour
         advancebtn.gameObject.SetActive(c.NeedAdvance());
     }
 
+    /// <summary>
+    /// The card's values as RobotComparison compares them.
+    /// </summary>
+    static CardValues Values(GameCard c)
+    {
+        CardValues v = new CardValues();
+        v.quarity = c.quality();
+        v.hp = c.maxhp();
+        v.en = c.maxen();
+        v.atk = c.atk();
+        v.dex = c.hit();
+        v.sp = c.critical();
+        v.step = c.movement();
+        v.def1 = c.pdef();
+        v.def2 = c.mdef();
+        v.eva = c.eva();
+        v.spirit = c.maxsp();
+        return v;
+    }
+
     void OnAddStar(GameObject go)
     {
+        before = Values(card);
         GamePlayer.Msg_c2s_AddStar msg = new GamePlayer.Msg_c2s_AddStar();
         msg.card = card.GetID();
         msg.item = card.GetCardSS();
@@ -48,6 +70,7 @@ public class RobotEvolvePanel : MonoBehaviour
 
     void OnAdvance(GameObject go)
     {
+        before = Values(card);
         GamePlayer.Msg_c2s_AdvanceCard msg = new GamePlayer.Msg_c2s_AdvanceCard();
         msg.card = card.GetID();
         Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_AdvanceCard, msg);
@@ -81,6 +104,7 @@ public class RobotEvolvePanel : MonoBehaviour
             UIFactory.Instance.FrushRobots();
             CardInfo(card);
             Commom.updatamarks(card);
+            RobotComparison.Open().ValuesInfo(before, card);
         }
         else
         {

@@ -220,6 +220,10 @@ public class FactoryTests : ClientTest
         Assert.True(factory.card.maxhp() > hp);
         Assert.Equal("99000", factory.gold.text);
         Assert.Equal("0/10", panel.ssnum.text);
+        RobotComparison comparison = Wait(() => RobotComparison.Instance);
+        Assert.Equal("[00ff00]" + factory.card.maxhp(), comparison.hp[1].text);
+        Assert.Equal(hp.ToString(), comparison.hp[0].text);
+        Click(comparison.backbtn);
 
         Click(panel.advancebtn);
         Answered();
