@@ -2,8 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The handbook: a row (CallHandBook) for every robot of the card table, owned or not; a row opens
-/// its HandBookDetailPanel. Its super evolution button opens UIPanelSuperEvolution, whose close
+/// The handbook: a row (CallHandBook) for every robot of the card table, owned or not, that has
+/// soul stones (the detail panel shows them; enemies' rows have none); a row opens its
+/// HandBookDetailPanel. Its super evolution button opens UIPanelSuperEvolution, whose close
 /// button comes back here.
 /// </summary>
 public class UIHandBookPanel : MonoBehaviour {
@@ -19,6 +20,10 @@ public class UIHandBookPanel : MonoBehaviour {
     {
         for (int i = 0; i < DataSet.card.Count; i++)
         {
+            if (DataSet.card[i].ssId == 0)
+            {
+                continue;
+            }
             CallHandBook row = NGUITools.AddChild(grid, son.gameObject).GetComponent<CallHandBook>();
             row.HandInfo(DataSet.card[i].id);
             row.name = "HandBook" + DataSet.card[i].id;
