@@ -78,6 +78,7 @@ public static class Host
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;
+        BattleScene.Prefabs(engine);
         return engine;
     }
 
@@ -85,7 +86,11 @@ public static class Host
     {
         FactoryScene.Load(name);
         if (name != "Main")
+        {
+            if (name != "Factory")
+                BattleScene.Load(name);
             return;
+        }
         UIManager ui = Resources.Placeholder("UIManager").AddComponent<UIManager>();
         ui.UIList = new GameObject[38];
         for (int i = 0; i < ui.UIList.Length; i++)

@@ -82,7 +82,7 @@ public class FactoryTests : ClientTest
         UIFactory factory = Factory(new Dictionary<int, int>());
         Assert.Equal(2, factory.robotObj.Count);
         Assert.Equal("Robot 1", factory.name.text);
-        Assert.Equal("HP 1000", factory.hp.text);
+        Assert.Equal("HP 300", factory.hp.text);
         Assert.True(factory.rightbtn.gameObject.activeSelf);
         Assert.False(factory.leftbtn.gameObject.activeSelf);
         Click(factory.rightbtn);
@@ -106,14 +106,14 @@ public class FactoryTests : ClientTest
         EngineLoop.Run(18);
         Press(panel.btnuse[0], false);
         Answered();
-        // Two items of 100 exp: level 1 takes 100, level 2 has 100 of its 200.
-        Assert.Equal(2, factory.card.level());
-        Assert.Equal(100, factory.card.exp);
-        Assert.Equal(2, ServerCard(0).Int("level"));
-        Assert.Equal(100, ServerCard(0).Int("exp"));
+        // Two items of 100 exp: level 1 takes 50, level 2 100, and level 3 has 50 of its 150.
+        Assert.Equal(3, factory.card.level());
+        Assert.Equal(50, factory.card.exp);
+        Assert.Equal(3, ServerCard(0).Int("level"));
+        Assert.Equal(50, ServerCard(0).Int("exp"));
         Assert.Equal(3, ServerItem(42));
         Assert.Equal("3", panel.pillnum[0].text);
-        Assert.Equal(2, panel.level.number);
+        Assert.Equal(3, panel.level.number);
         Assert.Null(UIDialog.Instance);
     }
 
@@ -159,7 +159,7 @@ public class FactoryTests : ClientTest
         Answered();
         Assert.Equal(48, factory.card.GetEquipID(0));
         Assert.Equal(atk + 50, factory.card.atk());
-        Assert.Equal("ATK 200[00ff00]+50", factory.atk.text);
+        Assert.Equal("ATK 60[00ff00]+50", factory.atk.text);
         Assert.Equal(0, ServerItem(48));
         Assert.Null(PopPanel.Instance);
 
@@ -181,7 +181,7 @@ public class FactoryTests : ClientTest
         Assert.Equal(0, factory.card.GetEquipID(0));
         Assert.Equal(new[] { 0, 0, 0, 0 }, ServerCard(0).Get<int[]>("equips"));
         Assert.Equal(1, ServerItem(50));
-        Assert.Equal("ATK 200", factory.atk.text);
+        Assert.Equal("ATK 60", factory.atk.text);
     }
 
     [Fact]
@@ -327,7 +327,7 @@ public class FactoryTests : ClientTest
         Assert.Equal("Robot 3", got.robotname.text);
         Assert.False(got.havetips.activeSelf);
         List<GameCard> cards = GamePlayer.LocalPlayer.Package.cards;
-        Assert.Equal(new[] { 1, 3 }, cards.ConvertAll(c => c.baseId).ToArray());
+        Assert.Equal(new[] { 1, 5 }, cards.ConvertAll(c => c.baseId).ToArray());
         Assert.Equal(90000, GamePlayer.LocalPlayer.gold);
         Click(got.btnback);
 
