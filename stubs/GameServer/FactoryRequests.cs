@@ -72,9 +72,13 @@ public static class FactoryRequests
         config_item item = req.server.tables.Row<config_item>("config_item", body.item);
         List<config_cardexp> exps = CardExp(req);
         int max = MaxLevel(req);
-        if (card == null || item == null || body.number <= 0)
+        if (card == null || body.number <= 0)
         {
             ack.result = "error_no_card";
+        }
+        else if (item == null || item.type == (int)ItemType.eIT_Equip || item.arg1 <= 0)
+        {
+            ack.result = "error_item_not_exp";
         }
         else if (card.Int("level") >= max && card.Int("exp") >= exps[card.Int("level") - 1].type1)
         {
