@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: input (no keyboard or mouse is attached; the touch screen takes the taps the host or a test posts).
+// Part of the stand-in for the Unity engine: input (no keyboard or mouse is attached; the touch screen takes the taps the host or a test posts, and the host can press the back key).
 
 namespace UnityEngine {
 
@@ -19,6 +19,7 @@ public static class Input {
 
     internal static void ResetTouches() {
         tapFrame = -1;
+        pressedFrame = -1;
     }
 
     public static int touchCount {
@@ -33,7 +34,16 @@ public static class Input {
         return touch;
     }
 
-    public static bool GetKeyDown(KeyCode key) { return false; }
+    static KeyCode pressed;
+    static int pressedFrame = -1;
+
+    // A key the host presses (the device's back key): down during the next frame only.
+    public static void PressKey(KeyCode key) {
+        pressed = key;
+        pressedFrame = Time.frameCount + 1;
+    }
+
+    public static bool GetKeyDown(KeyCode key) { return key == pressed && Time.frameCount == pressedFrame; }
     public static bool GetMouseButtonDown(int button) { return false; }
 }
 }
