@@ -25,6 +25,8 @@ public class HostTests : IDisposable
         update = new UpdateServer(0, Path.Combine(dir, "files"), UpdateServer.LocalServer(game.Port, "1.0.0"));
         EngineLoop.Reset();
         GamePlayer.LocalPlayer = null;
+        // A new client starts with nothing counted to download, as a new process does.
+        DataSet.NeedUpdateFileSize = 0;
         Application.persistentDataPath = Path.Combine(dir, "client");
         Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");
     }
