@@ -34,6 +34,14 @@ public class GameMapArena : GameMap
     public override void OnShowBattleResult(battle.BattleResultAction action)
     {
         base.OnShowBattleResult(action);
+        // A replay ends on the video panel (play again, exit) instead of the result.
+        if (IsPlayVideo && UIPanelBattleVideo.Instance != null)
+        {
+            if (UIPanelBattleSuccess.Instance != null) UIPanelBattleSuccess.Instance.gameObject.SetActive(false);
+            if (UIPanelBattleFailed.Instance != null) UIPanelBattleFailed.Instance.gameObject.SetActive(false);
+            UIPanelBattleVideo.Instance.gameObject.SetActive(true);
+            return;
+        }
         if( UIPanelBattleSuccess.Instance != null )
         {
             List<long> charactors = new List<long>();

@@ -177,7 +177,7 @@ public static class BattleRequests
         return list;
     }
 
-    static Dictionary<string, object> Group(int id, int groupId, string name)
+    public static Dictionary<string, object> Group(int id, int groupId, string name)
     {
         Dictionary<string, object> g = new Dictionary<string, object>();
         g["id"] = id;
@@ -187,7 +187,7 @@ public static class BattleRequests
         return g;
     }
 
-    static void Place(ServerObject o, int x, int y, int d)
+    public static void Place(ServerObject o, int x, int y, int d)
     {
         o["x"] = x;
         o["y"] = y;
@@ -197,7 +197,7 @@ public static class BattleRequests
     /// <summary>
     /// GameCard.maxhp: the level's and star's base, plus each learnt skill's share of it.
     /// </summary>
-    static int MaxHp(ServerPlayer sp, Tables tables, ServerObject card, config_card row)
+    public static int MaxHp(ServerPlayer sp, Tables tables, ServerObject card, config_card row)
     {
         int r = (int)((row.maxHp1 + (card.Int("level") - 1) * row.maxHp2) * (1 + (card.Int("star") - 1) * tables.world.card_star_hp_rate));
         int total = r;

@@ -1,0 +1,534 @@
+// Part of the stand-in game server: player against player, the ranked arena (W 38-47, 59, 95, 129), the real-time arena (A 0/4/6 and its map) and wave defense (W 36, MAP 0, P 40).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// The ranked arena: every role has a rank, given in the order the roles were made the first time
+/// anyone asks. A fight is decided plainly: the team whose cards' stats weigh more (GameCard.fc's
+/// weights) wins, a tie holds for the defender. Its video is written as the actions the client
+/// plays: each of the losers strikes once, then the winners strike each loser down. A won fight
+/// against a better rank swaps the two ranks. Both players get a GameArenaLog (scene and video,
+/// for replays). Fights a day are world.arena_max_battle_count plus the ones bought; after a fight
+/// the cooldown runs for the world's server-only arena_battle_cd seconds.
+/// </summary>
+public static class PvpRequests
+{
+    // The copies of the cards that a battle's document carries, beside the campaign's map ids.
+    static long nextBattleId = 2000000000;
+
+    const int Width = 8;
+    const int Height = 8;
+
+    public static void Register(GameServer server)
+    {
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetArenaInfo, GetArenaInfo);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ArenaGetOpponent, GetOpponent);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ArenaBattle, ArenaBattle);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ArenaGetRank, GetRank);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ArenaCheckLog, CheckLog);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_PlayVideo, PlayVideo);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ResetJJC_CD, ResetCD);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_BuyAreanFightNum, BuyFightNum);
+    }
+
+    /// <summary>
+    /// A key of config_world that only the server reads.
+    /// </summary>
+    static int World(Tables tables, string key)
+    {
+        object v;
+        Dictionary<string, object> w = (Dictionary<string, object>)fastJSON.JSON.Parse(tables.Read("config_world"));
+        return w.TryGetValue(key, out v) ? Convert.ToInt32(v) : 0;
+    }
+
+    static ServerObject Arena(ServerPlayer sp)
+    {
+        return sp.Get(sp.Player.Link("ArenaMember"));
+    }
+
+    /// <summary>
+    /// Every role gets a rank, after the ones ranked, in the order the roles were made.
+    /// </summary>
+    static List<ServerPlayer> Ranking(GameServer server)
+    {
+        List<ServerPlayer> roles = new List<ServerPlayer>();
+        foreach (ServerPlayer sp in server.accounts.Values)
+        {
+            if (sp.Player != null)
+            {
+                roles.Add(sp);
+            }
+        }
+        roles.Sort((a, b) => a.Player.id.CompareTo(b.Player.id));
+        int last = 0;
+        foreach (ServerPlayer sp in roles)
+        {
+            last = Math.Max(last, Arena(sp).Int("rank"));
+        }
+        foreach (ServerPlayer sp in roles)
+        {
+            if (Arena(sp).Int("rank") == 0)
+            {
+                Arena(sp)["rank"] = ++last;
+                sp.Changed(Arena(sp));
+            }
+        }
+        roles.Sort((a, b) => Arena(a).Int("rank").CompareTo(Arena(b).Int("rank")));
+        return roles;
+    }
+
+    /// <summary>
+    /// The day's count starts again on a new day; the cooldown is synced as the seconds left.
+    /// </summary>
+    static void Refresh(ServerPlayer sp)
+    {
+        ServerObject arena = Arena(sp);
+        if (arena.Int("day") != DateTime.Now.DayOfYear)
+        {
+            arena["day"] = DateTime.Now.DayOfYear;
+            arena["battleCountToday"] = 0;
+        }
+        double left = (new DateTime(arena["cdEnd"] == null ? 0L : (long)arena["cdEnd"]) - DateTime.Now).TotalSeconds;
+        arena["battleCD"] = Math.Max(0, Math.Ceiling(left));
+        sp.Changed(arena);
+    }
+
+    static long[] Team(ServerPlayer sp, long[] group)
+    {
+        List<long> team = new List<long>();
+        foreach (long id in group ?? new long[0])
+        {
+            ServerObject card = sp.Get(id);
+            if (card != null && card.type == ClassType.GameCard && !team.Contains(id))
+            {
+                team.Add(id);
+            }
+        }
+        return team.ToArray();
+    }
+
+    /// <summary>
+    /// GameCard.fc from the card's row, level and star.
+    /// </summary>
+    static int Fc(ServerPlayer sp, Tables tables, ServerObject card)
+    {
+        config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
+        float atk = (row.atk1 + (card.Int("level") - 1) * row.atk2) * (1 + (card.Int("star") - 1) * tables.world.card_star_atk_rate);
+        ServerObject skill2 = sp.Get(card.Link("skill2"));
+        return (int)(BattleRequests.MaxHp(sp, tables, card, row) * 0.17f + atk + (row.eva + row.hit) * 0.15f + row.critical * 0.03f
+            + (row.pdef + row.mdef) * 0.15f + row.sp * 10 + (skill2 != null ? skill2.Int("level") : 0) * 25);
+    }
+
+    static ArenaMemberInfo Info(ServerPlayer sp, Tables tables)
+    {
+        ServerObject p = sp.Player;
+        ServerObject arena = Arena(sp);
+        ArenaMemberInfo info = new ArenaMemberInfo();
+        info.id = p.id;
+        info.name = p.Get<string>("name");
+        info.icon = p.Get<string>("icon");
+        info.level = p.Int("level");
+        info.rank = arena.Int("rank");
+        info.winCount = arena.Int("winCount");
+        info.score = arena.Int("score");
+        info.battleCD = Convert.ToSingle(arena["battleCD"] ?? 0);
+        info.battleCountToday = arena.Int("battleCountToday");
+        List<CardInfo> cards = new List<CardInfo>();
+        foreach (long id in Team(sp, arena.Get<long[]>("cards")))
+        {
+            ServerObject card = sp.Get(id);
+            CardInfo c = new CardInfo();
+            c.id = id;
+            c.baseId = card.Int("baseId");
+            c.level = card.Int("level");
+            c.star = card.Int("star");
+            c.fc = Fc(sp, tables, card);
+            cards.Add(c);
+        }
+        info.cards = cards.ToArray();
+        return info;
+    }
+
+    static object GetArenaInfo(Request req)
+    {
+        Ranking(req.server);
+        Refresh(req.player);
+        GameWorld.Msg_s2c_GetArenaAck ack = new GameWorld.Msg_s2c_GetArenaAck();
+        ack.arenaMember = Info(req.player, req.server.tables);
+        return ack;
+    }
+
+    /// <summary>
+    /// The five roles ranked just above the player, or below for the first.
+    /// </summary>
+    static object GetOpponent(Request req)
+    {
+        List<ServerPlayer> ranking = Ranking(req.server);
+        int at = ranking.IndexOf(req.player);
+        List<ArenaMemberInfo> opponents = new List<ArenaMemberInfo>();
+        for (int i = Math.Max(0, at - 5); i < ranking.Count && opponents.Count < 5; i++)
+        {
+            if (i != at)
+            {
+                Refresh(ranking[i]);
+                opponents.Add(Info(ranking[i], req.server.tables));
+            }
+        }
+        GameWorld.Msg_s2c_GetOpponentAck ack = new GameWorld.Msg_s2c_GetOpponentAck();
+        ack.opponents = opponents.ToArray();
+        return ack;
+    }
+
+    static object GetRank(Request req)
+    {
+        List<ServerPlayer> ranking = Ranking(req.server);
+        List<ArenaMemberInfo> data = new List<ArenaMemberInfo>();
+        for (int i = 0; i < ranking.Count && i < 10; i++)
+        {
+            data.Add(Info(ranking[i], req.server.tables));
+        }
+        GameWorld.Msg_s2c_GetRank ack = new GameWorld.Msg_s2c_GetRank();
+        ack.data = data.ToArray();
+        return ack;
+    }
+
+    static object ArenaBattle(Request req)
+    {
+        ServerPlayer sp = req.player;
+        Tables tables = req.server.tables;
+        GameWorld.Msg_c2s_Battle body = req.Body<GameWorld.Msg_c2s_Battle>();
+        GameWorld.Msg_s2c_BattleAck ack = new GameWorld.Msg_s2c_BattleAck();
+        ack.reward_itemId = new int[0];
+        ack.reward_itemNum = new int[0];
+        List<ServerPlayer> ranking = Ranking(req.server);
+        ServerPlayer target = ranking.Find(o => o.Player.id == body.op);
+        ServerObject arena = Arena(sp);
+        Refresh(sp);
+        long[] team = Team(sp, body.group);
+        if (target == null || target == sp)
+        {
+            ack.result = "error_arena_no_target";
+        }
+        else if (team.Length == 0)
+        {
+            ack.result = "error_group_empty";
+        }
+        else if (arena.Int("battleCountToday") >= tables.world.arena_max_battle_count + sp.Player.Int("buyAreanFightNum"))
+        {
+            ack.result = "error_arena_no_count";
+        }
+        else if (Convert.ToDouble(arena["battleCD"]) > 0)
+        {
+            ack.result = "error_arena_cd";
+        }
+        if (ack.result != null)
+        {
+            return ack;
+        }
+        ack.result = string.Empty;
+        ServerObject targetArena = Arena(target);
+        Refresh(target);
+        long[] targetTeam = Team(target, targetArena.Get<long[]>("cards"));
+        int power = 0, targetPower = 0;
+        foreach (long id in team)
+        {
+            power += Fc(sp, tables, sp.Get(id));
+        }
+        foreach (long id in targetTeam)
+        {
+            targetPower += Fc(target, tables, target.Get(id));
+        }
+        bool victory = power > targetPower;
+
+        List<ServerObject> scene = new List<ServerObject>();
+        ServerObject map = new ServerObject(nextBattleId++, ClassType.GameMapArena);
+        scene.Add(map);
+        List<ServerObject> side = Side(sp, tables, team, 1, scene);
+        List<ServerObject> targetSide = Side(target, tables, targetTeam, 2, scene);
+        Map(map, scene, sp.Player.Get<string>("name"), target.Player.Get<string>("name"));
+        ack.scene = ServerPlayer.Document(scene);
+        ack.video = Video(tables, victory ? side : targetSide, victory ? targetSide : side, victory ? 0 : 1);
+
+        int rank = arena.Int("rank"), targetRank = targetArena.Int("rank");
+        int shift = 0;
+        if (victory && targetRank < rank)
+        {
+            arena["rank"] = targetRank;
+            targetArena["rank"] = rank;
+            shift = rank - targetRank;
+        }
+        arena["battleCountToday"] = arena.Int("battleCountToday") + 1;
+        arena["cdEnd"] = DateTime.Now.AddSeconds(World(tables, "arena_battle_cd")).Ticks;
+        if (victory)
+        {
+            arena["winCount"] = arena.Int("winCount") + 1;
+        }
+        int medals = World(tables, victory ? "arena_win_medal" : "arena_lose_medal");
+        if (medals > 0)
+        {
+            sp.AddItem(GamePlayer.ITEM_MEDAL_ID, medals);
+            ack.reward_itemId = new int[] { GamePlayer.ITEM_MEDAL_ID };
+            ack.reward_itemNum = new int[] { medals };
+        }
+
+        foreach (ServerPlayer owner in new ServerPlayer[] { sp, target })
+        {
+            ServerObject log = owner.Create(ClassType.ClassType_GameArenaLog);
+            log["attackerName"] = sp.Player.Get<string>("name");
+            log["attackerIcon"] = sp.Player.Get<string>("icon");
+            log["attackerLevel"] = sp.Player.Int("level");
+            log["targetName"] = target.Player.Get<string>("name");
+            log["targetIcon"] = target.Player.Get<string>("icon");
+            log["targetLevel"] = target.Player.Int("level");
+            log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+            log["victory"] = victory;
+            log["rankShift"] = shift;
+            log["scene"] = ack.scene;
+            log["video"] = ack.video;
+            log["check"] = owner == sp;
+            ServerObject a = Arena(owner);
+            // The log is created, then added by A 8; the member's sync (whose logs hold it) after.
+            GameArenaMember.Msg_s2c_AddLog add = new GameArenaMember.Msg_s2c_AddLog();
+            add.logId = log.id;
+            if (owner == sp)
+            {
+                req.Send(a.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
+            }
+            else
+            {
+                req.server.Push(owner, a.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
+            }
+            List<long> logs = new List<long>(a.Get<long[]>("logs"));
+            logs.Add(log.id);
+            a["logs"] = logs.ToArray();
+            Refresh(owner);
+        }
+        req.server.Push(target, 0, -1, null);
+        return ack;
+    }
+
+    /// <summary>
+    /// One side's GameCharactors, each with a copy of its card (skills and pilot too), so that a
+    /// replay shows the team as it was and no live card is overwritten.
+    /// </summary>
+    static List<ServerObject> Side(ServerPlayer sp, Tables tables, long[] team, int group, List<ServerObject> scene)
+    {
+        List<ServerObject> side = new List<ServerObject>();
+        for (int i = 0; i < team.Length; i++)
+        {
+            ServerObject card = sp.Get(team[i]);
+            config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
+            ServerObject c = new ServerObject(nextBattleId++, ClassType.GameCharactor);
+            BattleRequests.Place(c, group == 1 ? 2 : Width - 1, 2 + i, group == 1 ? 1 : 3);
+            c["hp"] = BattleRequests.MaxHp(sp, tables, card, row);
+            c["sp"] = row.sp;
+            c["group_id"] = group;
+            c["card"] = Copy(sp, card, scene);
+            c["atk"] = (int)((row.atk1 + (card.Int("level") - 1) * row.atk2) * (1 + (card.Int("star") - 1) * tables.world.card_star_atk_rate));
+            c["skill"] = row.attackSkill != 0 ? row.attackSkill : row.skill1;
+            scene.Add(c);
+            side.Add(c);
+        }
+        return side;
+    }
+
+    static long Copy(ServerPlayer sp, ServerObject o, List<ServerObject> scene)
+    {
+        if (o == null)
+        {
+            return 0;
+        }
+        ServerObject c = new ServerObject(nextBattleId++, o.type);
+        scene.Add(c);
+        foreach (KeyValuePair<string, object> kv in o.keys)
+        {
+            c[kv.Key] = kv.Value;
+        }
+        if (o.type == ClassType.GameCard)
+        {
+            c["owner"] = 0L;
+            c["skill1"] = Copy(sp, sp.Get(o.Link("skill1")), scene);
+            c["skill2"] = Copy(sp, sp.Get(o.Link("skill2")), scene);
+            long driver = Copy(sp, sp.Get(o.Link("driver")), scene);
+            c["driver"] = driver;
+            ServerObject d = scene.Find(x => x.id == driver);
+            if (d != null)
+            {
+                d["card"] = c.id;
+                d["skill1"] = Copy(sp, sp.Get(d.Link("skill1")), scene);
+                d["skill2"] = Copy(sp, sp.Get(d.Link("skill2")), scene);
+            }
+        }
+        return c.id;
+    }
+
+    static void Map(ServerObject map, List<ServerObject> scene, string name, string targetName)
+    {
+        List<object> groups = new List<object>();
+        groups.Add(BattleRequests.Group(1, 0, name));
+        groups.Add(BattleRequests.Group(2, 1, targetName));
+        map["groups"] = groups;
+        map["Tuns"] = 1;
+        map["width"] = Width;
+        map["height"] = Height;
+        map["PlayCamp"] = 1;
+        int[] pass = new int[Width * Height];
+        for (int i = 0; i < pass.Length; i++)
+        {
+            pass[i] = 1;
+        }
+        map["passtable"] = pass;
+        List<long> actors = new List<long>();
+        foreach (ServerObject o in scene)
+        {
+            if (o.type == ClassType.GameCharactor)
+            {
+                actors.Add(o.id);
+            }
+        }
+        map["actors"] = actors.ToArray();
+    }
+
+    /// <summary>
+    /// The actions of the fight: each loser strikes a winner for its attack (leaving it standing),
+    /// then the winners, in turn, strike each loser down; then the end, won by the group_id given.
+    /// </summary>
+    static string Video(Tables tables, List<ServerObject> winners, List<ServerObject> losers, int winner)
+    {
+        List<object> actions = new List<object>();
+        Dictionary<long, int> hp = new Dictionary<long, int>();
+        foreach (ServerObject c in winners)
+        {
+            hp[c.id] = c.Int("hp");
+        }
+        for (int i = 0; i < losers.Count && winners.Count > 0; i++)
+        {
+            ServerObject target = winners[i % winners.Count];
+            int damage = Math.Min(losers[i].Int("atk"), hp[target.id] - 1);
+            hp[target.id] -= damage;
+            actions.Add(Strike(losers[i], target, damage));
+        }
+        for (int i = 0; i < losers.Count && winners.Count > 0; i++)
+        {
+            actions.Add(Strike(winners[i % winners.Count], losers[i], losers[i].Int("hp")));
+        }
+        Dictionary<string, object> end = new Dictionary<string, object>();
+        end["type"] = (int)battle.ActionType.BattleEnd;
+        end["user"] = 0L;
+        end["winner"] = winner;
+        actions.Add(end);
+        Dictionary<string, object> video = new Dictionary<string, object>();
+        video["actions"] = actions;
+        return fastJSON.JSON.ToJSON(video);
+    }
+
+    static Dictionary<string, object> Strike(ServerObject user, ServerObject target, int damage)
+    {
+        Dictionary<string, object> d = new Dictionary<string, object>();
+        d["target"] = target.id;
+        d["flag"] = (int)battle.DamageType.Damage;
+        d["hp"] = damage;
+        d["absorb"] = 0;
+        d["sp"] = 0;
+        d["en"] = 0;
+        d["rage"] = 0;
+        d["statePlus"] = new int[0];
+        Dictionary<string, object> attack = new Dictionary<string, object>();
+        attack["skillId"] = user.Int("skill");
+        attack["user"] = user.id;
+        attack["x"] = target.Int("x");
+        attack["y"] = target.Int("y");
+        attack["damages"] = new List<object> { d };
+        Dictionary<string, object> a = new Dictionary<string, object>();
+        a["type"] = (int)battle.ActionType.UseSkill;
+        a["user"] = user.id;
+        a["attack"] = attack;
+        return a;
+    }
+
+    /// <summary>
+    /// The player has seen every log.
+    /// </summary>
+    static object CheckLog(Request req)
+    {
+        foreach (long id in Arena(req.player).Get<long[]>("logs"))
+        {
+            ServerObject log = req.player.Get(id);
+            log["check"] = true;
+            req.player.Changed(log);
+        }
+        GameWorld.Msg_s2c_GetLog ack = new GameWorld.Msg_s2c_GetLog();
+        ack.data = string.Empty;
+        return ack;
+    }
+
+    static object PlayVideo(Request req)
+    {
+        ServerObject log = req.player.Get(req.Body<GameWorld.Msg_c2s_PlayVideo>().vedioId);
+        GameWorld.Msg_s2c_PlayVideoAck ack = new GameWorld.Msg_s2c_PlayVideoAck();
+        if (log == null || log.type != ClassType.ClassType_GameArenaLog)
+        {
+            ack.error = "error_video_not_exist";
+            return ack;
+        }
+        ack.error = string.Empty;
+        ack.static_map = req.server.tables.world.arena_static_map;
+        ack.scene = log.Get<string>("scene");
+        ack.video = log.Get<string>("video");
+        ack.victory = (bool)log["victory"];
+        ack.attackerName = log.Get<string>("attackerName");
+        ack.attackerIcon = log.Get<string>("attackerIcon");
+        ack.attackerLevel = log.Int("attackerLevel");
+        ack.targetName = log.Get<string>("targetName");
+        ack.targetIcon = log.Get<string>("targetIcon");
+        ack.targetLevel = log.Int("targetLevel");
+        return ack;
+    }
+
+    /// <summary>
+    /// Ends the cooldown for the world's server-only arena_reset_cd_cost diamonds.
+    /// </summary>
+    static object ResetCD(Request req)
+    {
+        GameWorld.Msg_s2c_BuyAreanFightNumAck ack = new GameWorld.Msg_s2c_BuyAreanFightNumAck();
+        ServerObject arena = Arena(req.player);
+        Refresh(req.player);
+        int cost = World(req.server.tables, "arena_reset_cd_cost");
+        if (Convert.ToDouble(arena["battleCD"]) <= 0)
+        {
+            ack.error = "error_arena_no_cd";
+        }
+        else if (req.player.Item(GamePlayer.ITEM_DIAMOND_ID) < cost)
+        {
+            ack.error = "error_not_enough_diamond";
+        }
+        else
+        {
+            req.player.AddItem(GamePlayer.ITEM_DIAMOND_ID, -cost);
+            arena["cdEnd"] = DateTime.Now.Ticks;
+            Refresh(req.player);
+            ack.error = string.Empty;
+        }
+        return ack;
+    }
+
+    /// <summary>
+    /// One more fight today for the world's server-only arena_buy_count_cost diamonds.
+    /// </summary>
+    static object BuyFightNum(Request req)
+    {
+        GameWorld.Msg_s2c_BuyAreanFightNumAck ack = new GameWorld.Msg_s2c_BuyAreanFightNumAck();
+        int cost = World(req.server.tables, "arena_buy_count_cost");
+        if (req.player.Item(GamePlayer.ITEM_DIAMOND_ID) < cost)
+        {
+            ack.error = "error_not_enough_diamond";
+            return ack;
+        }
+        req.player.AddItem(GamePlayer.ITEM_DIAMOND_ID, -cost);
+        req.player.Player["buyAreanFightNum"] = req.player.Player.Int("buyAreanFightNum") + 1;
+        req.player.Changed(req.player.Player);
+        ack.error = string.Empty;
+        return ack;
+    }
+}

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Player against player: the ranked arena against another account on the same server, the
+/// real-time arena's matching and battle, and wave defense.
+/// </summary>
+[Collection("EngineLoop")]
+public class PvpTests : ClientTest
+{
+    /// <summary>
+    /// Another player: a raw client speaking the frames, with a role of its own.
+    /// </summary>
+    class Peer : IDisposable
+    {
+        readonly TcpClient tcp;
+        readonly List<Msg> got = new List<Msg>();
+        public readonly ServerPlayer player;
+
+        public Peer(GameServer game, string account, string name)
+        {
+            tcp = new TcpClient("127.0.0.1", game.Port);
+            new Thread(Read) { IsBackground = true }.Start();
+            GameWorld.Msg_c2s_Login login = new GameWorld.Msg_c2s_Login();
+            login.user = account;
+            login.password = "pw";
+            Send(1, (int)GameWorld.MsgType.eMT_c2s_Login, login);
+            Wait(1, (int)GameWorld.MsgType.eMT_s2c_LoginAck);
+            GameWorld.Msg_c2s_CreatePlayer role = new GameWorld.Msg_c2s_CreatePlayer();
+            role.name = name;
+            role.icon = "icon";
+            Send(1, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, role);
+            Wait(1, (int)GameWorld.MsgType.eMT_s2c_CreatePlayerAck);
+            lock (game.accounts)
+            {
+                player = game.accounts[account];
+            }
+        }
+
+        public long Id(int classType)
+        {
+            return player.objects.Find(o => o.type == classType).id;
+        }
+
+        public long[] Team
+        {
+            get { return new long[] { Id(ClassType.GameCard) }; }
+        }
+
+        public void Send(long id, int type, object body)
+        {
+            byte[] frame = new Msg(id, type, body).Encode();
+            tcp.GetStream().Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>
+        /// Sends and waits for the answer to the same object, type + 1.
+        /// </summary>
+        public T Ask<T>(long id, int type, object body)
+        {
+            Send(id, type, body);
+            return Wait(id, type + 1).BodyToObject<T>();
+        }
+
+        public Msg Wait(long id, int type)
+        {
+            for (int i = 0; i < 500; i++)
+            {
+                lock (got)
+                {
+                    Msg m = got.Find(f => f.ID == id && f.Type == type);
+                    if (m != null)
+                    {
+                        got.Remove(m);
+                        return m;
+                    }
+                }
+                Thread.Sleep(10);
+            }
+            throw new TimeoutException("no frame " + id + " " + type);
+        }
+
+        /// <summary>
+        /// Wins the first level n times over, as its battle reports: the card gains exp.
+        /// </summary>
+        public void PassFirstLevel(int times)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+                enter.levelId = 1;
+                enter.group = Team;
+                Assert.Equal(string.Empty, Ask<GameWorld.Msg_s2c_EnterLevelAck>(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter).result);
+                GamePlayer.Msg_c2s_PassLevel pass = new GamePlayer.Msg_c2s_PassLevel();
+                pass.level_id = 1;
+                pass.result = true;
+                pass.star = 3;
+                Assert.Equal(string.Empty, Ask<GamePlayer.Msg_s2c_PassLevelAck>(player.Player.id, (int)GamePlayer.MsgType.eMT_c2s_PassLevel, pass).error);
+            }
+        }
+
+        void Read()
+        {
+            byte[] buf = new byte[1 << 20];
+            int count = 0, n;
+            try
+            {
+                while ((n = tcp.GetStream().Read(buf, count, buf.Length - count)) > 0)
+                {
+                    count += n;
+                    int offset = 0;
+                    Msg m;
+                    while ((m = Msg.Decode(buf, ref offset, count)) != null)
+                    {
+                        lock (got)
+                        {
+                            got.Add(m);
+                        }
+                    }
+                    Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
+                    count -= offset;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
+        }
+    }
+
+    /// <summary>
+    /// A role past the first level at the given level (its functions open), on the main screen.
+    /// </summary>
+    MainTable AtLevel(string account, string name, int level)
+    {
+        NewRole(account, name);
+        lock (game.accounts)
+        {
+            ServerPlayer sp = game.accounts[account];
+            sp.Player.Get<int[]>("score")[0] = 3;
+            sp.Player["level"] = level;
+            game.builder.OpenStates(sp);
+        }
+        NewClient();
+        LogIn(account, "pw");
+        return Wait(() => MainTable.Instance);
+    }
+
+    static GameWorld.Msg_c2s_Battle Battle(long op, long[] group)
+    {
+        GameWorld.Msg_c2s_Battle m = new GameWorld.Msg_c2s_Battle();
+        m.op = op;
+        m.group = group;
+        return m;
+    }
+
+    static bool Active(MonoBehaviour panel)
+    {
+        return panel != null && panel.gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void RankedFightSwapsRanksAndTheRecordReplays()
+    {
+        MainTable main = AtLevel("ann", "Ann", 10);
+        long ann = GamePlayer.LocalPlayer.GetID();
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            // Bob's robot gains a level; he attacks Ann, ranked above him, and takes her rank.
+            bob.PassFirstLevel(5);
+            GameWorld.Msg_s2c_GetArenaAck info = bob.Ask<GameWorld.Msg_s2c_GetArenaAck>(1, (int)GameWorld.MsgType.eMT_c2s_GetArenaInfo, null);
+            Assert.Equal(2, info.arenaMember.rank);
+            GameWorld.Msg_s2c_BattleAck won = bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, (int)GameWorld.MsgType.eMT_c2s_ArenaBattle, Battle(ann, bob.Team));
+            Assert.Equal(string.Empty, won.result);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.logs.Count == 1);
+
+            Click(main.btns[2]);
+            UIJJC jjc = Wait(() => UIJJC.Instance);
+            RunUntil(() => jjc.labelRank.text == "2" && jjc.opponentGrid.transform.childCount == 1);
+            Transform row = jjc.opponentGrid.transform.GetChild(0);
+            Assert.Equal("Bob", row.Find("Name").GetComponent<UILabel>().text);
+            Assert.Equal(1, game.accounts["bob"].Get(game.accounts["bob"].Player.Link("ArenaMember")).Int("rank"));
+
+            // Ann's weaker robot loses: the video plays to the failed panel, the ranks stay.
+            Click(row.Find("Fight"));
+            RunUntil(() => GameMap.Instance is GameMapArena, 600);
+            GameMap map = GameMap.Instance;
+            Assert.Equal(2, map.aStar.actors.Count);
+            RunUntil(() => Active(UIPanelBattleFailed.Instance), 3000);
+            Assert.False(Active(UIPanelBattleSuccess.Instance));
+            Assert.Equal(2, GamePlayer.LocalPlayer.ArenaMember.rank);
+            Assert.Equal(1, GamePlayer.LocalPlayer.ArenaMember.arenaBattleCountToday);
+            Assert.Equal(2, GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_MEDAL_ID - 1]);
+            EngineLoop.Step();
+            Click(UIPanelBattleFailed.Instance.spriteBG);
+            jjc = Wait(() => UIJJC.Instance);
+
+            // The records: Ann's fight, then Bob's, replayed to the video panel.
+            Click(jjc.btnRecord);
+            RunUntil(() => jjc.recordGrid.transform.childCount == 2);
+            Transform record = jjc.recordGrid.transform.GetChild(1);
+            Assert.Equal("Bob", record.Find("Attacker").GetComponent<UILabel>().text);
+            Assert.Equal("1", record.Find("Shift").GetComponent<UILabel>().text);
+            Click(record.Find("Replay"));
+            RunUntil(() => Active(UIPanelBattleVideo.Instance), 3000);
+            EngineLoop.Step();
+            Assert.Equal("Bob", UIPanelBattleVideo.Instance.labelAttackerName.text);
+            Assert.Equal("Ann", UIPanelBattleVideo.Instance.labelTargetName.text);
+            Assert.False(Active(UIPanelBattleFailed.Instance));
+        }
+    }
+}
