@@ -27,7 +27,12 @@ public static class BattleScene
         }
         GameObject map = (GameObject)Resources.Load("GameMapFB");
         map.GetComponent<GameMapFB>();
-        engine.ObjectList = new GameObject[] { map };
+        // The defense and real-time arena maps are hand-played too, with the same markers.
+        GameObject defense = (GameObject)Resources.Load("GameMapDefense");
+        defense.GetComponent<GameMapDefense>();
+        GameObject arena2 = (GameObject)Resources.Load("GameMapArena2");
+        arena2.GetComponent<GameMapArena2>();
+        engine.ObjectList = new GameObject[] { map, defense, arena2 };
         // The level-up popup's root is the parent of its LevelupControl, which Close destroys.
         ((GameObject)Resources.Load("UILevelUp")).transform.Find("LevelUp").GetComponent<LevelupControl>();
     }

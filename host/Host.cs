@@ -96,5 +96,7 @@ public static class Host
         {
             ui.UIList[i] = (GameObject)Resources.Load("UIList" + i);
         }
+        // The main menu moves aside under popups.
+        ui.UIList[3].GetComponent<UIMainPanelMove>();
     }
 }

@@ -30,6 +30,9 @@ public static class PvpRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_PlayVideo, PlayVideo);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_ResetJJC_CD, ResetCD);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_BuyAreanFightNum, BuyFightNum);
+        server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_EnterDefense, EnterDefense);
+        server.On(ClassType.GameMapDefense, (int)GameMapDefense.MsgType.eMT_c2s_BattleResult, DefenseResult);
+        server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_GetDefReward, GetDefReward);
     }
 
     /// <summary>
@@ -529,6 +532,138 @@ public static class PvpRequests
         req.player.Player["buyAreanFightNum"] = req.player.Player.Int("buyAreanFightNum") + 1;
         req.player.Changed(req.player.Player);
         ack.error = string.Empty;
+        return ack;
+    }
+
+    /// <summary>
+    /// Wave defense: one defense a day (def_id_today), open at its row's level. The map document
+    /// is an empty GameMapDefense of that defense; the client builds the squad and the waves
+    /// (GameMapDefense.InitCreate) and plays them, then reports the last wave passed (MAP 0), kept
+    /// as the player's server-only def_pass. A wave passed gives its reward once (P 40): the
+    /// config_def_level row's server-only keys gold, def_money (V coins) and items.
+    /// </summary>
+    static object EnterDefense(Request req)
+    {
+        ServerPlayer sp = req.player;
+        ServerObject p = sp.Player;
+        int id = req.Body<GameWorld.Msg_c2s_EnterDefense>().defenseId;
+        config_defense row = req.server.tables.Row<config_defense>("config_defense", id);
+        GameWorld.Msg_s2c_EnterDefenseAck ack = new GameWorld.Msg_s2c_EnterDefenseAck();
+        if (row == null)
+        {
+            ack.error = "error_defense_not_exist";
+            return ack;
+        }
+        if (row.level > p.Int("level"))
+        {
+            ack.error = "error_level_not_enough";
+            return ack;
+        }
+        if (p.Int("def_day") != DateTime.Now.DayOfYear)
+        {
+            p["def_day"] = DateTime.Now.DayOfYear;
+            p["def_id_today"] = 0;
+        }
+        if (p.Int("def_id_today") != 0 && p.Int("def_id_today") != id)
+        {
+            ack.error = "error_defense_today";
+            return ack;
+        }
+        if (p.Int("def_id_today") == 0)
+        {
+            p["def_id_today"] = id;
+            p["def_pass"] = -1;
+            p["def_battle_reward"] = new bool[GamePlayer.MAX_DEF_LEVEL_COUNT];
+        }
+        sp.Changed(p);
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncDefense, Defense(p));
+
+        ServerObject map = new ServerObject(nextBattleId++, ClassType.GameMapDefense);
+        map["groups"] = new List<object>();
+        map["Tuns"] = 1;
+        map["width"] = Width;
+        map["height"] = Height;
+        map["PlayCamp"] = 0;
+        int[] pass = new int[Width * Height];
+        for (int i = 0; i < pass.Length; i++)
+        {
+            pass[i] = 1;
+        }
+        map["passtable"] = pass;
+        map["actors"] = new long[0];
+        map["defense"] = id;
+        map["group_index"] = 0;
+        map["enemys"] = new long[0];
+        req.server.shared[map.id] = map;
+        ack.error = string.Empty;
+        ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(new List<ServerObject> { map }));
+        defenseMaps[map.id] = sp;
+        return ack;
+    }
+
+    static readonly Dictionary<long, ServerPlayer> defenseMaps = new Dictionary<long, ServerPlayer>();
+
+    static GamePlayer.Msg_s2c_SyncDefense Defense(ServerObject p)
+    {
+        GamePlayer.Msg_s2c_SyncDefense m = new GamePlayer.Msg_s2c_SyncDefense();
+        m.def_battle_count = p.Int("def_id_today");
+        m.def_battle_reward = p.Get<bool[]>("def_battle_reward");
+        return m;
+    }
+
+    static object DefenseResult(Request req)
+    {
+        ServerPlayer sp;
+        if (defenseMaps.TryGetValue(req.msg.ID, out sp) && sp == req.player)
+        {
+            int passlevel = req.Body<GameMapDefense.Msg_c2s_BattleResult>().passlevel;
+            sp.Player["def_pass"] = Math.Max(sp.Player.Int("def_pass"), passlevel);
+        }
+        return null;
+    }
+
+    static object GetDefReward(Request req)
+    {
+        ServerPlayer sp = req.player;
+        ServerObject p = sp.Player;
+        int n = req.Body<GamePlayer.Msg_c2s_DefGetReward>().enemyGroupNumber;
+        bool[] got = p.Get<bool[]>("def_battle_reward");
+        GamePlayer.Msg_s2c_DefGetRewardAck ack = new GamePlayer.Msg_s2c_DefGetRewardAck();
+        ack.items = new int[0];
+        List<object> rows = (List<object>)fastJSON.JSON.Parse(req.server.tables.Read("config_def_level"));
+        List<Dictionary<string, object>> waves = new List<Dictionary<string, object>>();
+        foreach (object r in rows)
+        {
+            Dictionary<string, object> w = (Dictionary<string, object>)r;
+            if (Convert.ToInt32(w["defId"]) == p.Int("def_id_today"))
+            {
+                waves.Add(w);
+            }
+        }
+        if (n < 1 || n > waves.Count || n > got.Length || p["def_pass"] == null || n > p.Int("def_pass") + 1)
+        {
+            ack.error = "error_def_not_pass";
+            return ack;
+        }
+        if (got[n - 1])
+        {
+            ack.error = "error_def_reward_got";
+            return ack;
+        }
+        got[n - 1] = true;
+        Dictionary<string, object> wave = waves[n - 1];
+        ack.error = string.Empty;
+        ack.gold = wave.ContainsKey("gold") ? Convert.ToInt32(wave["gold"]) : 0;
+        ack.def_money = wave.ContainsKey("def_money") ? Convert.ToInt32(wave["def_money"]) : 0;
+        ack.items = wave.ContainsKey("items") ? ((List<object>)wave["items"]).ConvertAll(Convert.ToInt32).ToArray() : new int[0];
+        sp.AddItem(GamePlayer.ITEM_GOLD_ID, ack.gold);
+        sp.AddItem(GamePlayer.ITEM_VB_ID, ack.def_money);
+        foreach (int item in ack.items)
+        {
+            sp.AddItem(item, 1);
+        }
+        sp.Changed(p);
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncDefense, Defense(p));
         return ack;
     }
 }

@@ -137,17 +137,17 @@ public class PvpTests : ClientTest
     }
 
     /// <summary>
-    /// A role past the first level at the given level (its functions open), on the main screen.
+    /// A role past the first level whose function is open (as at the level that opens it), on the
+    /// main screen.
     /// </summary>
-    MainTable AtLevel(string account, string name, int level)
+    MainTable Opened(string account, string name, GamePlayer.Functions function)
     {
         NewRole(account, name);
         lock (game.accounts)
         {
             ServerPlayer sp = game.accounts[account];
             sp.Player.Get<int[]>("score")[0] = 3;
-            sp.Player["level"] = level;
-            game.builder.OpenStates(sp);
+            sp.Player.Get<bool[]>("open_states")[(int)function] = true;
         }
         NewClient();
         LogIn(account, "pw");
@@ -170,7 +170,7 @@ public class PvpTests : ClientTest
     [Fact]
     public void RankedFightSwapsRanksAndTheRecordReplays()
     {
-        MainTable main = AtLevel("ann", "Ann", 10);
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.Arena);
         long ann = GamePlayer.LocalPlayer.GetID();
         using (Peer bob = new Peer(game, "bob", "Bob"))
         {
@@ -216,5 +216,118 @@ public class PvpTests : ClientTest
             Assert.Equal("Ann", UIPanelBattleVideo.Instance.labelTargetName.text);
             Assert.False(Active(UIPanelBattleFailed.Instance));
         }
+    }
+
+    static bool Over()
+    {
+        return Active(UIPanelBattleSuccess.Instance) || Active(UIPanelBattleFailed.Instance);
+    }
+
+    /// <summary>
+    /// Runs the frames until the player may act, a dialog asks, or the battle has ended.
+    /// </summary>
+    static void Idle()
+    {
+        RunUntil(() => !BattleScene.Busy || UIDialog.Instance != null || Over(), 2000);
+    }
+
+    static void Tap(int x, int y)
+    {
+        Input.Tap(BattleScene.ScreenPoint(x, y));
+        EngineLoop.Run(3);
+        Idle();
+    }
+
+    static List<GameBattler> Battlers(GameMapHand map, bool player)
+    {
+        return map.aStar.actors.FindAll(a => a is GameBattler && ((GameBattler)a).hp > 0 && (((GameBattler)a).group == map.LocalPlayerGroup) == player).ConvertAll(a => (GameBattler)a);
+    }
+
+    /// <summary>
+    /// On each of the player's turns each robot walks next to the nearest enemy and strikes it; a
+    /// wave cleared asks whether to go on, and the player goes on.
+    /// </summary>
+    static void Fight(GameMapHand map)
+    {
+        for (int turn = 0; turn < 60 && !Over(); turn++)
+        {
+            Idle();
+            if (UIDialog.Instance != null)
+            {
+                GameObject goOn = UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject;
+                UIEventListener.Get(goOn).onClick(goOn);
+                EngineLoop.Run(3);
+                continue;
+            }
+            List<GameBattler> robots = Battlers(map, true);
+            List<GameBattler> enemys = Battlers(map, false);
+            if (Over() || robots.Count == 0 || enemys.Count == 0 || map.PlayCamp != map.LocalPlayerGroup.id)
+            {
+                EngineLoop.Run(3);
+                continue;
+            }
+            GameBattler robot = map.target != null && robots.Contains(map.target) ? map.target : robots[0];
+            enemys.Sort((a, b) => battle.BattleAStar.Distance(robot, a).CompareTo(battle.BattleAStar.Distance(robot, b)));
+            GameBattler enemy = enemys[0];
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                // Towards the cell beside the enemy, as far as the robot walks in a turn.
+                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
+                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
+                int steps = robot.movement();
+                int dx = Math.Max(-steps, Math.Min(steps, x - robot.x));
+                int dy = Math.Max(-(steps - Math.Abs(dx)), Math.Min(steps - Math.Abs(dx), y - robot.y));
+                Tap(robot.x + dx, robot.y + dy);
+            }
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                Click(UIPanelSkillList.Instance.btnWait);
+                EngineLoop.Run(3);
+                Idle();
+                continue;
+            }
+            Tap(enemy.x, enemy.y);
+        }
+        RunUntil(Over, 2000);
+    }
+
+    [Fact]
+    public void DefenseWavesArePlayedToTheirReward()
+    {
+        MainTable main = Opened("dan", "Dan", GamePlayer.Functions.VFight);
+        Click(main.btns[5]);
+        PopVFightChoiceDifficultyPanel choice = Wait(() => PopVFightChoiceDifficultyPanel.Instance);
+        Assert.False(choice.dif[1].isEnabled);
+        Click(choice.dif[0]);
+        UIVFighting vf = Wait(() => UIVFighting.Instance);
+        Assert.Equal("0/2", vf.labelWave.text);
+        Assert.Equal(GamePlayer.LocalPlayer.Group[0], MapInfo.Info.cards[0]);
+
+        // No wave passed yet: no reward.
+        Click(vf.btnReward);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal("error_def_not_pass", UIDialog.Instance.labelText.text);
+        Click(UIDialog.Instance);
+        RunUntil(() => UIDialog.Instance == null);
+
+        Click(vf.btnFight);
+        GameMapDefense map = null;
+        RunUntil(() => (map = GameMap.Instance as GameMapDefense) != null && Active(UIPanelSkillList.Instance), 600);
+        Assert.Equal(1, GamePlayer.LocalPlayer.def_id_today);
+        Fight(map);
+        Assert.True(Active(UIPanelBattleSuccess.Instance));
+        RunUntil(() => game.accounts["dan"].Player.Int("def_pass") == 1);
+
+        EngineLoop.Run(40);
+        Click(UIPanelBattleSuccess.Instance.btnReturn.transform);
+        vf = Wait(() => UIVFighting.Instance);
+        Assert.Equal("2/2", vf.labelWave.text);
+        int gold = GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_GOLD_ID - 1];
+        Click(vf.btnReward);
+        RunUntil(() => Active(vf.rewardPanel));
+        Assert.Equal("X100", vf.rewardPanel.goldnum.text);
+        Assert.Equal("X10", vf.rewardPanel.vcoinnum.text);
+        Assert.Equal(gold + 100, GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_GOLD_ID - 1]);
+        Assert.True(GamePlayer.LocalPlayer.def_battle_reward[0]);
     }
 }
