@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class BattleScene
 {
-    static readonly Type[] Panels = { typeof(UIPanelHUD), typeof(UIPanelBattler), typeof(UIPanelAction), typeof(UIPanelSkillList), typeof(UIPanelAutoBattlers), typeof(UIPanelBattleSuccess), typeof(UIPanelBattleFailed), typeof(UIPanelBattleVideo) };
+    static readonly Type[] Panels = { typeof(UIPanelHUD), typeof(UIPanelBattler), typeof(UIPanelAction), typeof(UIPanelSkillList), typeof(UIPanelAutoBattlers), typeof(UIPanelBattleSuccess), typeof(UIPanelBattleFailed), typeof(UIPanelBattleVideo), typeof(UITunAnim) };
 
     /// <summary>
     /// Gives the battle's prefabs their components, once the start scene is made.

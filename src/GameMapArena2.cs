@@ -49,7 +49,7 @@ public class GameMapArena2 : GameMapHand
         // that point.
         foreach (GameActor a in aStar._actors)
         {
-            if (a as GameBattler != null && LocalPlayerGroup != null && (a as GameBattler).group.id == LocalPlayerGroup.group_id)
+            if (a as GameBattler != null && LocalPlayerGroup != null && (a as GameBattler).group.id == LocalPlayerGroup.id)
             {
                 target = a as GameBattler;
                 return;

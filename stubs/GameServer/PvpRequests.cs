@@ -33,6 +33,15 @@ public static class PvpRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_EnterDefense, EnterDefense);
         server.On(ClassType.GameMapDefense, (int)GameMapDefense.MsgType.eMT_c2s_BattleResult, DefenseResult);
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_GetDefReward, GetDefReward);
+        server.On(ClassType.ClassType_GameArenaMember, (int)GameArenaMember.MsgType.eMT_c2s_Start, Start);
+        server.On(ClassType.ClassType_GameArenaMember, (int)GameArenaMember.MsgType.eMT_c2s_Ready, Ready);
+        server.On(ClassType.ClassType_GameArenaMember, (int)GameArenaMember.MsgType.eMT_c2s_Leave, Leave);
+        server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_Move, Move);
+        server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_Skill, Skill);
+        server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_ActionEnd, Wait);
+        server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_Back, Back);
+        server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_AutoBattle, AutoBattle);
+        server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_ExitMap, ExitMap);
     }
 
     /// <summary>
@@ -665,5 +674,401 @@ public static class PvpRequests
         sp.Changed(p);
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncDefense, Defense(p));
         return ack;
+    }
+
+    /// <summary>
+    /// The real-time arena: two players searching (A 0) are matched, both are told (A 2), and once
+    /// both are ready (A 4) both get the battle document (A 5), a GameMapArena2 whose group 1 is
+    /// the one who searched first, with the teams of their groups (first five). The server then
+    /// applies each player's move, strike, wait and step back on their turn and pushes the action
+    /// to both (MAP 0); a turn passes (AddTun) when every unit of the side has acted. A strike
+    /// does the striker's attack times the skill's atkFactor. A side with no units left, or whose
+    /// player leaves the map, loses (BattleEnd); the winner's member counts a win, and both get a
+    /// log (A 8). Leaving before the battle puts the partner back in the queue (A 3).
+    /// </summary>
+    class Match
+    {
+        public ServerPlayer[] players = new ServerPlayer[2];
+        public bool[] ready = new bool[2];
+        public ServerObject map;
+        public List<ServerObject> scene;
+        public readonly HashSet<long> acted = new HashSet<long>();
+        public readonly Dictionary<long, int[]> last = new Dictionary<long, int[]>();
+        public bool over;
+    }
+
+    static readonly Dictionary<GameServer, List<ServerPlayer>> queues = new Dictionary<GameServer, List<ServerPlayer>>();
+    static readonly Dictionary<ServerPlayer, Match> matches = new Dictionary<ServerPlayer, Match>();
+    static readonly Dictionary<long, Match> maps = new Dictionary<long, Match>();
+
+    static List<ServerPlayer> Queue(GameServer server)
+    {
+        List<ServerPlayer> q;
+        if (!queues.TryGetValue(server, out q))
+        {
+            q = new List<ServerPlayer>();
+            queues[server] = q;
+        }
+        return q;
+    }
+
+    static long[] RealTeam(ServerPlayer sp)
+    {
+        long[] groups = sp.Player.Get<long[]>("groups");
+        return Team(sp, groups.Length > 5 ? groups[..5] : groups);
+    }
+
+    static object Start(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameArenaMember.Msg_s2c_StartAck ack = new GameArenaMember.Msg_s2c_StartAck();
+        List<ServerPlayer> queue = Queue(req.server);
+        if (queue.Contains(sp) || matches.ContainsKey(sp))
+        {
+            ack.error = "error_arena_in_match";
+            return ack;
+        }
+        if (RealTeam(sp).Length == 0)
+        {
+            ack.error = "error_group_empty";
+            return ack;
+        }
+        ack.error = string.Empty;
+        ack.av_wait_time = req.server.tables.world.arena2_wait_time;
+        req.Send(req.msg.ID, req.ackType, ack);
+        ServerPlayer other = queue.Find(o => o.connection != null);
+        if (other == null)
+        {
+            queue.Add(sp);
+            return null;
+        }
+        queue.Remove(other);
+        Match m = new Match();
+        m.players[0] = other;
+        m.players[1] = sp;
+        matches[other] = m;
+        matches[sp] = m;
+        for (int i = 0; i < 2; i++)
+        {
+            GameArenaMember.Msg_s2c_NotifyReady notify = new GameArenaMember.Msg_s2c_NotifyReady();
+            notify.target = Info(m.players[1 - i], req.server.tables);
+            notify.target.cards = Array.ConvertAll(RealTeam(m.players[1 - i]), id => Card(m.players[1 - i], req.server.tables, id));
+            SendTo(req, m.players[i], Arena(m.players[i]).id, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady, notify);
+        }
+        return null;
+    }
+
+    static CardInfo Card(ServerPlayer sp, Tables tables, long id)
+    {
+        ServerObject card = sp.Get(id);
+        CardInfo c = new CardInfo();
+        c.id = id;
+        c.baseId = card.Int("baseId");
+        c.level = card.Int("level");
+        c.star = card.Int("star");
+        c.fc = Fc(sp, tables, card);
+        return c;
+    }
+
+    /// <summary>
+    /// A frame to the requester goes with the answer; to another player, pushed to its connection.
+    /// </summary>
+    static void SendTo(Request req, ServerPlayer to, long id, int type, object body)
+    {
+        if (to == req.player)
+        {
+            req.Send(id, type, body);
+        }
+        else
+        {
+            req.server.Push(to, id, type, body);
+        }
+    }
+
+    static object Ready(Request req)
+    {
+        ServerPlayer sp = req.player;
+        Match m;
+        GameArenaMember.Msg_s2c_ReadyAck ack = new GameArenaMember.Msg_s2c_ReadyAck();
+        if (!matches.TryGetValue(sp, out m) || m.map != null)
+        {
+            ack.error = "error_arena_not_matched";
+            return ack;
+        }
+        m.ready[Array.IndexOf(m.players, sp)] = true;
+        if (!m.ready[0] || !m.ready[1])
+        {
+            return null;
+        }
+        Tables tables = req.server.tables;
+        m.scene = new List<ServerObject>();
+        m.map = new ServerObject(nextBattleId++, ClassType.GameMapArena2);
+        m.scene.Add(m.map);
+        Side(m.players[0], tables, RealTeam(m.players[0]), 1, m.scene);
+        Side(m.players[1], tables, RealTeam(m.players[1]), 2, m.scene);
+        Map(m.map, m.scene, m.players[0].Player.Get<string>("name"), m.players[1].Player.Get<string>("name"));
+        m.map["defender"] = 0L;
+        m.map["waitTimer"] = (double)tables.world.arena2_action_time;
+        req.server.shared[m.map.id] = m.map;
+        maps[m.map.id] = m;
+        ack.error = string.Empty;
+        ack.scene = ServerPlayer.Document(m.scene);
+        foreach (ServerPlayer p in m.players)
+        {
+            SendTo(req, p, Arena(p).id, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck, ack);
+        }
+        return null;
+    }
+
+    static object Leave(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GameArenaMember.Msg_s2c_LeaveAck ack = new GameArenaMember.Msg_s2c_LeaveAck();
+        Match m;
+        if (Queue(req.server).Remove(sp))
+        {
+            ack.error = string.Empty;
+        }
+        else if (matches.TryGetValue(sp, out m) && m.map == null)
+        {
+            ack.error = string.Empty;
+            ServerPlayer other = m.players[0] == sp ? m.players[1] : m.players[0];
+            matches.Remove(sp);
+            matches.Remove(other);
+            Queue(req.server).Add(other);
+            req.server.Push(other, Arena(other).id, (int)GameArenaMember.MsgType.eMT_s2c_NotifyRestart, null);
+        }
+        else
+        {
+            ack.error = "error_arena_not_in_match";
+        }
+        return ack;
+    }
+
+    /// <summary>
+    /// The match of the map, and the requester's unit named, if it is theirs to act with now.
+    /// </summary>
+    static ServerObject Turn(Request req, long battler, out Match m)
+    {
+        if (!maps.TryGetValue(req.msg.ID, out m) || m.over)
+        {
+            return null;
+        }
+        int group = Array.IndexOf(m.players, req.player) + 1;
+        ServerObject unit = m.scene.Find(o => o.id == battler && o.type == ClassType.GameCharactor);
+        if (group == 0 || unit == null || unit.Int("group_id") != group || m.map.Int("PlayCamp") != group || unit.Int("hp") <= 0 || m.acted.Contains(battler))
+        {
+            return null;
+        }
+        return unit;
+    }
+
+    static void Push(Request req, Match m, Dictionary<string, object> action)
+    {
+        GameMapArena2.Msg_s2c_Action a = new GameMapArena2.Msg_s2c_Action();
+        a.data = fastJSON.JSON.ToJSON(action);
+        foreach (ServerPlayer p in m.players)
+        {
+            SendTo(req, p, m.map.id, (int)GameMapArena2.MsgType.eMT_s2c_Action, a);
+        }
+    }
+
+    static Dictionary<string, object> Action(battle.ActionType type, long user)
+    {
+        Dictionary<string, object> a = new Dictionary<string, object>();
+        a["type"] = (int)type;
+        a["user"] = user;
+        return a;
+    }
+
+    static object Move(Request req)
+    {
+        GameMapArena2.Msg_c2s_Move body = req.Body<GameMapArena2.Msg_c2s_Move>();
+        Match m;
+        ServerObject unit = Turn(req, body.battler, out m);
+        int[] path = body.path ?? new int[0];
+        if (unit == null || m.last.ContainsKey(unit.id) || path.Length > req.server.tables.Row<config_card>("config_card", Base(m, unit)).movement)
+        {
+            return null;
+        }
+        int x = unit.Int("x"), y = unit.Int("y");
+        foreach (int dir in path)
+        {
+            x += dir % 4 == 1 ? 1 : dir % 4 == 3 ? -1 : 0;
+            y += dir % 4 == 0 ? 1 : dir % 4 == 2 ? -1 : 0;
+        }
+        if (x < 1 || y < 1 || x > Width || y > Height || m.scene.Exists(o => o.type == ClassType.GameCharactor && o != unit && o.Int("hp") > 0 && o.Int("x") == x && o.Int("y") == y))
+        {
+            return null;
+        }
+        m.last[unit.id] = new int[] { unit.Int("x"), unit.Int("y"), unit.Int("d") };
+        BattleRequests.Place(unit, x, y, path.Length > 0 ? path[path.Length - 1] : unit.Int("d"));
+        Dictionary<string, object> a = Action(battle.ActionType.Move, unit.id);
+        a["path"] = path;
+        Push(req, m, a);
+        return null;
+    }
+
+    /// <summary>
+    /// The card row of a unit: its card copy's baseId.
+    /// </summary>
+    static int Base(Match m, ServerObject unit)
+    {
+        return m.scene.Find(o => o.id == unit.Link("card")).Int("baseId");
+    }
+
+    static object Back(Request req)
+    {
+        Match m;
+        ServerObject unit = Turn(req, req.Body<GameMapArena2.Msg_c2s_Back>().battler, out m);
+        int[] last;
+        if (unit == null || !m.last.TryGetValue(unit.id, out last))
+        {
+            return null;
+        }
+        m.last.Remove(unit.id);
+        BattleRequests.Place(unit, last[0], last[1], last[2]);
+        Push(req, m, Action(battle.ActionType.Back, unit.id));
+        return null;
+    }
+
+    static object Wait(Request req)
+    {
+        Match m;
+        ServerObject unit = Turn(req, req.Body<GameMapArena2.Msg_c2s_Wait>().battler, out m);
+        if (unit == null)
+        {
+            return null;
+        }
+        m.acted.Add(unit.id);
+        Push(req, m, Action(battle.ActionType.Wait, unit.id));
+        NextTurn(req, m);
+        return null;
+    }
+
+    /// <summary>
+    /// The skill is one of the unit's card (its own two and its pilot's), in reach of the cell
+    /// struck (config_skill distance_min..max), and an enemy stands there.
+    /// </summary>
+    static object Skill(Request req)
+    {
+        GameMapArena2.Msg_c2s_Attack body = req.Body<GameMapArena2.Msg_c2s_Attack>();
+        Match m;
+        ServerObject unit = Turn(req, body.battler, out m);
+        if (unit == null)
+        {
+            return null;
+        }
+        ServerObject card = m.scene.Find(o => o.id == unit.Link("card"));
+        ServerObject driver = m.scene.Find(o => o.id == card.Link("driver"));
+        long[] own = { card.Link("skill1"), card.Link("skill2"), driver != null ? driver.Link("skill1") : 0, driver != null ? driver.Link("skill2") : 0 };
+        ServerObject skill = Array.IndexOf(own, body.skillId) >= 0 ? m.scene.Find(o => o.id == body.skillId) : null;
+        config_skill row = skill != null ? req.server.tables.Row<config_skill>("config_skill", skill.Int("baseId")) : null;
+        ServerObject target = m.scene.Find(o => o.type == ClassType.GameCharactor && o.Int("hp") > 0 && o.Int("x") == body.targetx && o.Int("y") == body.targety);
+        int distance = Math.Abs(body.targetx - unit.Int("x")) + Math.Abs(body.targety - unit.Int("y"));
+        if (row == null || target == null || target.Int("group_id") == unit.Int("group_id") || distance < row.distance_min || distance > row.distance_max)
+        {
+            return null;
+        }
+        int damage = Math.Min(target.Int("hp"), Math.Max(1, (int)(unit.Int("atk") * row.atkFactor)));
+        target["hp"] = target.Int("hp") - damage;
+        m.acted.Add(unit.id);
+        Dictionary<string, object> a = Strike(unit, target, damage);
+        ((Dictionary<string, object>)a["attack"])["skillId"] = skill.Int("baseId");
+        Push(req, m, a);
+        for (int group = 1; group <= 2; group++)
+        {
+            if (!m.scene.Exists(o => o.type == ClassType.GameCharactor && o.Int("group_id") == group && o.Int("hp") > 0))
+            {
+                End(req, m, 2 - group);
+                return null;
+            }
+        }
+        NextTurn(req, m);
+        return null;
+    }
+
+    /// <summary>
+    /// When every standing unit of the side has acted, the other side's turn starts.
+    /// </summary>
+    static void NextTurn(Request req, Match m)
+    {
+        int camp = m.map.Int("PlayCamp");
+        if (m.scene.Exists(o => o.type == ClassType.GameCharactor && o.Int("group_id") == camp && o.Int("hp") > 0 && !m.acted.Contains(o.id)))
+        {
+            return;
+        }
+        int next = 3 - camp;
+        m.map["PlayCamp"] = next;
+        m.acted.Clear();
+        m.last.Clear();
+        Dictionary<string, object> a = Action(battle.ActionType.AddTun, 0);
+        a["next_tun_group_id"] = next;
+        Push(req, m, a);
+    }
+
+    static object AutoBattle(Request req)
+    {
+        GameMapArena2.Msg_s2c_AutoBattleAck ack = new GameMapArena2.Msg_s2c_AutoBattleAck();
+        Match m;
+        ack.error = maps.TryGetValue(req.msg.ID, out m) && !m.over ? string.Empty : "error_arena_not_in_match";
+        return ack;
+    }
+
+    /// <summary>
+    /// The player who leaves the battle loses it.
+    /// </summary>
+    static object ExitMap(Request req)
+    {
+        Match m;
+        if (maps.TryGetValue(req.msg.ID, out m) && !m.over && Array.IndexOf(m.players, req.player) >= 0)
+        {
+            End(req, m, m.players[0] == req.player ? 1 : 0);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The end, won by the side of group_id winner (0 is group 1's): a win counted, a log each.
+    /// </summary>
+    static void End(Request req, Match m, int winner)
+    {
+        m.over = true;
+        Dictionary<string, object> a = Action(battle.ActionType.BattleEnd, 0);
+        a["winner"] = winner;
+        Push(req, m, a);
+        ServerPlayer won = m.players[winner];
+        Arena(won)["winCount"] = Arena(won).Int("winCount") + 1;
+        foreach (ServerPlayer p in m.players)
+        {
+            matches.Remove(p);
+            ServerObject log = p.Create(ClassType.ClassType_GameArenaLog);
+            log["attackerName"] = m.players[0].Player.Get<string>("name");
+            log["attackerIcon"] = m.players[0].Player.Get<string>("icon");
+            log["attackerLevel"] = m.players[0].Player.Int("level");
+            log["targetName"] = m.players[1].Player.Get<string>("name");
+            log["targetIcon"] = m.players[1].Player.Get<string>("icon");
+            log["targetLevel"] = m.players[1].Player.Int("level");
+            log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+            log["victory"] = winner == 0;
+            log["rankShift"] = 0;
+            log["scene"] = string.Empty;
+            log["video"] = string.Empty;
+            log["check"] = false;
+            GameArenaMember.Msg_s2c_AddLog add = new GameArenaMember.Msg_s2c_AddLog();
+            add.logId = log.id;
+            ServerObject arena = Arena(p);
+            SendTo(req, p, arena.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
+            List<long> logs = new List<long>(arena.Get<long[]>("logs"));
+            logs.Add(log.id);
+            arena["logs"] = logs.ToArray();
+            Refresh(p);
+            if (p != req.player)
+            {
+                req.server.Push(p, 0, -1, null);
+            }
+        }
+        maps.Remove(m.map.id);
+        req.server.shared.Remove(m.map.id);
     }
 }

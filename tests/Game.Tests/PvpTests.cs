@@ -228,7 +228,16 @@ public class PvpTests : ClientTest
     /// </summary>
     static void Idle()
     {
-        RunUntil(() => !BattleScene.Busy || UIDialog.Instance != null || Over(), 2000);
+        RunUntil(() => Over() || UIDialog.Instance != null || !UIWaiting.Instance.gameObject.activeSelf && (!BattleScene.Busy || OthersTurn()), 2000);
+    }
+
+    /// <summary>
+    /// In the real-time arena, the other player's turn with nothing left to play.
+    /// </summary>
+    static bool OthersTurn()
+    {
+        GameMapArena2 map = GameMap.Instance as GameMapArena2;
+        return map != null && map.PlayCamp != map.LocalPlayerGroup.id && !map.IsPlayAction() && map.actions.Count == 0;
     }
 
     static void Tap(int x, int y)
@@ -247,11 +256,17 @@ public class PvpTests : ClientTest
     /// On each of the player's turns each robot walks next to the nearest enemy and strikes it; a
     /// wave cleared asks whether to go on, and the player goes on.
     /// </summary>
-    static void Fight(GameMapHand map)
+    static void Fight(GameMapHand map, Action othersTurn = null)
     {
         for (int turn = 0; turn < 60 && !Over(); turn++)
         {
             Idle();
+            if (OthersTurn())
+            {
+                othersTurn();
+                RunUntil(() => !OthersTurn() || Over());
+                continue;
+            }
             if (UIDialog.Instance != null)
             {
                 GameObject goOn = UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject;
@@ -281,7 +296,12 @@ public class PvpTests : ClientTest
             }
             if (battle.BattleAStar.Distance(robot, enemy) > 1)
             {
-                Click(UIPanelSkillList.Instance.btnWait);
+                // The skill list's wait ends every unit's action here; in the real-time arena
+                // the robot's own wait (the action menu's) goes to the server.
+                if (map is GameMapArena2)
+                    map.OnWait();
+                else
+                    Click(UIPanelSkillList.Instance.btnWait);
                 EngineLoop.Run(3);
                 Idle();
                 continue;
@@ -329,5 +349,54 @@ public class PvpTests : ClientTest
         Assert.Equal("X10", vf.rewardPanel.vcoinnum.text);
         Assert.Equal(gold + 100, GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_GOLD_ID - 1]);
         Assert.True(GamePlayer.LocalPlayer.def_battle_reward[0]);
+    }
+
+    [Fact]
+    public void RealTimeArenaMatchesTwoPlayersWhoPlayTheirBattle()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.RealTimeArena);
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            long member = bob.Id(ClassType.ClassType_GameArenaMember);
+            Click(main.btns[9]);
+            UIPanelGroup panel = Wait(() => UIPanelGroup.Instance);
+            Click(panel.btnSearch.transform);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start);
+
+            // Bob searches too: both are told of the other.
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, (int)GameArenaMember.MsgType.eMT_c2s_Start, new GameArenaMember.Msg_c2s_Start()).error);
+            Assert.Equal("Ann", bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady).BodyToObject<GameArenaMember.Msg_s2c_NotifyReady>().target.name);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.ready);
+            Assert.Equal(DataSet.text("ui_match_fight"), UIDialog.Instance.labelText.text);
+
+            Click(panel.btnReadyStart);
+            bob.Send(member, (int)GameArenaMember.MsgType.eMT_c2s_Ready, null);
+            string scene = bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck).BodyToObject<GameArenaMember.Msg_s2c_ReadyAck>().scene;
+            Assert.False(string.IsNullOrEmpty(scene));
+            GameMapArena2 map = null;
+            RunUntil(() => (map = GameMap.Instance as GameMapArena2) != null && Active(UIPanelSkillList.Instance), 600);
+            Assert.Equal("Ann", map.LocalPlayerGroup.name);
+            GameBattler bobs = Battlers(map, false)[0];
+            long bobsId = bobs.GetID();
+            long mapId = map.GetID();
+
+            // Bob only waits on his turns; Ann's robot strikes his down.
+            Fight(map, () =>
+            {
+                GameMapArena2.Msg_c2s_Wait wait = new GameMapArena2.Msg_c2s_Wait();
+                wait.battler = bobsId;
+                bob.Send(mapId, (int)GameMapArena2.MsgType.eMT_c2s_ActionEnd, wait);
+            });
+            Assert.True(Active(UIPanelBattleSuccess.Instance));
+            Assert.Equal(0, bobs.hp);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.winCount == 1 && GamePlayer.LocalPlayer.ArenaMember.logs.Count == 1);
+            string end;
+            do
+            {
+                end = bob.Wait(mapId, (int)GameMapArena2.MsgType.eMT_s2c_Action).BodyToObject<GameMapArena2.Msg_s2c_Action>().data;
+            }
+            while (!end.Contains("\"winner\""));
+            Assert.Contains("\"winner\":0", end);
+        }
     }
 }
