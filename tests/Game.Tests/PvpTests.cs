@@ -349,6 +349,16 @@ public class PvpTests : ClientTest
         Assert.Equal("X10", vf.rewardPanel.vcoinnum.text);
         Assert.Equal(gold + 100, GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_GOLD_ID - 1]);
         Assert.True(GamePlayer.LocalPlayer.def_battle_reward[0]);
+
+        // Then the second wave's reward, once.
+        Click(vf.rewardPanel.confirmbtn);
+        Click(vf.btnReward);
+        RunUntil(() => Active(vf.rewardPanel));
+        Assert.Equal("X150", vf.rewardPanel.goldnum.text);
+        Assert.Equal("X1", vf.rewardPanel.itemnum.text);
+        Click(vf.btnReward);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal("error_def_reward_got", UIDialog.Instance.labelText.text);
     }
 
     [Fact]
@@ -397,6 +407,83 @@ public class PvpTests : ClientTest
             }
             while (!end.Contains("\"winner\""));
             Assert.Contains("\"winner\":0", end);
+        }
+    }
+
+    [Fact]
+    public void RankedFightsAreLimitedByTeamCooldownAndCount()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.Arena);
+        long ann = GamePlayer.LocalPlayer.GetID();
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            int fight = (int)GameWorld.MsgType.eMT_c2s_ArenaBattle;
+            Assert.Equal("error_group_empty", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, new long[] { 0 })).result);
+            Assert.Equal("error_arena_no_target", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(bob.player.Player.id, bob.Team)).result);
+            int diamonds = bob.player.Item(GamePlayer.ITEM_DIAMOND_ID);
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+                if (i < 4)
+                {
+                    Assert.Equal("error_arena_cd", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+                    Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BuyAreanFightNumAck>(1, (int)GameWorld.MsgType.eMT_c2s_ResetJJC_CD, null).error);
+                }
+            }
+            Assert.Equal("error_arena_no_count", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BuyAreanFightNumAck>(1, (int)GameWorld.MsgType.eMT_c2s_BuyAreanFightNum, new GameWorld.Msg_c2s_BuyAreanFightNum()).error);
+            Assert.Equal("error_arena_cd", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BuyAreanFightNumAck>(1, (int)GameWorld.MsgType.eMT_c2s_ResetJJC_CD, null).error);
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+            Assert.Equal(diamonds - 5 * 20 - 50, bob.player.Item(GamePlayer.ITEM_DIAMOND_ID));
+
+            // Ann's screen: six fights against her in her records, no cooldown of hers to end.
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.logs.Count == 6);
+            Click(main.btns[2]);
+            UIJJC jjc = Wait(() => UIJJC.Instance);
+            Click(jjc.btnResetCD);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal("error_arena_no_cd", UIDialog.Instance.labelText.text);
+        }
+    }
+
+    [Fact]
+    public void RealTimeSearchCancelledOrLeftByThePartner()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.RealTimeArena);
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            long member = bob.Id(ClassType.ClassType_GameArenaMember);
+            int start = (int)GameArenaMember.MsgType.eMT_c2s_Start;
+            Click(main.btns[9]);
+            UIPanelGroup panel = Wait(() => UIPanelGroup.Instance);
+            Click(panel.btnSearch.transform);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start);
+            Click(panel.btnLeave.transform);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.text("ui_leave_match_success"), UIDialog.Instance.labelText.text);
+            Assert.False(GamePlayer.LocalPlayer.ArenaMember.start);
+
+            // Ann no longer searches: Bob waits alone, then is matched when she searches again.
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+            Assert.Equal("error_arena_in_match", bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+            Click(UIDialog.Instance);
+            Click(panel.btnSearch.transform);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.ready);
+            bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady);
+
+            // Bob leaves before the battle: Ann is searching again.
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_LeaveAck>(member, (int)GameArenaMember.MsgType.eMT_c2s_Leave, null).error);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start && !GamePlayer.LocalPlayer.ArenaMember.ready);
+            Assert.Equal(DataSet.text("ui_in_match"), UIDialog.Instance.labelText.text);
+            Assert.Equal("error_arena_not_matched", bob.Ask<GameArenaMember.Msg_s2c_ReadyAck>(member, (int)GameArenaMember.MsgType.eMT_c2s_Ready, null).error);
+
+            // A player with no robot in the team cannot search.
+            lock (game.accounts)
+            {
+                bob.player.Player["groups"] = new long[6];
+            }
+            Assert.Equal("error_group_empty", bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
         }
     }
 }
