@@ -63,6 +63,7 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 		UpdateRobotListWithNoSelect();
 
 		if(GameUnion.Instance!=null){
+			Client.Instance.SendMessage(GameUnion.Instance.GetID(), (int)GameUnion.MsgType.eMT_c2s_GetMemberList, null);
 		}
 
 		UIEventListener.Get(ownrt.gameObject).onClick=OnOwn;

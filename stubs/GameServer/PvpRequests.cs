@@ -345,13 +345,13 @@ public static class PvpRequests
         return side;
     }
 
-    static long Copy(ServerPlayer sp, ServerObject o, List<ServerObject> scene)
+    static long Copy(ServerPlayer sp, ServerObject o, List<ServerObject> scene, long id = 0)
     {
         if (o == null)
         {
             return 0;
         }
-        ServerObject c = new ServerObject(nextBattleId++, o.type);
+        ServerObject c = new ServerObject(id != 0 ? id : nextBattleId++, o.type);
         scene.Add(c);
         foreach (KeyValuePair<string, object> kv in o.keys)
         {
@@ -546,10 +546,11 @@ public static class PvpRequests
 
     /// <summary>
     /// Wave defense: one defense a day (def_id_today), open at its row's level. The map document
-    /// is an empty GameMapDefense of that defense; the client builds the squad and the waves
-    /// (GameMapDefense.InitCreate) and plays them, then reports the last wave passed (MAP 0), kept
-    /// as the player's server-only def_pass. A wave passed gives its reward once (P 40): the
-    /// config_def_level row's server-only keys gold, def_money (V coins) and items.
+    /// is an empty GameMapDefense of that defense, with the robots lent in the player's union; the
+    /// client builds the squad and the waves (GameMapDefense.InitCreate) and plays them, then
+    /// reports the last wave passed (MAP 0), kept as the player's server-only def_pass. A wave
+    /// passed gives its reward once (P 40): the config_def_level row's server-only keys gold,
+    /// def_money (V coins) and items.
     /// </summary>
     static object EnterDefense(Request req)
     {
@@ -604,8 +605,15 @@ public static class PvpRequests
         map["group_index"] = 0;
         map["enemys"] = new long[0];
         req.server.shared[map.id] = map;
+        // The robots the union's members lend come with the map, under their own ids, so that one
+        // taken into the team (MapInfo.cards[5]) joins the battle.
+        List<ServerObject> doc = new List<ServerObject> { map };
+        foreach (KeyValuePair<ServerPlayer, long> mc in UnionRequests.Mercenaries(req.server, sp))
+        {
+            Copy(mc.Key, mc.Key.Get(mc.Value), doc, mc.Value);
+        }
         ack.error = string.Empty;
-        ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(new List<ServerObject> { map }));
+        ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(doc));
         defenseMaps[map.id] = sp;
         return ack;
     }

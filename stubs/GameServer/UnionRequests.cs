@@ -99,6 +99,21 @@ public static class UnionRequests
         return StateOf(req.server).unions.Find(u => u.members.Exists(m => m.sp == req.player));
     }
 
+    /// <summary>
+    /// The cards lent by the other members of the player's union, with their owners (wave defense
+    /// takes one into its team).
+    /// </summary>
+    public static List<KeyValuePair<ServerPlayer, long>> Mercenaries(GameServer server, ServerPlayer sp)
+    {
+        List<KeyValuePair<ServerPlayer, long>> list = new List<KeyValuePair<ServerPlayer, long>>();
+        Union u = StateOf(server).unions.Find(x => x.members.Exists(m => m.sp == sp));
+        foreach (Member m in u != null ? u.members : new List<Member>())
+            foreach (GameUnion.MercenaryInfo mc in m.mercenary)
+                if (m.sp != sp && mc != null)
+                    list.Add(new KeyValuePair<ServerPlayer, long>(m.sp, mc.card.id));
+        return list;
+    }
+
     static Member MemberOf(Union u, ServerPlayer sp)
     {
         return u.members.Find(m => m.sp == sp);

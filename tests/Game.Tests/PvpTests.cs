@@ -486,4 +486,52 @@ public class PvpTests : ClientTest
             Assert.Equal("error_group_empty", bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
         }
     }
+
+    [Fact]
+    public void DefenseTeamTakesARobotLentInTheUnion()
+    {
+        MainTable main = Opened("dan", "Dan", GamePlayer.Functions.VFight);
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            // Bob's union, which Dan joins; Bob lends his robot.
+            GameWorld.Msg_c2s_CreateUnion create = new GameWorld.Msg_c2s_CreateUnion();
+            create.name = "Steel";
+            create.icon = string.Empty;
+            create.declaration = string.Empty;
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_CreateUnionAck>(1, (int)GameWorld.MsgType.eMT_c2s_CreateUnion, create).error);
+            long union = bob.Id(ClassType.GameUnion);
+            GameWorld.Msg_c2s_JoinUnion join = new GameWorld.Msg_c2s_JoinUnion();
+            join.unionId = union;
+            Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_JoinUnion, join);
+            RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_JoinUnion) == 1);
+            GameUnion.Msg_c2s_AcceptPlayer accept = new GameUnion.Msg_c2s_AcceptPlayer();
+            accept.playerId = GamePlayer.LocalPlayer.GetID();
+            accept.accept = true;
+            Assert.Equal(string.Empty, bob.Ask<GameUnion.Msg_s2c_AcceptPlayerAck>(union, (int)GameUnion.MsgType.eMT_c2s_AcceptPlayer, accept).error);
+            GameUnion.Msg_c2s_SendMercenary lend = new GameUnion.Msg_c2s_SendMercenary();
+            lend.cardId = bob.Team[0];
+            Assert.Equal(string.Empty, bob.Ask<GameUnion.Msg_s2c_SendMercenaryAck>(union, (int)GameUnion.MsgType.eMT_c2s_SendMercenary, lend).error);
+            RunUntil(() => GameUnion.Instance != null);
+
+            Click(main.btns[5]);
+            Click(Wait(() => PopVFightChoiceDifficultyPanel.Instance).dif[0]);
+            UIVFighting vf = Wait(() => UIVFighting.Instance);
+            Click(vf.btnSetGroup);
+            PopVFightingSetGroup6 team = Wait(() => PopVFightingSetGroup6.Instance);
+            RunUntil(() => team.members != null);
+            Click(team.frirt);
+            Assert.Single(team.unionrobotObj);
+            ((CallUnionrobot)team.unionrobotObj[0]).gameObject.SendMessage("OnClick");
+            Assert.Equal(bob.Team[0], team.rtid[5]);
+            Click(team.confirm);
+            Assert.Equal(bob.Team[0], MapInfo.Info.cards[5]);
+
+            Click(vf.btnFight);
+            GameMapDefense map = null;
+            RunUntil(() => (map = GameMap.Instance as GameMapDefense) != null && Active(UIPanelSkillList.Instance), 600);
+            List<GameBattler> robots = Battlers(map, true);
+            Assert.Equal(2, robots.Count);
+            Assert.Contains(robots, r => ((GameCharactor)r).card.GetID() == bob.Team[0]);
+        }
+    }
 }
