@@ -1,6 +1,7 @@
 // Part of the stand-in game server: player against player, the ranked arena (W 38-47, 59, 95, 129), the real-time arena (A 0/4/6 and its map) and wave defense (W 36, MAP 0, P 40).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 /// <summary>
@@ -706,6 +707,8 @@ public static class PvpRequests
     }
 
     static readonly Dictionary<GameServer, List<ServerPlayer>> queues = new Dictionary<GameServer, List<ServerPlayer>>();
+    static readonly Dictionary<ServerPlayer, DateTime> searching = new Dictionary<ServerPlayer, DateTime>();
+    static readonly Dictionary<GameServer, List<double>> waits = new Dictionary<GameServer, List<double>>();
     static readonly Dictionary<ServerPlayer, Match> matches = new Dictionary<ServerPlayer, Match>();
     static readonly Dictionary<long, Match> maps = new Dictionary<long, Match>();
 
@@ -741,16 +744,26 @@ public static class PvpRequests
             ack.error = "error_group_empty";
             return ack;
         }
+        // The average wait is that of the players matched so far.
+        List<double> waited;
+        if (!waits.TryGetValue(req.server, out waited))
+        {
+            waited = new List<double>();
+            waits[req.server] = waited;
+        }
         ack.error = string.Empty;
-        ack.av_wait_time = req.server.tables.world.arena2_wait_time;
+        ack.av_wait_time = waited.Count > 0 ? (float)(waited.Sum() / waited.Count) : 0;
         req.Send(req.msg.ID, req.ackType, ack);
         ServerPlayer other = queue.Find(o => o.connection != null);
         if (other == null)
         {
             queue.Add(sp);
+            searching[sp] = DateTime.Now;
             return null;
         }
         queue.Remove(other);
+        waited.Add((DateTime.Now - searching[other]).TotalSeconds);
+        waited.Add(0);
         Match m = new Match();
         m.players[0] = other;
         m.players[1] = sp;
