@@ -237,6 +237,14 @@ public class UIJJC : MonoBehaviour {
         PopSetGroupPanel.Open(0);
     }
 
+    /// <summary>
+    /// The team saved from PopSetGroupPanel (W 49): the member's cards are synced before.
+    /// </summary>
+    public void SetGroupAck(Msg msg)
+    {
+        RefreshInfo();
+    }
+
     void OnBtnBuy(GameObject go)
     {
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_BuyAreanFightNum, new GameWorld.Msg_c2s_BuyAreanFightNum());
