@@ -2,8 +2,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Login finds or makes the account, role creation builds the player; the friend lists start
-/// empty and any language setting is taken.
+/// Login finds or makes the account, role creation builds the player; any language setting is
+/// taken (the friend lists are answered in SocialRequests).
 /// </summary>
 public static class StartRequests
 {
@@ -12,15 +12,6 @@ public static class StartRequests
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Ping, req => new object());
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_Login, Login);
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, CreatePlayer);
-        foreach (GameFriendMgr.MsgType t in new[] { GameFriendMgr.MsgType.eMT_c2s_GetFriendList, GameFriendMgr.MsgType.eMT_c2s_GetAskList, GameFriendMgr.MsgType.eMT_c2s_GetBlackList, GameFriendMgr.MsgType.eMT_c2s_GetAskOtherList })
-        {
-            server.On(ClassType.GameFriendMgr, (int)t, req =>
-            {
-                GameFriendMgr.Msg_s2c_GetPlayerInfoList list = new GameFriendMgr.Msg_s2c_GetPlayerInfoList();
-                list.pi = new GameFriendMgr.Friend[0];
-                return list;
-            });
-        }
         server.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_SettingLanguage, req =>
         {
             GamePlayer.Msg_c2s_SettingLanguageAck language = new GamePlayer.Msg_c2s_SettingLanguageAck();
