@@ -44,6 +44,8 @@ public abstract class ClientTest : IDisposable
         }
         EngineLoop.Reset();
         GamePlayer.LocalPlayer = null;
+        // A new client is a new process: the update check's size sum starts again.
+        DataSet.NeedUpdateFileSize = 0;
         Application.persistentDataPath = Path.Combine(dir, "client");
         Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");
     }
