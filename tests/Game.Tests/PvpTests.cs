@@ -215,6 +215,15 @@ public class PvpTests : ClientTest
             Assert.Equal("Bob", UIPanelBattleVideo.Instance.labelAttackerName.text);
             Assert.Equal("Ann", UIPanelBattleVideo.Instance.labelTargetName.text);
             Assert.False(Active(UIPanelBattleFailed.Instance));
+
+            // Played again, then back to the arena.
+            Click(UIPanelBattleVideo.Instance.btnPlayAgain);
+            RunUntil(() => Active(UIPanelBattleVideo.Instance), 3000);
+            EngineLoop.Step();
+            Assert.Equal("Bob", UIPanelBattleVideo.Instance.labelAttackerName.text);
+            Click(UIPanelBattleVideo.Instance.btnExit);
+            Wait(() => UIJJC.Instance);
+            Assert.False(GameMap.IsPlayVideo);
         }
     }
 
