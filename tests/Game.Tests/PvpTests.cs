@@ -1,0 +1,546 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Player against player: the ranked arena against another account on the same server, the
+/// real-time arena's matching and battle, and wave defense.
+/// </summary>
+[Collection("EngineLoop")]
+public class PvpTests : ClientTest
+{
+    /// <summary>
+    /// Another player: a raw client speaking the frames, with a role of its own.
+    /// </summary>
+    class Peer : IDisposable
+    {
+        readonly TcpClient tcp;
+        readonly List<Msg> got = new List<Msg>();
+        public readonly ServerPlayer player;
+
+        public Peer(GameServer game, string account, string name)
+        {
+            tcp = new TcpClient("127.0.0.1", game.Port);
+            new Thread(Read) { IsBackground = true }.Start();
+            GameWorld.Msg_c2s_Login login = new GameWorld.Msg_c2s_Login();
+            login.user = account;
+            login.password = "pw";
+            Send(1, (int)GameWorld.MsgType.eMT_c2s_Login, login);
+            Wait(1, (int)GameWorld.MsgType.eMT_s2c_LoginAck);
+            GameWorld.Msg_c2s_CreatePlayer role = new GameWorld.Msg_c2s_CreatePlayer();
+            role.name = name;
+            role.icon = "icon";
+            Send(1, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, role);
+            Wait(1, (int)GameWorld.MsgType.eMT_s2c_CreatePlayerAck);
+            lock (game.accounts)
+            {
+                player = game.accounts[account];
+            }
+        }
+
+        public long Id(int classType)
+        {
+            return player.objects.Find(o => o.type == classType).id;
+        }
+
+        public long[] Team
+        {
+            get { return new long[] { Id(ClassType.GameCard) }; }
+        }
+
+        public void Send(long id, int type, object body)
+        {
+            byte[] frame = new Msg(id, type, body).Encode();
+            tcp.GetStream().Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>
+        /// Sends and waits for the answer to the same object, type + 1.
+        /// </summary>
+        public T Ask<T>(long id, int type, object body)
+        {
+            Send(id, type, body);
+            return Wait(id, type + 1).BodyToObject<T>();
+        }
+
+        public Msg Wait(long id, int type)
+        {
+            for (int i = 0; i < 500; i++)
+            {
+                lock (got)
+                {
+                    Msg m = got.Find(f => f.ID == id && f.Type == type);
+                    if (m != null)
+                    {
+                        got.Remove(m);
+                        return m;
+                    }
+                }
+                Thread.Sleep(10);
+            }
+            throw new TimeoutException("no frame " + id + " " + type);
+        }
+
+        /// <summary>
+        /// Wins the first level n times over, as its battle reports: the card gains exp.
+        /// </summary>
+        public void PassFirstLevel(int times)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+                enter.levelId = 1;
+                enter.group = Team;
+                Assert.Equal(string.Empty, Ask<GameWorld.Msg_s2c_EnterLevelAck>(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter).result);
+                GamePlayer.Msg_c2s_PassLevel pass = new GamePlayer.Msg_c2s_PassLevel();
+                pass.level_id = 1;
+                pass.result = true;
+                pass.star = 3;
+                Assert.Equal(string.Empty, Ask<GamePlayer.Msg_s2c_PassLevelAck>(player.Player.id, (int)GamePlayer.MsgType.eMT_c2s_PassLevel, pass).error);
+            }
+        }
+
+        void Read()
+        {
+            byte[] buf = new byte[1 << 20];
+            int count = 0, n;
+            try
+            {
+                while ((n = tcp.GetStream().Read(buf, count, buf.Length - count)) > 0)
+                {
+                    count += n;
+                    int offset = 0;
+                    Msg m;
+                    while ((m = Msg.Decode(buf, ref offset, count)) != null)
+                    {
+                        lock (got)
+                        {
+                            got.Add(m);
+                        }
+                    }
+                    Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
+                    count -= offset;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
+        }
+    }
+
+    /// <summary>
+    /// A role past the first level whose function is open (as at the level that opens it), on the
+    /// main screen.
+    /// </summary>
+    MainTable Opened(string account, string name, GamePlayer.Functions function)
+    {
+        NewRole(account, name);
+        lock (game.accounts)
+        {
+            ServerPlayer sp = game.accounts[account];
+            sp.Player.Get<int[]>("score")[0] = 3;
+            sp.Player.Get<bool[]>("open_states")[(int)function] = true;
+        }
+        NewClient();
+        LogIn(account, "pw");
+        return Wait(() => MainTable.Instance);
+    }
+
+    static GameWorld.Msg_c2s_Battle Battle(long op, long[] group)
+    {
+        GameWorld.Msg_c2s_Battle m = new GameWorld.Msg_c2s_Battle();
+        m.op = op;
+        m.group = group;
+        return m;
+    }
+
+    static bool Active(MonoBehaviour panel)
+    {
+        return panel != null && panel.gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void RankedFightSwapsRanksAndTheRecordReplays()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.Arena);
+        long ann = GamePlayer.LocalPlayer.GetID();
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            // Bob's robot gains a level; he attacks Ann, ranked above him, and takes her rank.
+            bob.PassFirstLevel(5);
+            GameWorld.Msg_s2c_GetArenaAck info = bob.Ask<GameWorld.Msg_s2c_GetArenaAck>(1, (int)GameWorld.MsgType.eMT_c2s_GetArenaInfo, null);
+            Assert.Equal(2, info.arenaMember.rank);
+            GameWorld.Msg_s2c_BattleAck won = bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, (int)GameWorld.MsgType.eMT_c2s_ArenaBattle, Battle(ann, bob.Team));
+            Assert.Equal(string.Empty, won.result);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.logs.Count == 1);
+
+            Click(main.btns[2]);
+            UIJJC jjc = Wait(() => UIJJC.Instance);
+            RunUntil(() => jjc.labelRank.text == "2" && jjc.opponentGrid.transform.childCount == 1);
+            Transform row = jjc.opponentGrid.transform.GetChild(0);
+            Assert.Equal("Bob", row.Find("Name").GetComponent<UILabel>().text);
+            Assert.Equal(1, game.accounts["bob"].Get(game.accounts["bob"].Player.Link("ArenaMember")).Int("rank"));
+
+            // Ann's weaker robot loses: the video plays to the failed panel, the ranks stay.
+            Click(row.Find("Fight"));
+            RunUntil(() => GameMap.Instance is GameMapArena, 600);
+            GameMap map = GameMap.Instance;
+            Assert.Equal(2, map.aStar.actors.Count);
+            RunUntil(() => Active(UIPanelBattleFailed.Instance), 3000);
+            Assert.False(Active(UIPanelBattleSuccess.Instance));
+            Assert.Equal(2, GamePlayer.LocalPlayer.ArenaMember.rank);
+            Assert.Equal(1, GamePlayer.LocalPlayer.ArenaMember.arenaBattleCountToday);
+            Assert.Equal(2, GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_MEDAL_ID - 1]);
+            EngineLoop.Step();
+            Click(UIPanelBattleFailed.Instance.spriteBG);
+            jjc = Wait(() => UIJJC.Instance);
+
+            // The records: Ann's fight, then Bob's, replayed to the video panel.
+            Click(jjc.btnRecord);
+            RunUntil(() => jjc.recordGrid.transform.childCount == 2);
+            Transform record = jjc.recordGrid.transform.GetChild(1);
+            Assert.Equal("Bob", record.Find("Attacker").GetComponent<UILabel>().text);
+            Assert.Equal("1", record.Find("Shift").GetComponent<UILabel>().text);
+            Click(record.Find("Replay"));
+            RunUntil(() => Active(UIPanelBattleVideo.Instance), 3000);
+            EngineLoop.Step();
+            Assert.Equal("Bob", UIPanelBattleVideo.Instance.labelAttackerName.text);
+            Assert.Equal("Ann", UIPanelBattleVideo.Instance.labelTargetName.text);
+            Assert.False(Active(UIPanelBattleFailed.Instance));
+
+            // Played again, then back to the arena.
+            Click(UIPanelBattleVideo.Instance.btnPlayAgain);
+            RunUntil(() => Active(UIPanelBattleVideo.Instance), 3000);
+            EngineLoop.Step();
+            Assert.Equal("Bob", UIPanelBattleVideo.Instance.labelAttackerName.text);
+            Click(UIPanelBattleVideo.Instance.btnExit);
+            Wait(() => UIJJC.Instance);
+            Assert.False(GameMap.IsPlayVideo);
+        }
+    }
+
+    static bool Over()
+    {
+        return Active(UIPanelBattleSuccess.Instance) || Active(UIPanelBattleFailed.Instance);
+    }
+
+    /// <summary>
+    /// Runs the frames until the player may act, a dialog asks, or the battle has ended.
+    /// </summary>
+    static void Idle()
+    {
+        RunUntil(() => Over() || UIDialog.Instance != null || !UIWaiting.Instance.gameObject.activeSelf && (!BattleScene.Busy || OthersTurn()), 2000);
+    }
+
+    /// <summary>
+    /// In the real-time arena, the other player's turn with nothing left to play.
+    /// </summary>
+    static bool OthersTurn()
+    {
+        GameMapArena2 map = GameMap.Instance as GameMapArena2;
+        return map != null && map.PlayCamp != map.LocalPlayerGroup.id && !map.IsPlayAction() && map.actions.Count == 0;
+    }
+
+    static void Tap(int x, int y)
+    {
+        Input.Tap(BattleScene.ScreenPoint(x, y));
+        EngineLoop.Run(3);
+        Idle();
+    }
+
+    static List<GameBattler> Battlers(GameMapHand map, bool player)
+    {
+        return map.aStar.actors.FindAll(a => a is GameBattler && ((GameBattler)a).hp > 0 && (((GameBattler)a).group == map.LocalPlayerGroup) == player).ConvertAll(a => (GameBattler)a);
+    }
+
+    /// <summary>
+    /// On each of the player's turns each robot walks next to the nearest enemy and strikes it; a
+    /// wave cleared asks whether to go on, and the player goes on.
+    /// </summary>
+    static void Fight(GameMapHand map, Action othersTurn = null)
+    {
+        for (int turn = 0; turn < 60 && !Over(); turn++)
+        {
+            Idle();
+            if (OthersTurn())
+            {
+                othersTurn();
+                RunUntil(() => !OthersTurn() || Over());
+                continue;
+            }
+            if (UIDialog.Instance != null)
+            {
+                GameObject goOn = UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject;
+                UIEventListener.Get(goOn).onClick(goOn);
+                EngineLoop.Run(3);
+                continue;
+            }
+            List<GameBattler> robots = Battlers(map, true);
+            List<GameBattler> enemys = Battlers(map, false);
+            if (Over() || robots.Count == 0 || enemys.Count == 0 || map.PlayCamp != map.LocalPlayerGroup.id)
+            {
+                EngineLoop.Run(3);
+                continue;
+            }
+            GameBattler robot = map.target != null && robots.Contains(map.target) ? map.target : robots[0];
+            enemys.Sort((a, b) => battle.BattleAStar.Distance(robot, a).CompareTo(battle.BattleAStar.Distance(robot, b)));
+            GameBattler enemy = enemys[0];
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                // Towards the cell beside the enemy, as far as the robot walks in a turn.
+                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
+                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
+                int steps = robot.movement();
+                int dx = Math.Max(-steps, Math.Min(steps, x - robot.x));
+                int dy = Math.Max(-(steps - Math.Abs(dx)), Math.Min(steps - Math.Abs(dx), y - robot.y));
+                Tap(robot.x + dx, robot.y + dy);
+            }
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                // The skill list's wait ends every unit's action here; in the real-time arena
+                // the robot's own wait (the action menu's) goes to the server.
+                if (map is GameMapArena2)
+                    map.OnWait();
+                else
+                    Click(UIPanelSkillList.Instance.btnWait);
+                EngineLoop.Run(3);
+                Idle();
+                continue;
+            }
+            Tap(enemy.x, enemy.y);
+        }
+        RunUntil(Over, 2000);
+    }
+
+    [Fact]
+    public void DefenseWavesArePlayedToTheirReward()
+    {
+        MainTable main = Opened("dan", "Dan", GamePlayer.Functions.VFight);
+        Click(main.btns[5]);
+        PopVFightChoiceDifficultyPanel choice = Wait(() => PopVFightChoiceDifficultyPanel.Instance);
+        Assert.False(choice.dif[1].isEnabled);
+        Click(choice.dif[0]);
+        UIVFighting vf = Wait(() => UIVFighting.Instance);
+        Assert.Equal("0/2", vf.labelWave.text);
+        Assert.Equal(GamePlayer.LocalPlayer.Group[0], MapInfo.Info.cards[0]);
+
+        // No wave passed yet: no reward.
+        Click(vf.btnReward);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal("error_def_not_pass", UIDialog.Instance.labelText.text);
+        Click(UIDialog.Instance);
+        RunUntil(() => UIDialog.Instance == null);
+
+        Click(vf.btnFight);
+        GameMapDefense map = null;
+        RunUntil(() => (map = GameMap.Instance as GameMapDefense) != null && Active(UIPanelSkillList.Instance), 600);
+        Assert.Equal(1, GamePlayer.LocalPlayer.def_id_today);
+        Fight(map);
+        Assert.True(Active(UIPanelBattleSuccess.Instance));
+        RunUntil(() => game.accounts["dan"].Player.Int("def_pass") == 1);
+
+        EngineLoop.Run(40);
+        Click(UIPanelBattleSuccess.Instance.btnReturn.transform);
+        vf = Wait(() => UIVFighting.Instance);
+        Assert.Equal("2/2", vf.labelWave.text);
+        int gold = GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_GOLD_ID - 1];
+        Click(vf.btnReward);
+        RunUntil(() => Active(vf.rewardPanel));
+        Assert.Equal("X100", vf.rewardPanel.goldnum.text);
+        Assert.Equal("X10", vf.rewardPanel.vcoinnum.text);
+        Assert.Equal(gold + 100, GamePlayer.LocalPlayer.Package.items[GamePlayer.ITEM_GOLD_ID - 1]);
+        Assert.True(GamePlayer.LocalPlayer.def_battle_reward[0]);
+
+        // Then the second wave's reward, once.
+        Click(vf.rewardPanel.confirmbtn);
+        Click(vf.btnReward);
+        RunUntil(() => Active(vf.rewardPanel));
+        Assert.Equal("X150", vf.rewardPanel.goldnum.text);
+        Assert.Equal("X1", vf.rewardPanel.itemnum.text);
+        Click(vf.btnReward);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal("error_def_reward_got", UIDialog.Instance.labelText.text);
+    }
+
+    [Fact]
+    public void RealTimeArenaMatchesTwoPlayersWhoPlayTheirBattle()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.RealTimeArena);
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            long member = bob.Id(ClassType.ClassType_GameArenaMember);
+            Click(main.btns[9]);
+            UIPanelGroup panel = Wait(() => UIPanelGroup.Instance);
+            Click(panel.btnSearch.transform);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start);
+
+            // Bob searches too: both are told of the other.
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, (int)GameArenaMember.MsgType.eMT_c2s_Start, new GameArenaMember.Msg_c2s_Start()).error);
+            Assert.Equal("Ann", bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady).BodyToObject<GameArenaMember.Msg_s2c_NotifyReady>().target.name);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.ready);
+            Assert.Equal(DataSet.text("ui_match_fight"), UIDialog.Instance.labelText.text);
+
+            Click(panel.btnReadyStart);
+            bob.Send(member, (int)GameArenaMember.MsgType.eMT_c2s_Ready, null);
+            string scene = bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck).BodyToObject<GameArenaMember.Msg_s2c_ReadyAck>().scene;
+            Assert.False(string.IsNullOrEmpty(scene));
+            GameMapArena2 map = null;
+            RunUntil(() => (map = GameMap.Instance as GameMapArena2) != null && Active(UIPanelSkillList.Instance), 600);
+            Assert.Equal("Ann", map.LocalPlayerGroup.name);
+            GameBattler bobs = Battlers(map, false)[0];
+            long bobsId = bobs.GetID();
+            long mapId = map.GetID();
+
+            // Bob only waits on his turns; Ann's robot strikes his down.
+            Fight(map, () =>
+            {
+                GameMapArena2.Msg_c2s_Wait wait = new GameMapArena2.Msg_c2s_Wait();
+                wait.battler = bobsId;
+                bob.Send(mapId, (int)GameMapArena2.MsgType.eMT_c2s_ActionEnd, wait);
+            });
+            Assert.True(Active(UIPanelBattleSuccess.Instance));
+            Assert.Equal(0, bobs.hp);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.winCount == 1 && GamePlayer.LocalPlayer.ArenaMember.logs.Count == 1);
+            string end;
+            do
+            {
+                end = bob.Wait(mapId, (int)GameMapArena2.MsgType.eMT_s2c_Action).BodyToObject<GameMapArena2.Msg_s2c_Action>().data;
+            }
+            while (!end.Contains("\"winner\""));
+            Assert.Contains("\"winner\":0", end);
+        }
+    }
+
+    [Fact]
+    public void RankedFightsAreLimitedByTeamCooldownAndCount()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.Arena);
+        long ann = GamePlayer.LocalPlayer.GetID();
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            int fight = (int)GameWorld.MsgType.eMT_c2s_ArenaBattle;
+            Assert.Equal("error_group_empty", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, new long[] { 0 })).result);
+            Assert.Equal("error_arena_no_target", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(bob.player.Player.id, bob.Team)).result);
+            int diamonds = bob.player.Item(GamePlayer.ITEM_DIAMOND_ID);
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+                if (i < 4)
+                {
+                    Assert.Equal("error_arena_cd", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+                    Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BuyAreanFightNumAck>(1, (int)GameWorld.MsgType.eMT_c2s_ResetJJC_CD, null).error);
+                }
+            }
+            Assert.Equal("error_arena_no_count", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BuyAreanFightNumAck>(1, (int)GameWorld.MsgType.eMT_c2s_BuyAreanFightNum, new GameWorld.Msg_c2s_BuyAreanFightNum()).error);
+            Assert.Equal("error_arena_cd", bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BuyAreanFightNumAck>(1, (int)GameWorld.MsgType.eMT_c2s_ResetJJC_CD, null).error);
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, fight, Battle(ann, bob.Team)).result);
+            Assert.Equal(diamonds - 5 * 20 - 50, bob.player.Item(GamePlayer.ITEM_DIAMOND_ID));
+
+            // Ann's screen: six fights against her in her records, no cooldown of hers to end.
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.logs.Count == 6);
+            Click(main.btns[2]);
+            UIJJC jjc = Wait(() => UIJJC.Instance);
+            Click(jjc.btnResetCD);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal("error_arena_no_cd", UIDialog.Instance.labelText.text);
+        }
+    }
+
+    [Fact]
+    public void RealTimeSearchCancelledOrLeftByThePartner()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.RealTimeArena);
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            long member = bob.Id(ClassType.ClassType_GameArenaMember);
+            int start = (int)GameArenaMember.MsgType.eMT_c2s_Start;
+            Click(main.btns[9]);
+            UIPanelGroup panel = Wait(() => UIPanelGroup.Instance);
+            Click(panel.btnSearch.transform);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start);
+            Click(panel.btnLeave.transform);
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.text("ui_leave_match_success"), UIDialog.Instance.labelText.text);
+            Assert.False(GamePlayer.LocalPlayer.ArenaMember.start);
+
+            // Ann no longer searches: Bob waits alone, then is matched when she searches again.
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+            Assert.Equal("error_arena_in_match", bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+            Click(UIDialog.Instance);
+            Click(panel.btnSearch.transform);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.ready);
+            bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady);
+
+            // Bob leaves before the battle: Ann is searching again.
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_LeaveAck>(member, (int)GameArenaMember.MsgType.eMT_c2s_Leave, null).error);
+            RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start && !GamePlayer.LocalPlayer.ArenaMember.ready);
+            Assert.Equal(DataSet.text("ui_in_match"), UIDialog.Instance.labelText.text);
+            Assert.Equal("error_arena_not_matched", bob.Ask<GameArenaMember.Msg_s2c_ReadyAck>(member, (int)GameArenaMember.MsgType.eMT_c2s_Ready, null).error);
+
+            // A player with no robot in the team cannot search.
+            lock (game.accounts)
+            {
+                bob.player.Player["groups"] = new long[6];
+            }
+            Assert.Equal("error_group_empty", bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+        }
+    }
+
+    [Fact]
+    public void DefenseTeamTakesARobotLentInTheUnion()
+    {
+        MainTable main = Opened("dan", "Dan", GamePlayer.Functions.VFight);
+        using (Peer bob = new Peer(game, "bob", "Bob"))
+        {
+            // Bob's union, which Dan joins; Bob lends his robot.
+            GameWorld.Msg_c2s_CreateUnion create = new GameWorld.Msg_c2s_CreateUnion();
+            create.name = "Steel";
+            create.icon = string.Empty;
+            create.declaration = string.Empty;
+            Assert.Equal(string.Empty, bob.Ask<GameWorld.Msg_s2c_CreateUnionAck>(1, (int)GameWorld.MsgType.eMT_c2s_CreateUnion, create).error);
+            long union = bob.Id(ClassType.GameUnion);
+            GameWorld.Msg_c2s_JoinUnion join = new GameWorld.Msg_c2s_JoinUnion();
+            join.unionId = union;
+            Client.Instance.SendMessage(1, (int)GameWorld.MsgType.eMT_c2s_JoinUnion, join);
+            RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_JoinUnion) == 1);
+            GameUnion.Msg_c2s_AcceptPlayer accept = new GameUnion.Msg_c2s_AcceptPlayer();
+            accept.playerId = GamePlayer.LocalPlayer.GetID();
+            accept.accept = true;
+            Assert.Equal(string.Empty, bob.Ask<GameUnion.Msg_s2c_AcceptPlayerAck>(union, (int)GameUnion.MsgType.eMT_c2s_AcceptPlayer, accept).error);
+            GameUnion.Msg_c2s_SendMercenary lend = new GameUnion.Msg_c2s_SendMercenary();
+            lend.cardId = bob.Team[0];
+            Assert.Equal(string.Empty, bob.Ask<GameUnion.Msg_s2c_SendMercenaryAck>(union, (int)GameUnion.MsgType.eMT_c2s_SendMercenary, lend).error);
+            RunUntil(() => GameUnion.Instance != null);
+
+            Click(main.btns[5]);
+            Click(Wait(() => PopVFightChoiceDifficultyPanel.Instance).dif[0]);
+            UIVFighting vf = Wait(() => UIVFighting.Instance);
+            Click(vf.btnSetGroup);
+            PopVFightingSetGroup6 team = Wait(() => PopVFightingSetGroup6.Instance);
+            RunUntil(() => team.members != null);
+            Click(team.frirt);
+            Assert.Single(team.unionrobotObj);
+            ((CallUnionrobot)team.unionrobotObj[0]).gameObject.SendMessage("OnClick");
+            Assert.Equal(bob.Team[0], team.rtid[5]);
+            Click(team.confirm);
+            Assert.Equal(bob.Team[0], MapInfo.Info.cards[5]);
+
+            Click(vf.btnFight);
+            GameMapDefense map = null;
+            RunUntil(() => (map = GameMap.Instance as GameMapDefense) != null && Active(UIPanelSkillList.Instance), 600);
+            List<GameBattler> robots = Battlers(map, true);
+            Assert.Equal(2, robots.Count);
+            Assert.Contains(robots, r => ((GameCharactor)r).card.GetID() == bob.Team[0]);
+        }
+    }
+}
