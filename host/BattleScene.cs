@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class BattleScene
 {
-    static readonly Type[] Panels = { typeof(UIPanelHUD), typeof(UIPanelBattler), typeof(UIPanelAction), typeof(UIPanelSkillList), typeof(UIPanelAutoBattlers), typeof(UIPanelBattleSuccess), typeof(UIPanelBattleFailed), typeof(UIPanelDialog) };
+    static readonly Type[] Panels = { typeof(UIPanelHUD), typeof(UIPanelBattler), typeof(UIPanelAction), typeof(UIPanelSkillList), typeof(UIPanelAutoBattlers), typeof(UIPanelBattleSuccess), typeof(UIPanelBattleFailed), typeof(UIPanelDialog), typeof(UIPanelBattleVideo), typeof(UITunAnim) };
 
     /// <summary>
     /// Gives the battle's prefabs their components, once the start scene is made.
@@ -27,11 +27,17 @@ public static class BattleScene
         }
         GameObject map = (GameObject)Resources.Load("GameMapFB");
         map.GetComponent<GameMapFB>();
+        // The defense and real-time arena maps are hand-played too, with the same markers, and so
+        // are the activity dungeons' and the super mirror's.
+        GameObject defense = (GameObject)Resources.Load("GameMapDefense");
+        defense.GetComponent<GameMapDefense>();
+        GameObject arena2 = (GameObject)Resources.Load("GameMapArena2");
+        arena2.GetComponent<GameMapArena2>();
         GameObject activity = (GameObject)Resources.Load("GameMapActivity");
         activity.GetComponent<GameMapActivity>();
         GameObject mirror = (GameObject)Resources.Load("GameMapMirrorLevel");
         mirror.GetComponent<GameMapMirrorLevel>();
-        engine.ObjectList = new GameObject[] { map, activity, mirror };
+        engine.ObjectList = new GameObject[] { map, defense, arena2, activity, mirror };
         // The level-up popup's root is the parent of its LevelupControl, which Close destroys.
         ((GameObject)Resources.Load("UILevelUp")).transform.Find("LevelUp").GetComponent<LevelupControl>();
     }

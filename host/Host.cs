@@ -97,6 +97,7 @@ public static class Host
 
     static void LoadLevel(string name)
     {
+        FactoryScene.Load(name);
         if (name != "Main")
         {
             if (name != "Factory")
@@ -111,5 +112,7 @@ public static class Host
         {
             ui.UIList[i] = (GameObject)Resources.Load("UIList" + i);
         }
+        // The main menu moves aside under popups.
+        ui.UIList[3].GetComponent<UIMainPanelMove>();
     }
 }
