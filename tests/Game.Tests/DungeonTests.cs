@@ -474,4 +474,42 @@ public class DungeonTests : ClientTest
         Assert.Equal(5, GamePlayer.LocalPlayer.Package.ItemNumber(41));
         Assert.Equal(5, GamePlayer.LocalPlayer.diamond);
     }
+
+    [Fact]
+    public void EliteLevelSweepsThreeTimesUpToItsDailyBattlesThenAResetGivesThemBack()
+    {
+        MainTable main = Role("hal", sp =>
+        {
+            sp.Player["level"] = 2;
+            int[] score = sp.Player.Get<int[]>("score");
+            score[1] = score[2] = score[5] = 1;
+            score[6] = 3;
+            sp.Player.Get<int[]>("count")[6] = 1;
+            SetItem(sp, 41, 10);
+            SetItem(sp, GamePlayer.ITEM_PWOER_ID, 60);
+        });
+        GamePlayer p = GamePlayer.LocalPlayer;
+        Click(main.btns[1]);
+        UIFighting map = Wait(() => UIFighting.Instance);
+        map.chapterroot.GetComponentsInChildren<CallChapter>(true)[0].OnClick();
+        Click(map.elitebtn);
+        Assert.Equal(7, map.gateObj[0].lvid);
+        PopFightPanel panel = LevelPopup(null, 1);
+
+        // Three battles a day (world.instance_elite_max_battle_count), one already fought.
+        Click(panel.btnsweep10);
+        Assert.Equal(DataSet.GetErrorString("error_no_battle_count"), Dialog());
+        RunUntil(() => p.count[6] == 3);
+        Assert.Equal(2, PopQuickBattleGainPanel.Instance.father.transform.childCount);
+        Assert.Equal(8, p.Package.ItemNumber(41));
+        PopQuickBattleGainPanel.Close();
+
+        Click(panel.btnreset);
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(0, p.count[6]);
+        Click(panel.btnsweep);
+        Wait(() => PopQuickBattleGainPanel.Instance);
+        RunUntil(() => p.count[6] == 1);
+        Assert.Equal(7, p.Package.ItemNumber(41));
+    }
 }
