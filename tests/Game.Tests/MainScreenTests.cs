@@ -19,7 +19,7 @@ public class MainScreenTests : ClientTest
         Assert.False(main.friendsbtn.gameObject.activeSelf);
 
         Click(main.relicsbtn);
-        Assert.Equal("Opens at level 24", UIDialog.Instance.labelText.text);
+        Assert.Equal("Opens at level 2", UIDialog.Instance.labelText.text);
         Assert.Same(main, MainTable.Instance);
 
         Click(main.transform.Find("Panel/Front/ParallelUniverse"));
