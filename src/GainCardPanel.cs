@@ -80,6 +80,12 @@ public class GainCardPanel : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		time += Time.deltaTime;
+		if (drawn.Count > 0 && PopGetRobotPanel2.Instance == null)
+		{
+			GameCard card = ObjectManager.Find<GameCard>(drawn[0].cardId);
+			PopGetRobotPanel2.Open().NewRobotInfo(card.baseId, drawn[0].cardStar);
+			drawn.RemoveAt(0);
+		}
 
 		int ghour = (int)(goldtime - time) / 3600;
 		int gmin  = (int)(goldtime - time) % 3600 / 60;
@@ -306,11 +312,24 @@ public class GainCardPanel : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Called after a draw reply; it rereads the timers and resets the elapsed time so the
-	/// countdowns start from the new server values.
+	/// Robots of the last draw not shown yet; Update shows each in turn as the previous popup closes.
 	/// </summary>
-	public void OnGetCardAck()
+	List<GamePlayer.LotteryData> drawn = new List<GamePlayer.LotteryData>();
+
+	/// <summary>
+	/// Called after a draw reply; it rereads the timers and resets the elapsed time so the
+	/// countdowns start from the new server values, then shows what was drawn.
+	/// </summary>
+	public void OnGetCardAck(Msg m)
 	{
+		Engine.HideWaitingUI();
+		GamePlayer.Msg_s2c_ChoukaAck ack = m.BodyToObject<GamePlayer.Msg_s2c_ChoukaAck>();
+		if (ack.result != 1)
+		{
+			UIDialog.Open(DataSet.GetErrorString(ack.error));
+			return;
+		}
+		drawn.AddRange(ack.data);
 		goldtime = GamePlayer.LocalPlayer.free_gold_chouka_timer;
 		diamondtime = GamePlayer.LocalPlayer.free_diamond_chouka_timer;
 		time = 0f;

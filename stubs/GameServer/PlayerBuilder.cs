@@ -68,8 +68,7 @@ public class PlayerBuilder
             p["Shop" + i] = shops[i].id;
             shops[i]["Owner"] = p.id;
             shops[i]["type"] = i;
-            shops[i]["goods"] = new int[0];
-            shops[i]["sold"] = new bool[0];
+            EconomyRequests.FillShop(tables, shops[i]);
         }
         p["MailBox"] = mailbox.id;
         p["ArenaMember"] = arena.id;
