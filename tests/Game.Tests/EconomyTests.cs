@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The economy (J11-J17, J39, J43): recruit, buy power and gold, top-up, shops, crystals, breaking
+/// up, the warehouse and the laboratory, from the main screen of a role past the first level.
+/// </summary>
+[Collection("EngineLoop")]
+public class EconomyTests : ClientTest
+{
+    /// <summary>
+    /// Waits for the waiting screen to go and a dialog to show, and gives its text.
+    /// </summary>
+    static string Dialog()
+    {
+        RunUntil(() => UIDialog.Instance != null && (UIWaiting.Instance == null || !UIWaiting.Instance.gameObject.activeInHierarchy));
+        return UIDialog.Instance.labelText.text;
+    }
+
+    /// <summary>
+    /// Gives the account's player items on the server, then logs in again to see them.
+    /// </summary>
+    MainTable Give(string account, params int[] idCount)
+    {
+        lock (game.accounts)
+        {
+            for (int i = 0; i < idCount.Length; i += 2)
+            {
+                game.accounts[account].AddItem(idCount[i], idCount[i + 1]);
+            }
+        }
+        NewClient();
+        LogIn(account, "pw");
+        return Wait(() => MainTable.Instance);
+    }
+
+    [Fact]
+    public void RecruitWithGoldAndDiamonds()
+    {
+        MainTable main = PastFirstLevel("rec", "Rec");
+        int gold = GamePlayer.LocalPlayer.gold;
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        int cards = GamePlayer.LocalPlayer.Package.cards.Count;
+        Click(main.btns[3]);
+        GainCardPanel panel = Wait(() => GainCardPanel.Instance);
+        // The first gold draw is free, and shows the robot drawn.
+        Click(panel.gaincard[0]);
+        Wait(() => PopGetRobotPanel2.Instance);
+        Assert.Equal(gold, GamePlayer.LocalPlayer.gold);
+        Assert.Equal(cards + 1, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.Equal(1, GamePlayer.LocalPlayer.free_gold_chouka_count_today);
+        Assert.True(GamePlayer.LocalPlayer.free_gold_chouka_timer > 0);
+        Assert.Equal(DataSet.GetCard(GamePlayer.LocalPlayer.Package.cards[cards].baseId).name, PopGetRobotPanel2.Instance.robotname.text);
+        Click(PopGetRobotPanel2.Instance.btnback);
+        // Ten with gold while the free draw waits: 90000 gold, ten robots shown one after another.
+        Click(panel.gaincard[1]);
+        RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == cards + 11);
+        Assert.Equal(gold - 90000, GamePlayer.LocalPlayer.gold);
+        for (int i = 0; i < 10; i++)
+        {
+            Click(Wait(() => PopGetRobotPanel2.Instance).btnback);
+        }
+        // A diamond draw: the first is free, the next is confirmed and costs 200.
+        Click(panel.gaincard[2]);
+        Click(Wait(() => PopGetRobotPanel2.Instance).btnback);
+        Assert.Equal(cards + 12, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.Equal(diamond, GamePlayer.LocalPlayer.diamond);
+        Click(panel.gaincard[2]);
+        Assert.Equal(DataSet.text("ui_研发_钻1"), UIDialog.Instance.labelText.text);
+        ClickDialog();
+        RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == cards + 13);
+        Assert.Equal(diamond - 200, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(2, GamePlayer.LocalPlayer._diamond_chouka_count);
+    }
+}
