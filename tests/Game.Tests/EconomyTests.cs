@@ -11,12 +11,22 @@ using Xunit;
 public class EconomyTests : ClientTest
 {
     /// <summary>
-    /// Waits for the waiting screen to go and a dialog to show, and gives its text.
+    /// Waits for the waiting screen to go and a dialog to show, and gives its text after tapping
+    /// its first button.
     /// </summary>
     static string Dialog()
     {
         RunUntil(() => UIDialog.Instance != null && (UIWaiting.Instance == null || !UIWaiting.Instance.gameObject.activeInHierarchy));
-        return UIDialog.Instance.labelText.text;
+        string text = UIDialog.Instance.labelText.text;
+        if (UIDialog.Instance.btnRoot.transform.childCount > 0)
+        {
+            ClickDialog();
+        }
+        else
+        {
+            Click(UIDialog.Instance);
+        }
+        return text;
     }
 
     /// <summary>
@@ -73,5 +83,30 @@ public class EconomyTests : ClientTest
         RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == cards + 13);
         Assert.Equal(diamond - 200, GamePlayer.LocalPlayer.diamond);
         Assert.Equal(2, GamePlayer.LocalPlayer._diamond_chouka_count);
+    }
+
+    [Fact]
+    public void BuyPowerAndGold()
+    {
+        MainTable main = PastFirstLevel("buy", "Buy");
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        int power = GamePlayer.LocalPlayer.power;
+        Click(main.addpowerbtn);
+        BuyAttentionPanel panel = Wait(() => BuyAttentionPanel.Instance);
+        Assert.Equal(string.Format(DataSet.text("ui_can_buy_count_2"), 2, 2), panel.buycount.text);
+        Click(panel.btnbuy);
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(power + DataSet.world.player_buy_power_number, GamePlayer.LocalPlayer.power);
+        Assert.Equal(diamond - DataSet.world.player_buy_power_cost[0], GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(string.Format(DataSet.text("ui_can_buy_count_2"), 1, 2), panel.buycount.text);
+        Click(panel.btnback);
+
+        int gold = GamePlayer.LocalPlayer.gold;
+        Click(main.addgold);
+        panel = Wait(() => BuyAttentionPanel.Instance);
+        Click(panel.btnbuy);
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(gold + DataSet.world.player_buy_gold_number, GamePlayer.LocalPlayer.gold);
+        Assert.Equal(1, GamePlayer.LocalPlayer.buy_gold_count_today);
     }
 }
