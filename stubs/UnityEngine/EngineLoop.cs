@@ -165,9 +165,10 @@ public static class EngineLoop {
             foreach (Transform child in go.m_Transform.m_Children.ToArray()) DestroyNow(child.m_GameObject);
             foreach (Component c in go.m_Components.ToArray())
                 if (!(c is Transform)) DestroyNow(c);
+            // Removed while still alive: a destroyed Object equals nothing, so List.Remove would miss it.
+            if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
             go.m_Destroyed = true;
             go.m_Transform.m_Destroyed = true;
-            if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
             sceneObjects.Remove(go);
         } else if (o is Transform t) {
             DestroyNow(t.m_GameObject);

@@ -109,4 +109,57 @@ public class EconomyTests : ClientTest
         Assert.Equal(gold + DataSet.world.player_buy_gold_number, GamePlayer.LocalPlayer.gold);
         Assert.Equal(1, GamePlayer.LocalPlayer.buy_gold_count_today);
     }
+
+    /// <summary>
+    /// Taps a row of a list as NGUI does (its OnClick), then waits for the buy popup.
+    /// </summary>
+    static PopBuyPanel Row(GameObject father, int i)
+    {
+        father.transform.GetChild(i).gameObject.SendMessage("OnClick");
+        return Wait(() => PopBuyPanel.Instance);
+    }
+
+    [Fact]
+    public void BuyInTwoShopsAndRefresh()
+    {
+        PastFirstLevel("shop", "Shop");
+        lock (game.accounts)
+        {
+            game.accounts["shop"].Player["vipLevel"] = 1;
+        }
+        MainTable main = Give("shop");
+        Click(main.btns[4]);
+        ShopPanel shop = Wait(() => ShopPanel.Instance);
+        GameShop shop0 = GamePlayer.LocalPlayer.Shop0;
+        config_shop goods = DataSet.GetShop(shop0.goods[0]);
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        int held = GamePlayer.LocalPlayer.Package.ItemNumber(goods.itemId);
+        Click(Row(shop.father, 0).btnbuy);
+        Assert.Equal(DataSet.text("ui_buy_success_at_store"), Dialog());
+        Assert.Equal(diamond - goods.diamond, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(held + goods.number, GamePlayer.LocalPlayer.Package.ItemNumber(goods.itemId));
+        Assert.True(shop0.sold[0]);
+        Assert.Null(PopBuyPanel.Instance);
+        // A refresh costs diamonds and brings goods none of which is sold.
+        diamond = GamePlayer.LocalPlayer.diamond;
+        Click(shop.refreshbtn);
+        RunUntil(() => shop0.refreshCountToDay == 1);
+        Assert.Equal(diamond - 50, GamePlayer.LocalPlayer.diamond);
+        Assert.DoesNotContain(true, shop0.sold);
+        Assert.Equal("50", shop.refreshcost.text);
+        Click(shop.backbtn);
+
+        main = Wait(() => MainTable.Instance);
+        Click(main.vipshopbtn);
+        UIVipShopPanel vip = Wait(() => UIVipShopPanel.Instance);
+        goods = DataSet.GetShop(GamePlayer.LocalPlayer.Shop4.goods[1]);
+        diamond = GamePlayer.LocalPlayer.diamond;
+        Click(Row(vip.father, 1).btnbuy);
+        Assert.Equal(DataSet.text("ui_buy_success_at_store"), Dialog());
+        Assert.Equal(diamond - goods.diamond, GamePlayer.LocalPlayer.diamond);
+        Assert.True(GamePlayer.LocalPlayer.Shop4.sold[1]);
+        // What is sold is sold out.
+        vip.father.transform.GetChild(1).gameObject.SendMessage("OnClick");
+        Assert.Equal(DataSet.text("ui_sale_out"), Dialog());
+    }
 }
