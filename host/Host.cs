@@ -76,6 +76,8 @@ public static class Host
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
+        // The channel SDK's bridge sits beside the Engine and takes the plugins' callbacks.
+        engine.gameObject.AddComponent<SDK>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;
         return engine;

@@ -238,8 +238,8 @@ public class SDK : MonoBehaviour
 
 
     /// <summary>
-    /// A successful payment shows nothing here; only failure, cancel, network, incomplete-info and
-    /// timeout results open a dialog.
+    /// A successful payment places the order with the game server; failure, cancel, network,
+    /// incomplete-info and timeout results open a dialog.
     /// </summary>
     private void IAPExternalCall(string msg)
     {
@@ -253,6 +253,7 @@ public class SDK : MonoBehaviour
         {
             case (int)AnySDKIAPStatusCode.PAY_RESULT_SUCCESS://充值成功
                 {
+                    PureSingleton<TopUpPrizeUtils>.instance.PlaceOrder();
                     break;
                 }
             case (int)AnySDKIAPStatusCode.PAY_RESULT_FAIL:

@@ -12,6 +12,7 @@ public class TopUpPanel : MonoBehaviour
     public UITable orderTable;
     public UIImageButton backbtn;
     public UIImageButton vipprizebtn;
+    public UIImageButton vipgetbtn;
 
     public UILabel gold;
     public UILabel diamond;
@@ -38,6 +39,7 @@ public class TopUpPanel : MonoBehaviour
         UIEventListener.Get(adddiamond.gameObject).onClick = Onadddiamond;
         UIEventListener.Get (backbtn.gameObject).onClick = OnBack;
         UIEventListener.Get(vipprizebtn.gameObject).onClick = OnVipPrize;
+        UIEventListener.Get(vipgetbtn.gameObject).onClick = OnGetVipReward;
 
         TopupInfo();
 
@@ -187,6 +189,82 @@ public class TopUpPanel : MonoBehaviour
         title.text = DataSet.text("ui_vip_reward_day");
         panel1.SetActive(false);
         panel2.SetActive(true);
+    }
+
+    /// <summary>
+    /// Claims the day's VIP reward, which MainTable's viprewardmark announces.
+    /// </summary>
+    public void OnGetVipReward(GameObject go)
+    {
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetVipReward, null);
+        Engine.ShowWaitingUI();
+    }
+
+    public void OnGetVipRewardAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GamePlayer.Msg_s2c_GetVipRewardAck ack = msg.BodyToObject<GamePlayer.Msg_s2c_GetVipRewardAck>();
+        if (string.IsNullOrEmpty(ack.error))
+        {
+            UIDialog.Open(DataSet.text("ui_bss"), null);
+            UpdateMoney();
+        }
+        else
+        {
+            UIDialog.Open(DataSet.GetErrorString(ack.error), null);
+        }
+    }
+
+    /// <summary>
+    /// A paid order was delivered: the diamonds and VIP level are synced before this reply.
+    /// </summary>
+    void OnOrderDelivered(string error)
+    {
+        Engine.HideWaitingUI();
+        if (string.IsNullOrEmpty(error))
+        {
+            UIDialog.Open(DataSet.text("ui_bss"), null);
+            UpdateMoney();
+            TopupInfo();
+        }
+        else
+        {
+            UIDialog.Open(DataSet.GetErrorString(error), null);
+        }
+    }
+
+    public void OnPlaceOrderAck(Msg msg)
+    {
+        OnOrderDelivered(msg.BodyToObject<GameWorld.Msg_s2c_PlaceOrderAck>().error);
+    }
+
+    /// <summary>
+    /// iOS: the server lets the order be bought, so StoreKit buys it.
+    /// </summary>
+    public void OnCanPlaceOrderAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        if (msg.BodyToObject<GameWorld.Msg_s2c_iosCanPlaceOrderAck>().result)
+        {
+            PureSingleton<MyIAP>.instance.BuyProduct(PureSingleton<TopUpPrizeUtils>.instance.buying_order_id);
+        }
+        else
+        {
+            UIDialog.Open(DataSet.text("ui_pay_fail"));
+        }
+    }
+
+    /// <summary>
+    /// iOS: the receipt was delivered, so the saved copy is no longer needed.
+    /// </summary>
+    public void OnDeliverOrderAck(Msg msg)
+    {
+        GameWorld.Msg_s2c_iosDeliverOrderAck ack = msg.BodyToObject<GameWorld.Msg_s2c_iosDeliverOrderAck>();
+        if (string.IsNullOrEmpty(ack.error))
+        {
+            PureSingleton<MyIAP>.instance.ClearIAPReceipt();
+        }
+        OnOrderDelivered(ack.error);
     }
 
     void OnDestroy()

@@ -26,6 +26,7 @@ public class EconomyTests : ClientTest
         {
             Click(UIDialog.Instance);
         }
+        EngineLoop.Step();
         return text;
     }
 
@@ -161,5 +162,54 @@ public class EconomyTests : ClientTest
         // What is sold is sold out.
         vip.father.transform.GetChild(1).gameObject.SendMessage("OnClick");
         Assert.Equal(DataSet.text("ui_sale_out"), Dialog());
+    }
+
+    [Fact]
+    public void TopUpIsRefusedUnpaid()
+    {
+        MainTable main = PastFirstLevel("unpaid", "Unpaid");
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        Click(main.topupbtn);
+        TopUpPanel panel = Wait(() => TopUpPanel.Instance);
+        Assert.Equal(DataSet.order.Count, panel.orderTable.transform.childCount);
+        Assert.Equal(DataSet.order[0].title, panel.orderTable.transform.GetChild(0).GetComponent<UIOrder>().cangetdiam.text);
+        Click(panel.orderTable.transform.GetChild(0));
+        Assert.Equal(DataSet.text("ui_pay_fail") + "unpaid", Dialog());
+        for (int i = 0; i < 10; i++)
+        {
+            EngineLoop.Step();
+        }
+        Assert.Equal(diamond, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(0, Received(GameWorld.MsgType.eMT_c2s_PlaceOrder));
+    }
+
+    [Fact]
+    public void PaidTopUpRaisesVipAndTheVipRewardIsClaimedOnce()
+    {
+        MainTable main = PastFirstLevel("paid", "Paid");
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        int gold = GamePlayer.LocalPlayer.gold;
+        Click(main.topupbtn);
+        TopUpPanel panel = Wait(() => TopUpPanel.Instance);
+        anysdk.AnySDKIAP.Result = anysdk.AnySDKIAPStatusCode.PAY_RESULT_SUCCESS;
+        try
+        {
+            Click(panel.orderTable.transform.GetChild(1));
+        }
+        finally
+        {
+            anysdk.AnySDKIAP.Result = anysdk.AnySDKIAPStatusCode.PAY_RESULT_FAIL;
+        }
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(diamond + DataSet.order[1].itemNum, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(1, GamePlayer.LocalPlayer.vipLevel);
+        Assert.Equal(1, GamePlayer.LocalPlayer.pay_item_count[1]);
+        Click(panel.vipprizebtn);
+        Click(panel.vipgetbtn);
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(gold + DataSet.world.player_buy_gold_number, GamePlayer.LocalPlayer.gold);
+        Assert.True(GamePlayer.LocalPlayer.getVipRewardToday);
+        Click(panel.vipgetbtn);
+        Assert.Equal(DataSet.GetErrorString("error_vip_reward"), Dialog());
     }
 }

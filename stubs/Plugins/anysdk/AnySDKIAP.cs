@@ -1,4 +1,4 @@
-// Stand-in for AnySDK's billing plugin: no payment plugin is present and a payment never succeeds.
+// Stand-in for AnySDK's billing plugin: one payment plugin, and a payment never succeeds unless a test sets Result itself.
 using System.Collections.Generic;
 
 namespace anysdk
@@ -8,6 +8,11 @@ namespace anysdk
         static AnySDKIAP instance = new AnySDKIAP();
         UnityEngine.MonoBehaviour listener;
         string methodName;
+
+        /// <summary>
+        /// What every payment reports: unpaid. Only a test's own call may set another result.
+        /// </summary>
+        public static AnySDKIAPStatusCode Result = AnySDKIAPStatusCode.PAY_RESULT_FAIL;
 
         public static AnySDKIAP getInstance()
         {
@@ -22,7 +27,7 @@ namespace anysdk
 
         public List<string> getPluginId()
         {
-            return new List<string>();
+            return new List<string> { "stand-in" };
         }
 
         public void resetPayState()
@@ -32,7 +37,7 @@ namespace anysdk
         public void payForProduct(Dictionary<string, string> productInfo, string pluginId)
         {
             if (listener != null)
-                listener.SendMessage(methodName, "{\"code\":\"" + (int)AnySDKIAPStatusCode.PAY_RESULT_FAIL + "\",\"msg\":\"no payment plugin\"}");
+                listener.SendMessage(methodName, "{\"code\":\"" + (int)Result + "\",\"msg\":\"" + (Result == AnySDKIAPStatusCode.PAY_RESULT_SUCCESS ? "paid" : "unpaid") + "\"}");
         }
     }
 }
