@@ -212,4 +212,29 @@ public class EconomyTests : ClientTest
         Click(panel.vipgetbtn);
         Assert.Equal(DataSet.GetErrorString("error_vip_reward"), Dialog());
     }
+
+    [Fact]
+    public void BreakUpEquipmentForKn()
+    {
+        PastFirstLevel("break", "Break");
+        MainTable main = Give("break", 17, 2, 15, 1);
+        Click(main.diambtn);
+        UIDiamondSystemPanel system = Wait(() => UIDiamondSystemPanel.Instance);
+        Click(system.equipbreakupbtn);
+        EquipBroken panel = Wait(() => EquipBroken.Instance);
+        // Equipment first, then crystals: two armors and one crystal chosen.
+        panel.fatheer.transform.GetChild(0).gameObject.SendMessage("OnClick");
+        panel.fatheer.transform.GetChild(0).gameObject.SendMessage("OnClick");
+        panel.fatheer.transform.GetChild(1).gameObject.SendMessage("OnClick");
+        int kn = 2 * DataSet.GetEquip(DataSet.GetItem(17).arg1).kn + DataSet.GetEquip(DataSet.GetItem(15).arg1).kn;
+        Assert.Equal(string.Format(DataSet.text("ui_can_get_kn_1"), kn), panel.wouldgetdiamp.text);
+        Click(panel.brokenbtn);
+        Assert.Equal(DataSet.text("ui_OnBroken"), UIDialog.Instance.labelText.text);
+        ClickDialog();
+        Assert.Equal(string.Format(DataSet.text("ui_broken_success_get_1"), kn), Dialog());
+        Assert.Equal(kn, GamePlayer.LocalPlayer.kn);
+        Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(17));
+        Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(15));
+        Assert.Equal(kn.ToString(), panel.diamp.text);
+    }
 }
