@@ -14,9 +14,12 @@ public class GamePackage : NetObject
         return ClassType.GamePackage;
     }
 
+    /// <summary>
+    /// Item id 0 (a recipe's unused material, UILaboratory.GetItemComCount) is held 0 times.
+    /// </summary>
     public int ItemNumber(int itemId)
     {
-        return items[itemId - 1];
+        return itemId >= 1 && itemId <= items.Length ? items[itemId - 1] : 0;
     }
 
     /// <summary>

@@ -43,6 +43,9 @@ public class ItemMixPanel : MonoBehaviour {
             // Slider handler is attached only after InitPanel has set steps and the starting
             // value.
             EventDelegate.Add(Sliderad.onChange, Onslider);
+            // The count follows the starting value too, so a confirm without moving the slider
+            // compounds one (or the only one).
+            Onslider();
         
         }
     }

@@ -161,7 +161,11 @@ public class UIDialog : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        // A dialog opened after this one was closed, in the same frame, stays the Instance.
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     public static UIDialog Open(string text)

@@ -237,4 +237,76 @@ public class EconomyTests : ClientTest
         Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(15));
         Assert.Equal(kn.ToString(), panel.diamp.text);
     }
+
+    /// <summary>
+    /// Taps the laboratory's row of an item.
+    /// </summary>
+    static void Choose(UILaboratory lab, int id)
+    {
+        foreach (Transform row in lab.grid.transform)
+        {
+            if (row.GetComponent<CallProps>().index == id)
+            {
+                row.gameObject.SendMessage("OnClick");
+                EngineLoop.Step();
+                return;
+            }
+        }
+        Assert.Fail("no row of item " + id);
+    }
+
+    [Fact]
+    public void WarehouseUsesAndSellsAndTheLaboratoryCompounds()
+    {
+        PastFirstLevel("lab", "Lab");
+        MainTable main = Give("lab", 21, 2, 18, 12, 20, 20);
+        GamePackage package = GamePlayer.LocalPlayer.Package;
+        int power = GamePlayer.LocalPlayer.power;
+        int gold = GamePlayer.LocalPlayer.gold;
+        int cards = package.cards.Count;
+        Click(main.btns[7]);
+        UILaboratory lab = Wait(() => UILaboratory.Instance);
+        Click(lab.btntab[0]);
+        Choose(lab, 21);
+        Click(lab.popstoragepanel.usebtn);
+        Assert.Equal(DataSet.text("ui_use_success"), Dialog());
+        Assert.Equal(power + DataSet.GetItem(21).arg2, GamePlayer.LocalPlayer.power);
+        Assert.Equal(1, package.ItemNumber(21));
+        Choose(lab, 18);
+        Click(lab.popstoragepanel.salebtn);
+        Click(lab.numsetpanel.addbtn);
+        Click(lab.numsetpanel.confirmbtn);
+        Assert.Equal(DataSet.text("ui_sale_success"), Dialog());
+        Assert.Equal(gold + 2 * DataSet.GetItem(18).price, GamePlayer.LocalPlayer.gold);
+        Assert.Equal(10, package.ItemNumber(18));
+
+        // Twenty parts of Robot 2 make one.
+        Click(lab.btntab[1]);
+        Choose(lab, 20);
+        Click(lab.poppartspanel.compoundbtn);
+        Assert.Equal(DataSet.GetCard(2).name, Wait(() => PopGetRobotPanel2.Instance).robotname.text);
+        Assert.Equal(cards + 1, package.cards.Count);
+        Assert.Equal(2, package.cards[cards].baseId);
+        Assert.Equal(0, package.ItemNumber(20));
+        Click(PopGetRobotPanel2.Instance.btnback);
+
+        // Armor from three alloys: one at once, then as many as the slider chooses.
+        Click(lab.btntab[2]);
+        Choose(lab, 17);
+        Click(lab.popequipmentpanel.compoundbtn);
+        ClickDialog();
+        Assert.Equal(DataSet.text("ui_compound_success"), Dialog());
+        Assert.Equal(1, package.ItemNumber(17));
+        Assert.Equal(7, package.ItemNumber(18));
+        Choose(lab, 17);
+        Click(lab.popequipmentpanel.compoundbtn);
+        UIEventListener.Get(UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject).onClick(UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject);
+        ItemMixPanel mix = Wait(() => ItemMixPanel.Instance);
+        mix.transform.Find("Slider").GetComponent<UISlider>().value = 1f;
+        Click(mix.transform.Find("ConfirmBtn"));
+        Assert.Equal(DataSet.text("ui_compound_success"), Dialog());
+        Assert.Null(ItemMixPanel.Instance);
+        Assert.Equal(3, package.ItemNumber(17));
+        Assert.Equal(1, package.ItemNumber(18));
+    }
 }
