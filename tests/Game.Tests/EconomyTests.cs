@@ -309,4 +309,63 @@ public class EconomyTests : ClientTest
         Assert.Equal(3, package.ItemNumber(17));
         Assert.Equal(1, package.ItemNumber(18));
     }
+
+    [Fact]
+    public void SocketAndRemoveACrystal()
+    {
+        PastFirstLevel("gem", "Gem");
+        lock (game.accounts)
+        {
+            // The robot wears an armor with a red hole and a blue one (equipping is the factory's).
+            ServerPlayer sp = game.accounts["gem"];
+            sp.Get(sp.Package.Get<long[]>("cards")[0]).Get<int[]>("equips")[0] = 17;
+        }
+        MainTable main = Give("gem", 15, 1, 16, 1);
+        GameCard card = GamePlayer.LocalPlayer.Package.cards[0];
+        Click(main.diambtn);
+        UIDiamondSystemPanel panel = Wait(() => UIDiamondSystemPanel.Instance);
+        Assert.True(panel.holeinfo[0].GetComponent<UIImageButton>().isEnabled);
+        Assert.False(panel.holeinfo[2].GetComponent<UIImageButton>().isEnabled);
+        panel.holeinfo[0].OnClick();
+        PopDiamBag bag = Wait(() => PopDiamBag.Instance);
+        // Only the crystals that fit the red hole are offered.
+        Assert.Equal(1, bag.father.transform.childCount);
+        bag.father.transform.GetChild(0).gameObject.SendMessage("OnClick");
+        Assert.Equal(DataSet.text("ui_take_in_success"), Dialog());
+        Assert.Equal(15, card.slots[0].diamonds[0]);
+        Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(15));
+
+        panel.holeinfo[0].OnClick();
+        bag = Wait(() => PopDiamBag.Instance);
+        Assert.True(bag.diamtoken.isEnabled);
+        Click(bag.diamtoken);
+        Assert.Equal(DataSet.text("ui_take_out_success"), Dialog());
+        Assert.Equal(0, card.slots[0].diamonds[0]);
+        Assert.Equal(1, GamePlayer.LocalPlayer.Package.ItemNumber(15));
+    }
+
+    [Fact]
+    public void BuyInTheCrystalShopWithKn()
+    {
+        PastFirstLevel("kn", "Kn");
+        MainTable main = Give("kn", GamePlayer.ITEM_ID_KN, 40);
+        Click(main.diambtn);
+        Click(Wait(() => UIDiamondSystemPanel.Instance).diamshopbtn);
+        DiamondShopPanel shop = Wait(() => DiamondShopPanel.Instance);
+        GameShop shop5 = GamePlayer.LocalPlayer.Shop5;
+        config_shop goods = DataSet.GetShop(shop5.goods[0]);
+        Assert.Equal(5, DataSet.GetItem(goods.itemId).type);
+        Click(Row(shop.father, 0).btnbuy);
+        Assert.Equal(DataSet.text("ui_buy_success_at_store"), Dialog());
+        Assert.Equal(40 - goods.diamond, GamePlayer.LocalPlayer.kn);
+        Assert.Equal(1, GamePlayer.LocalPlayer.Package.ItemNumber(goods.itemId));
+        Assert.Equal((40 - goods.diamond).ToString(), shop.diamp.text);
+        // Too little kn for the next crystal.
+        Click(Row(shop.father, 1).btnbuy);
+        Assert.Equal(DataSet.text("ui_kn_less"), Dialog());
+        lock (game.Received)
+        {
+            Assert.Equal(1, game.Received.FindAll(m => m.ID == shop5.GetID()).Count);
+        }
+    }
 }
