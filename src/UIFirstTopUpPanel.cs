@@ -1,8 +1,20 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The first top-up gifts: which are ready (MainTable's pay_reward list), a way to top up and a way
+/// back.
+/// </summary>
 public class UIFirstTopUpPanel : MonoBehaviour {
     public UIImageButton[] getbtn;
+    public UIImageButton topupbtn;
+    public UIImageButton backbtn;
+
+    void Start()
+    {
+        UIEventListener.Get(topupbtn.gameObject).onClick = OnTopUp;
+        UIEventListener.Get(backbtn.gameObject).onClick = OnBack;
+    }
 
     /// <summary>
     /// One state a reward (MainTable's pay_reward list): only a 1 can be claimed, so only its button
@@ -14,6 +26,18 @@ public class UIFirstTopUpPanel : MonoBehaviour {
         {
             getbtn[i].isEnabled = state[i] == 1;
         }
+    }
+
+    public void OnTopUp(GameObject go)
+    {
+        Close();
+        TopUpPanel.Open();
+    }
+
+    public void OnBack(GameObject go)
+    {
+        Close();
+        MainTable.Open();
     }
 
     public static UIFirstTopUpPanel Instance;

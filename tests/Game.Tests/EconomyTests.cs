@@ -368,4 +368,20 @@ public class EconomyTests : ClientTest
             Assert.Equal(1, game.Received.FindAll(m => m.ID == shop5.GetID()).Count);
         }
     }
+
+    [Fact]
+    public void FirstTopUpGiftLeadsToTopUp()
+    {
+        MainTable main = PastFirstLevel("first", "First");
+        RunUntil(() => main.difrobotstate.Count > 0);
+        Assert.True(main.firsttopupbtn.gameObject.activeSelf);
+        Assert.False(main.firsttopupmark.gameObject.activeSelf);
+        Click(main.firsttopupbtn);
+        UIFirstTopUpPanel panel = Wait(() => UIFirstTopUpPanel.Instance);
+        // Nothing paid yet, so no gift is ready.
+        Assert.All(panel.getbtn, b => Assert.False(b.isEnabled));
+        Click(panel.topupbtn);
+        Wait(() => TopUpPanel.Instance);
+        Assert.Null(UIFirstTopUpPanel.Instance);
+    }
 }
