@@ -342,6 +342,15 @@ public class EconomyTests : ClientTest
         Assert.Equal(DataSet.text("ui_take_out_success"), Dialog());
         Assert.Equal(0, card.slots[0].diamonds[0]);
         Assert.Equal(1, GamePlayer.LocalPlayer.Package.ItemNumber(15));
+
+        // The server checks the hole's type: a red crystal does not go into the blue hole.
+        panel.holeinfo[1].OnClick();
+        bag = Wait(() => PopDiamBag.Instance);
+        PopDiamBag.ItemID = 15;
+        bag.DelegateDiamOnEquip();
+        Assert.Equal(DataSet.GetErrorString("error_hole_type"), Dialog());
+        Assert.Equal(0, card.slots[0].diamonds[1]);
+        Assert.Equal(1, GamePlayer.LocalPlayer.Package.ItemNumber(15));
     }
 
     [Fact]
@@ -383,5 +392,38 @@ public class EconomyTests : ClientTest
         Click(panel.topupbtn);
         Wait(() => TopUpPanel.Instance);
         Assert.Null(UIFirstTopUpPanel.Instance);
+    }
+
+    [Fact]
+    public void WhatThePlayerCannotPayOrHasBoughtTooOftenIsRefused()
+    {
+        PastFirstLevel("poor", "Poor");
+        MainTable main = Give("poor", GamePlayer.ITEM_GOLD_ID, -50000, GamePlayer.ITEM_DIAMOND_ID, -9000);
+        int cards = GamePlayer.LocalPlayer.Package.cards.Count;
+        Click(main.btns[3]);
+        GainCardPanel panel = Wait(() => GainCardPanel.Instance);
+        // Too little gold for ten: the screen offers to buy gold.
+        Click(panel.gaincard[1]);
+        Assert.Equal(DataSet.text("ui_jb_less_q"), UIDialog.Instance.labelText.text);
+        ClickDialog();
+        BuyAttentionPanel buy = Wait(() => BuyAttentionPanel.Instance);
+        // The VIP multi-draw passes the screen's check of one draw's price; the server refuses it.
+        Click(panel.gainbtnforvip);
+        Assert.Equal(DataSet.text("ui_研发_高1"), UIDialog.Instance.labelText.text);
+        UIEventListener.Get(UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject).onClick(UIDialog.Instance.btnRoot.transform.GetChild(1).gameObject);
+        Assert.Equal(DataSet.GetErrorString("error_diamond_not_enough"), Dialog());
+        Assert.Equal(cards, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.Equal(1000, GamePlayer.LocalPlayer.diamond);
+        // Gold can be bought three times a day at VIP 0.
+        for (int i = 0; i < 3; i++)
+        {
+            Click(buy.btnbuy);
+            Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        }
+        int diamond = GamePlayer.LocalPlayer.diamond;
+        Click(buy.btnbuy);
+        Assert.Equal(DataSet.GetErrorString("error_buy_count_max"), Dialog());
+        Assert.Equal(diamond, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(string.Format(DataSet.text("ui_can_buy_count_2"), 0, 3), buy.buycount.text);
     }
 }
