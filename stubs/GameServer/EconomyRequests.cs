@@ -138,7 +138,13 @@ public static class EconomyRequests
             return ack;
         }
         string count = gold ? "gold_chouka_count" : type < 4 ? "diamond_chouka_count" : "vip8_chouka_count";
-        List<config_card> pool = req.server.tables.Get<config_card>("config_card");
+        // The robots a player collects: those made of parts (the table holds the enemies too).
+        List<config_card> cards = req.server.tables.Get<config_card>("config_card");
+        List<config_card> pool = cards.FindAll(c => c.ssId != 0);
+        if (pool.Count == 0)
+        {
+            pool = cards;
+        }
         ack.data = new GamePlayer.LotteryData[draws];
         for (int i = 0; i < draws; i++)
         {
@@ -157,7 +163,7 @@ public static class EconomyRequests
                     }
                 }
             }
-            ServerObject card = req.server.builder.Card(sp, pool.IndexOf(row) + 1);
+            ServerObject card = req.server.builder.Card(sp, cards.IndexOf(row) + 1);
             AddCard(sp, card);
             ack.data[i] = new GamePlayer.LotteryData();
             ack.data[i].cardId = card.id;
