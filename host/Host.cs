@@ -76,8 +76,6 @@ public static class Host
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
-        // The channel SDK's bridge sits beside the Engine and takes the plugins' callbacks.
-        engine.gameObject.AddComponent<SDK>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;
         return engine;
@@ -87,6 +85,8 @@ public static class Host
     {
         if (name != "Main")
             return;
+        // The SDK listener (AnySDK's callbacks, the back key) lives in the scene too.
+        new GameObject("SDK").AddComponent<SDK>();
         UIManager ui = Resources.Placeholder("UIManager").AddComponent<UIManager>();
         ui.UIList = new GameObject[38];
         for (int i = 0; i < ui.UIList.Length; i++)

@@ -7,7 +7,7 @@ using UnityEngine;
 public class CallGoods : MonoBehaviour {
     public static int shoptype;
 
-    public UILabel name;
+    public UILabel goodsname;
     public UITexture image;
     public UILabel num;
     public UILabel price;
@@ -22,7 +22,7 @@ public class CallGoods : MonoBehaviour {
     public void GoodsInfo()
     {
         config_shop goods = Goods();
-        name.text = DataSet.GetItem(goods.itemId).name;
+        goodsname.text = DataSet.GetItem(goods.itemId).name;
         image.mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(goods.itemId).icon);
         num.text = goods.number.ToString();
         price.text = goods.diamond.ToString();

@@ -107,6 +107,7 @@ public class EquipBroken : MonoBehaviour {
 			// Four columns and rows 140 apart; entry 4 sits at (-210, -5).
 			etb.transform.localPosition = new Vector3(-210+i%4*140,135-i/4*140);
 			etb.index=equips[i].id;
+			etb.name = "Item" + equips[i].id;
 			etb.equipid=DataSet.GetItem(equips[i].id).arg1;
 			etb.EquipInfo();
 			etbobj.Add(etb);

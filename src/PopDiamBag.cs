@@ -94,6 +94,7 @@ public class PopDiamBag : MonoBehaviour {
 			// Five columns 120 apart, rows 110 apart; entry 6 sits at (-130, -10).
 			PD.transform.localPosition = new Vector3(-250+i%5*120,100-i/5*110);
 			PD.index=diams[i].id;
+			PD.name = "Item" + diams[i].id;
 			PD.PropsInfo();
 			PropsObj.Add(PD);
 			// Scrolling is judged on the whole unfiltered list, not on the gems shown.

@@ -47,6 +47,7 @@ public class TopUpPanel : MonoBehaviour
         {
             UIOrder item = NGUITools.AddChild(orderTable.gameObject, orderPrefab.gameObject).GetComponent<UIOrder>();
             item.Init(DataSet.order[i]);
+            item.name = "Order" + DataSet.order[i].id;
 			if(i == 0){
 				item.doubleFlag.SetActive (false);
 				item.tuijian.SetActive (false);

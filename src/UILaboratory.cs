@@ -635,6 +635,7 @@ public class UILaboratory : MonoBehaviour {
 				}
 			}
 			_calls.index = list[i].id;
+			_calls.name = "Item" + list[i].id;
 			_calls.PropsInfo();
 			PropsObj.Add(_calls);
 			// With fewer than 12 entries, dragging is turned off on each entry.
