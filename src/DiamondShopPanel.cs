@@ -52,7 +52,7 @@ public class DiamondShopPanel : MonoBehaviour {
 			// Four columns 200 apart, rows 180 apart; entry 5 lands at (-100, -50).
 			dg.transform.localPosition = new Vector3(-300+i%4*200,130-i/4*180);
 			dg.index=i;
-			dg.name = "Goods" + i;
+			dg.name = "Item" + DataSet.GetShop(GamePlayer.LocalPlayer.Shop5.goods[i]).itemId;
 			dg.DiamGoodsInfo();
 			dgobj.Add(dg);
 			// With fewer than 12 entries the grid fits, so dragging is turned off.

@@ -71,7 +71,7 @@ public class ShopPanel : MonoBehaviour {
             // Two columns 300 apart, rows 120 apart.
             cg.transform.localPosition = new Vector3(-150 + i % 2 * 300, 180 - i / 2 * 120);
             cg.index = i;
-            cg.gameObject.name = "Goods" + i;
+            cg.gameObject.name = "Item" + DataSet.GetShop(shop.goods[i]).itemId;
             cg.GoodsInfo();
             goodsobj.Add(cg);
         }

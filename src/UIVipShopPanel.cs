@@ -38,7 +38,7 @@ public class UIVipShopPanel : MonoBehaviour {
             // Two columns 300 apart, rows 120 apart.
             cg.transform.localPosition = new Vector3(-150 + i % 2 * 300, 180 - i / 2 * 120);
             cg.index = i;
-            cg.gameObject.name = "Goods" + i;
+            cg.gameObject.name = "Item" + goods.itemId;
             cg.GoodsInfo(item.name, item.description, item.icon, goods.diamond, shop.sold[i], goods.number, 0);
             goodsobj.Add(cg);
         }
