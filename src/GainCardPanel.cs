@@ -83,7 +83,10 @@ public class GainCardPanel : MonoBehaviour {
 		if (drawn.Count > 0 && PopGetRobotPanel2.Instance == null)
 		{
 			GameCard card = ObjectManager.Find<GameCard>(drawn[0].cardId);
-			PopGetRobotPanel2.Open().NewRobotInfo(card.baseId, drawn[0].cardStar);
+			if (card != null)
+			{
+				PopGetRobotPanel2.Open().NewRobotInfo(card.baseId, drawn[0].cardStar);
+			}
 			drawn.RemoveAt(0);
 		}
 

@@ -167,9 +167,9 @@ public static class EngineLoop {
                 if (!(c is Transform)) DestroyNow(c);
             // Removed while still alive: a destroyed Object equals nothing, so List.Remove would miss it.
             if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
+            sceneObjects.Remove(go);
             go.m_Destroyed = true;
             go.m_Transform.m_Destroyed = true;
-            sceneObjects.Remove(go);
         } else if (o is Transform t) {
             DestroyNow(t.m_GameObject);
         } else if (o is Component comp) {
