@@ -84,6 +84,16 @@ public class EconomyTests : ClientTest
         RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == cards + 13);
         Assert.Equal(diamond - 200, GamePlayer.LocalPlayer.diamond);
         Assert.Equal(2, GamePlayer.LocalPlayer._diamond_chouka_count);
+        Click(Wait(() => PopGetRobotPanel2.Instance).btnback);
+        // The VIP draw, one robot for 400.
+        Click(panel.gainbtnforvip);
+        Assert.Equal(DataSet.text("ui_研发_高1"), UIDialog.Instance.labelText.text);
+        ClickDialog();
+        Wait(() => PopGetRobotPanel2.Instance);
+        Assert.Equal(cards + 14, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.Equal(diamond - 600, GamePlayer.LocalPlayer.diamond);
+        Assert.Equal(1, GamePlayer.LocalPlayer._vip8_chouka_count);
+        Assert.False(UIWaiting.Instance.gameObject.activeInHierarchy);
     }
 
     [Fact]
@@ -374,7 +384,7 @@ public class EconomyTests : ClientTest
         Assert.Equal(DataSet.text("ui_kn_less"), Dialog());
         lock (game.Received)
         {
-            Assert.Equal(1, game.Received.FindAll(m => m.ID == shop5.GetID()).Count);
+            Assert.Single(game.Received.FindAll(m => m.ID == shop5.GetID()));
         }
     }
 
