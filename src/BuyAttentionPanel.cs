@@ -74,6 +74,11 @@ public class BuyAttentionPanel : MonoBehaviour {
         {
             UIDialog.Open(DataSet.text("ui_bss"), null);
             Updatetimelimit();
+            // The recruit screen, which offers this popup when gold is short, shows the new gold.
+            if (GainCardPanel.Instance != null)
+            {
+                GainCardPanel.Instance.UpdateMoney();
+            }
         }
         else
         {
