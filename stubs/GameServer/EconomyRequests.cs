@@ -289,12 +289,15 @@ public static class EconomyRequests
         return ack;
     }
 
+    /// <summary>
+    /// An iOS receipt would be verified with the App Store; the stand-in has none to ask, so no
+    /// receipt is taken and nothing is delivered.
+    /// </summary>
     static object DeliverOrder(Request req)
     {
         GameWorld.Msg_s2c_iosDeliverOrderAck ack = new GameWorld.Msg_s2c_iosDeliverOrderAck();
-        GameWorld.Msg_c2s_iosDeliverOrder body = req.Body<GameWorld.Msg_c2s_iosDeliverOrder>();
-        ack.error = string.IsNullOrEmpty(body.receipt) ? "error_receipt" : Deliver(req, body.order_id);
-        ack.status = string.IsNullOrEmpty(ack.error) ? "ok" : "fail";
+        ack.error = "error_receipt";
+        ack.status = "fail";
         return ack;
     }
 
