@@ -78,13 +78,18 @@ public static class Host
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
         engine.masterAddress = masterAddress;
         engine.ClientVersion = version;
+        BattleScene.Prefabs(engine);
         return engine;
     }
 
     static void LoadLevel(string name)
     {
         if (name != "Main")
+        {
+            if (name != "Factory")
+                BattleScene.Load(name);
             return;
+        }
         // The SDK listener (AnySDK's callbacks, the back key) lives in the scene too.
         new GameObject("SDK").AddComponent<SDK>();
         UIManager ui = Resources.Placeholder("UIManager").AddComponent<UIManager>();
