@@ -118,7 +118,7 @@ public class UnionTests : ClientTest
 
     void Dialog(string text)
     {
-        Assert.Equal(text, Wait(() => UIDialog.Instance).labelText.text);
+        Assert.Equal(DataSet.text(text), Wait(() => UIDialog.Instance).labelText.text);
         Tap(UIDialog.Instance.gameObject);
         EngineLoop.Step();
     }
