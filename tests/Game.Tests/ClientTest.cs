@@ -44,6 +44,8 @@ public abstract class ClientTest : IDisposable
         }
         EngineLoop.Reset();
         GamePlayer.LocalPlayer = null;
+        // A new program run: the download size of the update check starts from nothing.
+        DataSet.NeedUpdateFileSize = 0;
         Application.persistentDataPath = Path.Combine(dir, "client");
         Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");
     }
