@@ -44,7 +44,7 @@ public abstract class ClientTest : IDisposable
         }
         EngineLoop.Reset();
         GamePlayer.LocalPlayer = null;
-        // A new program run: the download size of the update check starts from nothing.
+        // A new client is a new process: the download size counts from zero (it only adds up).
         DataSet.NeedUpdateFileSize = 0;
         Application.persistentDataPath = Path.Combine(dir, "client");
         Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");

@@ -269,7 +269,7 @@ public class EconomyTests : ClientTest
     public void WarehouseUsesAndSellsAndTheLaboratoryCompounds()
     {
         PastFirstLevel("lab", "Lab");
-        MainTable main = Give("lab", 21, 2, 18, 12, 20, 20);
+        MainTable main = Give("lab", 21, 2, 18, 12, 46, 20);
         GamePackage package = GamePlayer.LocalPlayer.Package;
         int power = GamePlayer.LocalPlayer.power;
         int gold = GamePlayer.LocalPlayer.gold;
@@ -292,12 +292,12 @@ public class EconomyTests : ClientTest
 
         // Twenty parts of Robot 2 make one.
         Click(lab.btntab[1]);
-        Choose(lab, 20);
+        Choose(lab, 46);
         Click(lab.poppartspanel.compoundbtn);
         Assert.Equal(DataSet.GetCard(2).name, Wait(() => PopGetRobotPanel2.Instance).robotname.text);
         Assert.Equal(cards + 1, package.cards.Count);
         Assert.Equal(2, package.cards[cards].baseId);
-        Assert.Equal(0, package.ItemNumber(20));
+        Assert.Equal(0, package.ItemNumber(46));
         Click(PopGetRobotPanel2.Instance.btnback);
 
         // Armor from three alloys: one at once, then as many as the slider chooses.
