@@ -328,12 +328,13 @@ public class EconomyTests : ClientTest
         {
             // The robot wears an armor with a red hole and a blue one (equipping is the factory's).
             ServerPlayer sp = game.accounts["gem"];
-            sp.Get(sp.Package.Get<long[]>("cards")[0]).Get<int[]>("equips")[0] = 17;
+            sp.Get(sp.Package.Get<long[]>("cards")[0]).Get<int[]>("equips")[3] = 17;
         }
         MainTable main = Give("gem", 15, 1, 16, 1);
         GameCard card = GamePlayer.LocalPlayer.Package.cards[0];
         Click(main.diambtn);
         UIDiamondSystemPanel panel = Wait(() => UIDiamondSystemPanel.Instance);
+        Click(panel.equipselt[3]);
         Assert.True(panel.holeinfo[0].GetComponent<UIImageButton>().isEnabled);
         Assert.False(panel.holeinfo[2].GetComponent<UIImageButton>().isEnabled);
         panel.holeinfo[0].OnClick();
@@ -342,7 +343,7 @@ public class EconomyTests : ClientTest
         Assert.Equal(1, bag.father.transform.childCount);
         bag.father.transform.GetChild(0).gameObject.SendMessage("OnClick");
         Assert.Equal(DataSet.text("ui_take_in_success"), Dialog());
-        Assert.Equal(15, card.slots[0].diamonds[0]);
+        Assert.Equal(15, card.slots[3].diamonds[0]);
         Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(15));
 
         panel.holeinfo[0].OnClick();
@@ -350,7 +351,7 @@ public class EconomyTests : ClientTest
         Assert.True(bag.diamtoken.isEnabled);
         Click(bag.diamtoken);
         Assert.Equal(DataSet.text("ui_take_out_success"), Dialog());
-        Assert.Equal(0, card.slots[0].diamonds[0]);
+        Assert.Equal(0, card.slots[3].diamonds[0]);
         Assert.Equal(1, GamePlayer.LocalPlayer.Package.ItemNumber(15));
 
         // The server checks the hole's type: a red crystal does not go into the blue hole.
@@ -359,7 +360,7 @@ public class EconomyTests : ClientTest
         PopDiamBag.ItemID = 15;
         bag.DelegateDiamOnEquip();
         Assert.Equal(DataSet.GetErrorString("error_hole_type"), Dialog());
-        Assert.Equal(0, card.slots[0].diamonds[1]);
+        Assert.Equal(0, card.slots[3].diamonds[1]);
         Assert.Equal(1, GamePlayer.LocalPlayer.Package.ItemNumber(15));
     }
 

@@ -247,7 +247,7 @@ public class FactoryTests : ClientTest
         }
         Click(panel.starbtn);
         Answered();
-        Assert.Equal("error_gold_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.text("error_gold_not_enough"), UIDialog.Instance.labelText.text);
         Assert.Equal(1, factory.card.star());
         Assert.Equal(5, ServerItem(45));
     }
