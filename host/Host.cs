@@ -75,6 +75,13 @@ public static class Host
         }
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
+        // So are the activity dungeons' difficulty panel, shown by a dungeon's row, and the super
+        // mirror's bless, rule and drop popups.
+        ((GameObject)Resources.Load("UICarbonPanel")).GetComponent<UICarbon>().popdifpanel.gameObject.SetActive(false);
+        UISuperMirrorPanel mirror = ((GameObject)Resources.Load("UISuperMirrorPanel")).GetComponent<UISuperMirrorPanel>();
+        mirror.popblesspanel.gameObject.SetActive(false);
+        mirror.poprulepanel.gameObject.SetActive(false);
+        mirror.bubble.SetActive(false);
         // The chapter screen's gates are numbered 1..n in its prefab (NewCallGate.index).
         NewCallGate[] gates = ((GameObject)Resources.Load("UIFighting")).GetComponent<UIFighting>().gateObj;
         for (int i = 0; i < gates.Length; i++)
@@ -105,5 +112,7 @@ public static class Host
         {
             ui.UIList[i] = (GameObject)Resources.Load("UIList" + i);
         }
+        // The main menu moves aside under popups.
+        ui.UIList[3].GetComponent<UIMainPanelMove>();
     }
 }

@@ -5,7 +5,10 @@ using UnityEngine;
 /// Team popup of the activity, mirror and arena battles: five slots of the player's own mechs
 /// (CallRobot rows), as in PopVFightingSetGroup6. rtid is GamePlayer.Group itself. A non-zero
 /// typelimit lists only the mechs of that type. Back saves the team (P 3 GroupCard; from the arena
-/// screen W 49 ChangeBattleGroup) and closes on the server's answer.
+/// screen W 49 ChangeBattleGroup) and closes on the server's answer. Enter fights with the team, on
+/// the battle map the server answers: the activity difficulty picked in UICarbon (P 44), or the
+/// super mirror level of the card picked in UISuperMirrorPanel (M 4); after the mirror's sweep
+/// button it sweeps (P 75).
 /// </summary>
 public class PopSetGroupPanel : MonoBehaviour {
     public GameObject father;
@@ -13,6 +16,7 @@ public class PopSetGroupPanel : MonoBehaviour {
     public ArrayList robotObj = new ArrayList();
 
     public UIImageButton btnback;
+    public UIImageButton btnenter;
     public UIImageButton[] robotset;
     public UISprite[] kuang;
     public UITexture[] image;
@@ -21,12 +25,14 @@ public class PopSetGroupPanel : MonoBehaviour {
     public long[] rtid = new long[6];
     public GameCard card;
     public int typelimit;
+    byte[] mapData;
 
     public static PopSetGroupPanel Instance;
 
     protected virtual void Start()
     {
         UIEventListener.Get(btnback.gameObject).onClick = OnBack;
+        UIEventListener.Get(btnenter.gameObject).onClick = OnEnter;
         UIEventListener.VoidDelegate[] sets = { OnSet1, OnSet2, OnSet3, OnSet4, OnSet5 };
         for (int i = 0; i < sets.Length; i++)
         {
@@ -91,6 +97,76 @@ public class PopSetGroupPanel : MonoBehaviour {
             Close();
         else
             UIDialog.Open(DataSet.GetErrorString("error_group_empty"), null, null);
+    }
+
+    void OnEnter(GameObject go)
+    {
+        if (UICarbon.Instance != null)
+        {
+            GamePlayer.Msg_c2s_EnterActivityLevel m = new GamePlayer.Msg_c2s_EnterActivityLevel();
+            m.activity_level_id = UICarbon.Instance.popdifpanel.actid;
+            m.group = rtid;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_EnterActivityLevel, m);
+            Engine.ShowWaitingUI();
+        }
+        else if (UISuperMirrorPanel.Instance != null && UISuperMirrorPanel.Instance.CombatType)
+        {
+            GamePlayer.Msg_c2s_PassMirrorLevel m = new GamePlayer.Msg_c2s_PassMirrorLevel();
+            m.win = true;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassMirrorLevel, m);
+            Engine.ShowWaitingUI();
+        }
+        else if (UISuperMirrorPanel.Instance != null)
+        {
+            GameMirrorSystem.Msg_c2s_Battle m = new GameMirrorSystem.Msg_c2s_Battle();
+            m.card = UISuperMirrorPanel.Instance.mirrorid;
+            m.group = rtid;
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.mirrorSystem.GetID(), (int)GameMirrorSystem.MsgType.eMT_c2s_Battle, m);
+            Engine.ShowWaitingUI();
+        }
+    }
+
+    public void SuperMirrorFightAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GameMirrorSystem.Msg_s2c_BattleAck a = msg.BodyToObject<GameMirrorSystem.Msg_s2c_BattleAck>();
+        if (!string.IsNullOrEmpty(a.result))
+        {
+            UIDialog.Open(DataSet.GetErrorString(a.result), null, null);
+            return;
+        }
+        Close();
+        UISuperMirrorPanel.Close();
+        LoadBattle(DataSet.world.arena_static_map, System.Text.Encoding.UTF8.GetBytes(a.scene));
+    }
+
+    public void OnEnterActivityLevelAck(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GamePlayer.Msg_s2c_EnterActivityLevelAck a = msg.BodyToObject<GamePlayer.Msg_s2c_EnterActivityLevelAck>();
+        if (!string.IsNullOrEmpty(a.error))
+        {
+            UIDialog.Open(DataSet.GetErrorString(a.error), null, null);
+            return;
+        }
+        Close();
+        UICarbon.Close();
+        // The acks name no scene: these battles are fought on the arena's map scene.
+        LoadBattle(DataSet.world.arena_static_map, a.scene);
+    }
+
+    protected void LoadBattle(string scene, byte[] map)
+    {
+        mapData = map;
+        Engine.Instance.LoadLevelAsync(scene, OnLoadSceneFinish);
+    }
+
+    void OnLoadSceneFinish()
+    {
+        NetSerialize nr = new NetSerialize();
+        nr.fromJSONString(Util.bytesToString(mapData));
+        mapData = null;
+        if (GameMap.Instance != null) GameMap.Instance.CacheAllBattleSkillResource();
     }
 
     /// <summary>

@@ -161,11 +161,9 @@ public class UIDialog : MonoBehaviour
 
     void OnDestroy()
     {
-        // A dialog opened after this one was closed, in the same frame, stays the Instance.
+        // A dialog closed in the frame another opened must not forget the new one.
         if (Instance == this)
-        {
             Instance = null;
-        }
     }
 
     public static UIDialog Open(string text)

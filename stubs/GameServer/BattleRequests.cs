@@ -17,7 +17,7 @@ public static class BattleRequests
     static readonly Random random = new Random();
     static readonly Dictionary<ServerPlayer, int> entered = new Dictionary<ServerPlayer, int>();
     static readonly Dictionary<ServerPlayer, long[]> teams = new Dictionary<ServerPlayer, long[]>();
-    static readonly Dictionary<ServerPlayer, List<int>> drops = new Dictionary<ServerPlayer, List<int>>();
+    public static readonly Dictionary<ServerPlayer, List<int>> drops = new Dictionary<ServerPlayer, List<int>>();
     static readonly Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck> settled = new Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck>();
 
     const int Width = 8;
@@ -101,13 +101,14 @@ public static class BattleRequests
     /// <summary>
     /// The map first, then one GameCharactor a team card, then one GameEnemy an entry of
     /// enemyGroup1 and enemyGroup2 ("monster,level,card,star"); the player's side is group 1.
+    /// The dungeons' battles give their own map class and drops pool.
     /// </summary>
-    static List<ServerObject> Map(Request req, config_level lv, List<long> team)
+    public static List<ServerObject> Map(Request req, config_level lv, List<long> team, int type = ClassType.GameMapFB, int[] pool = null)
     {
         ServerPlayer sp = req.player;
         Tables tables = req.server.tables;
         List<ServerObject> list = new List<ServerObject>();
-        ServerObject map = new ServerObject(nextMapId++, ClassType.GameMapFB);
+        ServerObject map = new ServerObject(nextMapId++, type);
         list.Add(map);
 
         List<object> groups = new List<object>();
@@ -144,7 +145,7 @@ public static class BattleRequests
         map["actors"] = actors.ToArray();
 
         List<long> enemys = new List<long>();
-        int[] pool = LevelKeys(tables, lv.id).Get<int[]>("drops") ?? new int[0];
+        pool = pool ?? LevelKeys(tables, lv.id).Get<int[]>("drops") ?? new int[0];
         string[] waves = { lv.enemyGroup1, lv.enemyGroup2 };
         for (int w = 0; w < waves.Length; w++)
         {
@@ -177,7 +178,7 @@ public static class BattleRequests
         return list;
     }
 
-    static Dictionary<string, object> Group(int id, int groupId, string name)
+    public static Dictionary<string, object> Group(int id, int groupId, string name)
     {
         Dictionary<string, object> g = new Dictionary<string, object>();
         g["id"] = id;
@@ -187,7 +188,7 @@ public static class BattleRequests
         return g;
     }
 
-    static void Place(ServerObject o, int x, int y, int d)
+    public static void Place(ServerObject o, int x, int y, int d)
     {
         o["x"] = x;
         o["y"] = y;
@@ -197,7 +198,7 @@ public static class BattleRequests
     /// <summary>
     /// GameCard.maxhp: the level's and star's base, plus each learnt skill's share of it.
     /// </summary>
-    static int MaxHp(ServerPlayer sp, Tables tables, ServerObject card, config_card row)
+    public static int MaxHp(ServerPlayer sp, Tables tables, ServerObject card, config_card row)
     {
         int r = (int)((row.maxHp1 + (card.Int("level") - 1) * row.maxHp2) * (1 + (card.Int("star") - 1) * tables.world.card_star_hp_rate));
         int total = r;
@@ -306,7 +307,7 @@ public static class BattleRequests
         return ack;
     }
 
-    static GamePlayer.Msg_s2c_SyncScore Score(ServerObject p, int levelId)
+    public static GamePlayer.Msg_s2c_SyncScore Score(ServerObject p, int levelId)
     {
         GamePlayer.Msg_s2c_SyncScore s = new GamePlayer.Msg_s2c_SyncScore();
         s.levelId = levelId;
