@@ -20,8 +20,8 @@ public static class BattleRequests
     public static readonly Dictionary<ServerPlayer, List<int>> drops = new Dictionary<ServerPlayer, List<int>>();
     static readonly Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck> settled = new Dictionary<ServerPlayer, GamePlayer.Msg_s2c_PassLevelAck>();
 
-    const int Width = 8;
-    const int Height = 8;
+    public const int Width = 8;
+    public const int Height = 8;
 
     public static void Register(GameServer server)
     {
@@ -56,15 +56,7 @@ public static class BattleRequests
             ack.result = "error_not_enough_power";
             return ack;
         }
-        List<long> team = new List<long>();
-        foreach (long id in body.group ?? new long[0])
-        {
-            ServerObject card = sp.Get(id);
-            if (card != null && card.type == ClassType.GameCard)
-            {
-                team.Add(id);
-            }
-        }
+        List<long> team = Team(sp, body.group);
         if (team.Count == 0)
         {
             ack.result = "error_group_empty";
@@ -79,6 +71,23 @@ public static class BattleRequests
         ack.static_map = lv.staticMap;
         ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(Map(req, lv, team)));
         return ack;
+    }
+
+    /// <summary>
+    /// The ids of the group that are cards of the player's, in order.
+    /// </summary>
+    public static List<long> Team(ServerPlayer sp, long[] group)
+    {
+        List<long> team = new List<long>();
+        foreach (long id in group ?? new long[0])
+        {
+            ServerObject card = sp.Get(id);
+            if (card != null && card.type == ClassType.GameCard)
+            {
+                team.Add(id);
+            }
+        }
+        return team;
     }
 
     /// <summary>
@@ -111,33 +120,15 @@ public static class BattleRequests
         ServerObject map = new ServerObject(nextMapId++, type);
         list.Add(map);
 
-        List<object> groups = new List<object>();
-        groups.Add(Group(1, 0, sp.Player.Get<string>("name")));
-        groups.Add(Group(2, 1, "enemy"));
-        map["groups"] = groups;
-        map["Tuns"] = 1;
-        map["width"] = Width;
-        map["height"] = Height;
-        map["PlayCamp"] = 1;
-        int[] pass = new int[Width * Height];
-        for (int i = 0; i < pass.Length; i++)
-        {
-            pass[i] = 1;
-        }
-        map["passtable"] = pass;
+        Board(map, new List<object> { Group(1, 0, sp.Player.Get<string>("name")), Group(2, 1, "enemy") }, 1);
         map["level"] = lv.id;
-        map["scripts"] = LevelKeys(tables, lv.id).Get<int[]>("scripts") ?? new int[0];
+        map["scripts"] = DungeonRequests.Keys(tables, "config_level", lv.id).Get<int[]>("scripts") ?? new int[0];
 
         List<long> actors = new List<long>();
         for (int i = 0; i < team.Count; i++)
         {
             ServerObject card = sp.Get(team[i]);
-            config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
-            ServerObject c = new ServerObject(nextMapId++, ClassType.GameCharactor);
-            Place(c, 2, 2 + i, 1);
-            c["hp"] = MaxHp(sp, tables, card, row);
-            c["sp"] = row.sp;
-            c["group_id"] = 1;
+            ServerObject c = Charactor(sp, tables, card, 1, i, nextMapId++);
             c["card"] = card.id;
             list.Add(c);
             actors.Add(c.id);
@@ -145,7 +136,7 @@ public static class BattleRequests
         map["actors"] = actors.ToArray();
 
         List<long> enemys = new List<long>();
-        pool = pool ?? LevelKeys(tables, lv.id).Get<int[]>("drops") ?? new int[0];
+        pool = pool ?? DungeonRequests.Keys(tables, "config_level", lv.id).Get<int[]>("drops") ?? new int[0];
         string[] waves = { lv.enemyGroup1, lv.enemyGroup2 };
         for (int w = 0; w < waves.Length; w++)
         {
@@ -164,18 +155,58 @@ public static class BattleRequests
                 e["card"] = f[2];
                 e["level"] = f[1];
                 e["star"] = f[3];
-                int item = pool.Length > 0 ? pool[random.Next(pool.Length)] : 0;
-                e["items"] = item != 0 ? new int[] { item } : new int[0];
-                if (item != 0)
-                {
-                    drops[sp].Add(item);
-                }
+                int[] items = Drop(pool);
+                e["items"] = items;
+                drops[sp].AddRange(items);
                 list.Add(e);
                 enemys.Add(e.id);
             }
         }
         map["enemys"] = enemys.ToArray();
         return list;
+    }
+
+    /// <summary>
+    /// A battle map's board: its groups, the camp whose turn is first, Width by Height cells, all
+    /// passable.
+    /// </summary>
+    public static void Board(ServerObject map, List<object> groups, int camp)
+    {
+        map["groups"] = groups;
+        map["Tuns"] = 1;
+        map["width"] = Width;
+        map["height"] = Height;
+        map["PlayCamp"] = camp;
+        int[] pass = new int[Width * Height];
+        for (int i = 0; i < pass.Length; i++)
+        {
+            pass[i] = 1;
+        }
+        map["passtable"] = pass;
+    }
+
+    /// <summary>
+    /// The GameCharactor of a team's card, the index-th of its group's column (group 1 on the
+    /// left, facing right), with the card's full hp.
+    /// </summary>
+    public static ServerObject Charactor(ServerPlayer sp, Tables tables, ServerObject card, int group, int index, long id)
+    {
+        config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
+        ServerObject c = new ServerObject(id, ClassType.GameCharactor);
+        Place(c, group == 1 ? 2 : Width - 1, 2 + index, group == 1 ? 1 : 3);
+        c["hp"] = MaxHp(sp, tables, card, row);
+        c["sp"] = row.sp;
+        c["group_id"] = group;
+        return c;
+    }
+
+    /// <summary>
+    /// One random pick of the pool, 0 drops nothing.
+    /// </summary>
+    public static int[] Drop(int[] pool)
+    {
+        int item = pool.Length > 0 ? pool[random.Next(pool.Length)] : 0;
+        return item != 0 ? new int[] { item } : new int[0];
     }
 
     public static Dictionary<string, object> Group(int id, int groupId, string name)
@@ -217,18 +248,12 @@ public static class BattleRequests
     }
 
     /// <summary>
-    /// The level's row with the keys only the server reads.
+    /// GameCard's attack: the level's and star's base.
     /// </summary>
-    static ServerObject LevelKeys(Tables tables, int id)
+    public static int Atk(Tables tables, ServerObject card)
     {
-        List<object> rows = (List<object>)fastJSON.JSON.Parse(tables.Read("config_level"));
-        ServerObject o = new ServerObject(id, 0);
-        foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)rows[id - 1])
-        {
-            List<object> l = kv.Value as List<object>;
-            o[kv.Key] = l != null ? l.ConvertAll(Convert.ToInt32).ToArray() : kv.Value;
-        }
-        return o;
+        config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
+        return (int)((row.atk1 + (card.Int("level") - 1) * row.atk2) * (1 + (card.Int("star") - 1) * tables.world.card_star_atk_rate));
     }
 
     static object PassLevel(Request req)
@@ -251,14 +276,13 @@ public static class BattleRequests
         }
         Tables tables = req.server.tables;
         config_level lv = tables.Row<config_level>("config_level", levelId);
-        ServerObject keys = LevelKeys(tables, levelId);
+        ServerObject keys = DungeonRequests.Keys(tables, "config_level", levelId);
         ack = new GamePlayer.Msg_s2c_PassLevelAck();
         ack.error = string.Empty;
         ack.level_id = levelId;
         ack.star = body.result ? Math.Max(1, Math.Min(3, body.star)) : 0;
         ack.cards = new long[0];
         ack.items = new int[0];
-        int oldLevel = p.Int("level");
         if (body.result)
         {
             int[] score = p.Get<int[]>("score");
@@ -289,19 +313,10 @@ public static class BattleRequests
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, Score(p, levelId));
         if (body.result)
         {
-            GamePlayer.Msg_s2c_SyncExpLevel exp = new GamePlayer.Msg_s2c_SyncExpLevel();
-            exp.exp = p.Int("exp");
-            exp.level = p.Int("level");
-            req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, exp);
-            sp.Changed(p);
-            sp.Changed(sp.Package);
+            SyncExpLevel(req);
             foreach (long id in ack.cards)
             {
                 sp.Changed(sp.Get(id));
-            }
-            if (p.Int("level") != oldLevel)
-            {
-                req.server.builder.OpenStates(sp);
             }
         }
         return ack;
@@ -336,6 +351,22 @@ public static class BattleRequests
         }
         p["level"] = level;
         p["exp"] = exp;
+    }
+
+    /// <summary>
+    /// Tells the client the exp and level GainExp left (P 22), before the player's and the
+    /// package's syncs carry them, so that it sees the level change; the new level's functions open.
+    /// </summary>
+    public static void SyncExpLevel(Request req)
+    {
+        ServerPlayer sp = req.player;
+        GamePlayer.Msg_s2c_SyncExpLevel sync = new GamePlayer.Msg_s2c_SyncExpLevel();
+        sync.exp = sp.Player.Int("exp");
+        sync.level = sp.Player.Int("level");
+        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, sync);
+        sp.Changed(sp.Player);
+        sp.Changed(sp.Package);
+        req.server.builder.OpenStates(sp);
     }
 
     /// <summary>

@@ -120,9 +120,7 @@ public static class DungeonRequests
     /// </summary>
     static int[] Drop(ServerObject keys)
     {
-        int[] pool = keys.Get<int[]>("drops") ?? new int[0];
-        int item = pool.Length > 0 ? pool[random.Next(pool.Length)] : 0;
-        return item != 0 ? new int[] { item } : new int[0];
+        return BattleRequests.Drop(keys.Get<int[]>("drops") ?? new int[0]);
     }
 
     static object SweepLevel(Request req)
@@ -149,7 +147,7 @@ public static class DungeonRequests
         {
             ack.result = "error_no_battle_count";
         }
-        else if (sp.Item(SweepTicket) < 1)
+        else if (!sp.Pay(SweepTicket, 1))
         {
             ack.result = "error_not_enough_sweep_ticket";
         }
@@ -160,7 +158,6 @@ public static class DungeonRequests
         ack.result = string.Empty;
         ServerObject keys = Keys(tables, "config_level", lv.id);
         sp.AddItem(GamePlayer.ITEM_PWOER_ID, -lv.power);
-        sp.AddItem(SweepTicket, -1);
         ack.gold = keys.Int("gold");
         sp.AddItem(GamePlayer.ITEM_GOLD_ID, ack.gold);
         ack.exp = keys.Int("exp");
@@ -177,24 +174,12 @@ public static class DungeonRequests
     /// </summary>
     static void Reward(Request req, int exp, int[] items)
     {
-        ServerPlayer sp = req.player;
-        ServerObject p = sp.Player;
-        int oldLevel = p.Int("level");
-        BattleRequests.GainExp(req.server.tables, sp, exp);
+        BattleRequests.GainExp(req.server.tables, req.player, exp);
         foreach (int item in items)
         {
-            sp.AddItem(item, 1);
+            req.player.AddItem(item, 1);
         }
-        GamePlayer.Msg_s2c_SyncExpLevel sync = new GamePlayer.Msg_s2c_SyncExpLevel();
-        sync.exp = p.Int("exp");
-        sync.level = p.Int("level");
-        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, sync);
-        sp.Changed(p);
-        sp.Changed(sp.Package);
-        if (p.Int("level") != oldLevel)
-        {
-            req.server.builder.OpenStates(sp);
-        }
+        BattleRequests.SyncExpLevel(req);
     }
 
     static object BuyLevelTicket(Request req)
@@ -213,12 +198,11 @@ public static class DungeonRequests
         int[] reset = p.Get<int[]>("level_reset_count");
         int[] costs = tables.world.instance_elite_buy_cost;
         int cost = costs[Math.Min(reset[body.level_id - 1], costs.Length - 1)];
-        if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < cost)
+        if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, cost))
         {
             ack.error = "error_not_enough_diamond";
             return ack;
         }
-        sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -cost);
         p.Get<int[]>("count")[body.level_id - 1] = 0;
         reset[body.level_id - 1] += 1;
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncScore, BattleRequests.Score(p, body.level_id));
@@ -307,7 +291,7 @@ public static class DungeonRequests
         ack.activity_id = body.activity_id;
         Tables tables = req.server.tables;
         int[] bought = sp.Player.Get<int[]>("activity_buy_count");
-        config_vip vip = tables.Row<config_vip>("config_vip", sp.Player.Int("vipLevel") + 1);
+        config_vip vip = EconomyRequests.Vip(req);
         if (body.activity_id < 1 || body.activity_id > bought.Length)
         {
             ack.error = "error_activity_not_exist";
@@ -316,13 +300,12 @@ public static class DungeonRequests
         {
             ack.error = "error_no_buy_count";
         }
-        else if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < tables.world.activity_buy_cost)
+        else if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, tables.world.activity_buy_cost))
         {
             ack.error = "error_not_enough_diamond";
         }
         else
         {
-            sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -tables.world.activity_buy_cost);
             bought[body.activity_id - 1] += 1;
             ack.error = string.Empty;
             ack.buy_count = bought[body.activity_id - 1];
@@ -347,7 +330,7 @@ public static class DungeonRequests
         {
             ack.error = "error_no_battle_count";
         }
-        else if (sp.Item(SweepTicket) < 1)
+        else if (!sp.Pay(SweepTicket, 1))
         {
             ack.error = "error_not_enough_sweep_ticket";
         }
@@ -355,7 +338,6 @@ public static class DungeonRequests
         {
             return ack;
         }
-        sp.AddItem(SweepTicket, -1);
         sp.Player.Get<int[]>("activity_battle_count")[al.activityId - 1] += 1;
         SyncActivity(req, al.activityId);
         Win(req, al, ack, null);
@@ -383,15 +365,7 @@ public static class DungeonRequests
         GamePlayer.Msg_s2c_EnterActivityLevelAck ack = new GamePlayer.Msg_s2c_EnterActivityLevelAck();
         Tables tables = req.server.tables;
         config_activity_level al = tables.Row<config_activity_level>("config_activity_level", body.activity_level_id);
-        List<long> team = new List<long>();
-        foreach (long id in body.group ?? new long[0])
-        {
-            ServerObject card = sp.Get(id);
-            if (card != null && card.type == ClassType.GameCard)
-            {
-                team.Add(id);
-            }
-        }
+        List<long> team = BattleRequests.Team(sp, body.group);
         if (al == null)
         {
             ack.error = "error_level_not_exist";
@@ -491,16 +465,6 @@ public static class DungeonRequests
         return boss.cd.TryGetValue(sp, out cd) && cd > DateTime.Now ? (cd - DateTime.Now).TotalSeconds : 0;
     }
 
-    static bool Pay(ServerPlayer sp, int diamonds)
-    {
-        if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < diamonds)
-        {
-            return false;
-        }
-        sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -diamonds);
-        return true;
-    }
-
     static object GetBossInfo(Request req)
     {
         ServerPlayer sp = req.player;
@@ -521,9 +485,7 @@ public static class DungeonRequests
         {
             ServerPlayer other = rank[i].Key;
             GameWorld.PlayerDamageInfo d = new GameWorld.PlayerDamageInfo();
-            d.player = new PlayerInfo();
-            d.player.id = other.Player.id;
-            d.player.name = other.Player.Get<string>("name");
+            d.player = SocialRequests.Player(other);
             d.damage = rank[i].Value;
             d.cards = new CardInfo[6];
             long[] team = boss.team[other];
@@ -537,7 +499,7 @@ public static class DungeonRequests
                     d.cards[c].baseId = card.Int("baseId");
                     d.cards[c].level = card.Int("level");
                     d.cards[c].star = card.Int("star");
-                    d.cards[c].fc = Atk(req.server.tables, card);
+                    d.cards[c].fc = BattleRequests.Atk(req.server.tables, card);
                 }
             }
             ack.rank[i] = d;
@@ -555,12 +517,6 @@ public static class DungeonRequests
         return ack;
     }
 
-    static int Atk(Tables tables, ServerObject card)
-    {
-        config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
-        return (int)((row.atk1 + (card.Int("level") - 1) * row.atk2) * (1 + (card.Int("star") - 1) * tables.world.card_star_atk_rate));
-    }
-
     /// <summary>
     /// The team's attack, raised a tenth a buff, no more than the hp left; a tenth of it in gold.
     /// </summary>
@@ -568,16 +524,11 @@ public static class DungeonRequests
     {
         ServerPlayer sp = req.player;
         Tables tables = req.server.tables;
-        List<long> team = new List<long>();
+        List<long> team = BattleRequests.Team(sp, group);
         int atk = 0;
-        foreach (long id in group ?? new long[0])
+        foreach (long id in team)
         {
-            ServerObject card = sp.Get(id);
-            if (card != null && card.type == ClassType.GameCard)
-            {
-                team.Add(id);
-                atk += Atk(tables, card);
-            }
+            atk += BattleRequests.Atk(tables, sp.Get(id));
         }
         int buff;
         boss.buff.TryGetValue(sp, out buff);
@@ -623,7 +574,7 @@ public static class DungeonRequests
         {
             ack.error = "error_boss_buff_max";
         }
-        else if (!Pay(req.player, WorldKey(req.server.tables, "boss_buff_cost")))
+        else if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, WorldKey(req.server.tables, "boss_buff_cost")))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -644,7 +595,7 @@ public static class DungeonRequests
         {
             ack.error = "error_boss_no_cd";
         }
-        else if (!Pay(req.player, WorldKey(req.server.tables, "boss_reset_cd_cost")))
+        else if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, WorldKey(req.server.tables, "boss_reset_cd_cost")))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -665,7 +616,7 @@ public static class DungeonRequests
         {
             ack.error = string.Empty;
         }
-        else if (!Pay(req.player, WorldKey(req.server.tables, "boss_auto_cost")))
+        else if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, WorldKey(req.server.tables, "boss_auto_cost")))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -708,13 +659,10 @@ public static class DungeonRequests
         int[] state = sp.Player.Get<int[]>("wk_state");
         ack.level = body.level;
         long team = 0;
-        foreach (long id in body.group ?? new long[0])
+        foreach (long id in BattleRequests.Team(sp, body.group))
         {
             ServerObject card = sp.Get(id);
-            if (card != null && card.type == ClassType.GameCard)
-            {
-                team += Strength(tables, card.Int("baseId"), card.Int("level"), card.Int("star"));
-            }
+            team += Strength(tables, card.Int("baseId"), card.Int("level"), card.Int("star"));
         }
         if (body.level < 1 || body.level > state.Length || state[body.level - 1] != 0 || Array.IndexOf(state, 0) != body.level - 1)
         {
@@ -724,7 +672,7 @@ public static class DungeonRequests
         {
             ack.error = "error_group_empty";
         }
-        else if (sp.Item(GamePlayer.ITEM_ID_YS) < 1)
+        else if (!sp.Pay(GamePlayer.ITEM_ID_YS, 1))
         {
             ack.error = "error_not_enough_key";
         }
@@ -732,7 +680,6 @@ public static class DungeonRequests
         {
             return ack;
         }
-        sp.AddItem(GamePlayer.ITEM_ID_YS, -1);
         long enemys = 0;
         foreach (string entry in tables.Row<config_wk>("config_wk", body.level).enemys.Split('|'))
         {
@@ -833,7 +780,7 @@ public static class DungeonRequests
         {
             ack.error = "error_nothing_to_reset";
         }
-        else if (!Pay(sp, WorldKey(req.server.tables, "wk_reset_cost")))
+        else if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, WorldKey(req.server.tables, "wk_reset_cost")))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -864,7 +811,7 @@ public static class DungeonRequests
         {
             ack.error = "error_key_max";
         }
-        else if (!Pay(sp, WorldKey(tables, "wk_key_cost")))
+        else if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, WorldKey(tables, "wk_key_cost")))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -895,7 +842,7 @@ public static class DungeonRequests
         {
             ack.error = "error_bless_level";
         }
-        else if (!Pay(sp, bless.diamond))
+        else if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, bless.diamond))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -916,11 +863,11 @@ public static class DungeonRequests
         ServerObject mirror = Mirror(sp);
         int bought = mirror.Int("buy_ticket_count");
         int[] costs = tables.world.mirror_system_buy_ticket_cost;
-        if (bought >= costs.Length || bought >= tables.Row<config_vip>("config_vip", sp.Player.Int("vipLevel") + 1).buy_mirror_level_count_everyday)
+        if (bought >= costs.Length || bought >= EconomyRequests.Vip(req).buy_mirror_level_count_everyday)
         {
             ack.error = "error_no_buy_count";
         }
-        else if (!Pay(sp, costs[bought]))
+        else if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, costs[bought]))
         {
             ack.error = "error_not_enough_diamond";
         }
@@ -943,15 +890,7 @@ public static class DungeonRequests
         ServerObject mirror = Mirror(sp);
         ServerObject card = sp.Get(body.card);
         config_card row = card != null && card.type == ClassType.GameCard ? tables.Row<config_card>("config_card", card.Int("baseId")) : null;
-        List<long> team = new List<long>();
-        foreach (long id in body.group ?? new long[0])
-        {
-            ServerObject c = sp.Get(id);
-            if (c != null && c.type == ClassType.GameCard)
-            {
-                team.Add(id);
-            }
-        }
+        List<long> team = BattleRequests.Team(sp, body.group);
         if (row == null || row.type == 0 || row.mirror_level_id == 0)
         {
             ack.result = "error_level_not_exist";
@@ -1028,7 +967,7 @@ public static class DungeonRequests
             {
                 ack.error = "error_no_battle_count";
             }
-            else if (sp.Item(SweepTicket) < 1)
+            else if (!sp.Pay(SweepTicket, 1))
             {
                 ack.error = "error_not_enough_sweep_ticket";
             }
@@ -1036,7 +975,6 @@ public static class DungeonRequests
             {
                 return ack;
             }
-            sp.AddItem(SweepTicket, -1);
             mirror["battle_left_count"] = mirror.Int("battle_left_count") - 1;
             sp.Changed(mirror);
             ack.error = string.Empty;

@@ -83,30 +83,26 @@ public static class EconomyRequests
         }
     }
 
-    static config_vip Vip(Request req)
+    /// <summary>
+    /// The VIP row of the player's VIP level (its daily buy limits).
+    /// </summary>
+    public static config_vip Vip(Request req)
     {
         return req.server.tables.Row<config_vip>("config_vip", req.player.Player.Int("vipLevel") + 1) ?? new config_vip();
     }
 
     /// <summary>
-    /// Takes count of an item if the player has them.
+    /// A new card of the player's (PlayerBuilder.Card), added to the package's cards.
     /// </summary>
-    static bool Pay(ServerPlayer sp, int item, int count)
+    public static ServerObject AddCard(Request req, int cardId)
     {
-        if (sp.Item(item) < count)
-        {
-            return false;
-        }
-        sp.AddItem(item, -count);
-        return true;
-    }
-
-    static void AddCard(ServerPlayer sp, ServerObject card)
-    {
-        List<long> cards = new List<long>(sp.Package.Get<long[]>("cards"));
+        ServerObject card = req.server.builder.Card(req.player, cardId);
+        ServerObject package = req.player.Package;
+        List<long> cards = new List<long>(package.Get<long[]>("cards"));
         cards.Add(card.id);
-        sp.Package["cards"] = cards.ToArray();
-        sp.Changed(sp.Package);
+        package["cards"] = cards.ToArray();
+        req.player.Changed(package);
+        return card;
     }
 
     // ---- Recruit (J11) ----
@@ -131,7 +127,7 @@ public static class EconomyRequests
         {
             p["diamond_chouka_free_at"] = now + DiamondFreeWait;
         }
-        else if (!Pay(sp, gold ? GamePlayer.ITEM_GOLD_ID : GamePlayer.ITEM_DIAMOND_ID, price * (gold ? GoldDraw : type < 4 ? DiamondDraw : VipDraw)))
+        else if (!sp.Pay(gold ? GamePlayer.ITEM_GOLD_ID : GamePlayer.ITEM_DIAMOND_ID, price * (gold ? GoldDraw : type < 4 ? DiamondDraw : VipDraw)))
         {
             ack.result = gold ? 3 : 2;
             ack.error = gold ? "error_gold_not_enough" : "error_diamond_not_enough";
@@ -163,8 +159,7 @@ public static class EconomyRequests
                     }
                 }
             }
-            ServerObject card = req.server.builder.Card(sp, cards.IndexOf(row) + 1);
-            AddCard(sp, card);
+            ServerObject card = AddCard(req, cards.IndexOf(row) + 1);
             ack.data[i] = new GamePlayer.LotteryData();
             ack.data[i].cardId = card.id;
             ack.data[i].cardStar = card.Int("star");
@@ -207,7 +202,7 @@ public static class EconomyRequests
             ack.error = "error_buy_count_max";
             return ack;
         }
-        if (!Pay(req.player, GamePlayer.ITEM_DIAMOND_ID, costs[Math.Min(bought, costs.Length - 1)]))
+        if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, costs[Math.Min(bought, costs.Length - 1)]))
         {
             ack.error = "error_diamond_not_enough";
             return ack;
@@ -231,7 +226,7 @@ public static class EconomyRequests
             ack.error = "error_buy_count_max";
             return ack;
         }
-        if (!Pay(req.player, GamePlayer.ITEM_DIAMOND_ID, world.player_buy_gold_cost))
+        if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, world.player_buy_gold_cost))
         {
             ack.error = "error_diamond_not_enough";
             return ack;
@@ -364,7 +359,7 @@ public static class EconomyRequests
         }
         config_shop row = req.server.tables.Row<config_shop>("config_shop", goods[index]);
         int currency = shopCurrency[shop.Int("type")];
-        if (!Pay(req.player, currency, row.diamond))
+        if (!req.player.Pay(currency, row.diamond))
         {
             ack.error = currency == GamePlayer.ITEM_ID_KN ? "ui_kn_less" : "error_money_not_enough";
             return ack;
@@ -384,7 +379,7 @@ public static class EconomyRequests
         GameShop.Msg_c2s_RefreshShopAck ack = new GameShop.Msg_c2s_RefreshShopAck();
         int[] money = { 50, 50, 100, 100 };
         int count = shop.Int("refreshCountToDay");
-        if (!Pay(req.player, GamePlayer.ITEM_DIAMOND_ID, count < money.Length ? money[count] : 200))
+        if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, count < money.Length ? money[count] : 200))
         {
             ack.error = "error_diamond_not_enough";
             return ack;
@@ -528,13 +523,12 @@ public static class EconomyRequests
         GamePlayer.Msg_s2c_CompoundCardAck ack = new GamePlayer.Msg_s2c_CompoundCardAck();
         List<config_card> cards = req.server.tables.Get<config_card>("config_card");
         int baseId = cards.FindIndex(c => c.ssId == part) + 1;
-        if (baseId == 0 || !Pay(req.player, part, PartsPerCard))
+        if (baseId == 0 || !req.player.Pay(part, PartsPerCard))
         {
             ack.result = 0;
             return ack;
         }
-        ServerObject card = req.server.builder.Card(req.player, baseId);
-        AddCard(req.player, card);
+        ServerObject card = AddCard(req, baseId);
         ack.result = 1;
         ack.cardId = baseId;
         ack.star = card.Int("star");

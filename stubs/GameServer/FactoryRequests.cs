@@ -54,16 +54,6 @@ public static class FactoryRequests
         return req.server.tables.Row<config_commander>("config_commander", req.player.Player.Int("level")).maxCard;
     }
 
-    static bool Spend(Request req, int item, int count)
-    {
-        if (req.player.Item(item) < count)
-        {
-            return false;
-        }
-        req.player.AddItem(item, -count);
-        return true;
-    }
-
     static object UpgradeCard(Request req)
     {
         GamePlayer.Msg_c2s_UpgradeCard body = req.Body<GamePlayer.Msg_c2s_UpgradeCard>();
@@ -84,7 +74,7 @@ public static class FactoryRequests
         {
             ack.result = "ui_max_lv";
         }
-        else if (!Spend(req, body.item, body.number))
+        else if (!req.player.Pay(body.item, body.number))
         {
             ack.result = "error_item_not_enough";
         }
@@ -216,8 +206,8 @@ public static class FactoryRequests
         }
         else
         {
-            Spend(req, data.ssId, StarItemCount(w, data.type, star));
-            Spend(req, GamePlayer.ITEM_GOLD_ID, gold);
+            req.player.Pay(data.ssId, StarItemCount(w, data.type, star));
+            req.player.Pay(GamePlayer.ITEM_GOLD_ID, gold);
             card["star"] = star + 1;
             req.player.Changed(card);
             ack.result = string.Empty;
@@ -253,7 +243,7 @@ public static class FactoryRequests
                 return ack;
             }
         }
-        if (!Spend(req, GamePlayer.ITEM_GOLD_ID, gold))
+        if (!req.player.Pay(GamePlayer.ITEM_GOLD_ID, gold))
         {
             ack.result = "error_gold_not_enough";
             return ack;
@@ -262,7 +252,7 @@ public static class FactoryRequests
         {
             if (part != 0)
             {
-                Spend(req, part, 1);
+                req.player.Pay(part, 1);
             }
         }
         ack.item_id = data.ssId;
@@ -304,13 +294,13 @@ public static class FactoryRequests
         {
             ack.result = "error_skill_point_not_enough";
         }
-        else if (!Spend(req, GamePlayer.ITEM_GOLD_ID, gold))
+        else if (!req.player.Pay(GamePlayer.ITEM_GOLD_ID, gold))
         {
             ack.result = "error_gold_not_enough";
         }
         else
         {
-            Spend(req, GamePlayer.ITEM_ID_SKILL_POINT, 1);
+            req.player.Pay(GamePlayer.ITEM_ID_SKILL_POINT, 1);
             skill["level"] = level + 1;
             req.player.Changed(skill);
             ack.result = string.Empty;
@@ -331,7 +321,7 @@ public static class FactoryRequests
         {
             ack.error = "error_skill_point_full";
         }
-        else if (!Spend(req, GamePlayer.ITEM_DIAMOND_ID, point.price))
+        else if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, point.price))
         {
             ack.error = "error_diamond_not_enough";
         }
@@ -379,7 +369,7 @@ public static class FactoryRequests
             }
             materials.Add(m);
         }
-        if (!Spend(req, GamePlayer.ITEM_GOLD_ID, se.gold))
+        if (!req.player.Pay(GamePlayer.ITEM_GOLD_ID, se.gold))
         {
             ack.error = "error_gold_not_enough";
             return ack;
@@ -469,7 +459,7 @@ public static class FactoryRequests
         {
             ack.error = "error_kills_not_enough";
         }
-        else if (!Spend(req, GamePlayer.ITEM_GOLD_ID, data.gold1 + (skill.Int("level") - 1) * data.gold2))
+        else if (!req.player.Pay(GamePlayer.ITEM_GOLD_ID, data.gold1 + (skill.Int("level") - 1) * data.gold2))
         {
             ack.error = "error_gold_not_enough";
         }
@@ -500,7 +490,7 @@ public static class FactoryRequests
         ServerObject driver = Driver(req);
         bool diamonds = body.type == 1;
         int cost = diamonds ? 10 * driver.Int("level") : 1000 * driver.Int("level");
-        if (!Spend(req, diamonds ? GamePlayer.ITEM_DIAMOND_ID : GamePlayer.ITEM_GOLD_ID, cost))
+        if (!req.player.Pay(diamonds ? GamePlayer.ITEM_DIAMOND_ID : GamePlayer.ITEM_GOLD_ID, cost))
         {
             ack.error = diamonds ? "error_diamond_not_enough" : "error_gold_not_enough";
             return ack;
@@ -553,7 +543,7 @@ public static class FactoryRequests
             ack.error = "error_item_not_enough";
             return ack;
         }
-        items.ForEach(i => Spend(req, i[0], i[1]));
+        items.ForEach(i => req.player.Pay(i[0], i[1]));
         driver["level"] = level + 1;
         req.player.Changed(driver);
         ack.error = string.Empty;
@@ -578,7 +568,7 @@ public static class FactoryRequests
         {
             ack.error = "error_tupo_condition";
         }
-        else if (!Spend(req, data.tupoItem, data.tupoItemNum))
+        else if (!req.player.Pay(data.tupoItem, data.tupoItemNum))
         {
             ack.error = "error_item_not_enough";
         }

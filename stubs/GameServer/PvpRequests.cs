@@ -18,9 +18,6 @@ public static class PvpRequests
     // The copies of the cards that a battle's document carries, beside the campaign's map ids.
     static long nextBattleId = 2000000000;
 
-    const int Width = 8;
-    const int Height = 8;
-
     public static void Register(GameServer server)
     {
         server.On(ClassType.GameWorld, (int)GameWorld.MsgType.eMT_c2s_GetArenaInfo, GetArenaInfo);
@@ -45,16 +42,6 @@ public static class PvpRequests
         server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_ExitMap, ExitMap);
     }
 
-    /// <summary>
-    /// A key of config_world that only the server reads.
-    /// </summary>
-    static int World(Tables tables, string key)
-    {
-        object v;
-        Dictionary<string, object> w = (Dictionary<string, object>)fastJSON.JSON.Parse(tables.Read("config_world"));
-        return w.TryGetValue(key, out v) ? Convert.ToInt32(v) : 0;
-    }
-
     static ServerObject Arena(ServerPlayer sp)
     {
         return sp.Get(sp.Player.Link("ArenaMember"));
@@ -65,14 +52,7 @@ public static class PvpRequests
     /// </summary>
     static List<ServerPlayer> Ranking(GameServer server)
     {
-        List<ServerPlayer> roles = new List<ServerPlayer>();
-        foreach (ServerPlayer sp in server.accounts.Values)
-        {
-            if (sp.Player != null)
-            {
-                roles.Add(sp);
-            }
-        }
+        List<ServerPlayer> roles = new List<ServerPlayer>(SocialRequests.Players(server));
         roles.Sort((a, b) => a.Player.id.CompareTo(b.Player.id));
         int last = 0;
         foreach (ServerPlayer sp in roles)
@@ -147,19 +127,7 @@ public static class PvpRequests
         info.score = arena.Int("score");
         info.battleCD = Convert.ToSingle(arena["battleCD"] ?? 0);
         info.battleCountToday = arena.Int("battleCountToday");
-        List<CardInfo> cards = new List<CardInfo>();
-        foreach (long id in Team(sp, arena.Get<long[]>("cards")))
-        {
-            ServerObject card = sp.Get(id);
-            CardInfo c = new CardInfo();
-            c.id = id;
-            c.baseId = card.Int("baseId");
-            c.level = card.Int("level");
-            c.star = card.Int("star");
-            c.fc = Fc(sp, tables, card);
-            cards.Add(c);
-        }
-        info.cards = cards.ToArray();
+        info.cards = Array.ConvertAll(Team(sp, arena.Get<long[]>("cards")), id => Card(sp, tables, id));
         return info;
     }
 
@@ -272,12 +240,12 @@ public static class PvpRequests
             shift = rank - targetRank;
         }
         arena["battleCountToday"] = arena.Int("battleCountToday") + 1;
-        arena["cdEnd"] = DateTime.Now.AddSeconds(World(tables, "arena_battle_cd")).Ticks;
+        arena["cdEnd"] = DateTime.Now.AddSeconds(DungeonRequests.WorldKey(tables, "arena_battle_cd")).Ticks;
         if (victory)
         {
             arena["winCount"] = arena.Int("winCount") + 1;
         }
-        int medals = World(tables, victory ? "arena_win_medal" : "arena_lose_medal");
+        int medals = DungeonRequests.WorldKey(tables, victory ? "arena_win_medal" : "arena_lose_medal");
         if (medals > 0)
         {
             sp.AddItem(GamePlayer.ITEM_MEDAL_ID, medals);
@@ -287,38 +255,46 @@ public static class PvpRequests
 
         foreach (ServerPlayer owner in new ServerPlayer[] { sp, target })
         {
-            ServerObject log = owner.Create(ClassType.ClassType_GameArenaLog);
-            log["attackerName"] = sp.Player.Get<string>("name");
-            log["attackerIcon"] = sp.Player.Get<string>("icon");
-            log["attackerLevel"] = sp.Player.Int("level");
-            log["targetName"] = target.Player.Get<string>("name");
-            log["targetIcon"] = target.Player.Get<string>("icon");
-            log["targetLevel"] = target.Player.Int("level");
-            log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
-            log["victory"] = victory;
-            log["rankShift"] = shift;
-            log["scene"] = ack.scene;
-            log["video"] = ack.video;
-            log["check"] = owner == sp;
-            ServerObject a = Arena(owner);
-            // The log is created, then added by A 8; the member's sync (whose logs hold it) after.
-            GameArenaMember.Msg_s2c_AddLog add = new GameArenaMember.Msg_s2c_AddLog();
-            add.logId = log.id;
-            if (owner == sp)
-            {
-                req.Send(a.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
-            }
-            else
-            {
-                req.server.Push(owner, a.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
-            }
-            List<long> logs = new List<long>(a.Get<long[]>("logs"));
-            logs.Add(log.id);
-            a["logs"] = logs.ToArray();
-            Refresh(owner);
+            AddLog(req, owner, Log(owner, sp, target, victory, shift, ack.scene, ack.video, owner == sp));
         }
         req.server.Push(target, 0, -1, null);
         return ack;
+    }
+
+    /// <summary>
+    /// A fight's GameArenaLog of the owner's: both sides, the date, the result and the replay.
+    /// </summary>
+    public static ServerObject Log(ServerPlayer owner, ServerPlayer attacker, ServerPlayer target, bool victory, int rankShift, string scene, string video, bool check)
+    {
+        ServerObject log = owner.Create(ClassType.ClassType_GameArenaLog);
+        log["attackerName"] = attacker.Player.Get<string>("name");
+        log["attackerIcon"] = attacker.Player.Get<string>("icon");
+        log["attackerLevel"] = attacker.Player.Int("level");
+        log["targetName"] = target.Player.Get<string>("name");
+        log["targetIcon"] = target.Player.Get<string>("icon");
+        log["targetLevel"] = target.Player.Int("level");
+        log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+        log["victory"] = victory;
+        log["rankShift"] = rankShift;
+        log["scene"] = scene;
+        log["video"] = video;
+        log["check"] = check;
+        return log;
+    }
+
+    /// <summary>
+    /// The log is created, then added by A 8; the member's sync (whose logs hold it) after.
+    /// </summary>
+    static void AddLog(Request req, ServerPlayer owner, ServerObject log)
+    {
+        ServerObject arena = Arena(owner);
+        GameArenaMember.Msg_s2c_AddLog add = new GameArenaMember.Msg_s2c_AddLog();
+        add.logId = log.id;
+        req.SendTo(owner, arena.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
+        List<long> logs = new List<long>(arena.Get<long[]>("logs"));
+        logs.Add(log.id);
+        arena["logs"] = logs.ToArray();
+        Refresh(owner);
     }
 
     /// <summary>
@@ -332,13 +308,9 @@ public static class PvpRequests
         {
             ServerObject card = sp.Get(team[i]);
             config_card row = tables.Row<config_card>("config_card", card.Int("baseId"));
-            ServerObject c = new ServerObject(nextBattleId++, ClassType.GameCharactor);
-            BattleRequests.Place(c, group == 1 ? 2 : Width - 1, 2 + i, group == 1 ? 1 : 3);
-            c["hp"] = BattleRequests.MaxHp(sp, tables, card, row);
-            c["sp"] = row.sp;
-            c["group_id"] = group;
+            ServerObject c = BattleRequests.Charactor(sp, tables, card, group, i, nextBattleId++);
             c["card"] = Copy(sp, card, scene);
-            c["atk"] = (int)((row.atk1 + (card.Int("level") - 1) * row.atk2) * (1 + (card.Int("star") - 1) * tables.world.card_star_atk_rate));
+            c["atk"] = BattleRequests.Atk(tables, card);
             c["skill"] = row.attackSkill != 0 ? row.attackSkill : row.skill1;
             scene.Add(c);
             side.Add(c);
@@ -378,20 +350,7 @@ public static class PvpRequests
 
     static void Map(ServerObject map, List<ServerObject> scene, string name, string targetName)
     {
-        List<object> groups = new List<object>();
-        groups.Add(BattleRequests.Group(1, 0, name));
-        groups.Add(BattleRequests.Group(2, 1, targetName));
-        map["groups"] = groups;
-        map["Tuns"] = 1;
-        map["width"] = Width;
-        map["height"] = Height;
-        map["PlayCamp"] = 1;
-        int[] pass = new int[Width * Height];
-        for (int i = 0; i < pass.Length; i++)
-        {
-            pass[i] = 1;
-        }
-        map["passtable"] = pass;
+        BattleRequests.Board(map, new List<object> { BattleRequests.Group(1, 0, name), BattleRequests.Group(2, 1, targetName) }, 1);
         List<long> actors = new List<long>();
         foreach (ServerObject o in scene)
         {
@@ -507,18 +466,17 @@ public static class PvpRequests
         GameWorld.Msg_s2c_BuyAreanFightNumAck ack = new GameWorld.Msg_s2c_BuyAreanFightNumAck();
         ServerObject arena = Arena(req.player);
         Refresh(req.player);
-        int cost = World(req.server.tables, "arena_reset_cd_cost");
+        int cost = DungeonRequests.WorldKey(req.server.tables, "arena_reset_cd_cost");
         if (Convert.ToDouble(arena["battleCD"]) <= 0)
         {
             ack.error = "error_arena_no_cd";
         }
-        else if (req.player.Item(GamePlayer.ITEM_DIAMOND_ID) < cost)
+        else if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, cost))
         {
             ack.error = "error_not_enough_diamond";
         }
         else
         {
-            req.player.AddItem(GamePlayer.ITEM_DIAMOND_ID, -cost);
             arena["cdEnd"] = DateTime.Now.Ticks;
             Refresh(req.player);
             ack.error = string.Empty;
@@ -532,13 +490,12 @@ public static class PvpRequests
     static object BuyFightNum(Request req)
     {
         GameWorld.Msg_s2c_BuyAreanFightNumAck ack = new GameWorld.Msg_s2c_BuyAreanFightNumAck();
-        int cost = World(req.server.tables, "arena_buy_count_cost");
-        if (req.player.Item(GamePlayer.ITEM_DIAMOND_ID) < cost)
+        int cost = DungeonRequests.WorldKey(req.server.tables, "arena_buy_count_cost");
+        if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, cost))
         {
             ack.error = "error_not_enough_diamond";
             return ack;
         }
-        req.player.AddItem(GamePlayer.ITEM_DIAMOND_ID, -cost);
         req.player.Player["buyAreanFightNum"] = req.player.Player.Int("buyAreanFightNum") + 1;
         req.player.Changed(req.player.Player);
         ack.error = string.Empty;
@@ -590,17 +547,7 @@ public static class PvpRequests
         req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncDefense, Defense(p));
 
         ServerObject map = new ServerObject(nextBattleId++, ClassType.GameMapDefense);
-        map["groups"] = new List<object>();
-        map["Tuns"] = 1;
-        map["width"] = Width;
-        map["height"] = Height;
-        map["PlayCamp"] = 0;
-        int[] pass = new int[Width * Height];
-        for (int i = 0; i < pass.Length; i++)
-        {
-            pass[i] = 1;
-        }
-        map["passtable"] = pass;
+        BattleRequests.Board(map, new List<object>(), 0);
         map["actors"] = new long[0];
         map["defense"] = id;
         map["group_index"] = 0;
@@ -774,7 +721,7 @@ public static class PvpRequests
             GameArenaMember.Msg_s2c_NotifyReady notify = new GameArenaMember.Msg_s2c_NotifyReady();
             notify.target = Info(m.players[1 - i], req.server.tables);
             notify.target.cards = Array.ConvertAll(RealTeam(m.players[1 - i]), id => Card(m.players[1 - i], req.server.tables, id));
-            SendTo(req, m.players[i], Arena(m.players[i]).id, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady, notify);
+            req.SendTo(m.players[i], Arena(m.players[i]).id, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady, notify);
         }
         return null;
     }
@@ -789,21 +736,6 @@ public static class PvpRequests
         c.star = card.Int("star");
         c.fc = Fc(sp, tables, card);
         return c;
-    }
-
-    /// <summary>
-    /// A frame to the requester goes with the answer; to another player, pushed to its connection.
-    /// </summary>
-    static void SendTo(Request req, ServerPlayer to, long id, int type, object body)
-    {
-        if (to == req.player)
-        {
-            req.Send(id, type, body);
-        }
-        else
-        {
-            req.server.Push(to, id, type, body);
-        }
     }
 
     static object Ready(Request req)
@@ -836,7 +768,7 @@ public static class PvpRequests
         ack.scene = ServerPlayer.Document(m.scene);
         foreach (ServerPlayer p in m.players)
         {
-            SendTo(req, p, Arena(p).id, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck, ack);
+            req.SendTo(p, Arena(p).id, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck, ack);
         }
         return null;
     }
@@ -890,7 +822,7 @@ public static class PvpRequests
         a.data = fastJSON.JSON.ToJSON(action);
         foreach (ServerPlayer p in m.players)
         {
-            SendTo(req, p, m.map.id, (int)GameMapArena2.MsgType.eMT_s2c_Action, a);
+            req.SendTo(p, m.map.id, (int)GameMapArena2.MsgType.eMT_s2c_Action, a);
         }
     }
 
@@ -918,7 +850,7 @@ public static class PvpRequests
             x += dir % 4 == 1 ? 1 : dir % 4 == 3 ? -1 : 0;
             y += dir % 4 == 0 ? 1 : dir % 4 == 2 ? -1 : 0;
         }
-        if (x < 1 || y < 1 || x > Width || y > Height || m.scene.Exists(o => o.type == ClassType.GameCharactor && o != unit && o.Int("hp") > 0 && o.Int("x") == x && o.Int("y") == y))
+        if (x < 1 || y < 1 || x > BattleRequests.Width || y > BattleRequests.Height || m.scene.Exists(o => o.type == ClassType.GameCharactor && o != unit && o.Int("hp") > 0 && o.Int("x") == x && o.Int("y") == y))
         {
             return null;
         }
@@ -1063,27 +995,7 @@ public static class PvpRequests
         foreach (ServerPlayer p in m.players)
         {
             matches.Remove(p);
-            ServerObject log = p.Create(ClassType.ClassType_GameArenaLog);
-            log["attackerName"] = m.players[0].Player.Get<string>("name");
-            log["attackerIcon"] = m.players[0].Player.Get<string>("icon");
-            log["attackerLevel"] = m.players[0].Player.Int("level");
-            log["targetName"] = m.players[1].Player.Get<string>("name");
-            log["targetIcon"] = m.players[1].Player.Get<string>("icon");
-            log["targetLevel"] = m.players[1].Player.Int("level");
-            log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
-            log["victory"] = winner == 0;
-            log["rankShift"] = 0;
-            log["scene"] = string.Empty;
-            log["video"] = string.Empty;
-            log["check"] = false;
-            GameArenaMember.Msg_s2c_AddLog add = new GameArenaMember.Msg_s2c_AddLog();
-            add.logId = log.id;
-            ServerObject arena = Arena(p);
-            SendTo(req, p, arena.id, (int)GameArenaMember.MsgType.eMT_s2c_AddLog, add);
-            List<long> logs = new List<long>(arena.Get<long[]>("logs"));
-            logs.Add(log.id);
-            arena["logs"] = logs.ToArray();
-            Refresh(p);
+            AddLog(req, p, Log(p, m.players[0], m.players[1], winner == 0, 0, string.Empty, string.Empty, false));
             if (p != req.player)
             {
                 req.server.Push(p, 0, -1, null);

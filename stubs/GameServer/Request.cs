@@ -45,4 +45,19 @@ public class Request
     {
         Send(player.Player.id, (int)type, body);
     }
+
+    /// <summary>
+    /// A frame to the requester goes with the answer; to another player, pushed to its connection.
+    /// </summary>
+    public void SendTo(ServerPlayer to, long id, int type, object body)
+    {
+        if (to == player)
+        {
+            Send(id, type, body);
+        }
+        else
+        {
+            server.Push(to, id, type, body);
+        }
+    }
 }

@@ -63,20 +63,6 @@ public static class RewardRequests
         sp.Changed(sp.Player);
     }
 
-    /// <summary>
-    /// Takes diamonds (ServerPlayer counts them for the spending tiers); false when the player
-    /// has too few.
-    /// </summary>
-    static bool Spend(ServerPlayer sp, int diamonds)
-    {
-        if (sp.Item(GamePlayer.ITEM_DIAMOND_ID) < diamonds)
-        {
-            return false;
-        }
-        sp.AddItem(GamePlayer.ITEM_DIAMOND_ID, -diamonds);
-        return true;
-    }
-
     // ---- tasks ----
 
     static int[] TaskKey(ServerPlayer sp, string key, int rows)
@@ -250,11 +236,13 @@ public static class RewardRequests
         Give(req, t.item4, t.num4);
         if (t.cardId != 0)
         {
-            AddCard(req, t.cardId);
+            EconomyRequests.AddCard(req, t.cardId);
         }
         if (t.exp != 0)
         {
-            AddExp(req, t.exp);
+            // Exp raises the level as a battle's does; P 22 tells the client, which shows the level-up.
+            BattleRequests.GainExp(req.server.tables, sp, t.exp);
+            BattleRequests.SyncExpLevel(req);
         }
     }
 
@@ -264,34 +252,6 @@ public static class RewardRequests
         {
             req.player.AddItem(item, n);
         }
-    }
-
-    static ServerObject AddCard(Request req, int cardId)
-    {
-        ServerObject card = req.server.builder.Card(req.player, cardId);
-        ServerObject package = req.player.Package;
-        List<long> cards = new List<long>(package.Get<long[]>("cards"));
-        cards.Add(card.id);
-        package["cards"] = cards.ToArray();
-        req.player.Changed(package);
-        return card;
-    }
-
-    /// <summary>
-    /// Exp raises the level as a battle's does; P 22 tells the client, which shows the level-up.
-    /// </summary>
-    static void AddExp(Request req, int exp)
-    {
-        ServerObject p = req.player.Player;
-        BattleRequests.GainExp(req.server.tables, req.player, exp);
-        GamePlayer.Msg_s2c_SyncExpLevel sync = new GamePlayer.Msg_s2c_SyncExpLevel();
-        sync.exp = p.Int("exp");
-        sync.level = p.Int("level");
-        // Sent before the player's sync carries the new level, so the client sees it change.
-        req.SendPlayer(GamePlayer.MsgType.eMT_s2c_SyncExpLevel, sync);
-        req.player.Changed(p);
-        req.player.Changed(req.player.Package);
-        req.server.builder.OpenStates(req.player);
     }
 
     // ---- lucky draw ----
@@ -363,7 +323,7 @@ public static class RewardRequests
             ack.error = "error_activity_over";
             return ack;
         }
-        if (!Spend(sp, price))
+        if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, price))
         {
             ack.error = "error_diamond_not_enough";
             return ack;
@@ -480,7 +440,7 @@ public static class RewardRequests
         config_turn cell = req.server.tables.Row<config_turn>("config_turn", ack.turnId);
         if (cell.cardId != 0)
         {
-            AddCard(req, cell.cardId);
+            EconomyRequests.AddCard(req, cell.cardId);
         }
         else
         {
@@ -533,10 +493,7 @@ public static class RewardRequests
         ack.scores = new int[n];
         for (int i = 0; i < n; i++)
         {
-            ServerObject p = all[i].Player;
-            ack.players[i] = new PlayerInfo();
-            ack.players[i].id = p.id;
-            ack.players[i].name = (string)p["name"];
+            ack.players[i] = SocialRequests.Player(all[i]);
             ack.scores[i] = all[i].Item(GamePlayer.ITEM_HOLIDAY_SCORE_ID);
         }
         ack.my_rank = all.IndexOf(req.player) + 1;
@@ -566,7 +523,7 @@ public static class RewardRequests
             sp.Player["holiday_free_day"] = Today;
             sp.Changed(sp.Player);
         }
-        else if (!Spend(sp, type == 1 ? world.holiday_chouka_diamond * 9 : world.holiday_chouka_diamond))
+        else if (!sp.Pay(GamePlayer.ITEM_DIAMOND_ID, type == 1 ? world.holiday_chouka_diamond * 9 : world.holiday_chouka_diamond))
         {
             ack.error = "error_diamond_not_enough";
             return ack;
@@ -576,7 +533,7 @@ public static class RewardRequests
         for (int i = 0; i < draws; i++)
         {
             ack.data[i] = new GamePlayer.LotteryData();
-            ack.data[i].cardId = AddCard(req, random.Next(cards) + 1).id;
+            ack.data[i].cardId = EconomyRequests.AddCard(req, random.Next(cards) + 1).id;
             ack.data[i].cardStar = 1;
         }
         sp.AddItem(GamePlayer.ITEM_HOLIDAY_SCORE_ID, draws);

@@ -82,6 +82,19 @@ public class ServerPlayer
     }
 
     /// <summary>
+    /// Takes count of an item if the player has them; false when it has too few.
+    /// </summary>
+    public bool Pay(int id, int count)
+    {
+        if (Item(id) < count)
+        {
+            return false;
+        }
+        AddItem(id, -count);
+        return true;
+    }
+
+    /// <summary>
     /// A NetSerialize document of the given objects.
     /// </summary>
     public static string Document(IList<ServerObject> list)

@@ -109,7 +109,10 @@ public static class SocialRequests
         return s;
     }
 
-    static IEnumerable<ServerPlayer> Players(GameServer server)
+    /// <summary>
+    /// Every account with a role.
+    /// </summary>
+    public static IEnumerable<ServerPlayer> Players(GameServer server)
     {
         foreach (ServerPlayer p in server.accounts.Values)
         {
@@ -144,6 +147,17 @@ public static class SocialRequests
         return null;
     }
 
+    /// <summary>
+    /// A player as the lists name it: id and name.
+    /// </summary>
+    public static PlayerInfo Player(ServerPlayer sp)
+    {
+        PlayerInfo pi = new PlayerInfo();
+        pi.id = sp.Player.id;
+        pi.name = (string)sp.Player["name"];
+        return pi;
+    }
+
     static ServerObject Own(ServerPlayer p, int type)
     {
         return p.objects.Find(o => o.type == type);
@@ -156,9 +170,7 @@ public static class SocialRequests
     static GameFriendMgr.Friend Info(ServerPlayer p, ServerPlayer viewer)
     {
         GameFriendMgr.Friend f = new GameFriendMgr.Friend();
-        f.player = new PlayerInfo();
-        f.player.id = p.Player.id;
-        f.player.name = (string)p.Player["name"];
+        f.player = Player(p);
         f.level = p.Player.Int("level");
         f.blessed = viewer != null && S(viewer).blessed.Contains(p);
         List<CardInfo> cards = new List<CardInfo>();
@@ -210,14 +222,7 @@ public static class SocialRequests
             r.id = other.Player.id;
             body = r;
         }
-        if (p == req.player)
-        {
-            req.Send(id, (int)type, body);
-        }
-        else
-        {
-            req.server.Push(p, id, (int)type, body);
-        }
+        req.SendTo(p, id, (int)type, body);
     }
 
     static void Drop(Request req, ServerPlayer p, List<ServerPlayer> list, GameFriendMgr.MsgType type, ServerPlayer other)
@@ -462,11 +467,7 @@ public static class SocialRequests
             {
                 me.worldTalk--;
             }
-            else if (req.player.Item(GamePlayer.ITEM_DIAMOND_ID) > 0)
-            {
-                req.player.AddItem(GamePlayer.ITEM_DIAMOND_ID, -1);
-            }
-            else
+            else if (!req.player.Pay(GamePlayer.ITEM_DIAMOND_ID, 1))
             {
                 return ChatError("error_diamond");
             }
@@ -846,19 +847,7 @@ public static class SocialRequests
 
     static void Record(ServerPlayer owner, ServerObject plane, ServerPlayer attacker, ServerPlayer target, bool victory, bool check)
     {
-        ServerObject log = owner.Create(ClassType.ClassType_GameArenaLog);
-        log["attackerName"] = attacker.Player["name"];
-        log["attackerIcon"] = attacker.Player["icon"];
-        log["attackerLevel"] = attacker.Player.Int("level");
-        log["targetName"] = target.Player["name"];
-        log["targetIcon"] = target.Player["icon"];
-        log["targetLevel"] = target.Player.Int("level");
-        log["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
-        log["victory"] = victory;
-        log["rankShift"] = 0;
-        log["video"] = string.Empty;
-        log["scene"] = string.Empty;
-        log["check"] = check;
+        ServerObject log = PvpRequests.Log(owner, attacker, target, victory, 0, string.Empty, string.Empty, check);
         List<long> logs = new List<long>(plane.Get<long[]>("logs"));
         logs.Insert(0, log.id);
         plane["logs"] = logs.ToArray();

@@ -119,19 +119,11 @@ public static class UnionRequests
         return u.members.Find(m => m.sp == sp);
     }
 
-    static PlayerInfo Player(ServerPlayer sp)
-    {
-        PlayerInfo pi = new PlayerInfo();
-        pi.id = sp.Player.id;
-        pi.name = (string)sp.Player["name"];
-        return pi;
-    }
-
     static GameUnion.MemberInfo Info(Member m)
     {
         GameUnion.MemberInfo mi = new GameUnion.MemberInfo();
         mi.id = m.sp.Player.id;
-        mi.pi = Player(m.sp);
+        mi.pi = SocialRequests.Player(m.sp);
         mi.level = m.level;
         mi.mercenary = m.mercenary;
         mi.active_value = m.active_value;
@@ -191,11 +183,10 @@ public static class UnionRequests
             ack.error = "error_union_name_empty";
         else if (state.unions.Exists(u => (string)u.obj["name"] == name))
             ack.error = "error_union_name_taken";
-        else if (Gold(req.player) < CreateGold)
+        else if (!req.player.Pay(GamePlayer.ITEM_GOLD_ID, CreateGold))
             ack.error = "error_gold_not_enough";
         if (ack.error != null)
             return ack;
-        req.player.AddItem(GamePlayer.ITEM_GOLD_ID, -CreateGold);
         Union union = new Union();
         union.obj = req.player.Create(ClassType.GameUnion);
         union.obj["guid"] = (int)union.obj.id;
@@ -231,10 +222,7 @@ public static class UnionRequests
         sp.objects.Add(union.obj);
         GamePlayer.Msg_s2c_CreateObject create = new GamePlayer.Msg_s2c_CreateObject();
         create.data = ServerPlayer.Document(new[] { union.obj });
-        if (sp == req.player)
-            req.Send(sp.Player.id, (int)GamePlayer.MsgType.eMT_s2c_CreateObject, create);
-        else
-            req.server.Push(sp, sp.Player.id, (int)GamePlayer.MsgType.eMT_s2c_CreateObject, create);
+        req.SendTo(sp, sp.Player.id, (int)GamePlayer.MsgType.eMT_s2c_CreateObject, create);
     }
 
     static object SearchUnion(Request req)
@@ -306,10 +294,7 @@ public static class UnionRequests
         foreach (Member m in u.members)
         {
             m.sp.Destroy(u.obj);
-            if (m.sp == req.player)
-                req.Send(u.obj.id, (int)GameUnion.MsgType.eMT_s2c_LeaveUnionAck, left);
-            else
-                req.server.Push(m.sp, u.obj.id, (int)GameUnion.MsgType.eMT_s2c_LeaveUnionAck, left);
+            req.SendTo(m.sp, u.obj.id, (int)GameUnion.MsgType.eMT_s2c_LeaveUnionAck, left);
         }
         state.unions.Remove(u);
         req.server.shared.Remove(u.obj.id);
@@ -411,7 +396,7 @@ public static class UnionRequests
     {
         GameUnion.Msg_s2c_GetAskListAck ack = new GameUnion.Msg_s2c_GetAskListAck();
         Union u = Of(req);
-        ack.asks = u == null ? new PlayerInfo[0] : u.asks.ConvertAll(Player).ToArray();
+        ack.asks = u == null ? new PlayerInfo[0] : u.asks.ConvertAll(SocialRequests.Player).ToArray();
         return ack;
     }
 
@@ -645,7 +630,7 @@ public static class UnionRequests
         if (land == null)
             return ack;
         ack.SimpleInfo = LvInfo(land);
-        ack.declare_man = land.declare_man == null ? null : Player(land.declare_man);
+        ack.declare_man = land.declare_man == null ? null : SocialRequests.Player(land.declare_man);
         ack.cards = land.cards;
         return ack;
     }
