@@ -10,59 +10,6 @@ using Xunit;
 [Collection("EngineLoop")]
 public class BattleTests : ClientTest
 {
-    static List<GameBattler> Battlers(GameMapFB map, bool player)
-    {
-        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
-    }
-
-    /// <summary>
-    /// Runs the frames until the player may act again, or the battle has ended.
-    /// </summary>
-    static void Idle()
-    {
-        RunUntil(() => !BattleScene.Busy, 2000);
-    }
-
-    static void Tap(int x, int y)
-    {
-        Input.Tap(BattleScene.ScreenPoint(x, y));
-        EngineLoop.Run(3);
-        Idle();
-    }
-
-    static bool Over()
-    {
-        return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf
-            || UIPanelBattleFailed.Instance != null && UIPanelBattleFailed.Instance.gameObject.activeSelf;
-    }
-
-    /// <summary>
-    /// On each of the player's turns the robot walks next to the nearest enemy and strikes it.
-    /// </summary>
-    static void Fight(GameMapFB map)
-    {
-        for (int turn = 0; turn < 30 && !Over(); turn++)
-        {
-            Idle();
-            List<GameBattler> robots = Battlers(map, true);
-            List<GameBattler> enemys = Battlers(map, false);
-            if (Over() || robots.Count == 0 || enemys.Count == 0)
-            {
-                continue;
-            }
-            GameBattler robot = robots[0];
-            GameBattler enemy = enemys.OrderBy(e => battle.BattleAStar.Distance(robot, e)).First();
-            if (battle.BattleAStar.Distance(robot, enemy) > 1)
-            {
-                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
-                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
-                Tap(x, y);
-            }
-            Tap(enemy.x, enemy.y);
-        }
-        RunUntil(Over, 2000);
-    }
-
     /// <summary>
     /// The main screen's own request for a level, with the player's team; MainTable answers it.
     /// </summary>

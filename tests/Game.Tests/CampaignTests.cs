@@ -48,18 +48,6 @@ public class CampaignTests : ClientTest
         }
     }
 
-    static List<GameBattler> Battlers(GameMapFB map, bool player)
-    {
-        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
-    }
-
-    static void Tap(int x, int y)
-    {
-        Input.Tap(BattleScene.ScreenPoint(x, y));
-        EngineLoop.Run(3);
-        RunUntil(() => !BattleScene.Busy, 2000);
-    }
-
     static bool Won()
     {
         return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf;
@@ -73,7 +61,7 @@ public class CampaignTests : ClientTest
     {
         for (int turn = 0; turn < 30 && !Won(); turn++)
         {
-            RunUntil(() => !BattleScene.Busy, 2000);
+            Idle();
             List<GameBattler> robots = Battlers(map, true);
             List<GameBattler> enemys = Battlers(map, false);
             if (Won() || robots.Count == 0)
@@ -84,7 +72,7 @@ public class CampaignTests : ClientTest
             {
                 // The next wave comes once the robots have waited out the turn.
                 Click(UIPanelSkillList.Instance.btnWait);
-                RunUntil(() => !BattleScene.Busy, 2000);
+                Idle();
                 continue;
             }
             GameBattler robot = robots.Contains(map.target) ? map.target : robots[0];
@@ -98,7 +86,7 @@ public class CampaignTests : ClientTest
                 {
                     // Out of reach: the robot waits for the enemy to come.
                     Click(UIPanelSkillList.Instance.btnWait);
-                    RunUntil(() => !BattleScene.Busy, 2000);
+                    Idle();
                     continue;
                 }
             }

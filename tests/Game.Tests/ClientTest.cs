@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// A client against the stand-in servers, started here on free ports, and the player's steps
-/// that every job's tests begin with.
+/// that every job's tests begin with, and a battle played by taps on the grid.
 /// </summary>
 [Collection("EngineLoop")]
 public abstract class ClientTest : IDisposable
@@ -125,17 +126,72 @@ public abstract class ClientTest : IDisposable
     }
 
     /// <summary>
-    /// A new role that has passed the first level, logged in again on the main screen.
+    /// A new role that has passed the first level, with the server's state set as given, logged in
+    /// again on the main screen.
     /// </summary>
-    protected MainTable PastFirstLevel(string account, string name)
+    protected MainTable PastFirstLevel(string account, string name, Action<ServerPlayer> set = null)
     {
         NewRole(account, name);
         lock (game.accounts)
         {
             game.accounts[account].Player.Get<int[]>("score")[0] = 3;
+            set?.Invoke(game.accounts[account]);
         }
         NewClient();
         LogIn(account, "pw");
         return Wait(() => MainTable.Instance);
+    }
+
+    protected static List<GameBattler> Battlers(GameMapHand map, bool player)
+    {
+        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
+    }
+
+    /// <summary>
+    /// Runs the frames until the player may act again, or the battle has ended.
+    /// </summary>
+    protected static void Idle()
+    {
+        RunUntil(() => !BattleScene.Busy, 2000);
+    }
+
+    protected static void Tap(int x, int y)
+    {
+        Input.Tap(BattleScene.ScreenPoint(x, y));
+        EngineLoop.Run(3);
+        Idle();
+    }
+
+    protected static bool Over()
+    {
+        return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf
+            || UIPanelBattleFailed.Instance != null && UIPanelBattleFailed.Instance.gameObject.activeSelf;
+    }
+
+    /// <summary>
+    /// On each of the player's turns the robot walks next to the nearest enemy and strikes it.
+    /// </summary>
+    protected static void Fight(GameMapHand map)
+    {
+        for (int turn = 0; turn < 30 && !Over(); turn++)
+        {
+            Idle();
+            List<GameBattler> robots = Battlers(map, true);
+            List<GameBattler> enemys = Battlers(map, false);
+            if (Over() || robots.Count == 0 || enemys.Count == 0)
+            {
+                continue;
+            }
+            GameBattler robot = robots[0];
+            GameBattler enemy = enemys.OrderBy(e => battle.BattleAStar.Distance(robot, e)).First();
+            if (battle.BattleAStar.Distance(robot, enemy) > 1)
+            {
+                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
+                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
+                Tap(x, y);
+            }
+            Tap(enemy.x, enemy.y);
+        }
+        RunUntil(Over, 2000);
     }
 }

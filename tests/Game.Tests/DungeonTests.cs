@@ -10,30 +10,6 @@ using Xunit;
 [Collection("EngineLoop")]
 public class DungeonTests : ClientTest
 {
-    /// <summary>
-    /// A role past the first level (three stars), with the server's state set as given, logged in
-    /// again on the main screen.
-    /// </summary>
-    MainTable Role(string account, Action<ServerPlayer> set)
-    {
-        NewRole(account, account);
-        RunUntil(() =>
-        {
-            lock (game.accounts)
-            {
-                return game.accounts.ContainsKey(account) && game.accounts[account].Player != null;
-            }
-        });
-        lock (game.accounts)
-        {
-            game.accounts[account].Player.Get<int[]>("score")[0] = 3;
-            set(game.accounts[account]);
-        }
-        NewClient();
-        LogIn(account, "pw");
-        return Wait(() => MainTable.Instance);
-    }
-
     static void SetItem(ServerPlayer sp, int id, int count)
     {
         sp.Package.Get<int[]>("items")[id - 1] = count;
@@ -59,57 +35,6 @@ public class DungeonTests : ClientTest
         }
         Wait(() => UIFighting.Instance).gateObj[level - 1].OnClick();
         return Wait(() => PopFightPanel.Instance);
-    }
-
-    static List<GameBattler> Battlers(GameMapHand map, bool player)
-    {
-        return map.aStar.actors.OfType<GameBattler>().Where(b => b.hp > 0 && (b.group == map.LocalPlayerGroup) == player).ToList();
-    }
-
-    static void Idle()
-    {
-        RunUntil(() => !BattleScene.Busy, 2000);
-    }
-
-    static void Tap(int x, int y)
-    {
-        Input.Tap(BattleScene.ScreenPoint(x, y));
-        EngineLoop.Run(3);
-        Idle();
-    }
-
-    static bool Over()
-    {
-        return UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf
-            || UIPanelBattleFailed.Instance != null && UIPanelBattleFailed.Instance.gameObject.activeSelf;
-    }
-
-    /// <summary>
-    /// As the campaign battle's test: on each turn the robot walks next to the nearest enemy and
-    /// strikes it.
-    /// </summary>
-    static void Fight(GameMapHand map)
-    {
-        for (int turn = 0; turn < 30 && !Over(); turn++)
-        {
-            Idle();
-            List<GameBattler> robots = Battlers(map, true);
-            List<GameBattler> enemys = Battlers(map, false);
-            if (Over() || robots.Count == 0 || enemys.Count == 0)
-            {
-                continue;
-            }
-            GameBattler robot = robots[0];
-            GameBattler enemy = enemys.OrderBy(e => battle.BattleAStar.Distance(robot, e)).First();
-            if (battle.BattleAStar.Distance(robot, enemy) > 1)
-            {
-                int x = enemy.x + (robot.x < enemy.x ? -1 : robot.x > enemy.x ? 1 : 0);
-                int y = x == enemy.x ? enemy.y + (robot.y < enemy.y ? -1 : 1) : enemy.y;
-                Tap(x, y);
-            }
-            Tap(enemy.x, enemy.y);
-        }
-        RunUntil(Over, 2000);
     }
 
     /// <summary>
@@ -140,7 +65,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void ActivityDungeonIsBoughtFoughtAndSwept()
     {
-        MainTable main = Role("ada", sp =>
+        MainTable main = PastFirstLevel("ada", "ada", sp =>
         {
             sp.Player["level"] = 5;
             SetItem(sp, 41, 1);
@@ -189,7 +114,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void ClosedDungeonSpentAttemptsAndMissingDiamondsAreRefused()
     {
-        MainTable main = Role("bea", sp =>
+        MainTable main = PastFirstLevel("bea", "bea", sp =>
         {
             sp.Player["level"] = 5;
             sp.Player.Get<int[]>("activity_battle_count")[0] = GamePlayer.ACTIVITY_MAX_BATTLE_COUNT;
@@ -220,14 +145,14 @@ public class DungeonTests : ClientTest
     public void WorldBossIsAttackedBuffedAndResetAndRanksTheDamage()
     {
         // Another player strikes first: the boss and its rank are the server's, shared.
-        UIWorldBoss boss = Boss(Role("dan", sp => { }));
+        UIWorldBoss boss = Boss(PastFirstLevel("dan", "dan"));
         RunUntil(() => boss.bosshp.text == "5000/5000");
         Assert.Empty(boss.father.GetComponentsInChildren<CallBossDamageRank>(true));
         Click(boss.btnattack);
         Dialog();
         NewClient();
 
-        MainTable main = Role("cal", sp => SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 100));
+        MainTable main = PastFirstLevel("cal", "cal", sp => SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 100));
         GamePlayer p = GamePlayer.LocalPlayer;
         int gold = p.gold;
         boss = Boss(main);
@@ -273,7 +198,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void RelicsAreFoughtForKeysThenResetAndSwept()
     {
-        Role("eve", sp =>
+        PastFirstLevel("eve", "eve", sp =>
         {
             SetItem(sp, GamePlayer.ITEM_ID_YS, 2);
             SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 100);
@@ -328,7 +253,7 @@ public class DungeonTests : ClientTest
     /// </summary>
     UISuperMirrorPanel Mirror(string account, int diamonds)
     {
-        Role(account, sp =>
+        PastFirstLevel(account, account, sp =>
         {
             ServerObject card = game.builder.Card(sp, 5);
             sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], card.id };
@@ -397,7 +322,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void ANewDayGivesTheDaysBattlesBack()
     {
-        MainTable main = Role("gus", sp =>
+        MainTable main = PastFirstLevel("gus", "gus", sp =>
         {
             sp.Player["level"] = 5;
             sp.Player["dungeon_day"] = "2000-01-01";
@@ -415,7 +340,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void ClearedLevelIsSweptOnceAndTenTimesThenReset()
     {
-        MainTable main = Role("sam", sp => { SetItem(sp, 41, 11); SetItem(sp, GamePlayer.ITEM_PWOER_ID, 100); });
+        MainTable main = PastFirstLevel("sam", "sam", sp => { SetItem(sp, 41, 11); SetItem(sp, GamePlayer.ITEM_PWOER_ID, 100); });
         GamePlayer p = GamePlayer.LocalPlayer;
         int gold = p.Package.items[0];
         PopFightPanel panel = LevelPopup(main, 1);
@@ -454,7 +379,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void SweepNeedsThreeStarsAndPowerAndResetNeedsDiamonds()
     {
-        MainTable main = Role("tia", sp =>
+        MainTable main = PastFirstLevel("tia", "tia", sp =>
         {
             SetItem(sp, 41, 5);
             SetItem(sp, GamePlayer.ITEM_PWOER_ID, 3);
@@ -478,7 +403,7 @@ public class DungeonTests : ClientTest
     [Fact]
     public void EliteLevelSweepsThreeTimesUpToItsDailyBattlesThenAResetGivesThemBack()
     {
-        MainTable main = Role("hal", sp =>
+        MainTable main = PastFirstLevel("hal", "hal", sp =>
         {
             sp.Player["level"] = 2;
             int[] score = sp.Player.Get<int[]>("score");

@@ -5,40 +5,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's commands as the host applies them, against the stand-in servers started here on
-/// free ports.
+/// The player's commands as the host applies them, against the stand-in servers.
 /// </summary>
 [Collection("EngineLoop")]
-public class HostTests : IDisposable
+public class HostTests : ClientTest
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
-    readonly GameServer game;
-    readonly UpdateServer update;
     readonly Commands commands = new Commands();
     readonly StringWriter output = new StringWriter();
-
-    public HostTests()
-    {
-        string data = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../data"));
-        game = new GameServer(0, data);
-        DataBundle.Pack(data, Path.Combine(dir, "files", "Data.unity3d"));
-        update = new UpdateServer(0, Path.Combine(dir, "files"), UpdateServer.LocalServer(game.Port, "1.0.0"));
-        EngineLoop.Reset();
-        GamePlayer.LocalPlayer = null;
-        // A new client starts with nothing counted to download, as a new process does.
-        DataSet.NeedUpdateFileSize = 0;
-        Application.persistentDataPath = Path.Combine(dir, "client");
-        Host.StartScene("http://127.0.0.1:" + update.Port, "1.0.0");
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Client.Instance.Disconnect();
-        game.Stop();
-        update.Stop();
-        Directory.Delete(dir, true);
-    }
 
     /// <summary>
     /// Applies a command line once the game is ready for it, as the host does, and gives what it

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -13,145 +11,31 @@ using Xunit;
 public class PvpTests : ClientTest
 {
     /// <summary>
-    /// Another player: a raw client speaking the frames, with a role of its own.
-    /// </summary>
-    class Peer : IDisposable
-    {
-        readonly TcpClient tcp;
-        readonly List<Msg> got = new List<Msg>();
-        public readonly ServerPlayer player;
-
-        public Peer(GameServer game, string account, string name)
-        {
-            tcp = new TcpClient("127.0.0.1", game.Port);
-            new Thread(Read) { IsBackground = true }.Start();
-            GameWorld.Msg_c2s_Login login = new GameWorld.Msg_c2s_Login();
-            login.user = account;
-            login.password = "pw";
-            Send(1, (int)GameWorld.MsgType.eMT_c2s_Login, login);
-            Wait(1, (int)GameWorld.MsgType.eMT_s2c_LoginAck);
-            GameWorld.Msg_c2s_CreatePlayer role = new GameWorld.Msg_c2s_CreatePlayer();
-            role.name = name;
-            role.icon = "icon";
-            Send(1, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, role);
-            Wait(1, (int)GameWorld.MsgType.eMT_s2c_CreatePlayerAck);
-            lock (game.accounts)
-            {
-                player = game.accounts[account];
-            }
-        }
-
-        public long Id(int classType)
-        {
-            return player.objects.Find(o => o.type == classType).id;
-        }
-
-        public long[] Team
-        {
-            get { return new long[] { Id(ClassType.GameCard) }; }
-        }
-
-        public void Send(long id, int type, object body)
-        {
-            byte[] frame = new Msg(id, type, body).Encode();
-            tcp.GetStream().Write(frame, 0, frame.Length);
-        }
-
-        /// <summary>
-        /// Sends and waits for the answer to the same object, type + 1.
-        /// </summary>
-        public T Ask<T>(long id, int type, object body)
-        {
-            Send(id, type, body);
-            return Wait(id, type + 1).BodyToObject<T>();
-        }
-
-        public Msg Wait(long id, int type)
-        {
-            for (int i = 0; i < 500; i++)
-            {
-                lock (got)
-                {
-                    Msg m = got.Find(f => f.ID == id && f.Type == type);
-                    if (m != null)
-                    {
-                        got.Remove(m);
-                        return m;
-                    }
-                }
-                Thread.Sleep(10);
-            }
-            throw new TimeoutException("no frame " + id + " " + type);
-        }
-
-        /// <summary>
-        /// Wins the first level n times over, as its battle reports: the card gains exp.
-        /// </summary>
-        public void PassFirstLevel(int times)
-        {
-            for (int i = 0; i < times; i++)
-            {
-                GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
-                enter.levelId = 1;
-                enter.group = Team;
-                Assert.Equal(string.Empty, Ask<GameWorld.Msg_s2c_EnterLevelAck>(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter).result);
-                GamePlayer.Msg_c2s_PassLevel pass = new GamePlayer.Msg_c2s_PassLevel();
-                pass.level_id = 1;
-                pass.result = true;
-                pass.star = 3;
-                Assert.Equal(string.Empty, Ask<GamePlayer.Msg_s2c_PassLevelAck>(player.Player.id, (int)GamePlayer.MsgType.eMT_c2s_PassLevel, pass).error);
-            }
-        }
-
-        void Read()
-        {
-            byte[] buf = new byte[1 << 20];
-            int count = 0, n;
-            try
-            {
-                while ((n = tcp.GetStream().Read(buf, count, buf.Length - count)) > 0)
-                {
-                    count += n;
-                    int offset = 0;
-                    Msg m;
-                    while ((m = Msg.Decode(buf, ref offset, count)) != null)
-                    {
-                        lock (got)
-                        {
-                            got.Add(m);
-                        }
-                    }
-                    Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
-                    count -= offset;
-                }
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        public void Dispose()
-        {
-            tcp.Close();
-        }
-    }
-
-    /// <summary>
     /// A role past the first level whose function is open (as at the level that opens it), on the
     /// main screen.
     /// </summary>
     MainTable Opened(string account, string name, GamePlayer.Functions function)
     {
-        NewRole(account, name);
-        lock (game.accounts)
+        return PastFirstLevel(account, name, sp => sp.Player.Get<bool[]>("open_states")[(int)function] = true);
+    }
+
+    /// <summary>
+    /// Wins the first level n times over, as its battle reports: the card gains exp.
+    /// </summary>
+    static void PassFirstLevel(Peer peer, int times)
+    {
+        for (int i = 0; i < times; i++)
         {
-            ServerPlayer sp = game.accounts[account];
-            sp.Player.Get<int[]>("score")[0] = 3;
-            sp.Player.Get<bool[]>("open_states")[(int)function] = true;
+            GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+            enter.levelId = 1;
+            enter.group = peer.Team;
+            Assert.Equal(string.Empty, peer.Ask<GameWorld.Msg_s2c_EnterLevelAck>(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter).result);
+            GamePlayer.Msg_c2s_PassLevel pass = new GamePlayer.Msg_c2s_PassLevel();
+            pass.level_id = 1;
+            pass.result = true;
+            pass.star = 3;
+            Assert.Equal(string.Empty, peer.Ask<GamePlayer.Msg_s2c_PassLevelAck>(peer.player.Player.id, (int)GamePlayer.MsgType.eMT_c2s_PassLevel, pass).error);
         }
-        NewClient();
-        LogIn(account, "pw");
-        return Wait(() => MainTable.Instance);
     }
 
     static GameWorld.Msg_c2s_Battle Battle(long op, long[] group)
@@ -175,7 +59,7 @@ public class PvpTests : ClientTest
         using (Peer bob = new Peer(game, "bob", "Bob"))
         {
             // Bob's robot gains a level; he attacks Ann, ranked above him, and takes her rank.
-            bob.PassFirstLevel(5);
+            PassFirstLevel(bob, 5);
             GameWorld.Msg_s2c_GetArenaAck info = bob.Ask<GameWorld.Msg_s2c_GetArenaAck>(1, (int)GameWorld.MsgType.eMT_c2s_GetArenaInfo, null);
             Assert.Equal(2, info.arenaMember.rank);
             GameWorld.Msg_s2c_BattleAck won = bob.Ask<GameWorld.Msg_s2c_BattleAck>(1, (int)GameWorld.MsgType.eMT_c2s_ArenaBattle, Battle(ann, bob.Team));
@@ -227,15 +111,11 @@ public class PvpTests : ClientTest
         }
     }
 
-    static bool Over()
-    {
-        return Active(UIPanelBattleSuccess.Instance) || Active(UIPanelBattleFailed.Instance);
-    }
-
     /// <summary>
-    /// Runs the frames until the player may act, a dialog asks, or the battle has ended.
+    /// Runs the frames until the player may act, a dialog asks, or the battle has ended; unlike
+    /// the campaign's, also through the waiting screen and the other player's turn.
     /// </summary>
-    static void Idle()
+    new static void Idle()
     {
         RunUntil(() => Over() || UIDialog.Instance != null || !UIWaiting.Instance.gameObject.activeSelf && (!BattleScene.Busy || OthersTurn()), 2000);
     }
@@ -249,16 +129,11 @@ public class PvpTests : ClientTest
         return map != null && map.PlayCamp != map.LocalPlayerGroup.id && !map.IsPlayAction() && map.actions.Count == 0;
     }
 
-    static void Tap(int x, int y)
+    new static void Tap(int x, int y)
     {
         Input.Tap(BattleScene.ScreenPoint(x, y));
         EngineLoop.Run(3);
         Idle();
-    }
-
-    static List<GameBattler> Battlers(GameMapHand map, bool player)
-    {
-        return map.aStar.actors.FindAll(a => a is GameBattler && ((GameBattler)a).hp > 0 && (((GameBattler)a).group == map.LocalPlayerGroup) == player).ConvertAll(a => (GameBattler)a);
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -11,82 +10,6 @@ using Xunit;
 [Collection("EngineLoop")]
 public class UnionTests : ClientTest
 {
-    /// <summary>
-    /// Another player: a role made with W 12 and W 14 on its own connection; every frame it gets is
-    /// kept in order.
-    /// </summary>
-    class Peer : IDisposable
-    {
-        readonly TcpClient tcp = new TcpClient();
-        readonly List<Msg> got = new List<Msg>();
-        byte[] buf = new byte[1 << 16];
-        int count;
-        public long player;
-        public long card;
-
-        public Peer(GameServer game, string account, string name)
-        {
-            tcp.Connect("127.0.0.1", game.Port);
-            tcp.ReceiveTimeout = 5000;
-            GameWorld.Msg_c2s_Login login = new GameWorld.Msg_c2s_Login();
-            login.user = account;
-            login.password = "pw";
-            Request(1, (int)GameWorld.MsgType.eMT_c2s_Login, login);
-            GameWorld.Msg_c2s_CreatePlayer create = new GameWorld.Msg_c2s_CreatePlayer();
-            create.name = name;
-            create.icon = string.Empty;
-            Request(1, (int)GameWorld.MsgType.eMT_c2s_CreatePlayer, create);
-            lock (game.accounts)
-            {
-                player = game.accounts[account].Player.id;
-                card = game.accounts[account].Package.Get<long[]>("cards")[0];
-            }
-        }
-
-        public void Dispose()
-        {
-            tcp.Close();
-        }
-
-        /// <summary>
-        /// The first frame got (earlier or now) that matches.
-        /// </summary>
-        public Msg Until(Func<Msg, bool> match)
-        {
-            while (true)
-            {
-                Msg m = got.Find(x => match(x));
-                if (m != null)
-                    return m;
-                int offset = 0;
-                while ((m = Msg.Decode(buf, ref offset, count)) == null)
-                {
-                    if (count == buf.Length)
-                        Array.Resize(ref buf, buf.Length * 2);
-                    int n = tcp.GetStream().Read(buf, count, buf.Length - count);
-                    Assert.True(n > 0);
-                    count += n;
-                }
-                Buffer.BlockCopy(buf, offset, buf, 0, count - offset);
-                count -= offset;
-                got.Add(m);
-            }
-        }
-
-        public Msg Request(long id, int type, object body)
-        {
-            got.Clear();
-            byte[] frame = new Msg(id, type, body).Encode();
-            tcp.GetStream().Write(frame, 0, frame.Length);
-            return Until(m => m.ID == id && m.Type == type + 1);
-        }
-
-        public string Error(long id, int type, object body)
-        {
-            return fastJSON.JSON.Parse(Request(id, type, body).Body) is Dictionary<string, object> d ? (string)d["error"] : null;
-        }
-    }
-
     UIUnion OpenUnion(MainTable main)
     {
         Click(main.btns[11]);
@@ -143,15 +66,15 @@ public class UnionTests : ClientTest
         {
             GameWorld.Msg_c2s_SearchUnion search = new GameWorld.Msg_c2s_SearchUnion();
             search.unionId = GameUnion.Instance.guid;
-            GameWorld.Msg_s2c_SearchUnionAck found = member.Request(1, (int)GameWorld.MsgType.eMT_c2s_SearchUnion, search).BodyToObject<GameWorld.Msg_s2c_SearchUnionAck>();
+            GameWorld.Msg_s2c_SearchUnionAck found = member.Ask<GameWorld.Msg_s2c_SearchUnionAck>(1, (int)GameWorld.MsgType.eMT_c2s_SearchUnion, search);
             Assert.Equal("Iron", found.union.name);
             GameWorld.Msg_c2s_JoinUnion join = new GameWorld.Msg_c2s_JoinUnion();
             join.unionId = found.union.id;
             Assert.Equal("", member.Error(1, (int)GameWorld.MsgType.eMT_c2s_JoinUnion, join));
 
             u = Reopen(u);
-            RunUntil(() => Row("ask" + member.player) != null);
-            Tap(Row("ask" + member.player));
+            RunUntil(() => Row("ask" + member.player.Player.id) != null);
+            Tap(Row("ask" + member.player.Player.id));
             Click(u.btnaccept);
             RunUntil(() => u.members.Length == 2);
             long union = GameUnion.Instance.GetID();
@@ -162,25 +85,25 @@ public class UnionTests : ClientTest
             RunUntil(() => u.unionnotice.text == "war at dawn");
             member.Until(m => m.Type == (int)GamePlayer.MsgType.eMI_s2c_SyncObject && m.Body.Contains("war at dawn"));
 
-            Tap(Row("member" + member.player));
+            Tap(Row("member" + member.player.Player.id));
             Click(u.btnposup);
-            RunUntil(() => Text(Row("member" + member.player), "info").StartsWith("Captain"));
+            RunUntil(() => Text(Row("member" + member.player.Player.id), "info").StartsWith("Captain"));
 
             GameUnion.Msg_c2s_ChangeGold donate = new GameUnion.Msg_c2s_ChangeGold();
             donate.save = true;
             donate.gold = 1500;
-            Assert.Equal(1500, member.Request(union, (int)GameUnion.MsgType.eMT_c2s_ChangeGold, donate).BodyToObject<GameUnion.Msg_s2c_ChangeGoldAck>().now_gold);
+            Assert.Equal(1500, member.Ask<GameUnion.Msg_s2c_ChangeGoldAck>(union, (int)GameUnion.MsgType.eMT_c2s_ChangeGold, donate).now_gold);
             RunUntil(() => u.uniongold.text == "1500");
 
             GameUnion.Msg_c2s_SendMercenary lend = new GameUnion.Msg_c2s_SendMercenary();
-            lend.cardId = member.card;
-            Assert.Equal(member.card, member.Request(union, (int)GameUnion.MsgType.eMT_c2s_SendMercenary, lend).BodyToObject<GameUnion.Msg_s2c_SendMercenaryAck>().mi.mercenary[0].card.id);
+            lend.cardId = member.Team[0];
+            Assert.Equal(member.Team[0], member.Ask<GameUnion.Msg_s2c_SendMercenaryAck>(union, (int)GameUnion.MsgType.eMT_c2s_SendMercenary, lend).mi.mercenary[0].card.id);
             PopFightPanel fight = PopFightPanel.Open();
             RunUntil(() => fight.unionrobotObj.Count == 1);
             CallUnionrobot hire = (CallUnionrobot)fight.unionrobotObj[0];
             Assert.Equal("Member", hire.fromplayer.text);
             hire.gameObject.SendMessage("OnClick");
-            Assert.Equal(member.card, fight.rtid[5]);
+            Assert.Equal(member.Team[0], fight.rtid[5]);
             PopFightPanel.Close();
 
             int land = DataSet.UnionLandIDList()[0];
@@ -206,7 +129,7 @@ public class UnionTests : ClientTest
         GameWorld.Msg_c2s_CreateUnion create = new GameWorld.Msg_c2s_CreateUnion();
         create.name = name;
         Assert.Equal("", leader.Error(1, (int)GameWorld.MsgType.eMT_c2s_CreateUnion, create));
-        GameWorld.Msg_s2c_GetUnionInfoAck list = leader.Request(1, (int)GameWorld.MsgType.eMT_c2s_GetUnionInfo, null).BodyToObject<GameWorld.Msg_s2c_GetUnionInfoAck>();
+        GameWorld.Msg_s2c_GetUnionInfoAck list = leader.Ask<GameWorld.Msg_s2c_GetUnionInfoAck>(1, (int)GameWorld.MsgType.eMT_c2s_GetUnionInfo, null);
         long union = Array.Find(list.unions, x => x.name == name).id;
         GameUnion.Msg_c2s_SetAskInfo ask = new GameUnion.Msg_c2s_SetAskInfo();
         ask.condition = condition;
@@ -276,7 +199,7 @@ public class UnionTests : ClientTest
 
             Click(u.btnleave);
             RunUntil(() => u.nounionpart.activeSelf && GameUnion.Instance == null);
-            Assert.Equal(1, leader.Request(union, (int)GameUnion.MsgType.eMT_c2s_GetMemberList, null).BodyToObject<GameUnion.Msg_s2c_GetMemberListAck>().members.Length);
+            Assert.Single(leader.Ask<GameUnion.Msg_s2c_GetMemberListAck>(union, (int)GameUnion.MsgType.eMT_c2s_GetMemberList, null).members);
         }
     }
 
@@ -319,7 +242,7 @@ public class UnionTests : ClientTest
             u.noticeinput.value = "mine";
             Click(u.btnnotice);
             Dialog("error_union_no_right");
-            Tap(Row("member" + leader.player));
+            Tap(Row("member" + leader.player.Player.id));
             Click(u.btnposdown);
             Dialog("error_union_no_right");
             Assert.Equal("error_union_commander_leave", leader.Error(union, (int)GameUnion.MsgType.eMT_c2s_LeaveUnion, null));
