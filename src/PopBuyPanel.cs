@@ -147,6 +147,23 @@ public class PopBuyPanel : MonoBehaviour
         Instance = null;
     }
 
+    /// <summary>
+    /// A shop's answer to the buy: true when bought (the popup then closes), else the error shows.
+    /// </summary>
+    public static bool Bought(Msg msg)
+    {
+        Engine.HideWaitingUI();
+        GameShop.Msg_c2s_BuyItemAck a = msg.BodyToObject<GameShop.Msg_c2s_BuyItemAck>();
+        if (a.result == 1)
+        {
+            UIDialog.Open(DataSet.text("ui_buy_success_at_store"));
+            Close();
+            return true;
+        }
+        UIDialog.Open(DataSet.GetErrorString(a.error));
+        return false;
+    }
+
     public static PopBuyPanel Open()
     {
         // An already open panel is returned unchanged; fields set before this second Open are not

@@ -19,14 +19,12 @@ public class PopEquipmentPanel : MonoBehaviour
 
     void Update()
     {
-        int id = UILaboratory.Instance != null ? UILaboratory.Instance.propsid : 0;
+        int id = UILaboratory.ShowChosen(image, itemname);
         if (id == 0)
         {
             return;
         }
         config_item item = DataSet.GetItem(id);
-        image.mainTexture = ResourceManager.LoadIcon(item.icon);
-        itemname.text = item.name;
         description.text = GamePlayer.GetItemDetailInfo(id, null);
         string text = string.Empty;
         int[,] recipe = { { item.item1, item.num1 }, { item.item2, item.num2 }, { item.item3, item.num3 } };

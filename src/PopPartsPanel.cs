@@ -18,13 +18,11 @@ public class PopPartsPanel : MonoBehaviour
 
     void Update()
     {
-        int id = UILaboratory.Instance != null ? UILaboratory.Instance.propsid : 0;
+        int id = UILaboratory.ShowChosen(image, itemname);
         if (id == 0)
         {
             return;
         }
-        image.mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(id).icon);
-        itemname.text = DataSet.GetItem(id).name;
         int num = GamePlayer.LocalPlayer.Package.ItemNumber(id);
         // Same threshold of 20 as UILaboratory's marks.
         itemnum.text = string.Format("{0}/{1}", num, 20);

@@ -25,14 +25,12 @@ public class PopStoragePanel : MonoBehaviour
     void Update()
     {
         // The laboratory re-clicks its row after each change, so the popup follows the count.
-        int id = UILaboratory.Instance != null ? UILaboratory.Instance.propsid : 0;
+        int id = UILaboratory.ShowChosen(image, itemname);
         if (id == 0)
         {
             return;
         }
         config_item item = DataSet.GetItem(id);
-        image.mainTexture = ResourceManager.LoadIcon(item.icon);
-        itemname.text = item.name;
         itemnum.text = string.Format(DataSet.text("ui_have_num_1"), GamePlayer.LocalPlayer.Package.ItemNumber(id));
         description.text = GamePlayer.GetItemDetailInfo(id, null);
         usebtn.isEnabled = item.canUse != 0;

@@ -99,17 +99,9 @@ public class ShopPanel : MonoBehaviour {
 
     public void OnBuyAck(Msg msg)
     {
-        Engine.HideWaitingUI();
-        GameShop.Msg_c2s_BuyItemAck a = msg.BodyToObject<GameShop.Msg_c2s_BuyItemAck>();
-        if (a.result == 1)
+        if (PopBuyPanel.Bought(msg))
         {
-            UIDialog.Open(DataSet.text("ui_buy_success_at_store"));
-            PopBuyPanel.Close();
             ShowShop(CallGoods.shoptype);
-        }
-        else
-        {
-            UIDialog.Open(DataSet.GetErrorString(a.error));
         }
     }
 

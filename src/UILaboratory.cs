@@ -331,6 +331,21 @@ public class UILaboratory : MonoBehaviour {
 		return count;
 	}
 
+	/// <summary>
+	/// The item chosen here, its icon and name shown on a popup; 0 while closed or none is chosen.
+	/// </summary>
+	public static int ShowChosen(UITexture image, UILabel itemname)
+	{
+		int id = Instance != null ? Instance.propsid : 0;
+		if (id != 0)
+		{
+			config_item item = DataSet.GetItem(id);
+			image.mainTexture = ResourceManager.LoadIcon(item.icon);
+			itemname.text = item.name;
+		}
+		return id;
+	}
+
 	public static int numsort(IDAndNum a, IDAndNum b)//for sort - for parts and Equipments
 	{
 		if(a.num<b.num)

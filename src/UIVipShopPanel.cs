@@ -53,17 +53,9 @@ public class UIVipShopPanel : MonoBehaviour {
 
     public void OnBuyAck(Msg msg)
     {
-        Engine.HideWaitingUI();
-        GameShop.Msg_c2s_BuyItemAck a = msg.BodyToObject<GameShop.Msg_c2s_BuyItemAck>();
-        if (a.result == 1)
+        if (PopBuyPanel.Bought(msg))
         {
-            UIDialog.Open(DataSet.text("ui_buy_success_at_store"));
-            PopBuyPanel.Close();
             CreateGoods();
-        }
-        else
-        {
-            UIDialog.Open(DataSet.GetErrorString(a.error));
         }
     }
 
