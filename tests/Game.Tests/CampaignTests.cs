@@ -15,17 +15,12 @@ public class CampaignTests : ClientTest
     /// </summary>
     MainTable Role(string account, int level)
     {
-        PastFirstLevel(account, account);
-        lock (game.accounts)
+        return PastFirstLevel(account, account, sp =>
         {
-            ServerPlayer sp = game.accounts[account];
             sp.Player["level"] = level;
             ServerObject card = game.builder.Card(sp, 2);
             sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], card.id };
-        }
-        NewClient();
-        LogIn(account, "pw");
-        return Wait(() => MainTable.Instance);
+        });
     }
 
     static UIFighting OpenMap(MainTable main)

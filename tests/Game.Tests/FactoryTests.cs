@@ -15,11 +15,8 @@ public class FactoryTests : ClientTest
     /// </summary>
     MainTable Player(Dictionary<int, int> items, int level = 1)
     {
-        NewRole("ann", "Ann");
-        lock (game.accounts)
+        return PastFirstLevel("ann", "Ann", sp =>
         {
-            ServerPlayer sp = game.accounts["ann"];
-            sp.Player.Get<int[]>("score")[0] = 3;
             ServerObject second = game.builder.Card(sp, 2);
             sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], second.id };
             sp.Get(sp.Package.Get<long[]>("cards")[0])["level"] = level;
@@ -27,10 +24,7 @@ public class FactoryTests : ClientTest
             {
                 sp.AddItem(item.Key, item.Value);
             }
-        }
-        NewClient();
-        LogIn("ann", "pw");
-        return Wait(() => MainTable.Instance);
+        });
     }
 
     UIFactory Factory(Dictionary<int, int> items, int level = 1)
@@ -407,21 +401,16 @@ public class FactoryTests : ClientTest
     [Fact]
     public void APilotBreaksThroughWhenItsConditionsAreMet()
     {
-        NewRole("ann", "Ann");
-        lock (game.accounts)
+        MainTable main = PastFirstLevel("ann", "Ann", sp =>
         {
-            ServerPlayer sp = game.accounts["ann"];
-            sp.Player.Get<int[]>("score")[0] = 3;
             ServerObject card = sp.Get(sp.Package.Get<long[]>("cards")[0]);
             card["star"] = 6;
             ServerObject driver = sp.Get(card.Link("driver"));
             driver["level"] = 3;
             sp.Get(driver.Link("skill2"))["learn"] = true;
             sp.AddItem(54, 1);
-        }
-        NewClient();
-        LogIn("ann", "pw");
-        Click(Wait(() => MainTable.Instance).pilotsbtn);
+        });
+        Click(main.pilotsbtn);
         UIPilotPanel panel = Wait(() => UIPilotPanel.Instance);
         Click(panel.btnbreak);
         UIDiverBreakThroughPanel tupo = Wait(() => UIDiverBreakThroughPanel.Instance);
