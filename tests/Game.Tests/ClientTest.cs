@@ -118,11 +118,12 @@ public abstract class ClientTest : IDisposable
     /// </summary>
     protected void NewRole(string account, string name)
     {
+        int entered = Received(GameWorld.MsgType.eMT_c2s_EnterLevel);
         LogIn(account, "pw");
         UICreatRole role = Wait(() => UICreatRole.Instance);
         role.rolename.value = name;
         Click(role.btnconfirm);
-        RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_EnterLevel) >= 1);
+        RunUntil(() => Received(GameWorld.MsgType.eMT_c2s_EnterLevel) > entered);
     }
 
     /// <summary>
