@@ -482,9 +482,13 @@ public static class SocialRequests
                 }
             }
         }
+        else if (body.channel == (int)GameWorld.ChannelType.Union && UnionRequests.Members(req.server, req.player).Count > 0)
+        {
+            to.AddRange(UnionRequests.Members(req.server, req.player).FindAll(p => p != req.player && p.connection != null));
+        }
         else
         {
-            // No union holds the player: union chat needs one (J29), and the system channel is the server's.
+            // No union holds the player: union chat needs one, and the system channel is the server's.
             return ChatError("error_no_union");
         }
         foreach (ServerPlayer p in to)

@@ -114,6 +114,16 @@ public static class UnionRequests
         return list;
     }
 
+    /// <summary>
+    /// The players of the player's union, the player included; none when no union holds the
+    /// player (union chat goes to them).
+    /// </summary>
+    public static List<ServerPlayer> Members(GameServer server, ServerPlayer sp)
+    {
+        Union u = StateOf(server).unions.Find(x => x.members.Exists(m => m.sp == sp));
+        return u != null ? u.members.ConvertAll(m => m.sp) : new List<ServerPlayer>();
+    }
+
     static Member MemberOf(Union u, ServerPlayer sp)
     {
         return u.members.Find(m => m.sp == sp);

@@ -125,7 +125,7 @@ public class UnionTests : ClientTest
 
     /// <summary>
     /// The leader on the screen, the member on the wire: create, find, apply and accept, notice,
-    /// promotion, gold, a lent mech hired for a level, war on a land, leave and disband.
+    /// union chat, promotion, gold, a lent mech hired for a level, war on a land, leave and disband.
     /// </summary>
     [Fact]
     public void LeaderRunsTheUnion()
@@ -161,6 +161,11 @@ public class UnionTests : ClientTest
             Click(u.btnnotice);
             RunUntil(() => u.unionnotice.text == "war at dawn");
             member.Until(m => m.Type == (int)GamePlayer.MsgType.eMI_s2c_SyncObject && m.Body.Contains("war at dawn"));
+            GameWorld.Msg_c2s_Chat chat = new GameWorld.Msg_c2s_Chat();
+            chat.channel = (int)GameWorld.ChannelType.Union;
+            chat.content = "at dawn";
+            Assert.Equal(chat.channel, member.Request(1, (int)GameWorld.MsgType.eMT_c2s_Chat, chat).BodyToObject<GameWorld.Msg_s2c_Chat>().channel);
+            RunUntil(() => PopCommunicationPanel.unioncommunicatelist.Exists(c => c.name == "Member" && c.content == "at dawn"));
 
             Tap(Row("member" + member.player));
             Click(u.btnposup);
