@@ -87,7 +87,7 @@ public class UnionTests : ClientTest
             GameWorld.Msg_c2s_Chat chat = new GameWorld.Msg_c2s_Chat();
             chat.channel = (int)GameWorld.ChannelType.Union;
             chat.content = "at dawn";
-            Assert.Equal(chat.channel, member.Request(1, (int)GameWorld.MsgType.eMT_c2s_Chat, chat).BodyToObject<GameWorld.Msg_s2c_Chat>().channel);
+            Assert.Equal(chat.channel, member.Ask<GameWorld.Msg_s2c_Chat>(1, (int)GameWorld.MsgType.eMT_c2s_Chat, chat).channel);
             RunUntil(() => PopCommunicationPanel.unioncommunicatelist.Exists(c => c.name == "Member" && c.content == "at dawn"));
 
             Tap(Row("member" + member.player.Player.id));
