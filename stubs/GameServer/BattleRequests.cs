@@ -62,6 +62,14 @@ public static class BattleRequests
             ack.result = "error_group_empty";
             return ack;
         }
+        // A robot hired from the union (the popup's sixth slot) fights beside the team for its
+        // price in gold.
+        KeyValuePair<ServerPlayer, long> hired = UnionRequests.Mercenaries(req.server, sp).Find(mc => Array.IndexOf(body.group ?? new long[0], mc.Value) >= 0);
+        if (hired.Key != null && !sp.Pay(GamePlayer.ITEM_GOLD_ID, hired.Key.Get(hired.Value).Int("level") * 100))
+        {
+            ack.result = "error_gold_not_enough";
+            return ack;
+        }
 
         entered[sp] = lv.id;
         teams[sp] = team.ToArray();
@@ -69,7 +77,7 @@ public static class BattleRequests
         settled.Remove(sp);
         ack.result = string.Empty;
         ack.static_map = lv.staticMap;
-        ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(Map(req, lv, team)));
+        ack.map = Encoding.UTF8.GetBytes(ServerPlayer.Document(Map(req, lv, team, hired: hired)));
         return ack;
     }
 
@@ -110,9 +118,10 @@ public static class BattleRequests
     /// <summary>
     /// The map first, then one GameCharactor a team card, then one GameEnemy an entry of
     /// enemyGroup1 and enemyGroup2 ("monster,level,card,star"); the player's side is group 1.
-    /// The dungeons' battles give their own map class and drops pool.
+    /// The dungeons' battles give their own map class and drops pool; a hired robot comes last,
+    /// with a copy of its card.
     /// </summary>
-    public static List<ServerObject> Map(Request req, config_level lv, List<long> team, int type = ClassType.GameMapFB, int[] pool = null)
+    public static List<ServerObject> Map(Request req, config_level lv, List<long> team, int type = ClassType.GameMapFB, int[] pool = null, KeyValuePair<ServerPlayer, long> hired = default)
     {
         ServerPlayer sp = req.player;
         Tables tables = req.server.tables;
@@ -130,6 +139,14 @@ public static class BattleRequests
             ServerObject card = sp.Get(team[i]);
             ServerObject c = Charactor(sp, tables, card, 1, i, nextMapId++);
             c["card"] = card.id;
+            list.Add(c);
+            actors.Add(c.id);
+        }
+        if (hired.Key != null)
+        {
+            ServerObject card = hired.Key.Get(hired.Value);
+            ServerObject c = Charactor(hired.Key, tables, card, 1, team.Count, nextMapId++);
+            c["card"] = PvpRequests.Copy(hired.Key, card, list, card.id);
             list.Add(c);
             actors.Add(c.id);
         }

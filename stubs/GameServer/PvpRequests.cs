@@ -318,7 +318,7 @@ public static class PvpRequests
         return side;
     }
 
-    static long Copy(ServerPlayer sp, ServerObject o, List<ServerObject> scene, long id = 0)
+    public static long Copy(ServerPlayer sp, ServerObject o, List<ServerObject> scene, long id = 0)
     {
         if (o == null)
         {

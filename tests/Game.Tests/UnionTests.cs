@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -181,6 +182,16 @@ public class UnionTests : ClientTest
             RunUntil(() => u.mercenarylist.MercenaryList.Count == 1);
             Assert.Equal("Member", u.mercenarylist.MercenaryList[0].fromplayer.text);
             Tap(u.mercenarylist.MercenaryList[0].gameObject);
+
+            // The leader hires it in the sixth slot: it fights beside the leader's robot, for its price.
+            int leaderGold = leader.player.Item(GamePlayer.ITEM_GOLD_ID);
+            GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+            enter.levelId = 1;
+            enter.group = new long[] { leader.Team[0], 0, 0, 0, 0, card };
+            GameWorld.Msg_s2c_EnterLevelAck entered = leader.Ask<GameWorld.Msg_s2c_EnterLevelAck>(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+            Assert.Equal("", entered.result);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(Encoding.UTF8.GetString(entered.map), "\"__type\":" + ClassType.GameCharactor + "\\b").Count);
+            Assert.Equal(leaderGold - 100, leader.player.Item(GamePlayer.ITEM_GOLD_ID));
 
             GameUnion.Msg_c2s_ChangeGold donate = new GameUnion.Msg_c2s_ChangeGold();
             donate.save = true;
