@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -48,7 +49,7 @@ public class UnionTests : ClientTest
 
     /// <summary>
     /// The leader on the screen, the member on the wire: create, find, apply and accept, notice,
-    /// promotion, gold, a lent mech hired for a level, war on a land, leave and disband.
+    /// union chat, promotion, gold, a lent mech hired for a level, war on a land, leave and disband.
     /// </summary>
     [Fact]
     public void LeaderRunsTheUnion()
@@ -84,6 +85,11 @@ public class UnionTests : ClientTest
             Click(u.btnnotice);
             RunUntil(() => u.unionnotice.text == "war at dawn");
             member.Until(m => m.Type == (int)GamePlayer.MsgType.eMI_s2c_SyncObject && m.Body.Contains("war at dawn"));
+            GameWorld.Msg_c2s_Chat chat = new GameWorld.Msg_c2s_Chat();
+            chat.channel = (int)GameWorld.ChannelType.Union;
+            chat.content = "at dawn";
+            Assert.Equal(chat.channel, member.Ask<GameWorld.Msg_s2c_Chat>(1, (int)GameWorld.MsgType.eMT_c2s_Chat, chat).channel);
+            RunUntil(() => PopCommunicationPanel.unioncommunicatelist.Exists(c => c.name == "Member" && c.content == "at dawn"));
 
             Tap(Row("member" + member.player.Player.id));
             Click(u.btnposup);
@@ -176,6 +182,16 @@ public class UnionTests : ClientTest
             RunUntil(() => u.mercenarylist.MercenaryList.Count == 1);
             Assert.Equal("Member", u.mercenarylist.MercenaryList[0].fromplayer.text);
             Tap(u.mercenarylist.MercenaryList[0].gameObject);
+
+            // The leader hires it in the sixth slot: it fights beside the leader's robot, for its price.
+            int leaderGold = leader.player.Item(GamePlayer.ITEM_GOLD_ID);
+            GameWorld.Msg_c2s_EnterLevel enter = new GameWorld.Msg_c2s_EnterLevel();
+            enter.levelId = 1;
+            enter.group = new long[] { leader.Team[0], 0, 0, 0, 0, card };
+            GameWorld.Msg_s2c_EnterLevelAck entered = leader.Ask<GameWorld.Msg_s2c_EnterLevelAck>(1, (int)GameWorld.MsgType.eMT_c2s_EnterLevel, enter);
+            Assert.Equal("", entered.result);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(Encoding.UTF8.GetString(entered.map), "\"__type\":" + ClassType.GameCharactor + "\\b").Count);
+            Assert.Equal(leaderGold - 100, leader.player.Item(GamePlayer.ITEM_GOLD_ID));
 
             GameUnion.Msg_c2s_ChangeGold donate = new GameUnion.Msg_c2s_ChangeGold();
             donate.save = true;
