@@ -485,6 +485,14 @@ public static class DungeonRequests
         return boss;
     }
 
+    /// <summary>
+    /// Whether the boss of the server is up: the main screen's boss flag (P 49).
+    /// </summary>
+    public static bool BossAlive(Request req)
+    {
+        return TheBoss(req).hp > 0;
+    }
+
     static double Cooldown(Boss boss, ServerPlayer sp)
     {
         DateTime cd;

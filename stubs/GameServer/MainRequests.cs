@@ -5,9 +5,9 @@ using System;
 /// The flags the main screen shows as badges and event buttons. Each follows what the server
 /// keeps: the first top-up rewards the player's payments, the lucky draw the world table's dates,
 /// the task badge a task to claim and the top-up and spending rewards their tiers (RewardRequests).
-/// The features that keep no state here answer false: the daily tasks' own badge (new_day_task),
-/// sign-in (new_login), the holiday event (holiday, holiday_free) and the world boss (boss; its
-/// guide needs the guide table too).
+/// The world boss's button shows while the server's boss is up (DungeonRequests). The features
+/// that keep no state here answer false: the daily tasks' own badge (new_day_task), sign-in
+/// (new_login) and the holiday event (holiday, holiday_free).
 /// </summary>
 public static class MainRequests
 {
@@ -34,6 +34,7 @@ public static class MainRequests
         }
         news.new_task = RewardRequests.ToClaim(req, 0, 1, 2, 3, 4);
         news.topupcost = RewardRequests.Listed(req, 10, 11);
+        news.boss = DungeonRequests.BossAlive(req);
         config_world world = req.server.tables.world;
         DateTime start, end;
         news.choujiang = DateTime.TryParse(world.luckyprize_start_time, out start) && DateTime.TryParse(world.luckyprize_end_time, out end)
