@@ -187,8 +187,10 @@ public class DungeonTests : ClientTest
 
     static UIWorldBoss Boss(MainTable main)
     {
-        // The main screen's boss button, which it shows when P 49 says the boss is up (the
-        // server's P 49 says not, for want of the boss guide's rows).
+        // The main screen's boss button, which it shows when P 49 says the boss is up.
+        main.worldbossbtn.gameObject.SetActive(false);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, null);
+        RunUntil(() => main.worldbossbtn.gameObject.activeSelf);
         Click(main.worldbossbtn);
         return Wait(() => UIWorldBoss.Instance);
     }
