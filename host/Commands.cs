@@ -148,6 +148,10 @@ public class Commands
             {
                 output.WriteLine("button " + Path(go.transform));
             }
+            else if (go.name.EndsWith("]") && Array.Exists(go.GetComponents<MonoBehaviour>(), mb => mb is UISprite))
+            {
+                output.WriteLine("sprite " + Path(go.transform));
+            }
         }
         BattleScene.Show(output);
         if (UIDialog.Instance != null)
