@@ -43,6 +43,7 @@ public class PopSetGroupPanel : MonoBehaviour {
             if (typelimit != 0 && mecha.type() != typelimit)
                 continue;
             CallRobot cr = NGUITools.AddChild(father, son).GetComponent<CallRobot>();
+            cr.gameObject.name = "Robot" + robotObj.Count;
             cr.transform.localPosition = new Vector3(0, 210 - 120 * robotObj.Count, 0);
             cr.RobotInfo(mecha);
             robotObj.Add(cr);

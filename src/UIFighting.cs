@@ -36,6 +36,7 @@ public class UIFighting : MonoBehaviour
         {
             CallChapter cc = NGUITools.AddChild(chapterroot, chapterprefab).GetComponent<CallChapter>();
             chapters[i - 1] = cc;
+            cc.name = "Chapter" + i;
             cc.ShowChapterName(i, GamePlayer.LocalPlayer.level >= DataSet.world.level_chapter_open_level[i - 1]);
             if (i == currentcp)
             {
