@@ -105,7 +105,7 @@ public static class DungeonRequests
     /// </summary>
     public static ServerObject Keys(Tables tables, string table, int id)
     {
-        List<object> rows = (List<object>)fastJSON.JSON.Parse(tables.Read(table));
+        List<object> rows = (List<object>)tables.Parsed(table);
         ServerObject o = new ServerObject(id, 0);
         foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)rows[id - 1])
         {
@@ -440,7 +440,7 @@ public static class DungeonRequests
 
     public static int WorldKey(Tables tables, string key)
     {
-        return Convert.ToInt32(((Dictionary<string, object>)fastJSON.JSON.Parse(tables.Read("config_world")))[key]);
+        return Convert.ToInt32(((Dictionary<string, object>)tables.Parsed("config_world"))[key]);
     }
 
     /// <summary>

@@ -595,7 +595,7 @@ public static class PvpRequests
         bool[] got = p.Get<bool[]>("def_battle_reward");
         GamePlayer.Msg_s2c_DefGetRewardAck ack = new GamePlayer.Msg_s2c_DefGetRewardAck();
         ack.items = new int[0];
-        List<object> rows = (List<object>)fastJSON.JSON.Parse(req.server.tables.Read("config_def_level"));
+        List<object> rows = (List<object>)req.server.tables.Parsed("config_def_level");
         List<Dictionary<string, object>> waves = new List<Dictionary<string, object>>();
         foreach (object r in rows)
         {

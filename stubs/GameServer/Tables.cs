@@ -38,9 +38,24 @@ public class Tables
         return id >= 1 && id <= rows.Count ? rows[id - 1] : null;
     }
 
+    /// <summary>
+    /// The table as plain JSON values (rows as dictionaries), with the keys that only the server
+    /// reads; parsed once.
+    /// </summary>
+    public object Parsed(string table)
+    {
+        object parsed;
+        if (!cache.TryGetValue("parsed " + table, out parsed))
+        {
+            parsed = JSON.Parse(Read(table));
+            cache["parsed " + table] = parsed;
+        }
+        return parsed;
+    }
+
     public int Count(string table)
     {
-        return ((List<object>)JSON.Parse(Read(table))).Count;
+        return ((List<object>)Parsed(table)).Count;
     }
 
     public config_world world
