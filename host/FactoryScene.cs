@@ -1,25 +1,17 @@
-// Part of the host: Unity's scene "Factory" (the robot factory), and the robot model viewer of the scene "Main".
+// Part of the host: Unity's scene "Factory" (the robot factory).
 using UnityEngine;
 
 /// <summary>
 /// What the scripts find in the scene "Factory", as blank placeholders: the object "UIFactory"
 /// with its UIFactory, whose tabs and details panel the scene saves hidden (PopPanel opens under
 /// it); the UIManager with its Root (PopReplacePanel opens under it); the GameMapFactory that
-/// shows the chosen robot, with its target dummy (a battler of the first robot's row). Both scenes
-/// hold the model viewer (UIActorModle) that the handbook, super evolution and RobotComparison use.
+/// shows the chosen robot, with its target dummy (a battler of the first robot's row). Its model
+/// viewer (UIActorModle) is made with the scene "Main"'s, in Host.LoadLevel.
 /// </summary>
 public static class FactoryScene
 {
-    public static void Load(string name)
+    public static void Load()
     {
-        if (name == "Main" || name == "Factory")
-        {
-            Resources.Placeholder("UIActorModle").AddComponent<UIActorModle>();
-        }
-        if (name != "Factory")
-        {
-            return;
-        }
         Resources.Placeholder("UIManager").AddComponent<UIManager>();
 
         GameObject mapObject = Resources.Placeholder("GameMapFactory");

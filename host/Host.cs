@@ -97,11 +97,20 @@ public static class Host
 
     static void LoadLevel(string name)
     {
-        FactoryScene.Load(name);
+        if (name == "Main" || name == "Factory")
+        {
+            // Both scenes hold the robot model viewer that the handbook, super evolution and
+            // RobotComparison use.
+            Resources.Placeholder("UIActorModle").AddComponent<UIActorModle>();
+        }
+        if (name == "Factory")
+        {
+            FactoryScene.Load();
+            return;
+        }
         if (name != "Main")
         {
-            if (name != "Factory")
-                BattleScene.Load(name);
+            BattleScene.Load(name);
             return;
         }
         // The SDK listener (AnySDK's callbacks, the back key) lives in the scene too.
