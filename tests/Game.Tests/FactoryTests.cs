@@ -119,7 +119,7 @@ public class FactoryTests : ClientTest
         RobotUpLvPanel panel = Wait(() => factory.uplvpanel.gameObject.activeSelf ? factory.uplvpanel : null);
         panel.GuideUseExp();
         Answered();
-        Assert.Equal("error_item_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_item_not_enough"), UIDialog.Instance.labelText.text);
         Assert.Equal(1, factory.card.level());
         CloseDialog();
 
@@ -127,7 +127,7 @@ public class FactoryTests : ClientTest
         factory.card.exp = 2000;
         Press(panel.btnuse[1], true);
         Press(panel.btnuse[1], false);
-        Assert.Equal("ui_max_lv", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.text("ui_max_lv"), UIDialog.Instance.labelText.text);
         Assert.Equal(1, ServerItem(43));
     }
 
@@ -188,7 +188,7 @@ public class FactoryTests : ClientTest
         Assert.True(pop.eqobj[0].beyondlv.gameObject.activeSelf);
         Click(pop.btnequip);
         Answered();
-        Assert.Equal("error_equip_level", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_equip_level"), UIDialog.Instance.labelText.text);
         Assert.Equal(0, factory.card.GetEquipID(1));
         Assert.Equal(1, ServerItem(49));
     }
@@ -233,7 +233,7 @@ public class FactoryTests : ClientTest
         RobotEvolvePanel panel = Evolve(factory);
         Click(panel.starbtn);
         Answered();
-        Assert.Equal("error_item_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_item_not_enough"), UIDialog.Instance.labelText.text);
         CloseDialog();
         lock (game.accounts)
         {
@@ -255,7 +255,7 @@ public class FactoryTests : ClientTest
         Assert.Equal("Skill 1", panel.skillname[0].text);
         Click(panel.btnup[0]);
         Answered();
-        Assert.Equal("error_skill_point_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_skill_point_not_enough"), UIDialog.Instance.labelText.text);
         CloseDialog();
 
         Click(panel.resetbtn);
@@ -272,7 +272,7 @@ public class FactoryTests : ClientTest
         Assert.Equal("3", panel.skilllevel[0].text);
         Click(panel.btnup[0]);
         Answered();
-        Assert.Equal("error_skill_max_level", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_skill_max_level"), UIDialog.Instance.labelText.text);
         lock (game.accounts)
         {
             Assert.Equal(3, game.accounts["ann"].Get(ServerCard(0).Link("skill1")).Int("level"));
@@ -327,7 +327,7 @@ public class FactoryTests : ClientTest
 
         Click(panel.btnSuperEvolution.transform);
         Answered();
-        Assert.Equal("error_card_material", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_card_material"), UIDialog.Instance.labelText.text);
         CloseDialog();
 
         lock (game.accounts)
@@ -394,7 +394,7 @@ public class FactoryTests : ClientTest
         Assert.Equal(2, ServerDriver().Int("level"));
         Click(panel.btnpromote);
         Answered();
-        Assert.Equal("error_item_not_enough", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_item_not_enough"), UIDialog.Instance.labelText.text);
         Assert.Equal(2, panel.pilot.level);
     }
 
@@ -417,7 +417,7 @@ public class FactoryTests : ClientTest
         Assert.True(tupo.DiamondShopBtn.isEnabled);
         Click(tupo.DiamondShopBtn);
         Answered();
-        Assert.Equal("ui_Tupo_good", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.text("ui_Tupo_good"), UIDialog.Instance.labelText.text);
         Assert.Equal("Skill 11", panel.pilot.skill1().name());
         Assert.Equal(11, ServerPlayerObject(ServerDriver().Link("skill1")).Int("baseId"));
         Assert.Equal(0, ServerItem(54));

@@ -210,7 +210,7 @@ public class PvpTests : ClientTest
         // No wave passed yet: no reward.
         Click(vf.btnReward);
         RunUntil(() => UIDialog.Instance != null);
-        Assert.Equal("error_def_not_pass", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_def_not_pass"), UIDialog.Instance.labelText.text);
         Click(UIDialog.Instance);
         RunUntil(() => UIDialog.Instance == null);
 
@@ -242,7 +242,7 @@ public class PvpTests : ClientTest
         Assert.Equal("X1", vf.rewardPanel.itemnum.text);
         Click(vf.btnReward);
         RunUntil(() => UIDialog.Instance != null);
-        Assert.Equal("error_def_reward_got", UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_def_reward_got"), UIDialog.Instance.labelText.text);
     }
 
     [Fact]
@@ -327,7 +327,7 @@ public class PvpTests : ClientTest
             UIJJC jjc = Wait(() => UIJJC.Instance);
             Click(jjc.btnResetCD);
             RunUntil(() => UIDialog.Instance != null);
-            Assert.Equal("error_arena_no_cd", UIDialog.Instance.labelText.text);
+            Assert.Equal(DataSet.GetErrorString("error_arena_no_cd"), UIDialog.Instance.labelText.text);
         }
     }
 

@@ -70,7 +70,7 @@ public class RewardTests : ClientTest
         Assert.False(panel.canbemark[0].activeSelf);
 
         // A task not done leads to where it is done.
-        Assert.Equal("ui_goto", panel.TaskObj[0].GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text);
+        Assert.Equal(DataSet.text("ui_goto"), panel.TaskObj[0].GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text);
         EngineLoop.Step();
         Click(panel.TaskObj[0].GetAwardBtn);
         Assert.Null(TaskPanel.Instance);
@@ -193,7 +193,7 @@ public class RewardTests : ClientTest
             Account("walt").Player.Get<int[]>("zhuanpan_reward_record")[0] = 1;
         }
         Click(panel.GETBtn);
-        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "ui_coupon_not_enough");
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.text("ui_coupon_not_enough"));
         Assert.True(panel.GETBtn.isEnabled);
         Assert.Single(Array.FindAll(Account("walt").Player.Get<int[]>("zhuanpan_reward_record"), id => id != 0));
 
@@ -297,7 +297,7 @@ public class RewardTests : ClientTest
         NationalDay panel = Wait(() => NationalDay.Instance);
         RunUntil(() => panel.myrank.text == "2");
         Assert.Equal("0", panel.myscore.text);
-        Assert.Equal("ui_free", panel.freetime.text);
+        Assert.Equal(DataSet.text("ui_free"), panel.freetime.text);
         Assert.Equal("1 Hank 10\n2 Holly 0\n", panel.ranklist.text);
 
         int diamonds = GamePlayer.LocalPlayer.diamond;
@@ -305,24 +305,24 @@ public class RewardTests : ClientTest
         RunUntil(() => panel.myscore.text == "1");
         Assert.Equal(diamonds, GamePlayer.LocalPlayer.diamond);
         Assert.Equal(2, GamePlayer.LocalPlayer.Package.cards.Count);
-        Assert.NotEqual("ui_free", panel.freetime.text);
+        Assert.NotEqual(DataSet.text("ui_free"), panel.freetime.text);
         Click(panel.tenbtn);
         RunUntil(() => panel.myscore.text == "11");
         Assert.Equal("1", panel.myrank.text);
         Assert.Equal(diamonds - 450, GamePlayer.LocalPlayer.diamond);
 
         Click(panel.rewardbtn);
-        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "ui_get_success");
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.text("ui_get_success"));
         Assert.Equal(diamonds - 440, GamePlayer.LocalPlayer.diamond);
         Click(panel.rewardbtn);
-        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "error_no_reward");
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.GetErrorString("error_no_reward"));
 
         lock (game.accounts)
         {
             game.tables.world.holiday_end_time = "2020-01-01";
         }
         Click(panel.tenbtn);
-        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == "error_activity_over");
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.GetErrorString("error_activity_over"));
         Assert.Equal("11", panel.myscore.text);
     }
 
