@@ -142,13 +142,15 @@ public class UIDialog : MonoBehaviour
 
     void OnClickButton(GameObject go)
     {
+        // Closed first, so that a dialog the callback opens is a new one and stays; this one is
+        // destroyed at the end of the frame, and its callback and button are still here.
+        Close();
         if (onBtnClick != null)
         {
             // The callback gets the label text of the clicked button, not its index, so buttons
             // with the same text can't be told apart.
             onBtnClick(go.GetComponentInChildren<UILabel>().text);
         }
-        Close();
     }
 
     void OnClickScreen(GameObject go)

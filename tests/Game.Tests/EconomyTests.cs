@@ -248,6 +248,18 @@ public class EconomyTests : ClientTest
         Assert.Equal(kn.ToString(), panel.diamp.text);
     }
 
+    [Fact]
+    public void DialogOpenedFromADialogsButtonStays()
+    {
+        MainTable main = PastFirstLevel("none", "None");
+        Click(main.diambtn);
+        Click(Wait(() => UIDiamondSystemPanel.Instance).equipbreakupbtn);
+        Click(Wait(() => EquipBroken.Instance).brokenbtn);
+        ClickDialog();
+        EngineLoop.Run(3);
+        Assert.Equal(DataSet.text("ui_not_select_eq"), UIDialog.Instance.labelText.text);
+    }
+
     /// <summary>
     /// Taps the laboratory's row of an item.
     /// </summary>
