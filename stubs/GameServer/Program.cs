@@ -36,7 +36,7 @@ public static class Program
         {
             lock (game.accounts)
             {
-                Console.WriteLine(SocialRequests.Command(game, line));
+                Console.WriteLine(SocialRequests.Command(game, line, update));
             }
         }
         Thread.Sleep(Timeout.Infinite);

@@ -510,10 +510,10 @@ public static class SocialRequests
 
     /// <summary>
     /// One operators' command line: `mail <account> <title> <text> [<item id> <count> ...]` sends a
-    /// mail, `code <code> [<item id> <count> ...]` makes a gift code; a word with spaces is quoted
-    /// ("..."). Gives what to print.
+    /// mail, `code <code> [<item id> <count> ...]` makes a gift code, `notice <text>` sets the
+    /// update server's notice; a word with spaces is quoted ("..."). Gives what to print.
     /// </summary>
-    public static string Command(GameServer server, string line)
+    public static string Command(GameServer server, string line, UpdateServer update)
     {
         List<string> words = new List<string>();
         string[] parts = line.Split('"');
@@ -527,6 +527,11 @@ public static class SocialRequests
             {
                 words.AddRange(parts[i].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
             }
+        }
+        if (words.Count > 0 && words[0] == "notice")
+        {
+            update.Notice = string.Join(" ", words.GetRange(1, words.Count - 1));
+            return "notice set";
         }
         int first = words.Count > 0 && words[0] == "mail" ? 4 : 2;
         int[] items = new int[Math.Max(0, words.Count - first)];
@@ -546,7 +551,7 @@ public static class SocialRequests
             AddGiftCode(server, words[1], items);
             return "code " + words[1] + " made";
         }
-        return "unknown command: " + line + " (mail <account> <title> <text> [<item id> <count> ...], code <code> [<item id> <count> ...])";
+        return "unknown command: " + line + " (mail <account> <title> <text> [<item id> <count> ...], code <code> [<item id> <count> ...], notice <text>)";
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ public class SocialTests : ClientTest
     {
         lock (game.accounts)
         {
-            return SocialRequests.Command(game, line);
+            return SocialRequests.Command(game, line, update);
         }
     }
 

@@ -24,6 +24,16 @@ public class StartTests : ClientTest
     }
 
     [Fact]
+    public void OperatorsNoticeIsTheOneTheLoginGets()
+    {
+        Assert.Equal("notice set", SocialRequests.Command(game, "notice \"Server down at five\"", update));
+        Login login = ToLogin();
+        // The notice panel opens 11 seconds in.
+        RunUntil(() => login.attentionpanel.gameObject.activeSelf, 400);
+        Assert.Equal("Server down at five", login.attentionpanel.content.text);
+    }
+
+    [Fact]
     public void ClosedServerIsRefusedAndAnotherCanBeChosen()
     {
         config_server closed = UpdateServer.LocalServer(game.Port, "1.0.0").recommend[0];
