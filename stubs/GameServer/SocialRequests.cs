@@ -135,7 +135,7 @@ public static class SocialRequests
         return null;
     }
 
-    static ServerPlayer ByName(GameServer server, string name)
+    public static ServerPlayer ByName(GameServer server, string name)
     {
         foreach (ServerPlayer p in Players(server))
         {

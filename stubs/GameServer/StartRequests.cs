@@ -65,7 +65,15 @@ public static class StartRequests
             ack.result = "error_player_exists";
             return ack;
         }
-        req.server.builder.Build(a, req.Body<GameWorld.Msg_c2s_CreatePlayer>());
+        GameWorld.Msg_c2s_CreatePlayer body = req.Body<GameWorld.Msg_c2s_CreatePlayer>();
+        body.name = (body.name ?? string.Empty).Trim();
+        if (body.name == string.Empty || SocialRequests.ByName(req.server, body.name) != null)
+        {
+            // A name empty or taken is refused as change-name refuses it.
+            ack.result = body.name == string.Empty ? "error_name_empty" : "error_name_exists";
+            return ack;
+        }
+        req.server.builder.Build(a, body);
         ack.playerData = a.PlayerData();
         return ack;
     }

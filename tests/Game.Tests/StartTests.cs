@@ -167,4 +167,21 @@ public class StartTests : ClientTest
         EngineLoop.Run(10);
         Assert.Equal(0, Received(GameWorld.MsgType.eMT_c2s_CreatePlayer));
     }
+
+    [Fact]
+    public void BlankOrTakenRoleNameIsRefusedByTheServer()
+    {
+        NewRole("vera", "VaTwo");
+        NewClient();
+        LogIn("vic", "pw");
+        UICreatRole role = Wait(() => UICreatRole.Instance);
+        role.rolename.value = " ";
+        Click(role.btnconfirm);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.GetErrorString("error_name_empty"));
+        role.rolename.value = "VaTwo";
+        Click(role.btnconfirm);
+        RunUntil(() => UIDialog.Instance.labelText.text == DataSet.GetErrorString("error_name_exists"));
+        Assert.Null(game.accounts["vic"].Player);
+        Assert.Same(role, UICreatRole.Instance);
+    }
 }
