@@ -738,7 +738,7 @@ public static class SocialRequests
         sp.Player["planes"] = planes.ToArray();
     }
 
-    static int FlyTime(ServerObject plane)
+    public static int FlyTime(ServerObject plane)
     {
         Flight f;
         int left = flights.TryGetValue(plane, out f) ? (int)Math.Ceiling((f.end - DateTime.Now).TotalSeconds) : 0;

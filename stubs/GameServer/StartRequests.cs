@@ -47,6 +47,11 @@ public static class StartRequests
         // No player data: a new account, and the client goes on to role creation.
         if (a.Player != null)
         {
+            // The caravans' time left is the one of this moment.
+            foreach (long id in a.Player.Get<long[]>("planes"))
+            {
+                SocialRequests.FlyTime(a.Get(id));
+            }
             ack.playerData = a.PlayerData();
         }
         return ack;

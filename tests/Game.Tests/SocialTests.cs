@@ -287,6 +287,14 @@ public class SocialTests : ClientTest
     }
 
     [Fact]
+    public void CaravansTimeLeftIsTheLoginsMoment()
+    {
+        // The time kept since the launch (made longer than the flight) is not the one the login sends.
+        PastFirstLevel("cara", "Cara", sp => sp.Get(sp.Player.Get<long[]>("planes")[0])["flyTime"] = 9000);
+        Assert.InRange(GamePlayer.LocalPlayer.Planes[0].flyTime, 1, SocialRequests.TradeFlight);
+    }
+
+    [Fact]
     public void MailWaitsForTheNextLoginAndNeedsAPlayer()
     {
         Assert.Equal("no player for account mia", Operator("mail mia Hello there"));
