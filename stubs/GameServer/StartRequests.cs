@@ -47,6 +47,11 @@ public static class StartRequests
         // No player data: a new account, and the client goes on to role creation.
         if (a.Player != null)
         {
+            // The caravans' time left is the one of this moment.
+            foreach (long id in a.Player.Get<long[]>("planes"))
+            {
+                SocialRequests.FlyTime(a.Get(id));
+            }
             ack.playerData = a.PlayerData();
         }
         return ack;
@@ -65,7 +70,15 @@ public static class StartRequests
             ack.result = "error_player_exists";
             return ack;
         }
-        req.server.builder.Build(a, req.Body<GameWorld.Msg_c2s_CreatePlayer>());
+        GameWorld.Msg_c2s_CreatePlayer body = req.Body<GameWorld.Msg_c2s_CreatePlayer>();
+        body.name = (body.name ?? string.Empty).Trim();
+        if (body.name == string.Empty || SocialRequests.ByName(req.server, body.name) != null)
+        {
+            // A name empty or taken is refused as change-name refuses it.
+            ack.result = body.name == string.Empty ? "error_name_empty" : "error_name_exists";
+            return ack;
+        }
+        req.server.builder.Build(a, body);
         ack.playerData = a.PlayerData();
         return ack;
     }

@@ -12,7 +12,7 @@ public class SocialTests : ClientTest
     {
         lock (game.accounts)
         {
-            return SocialRequests.Command(game, line);
+            return SocialRequests.Command(game, line, update);
         }
     }
 
@@ -284,6 +284,14 @@ public class SocialTests : ClientTest
             string created = bob.Wait(bob.player.Player.id, (int)GamePlayer.MsgType.eMT_s2c_CreateObject).BodyToObject<GamePlayer.Msg_s2c_CreateObject>().data;
             Assert.Contains("\"attackerName\":\"Ann\"", created);
         }
+    }
+
+    [Fact]
+    public void CaravansTimeLeftIsTheLoginsMoment()
+    {
+        // The time kept since the launch (made longer than the flight) is not the one the login sends.
+        PastFirstLevel("cara", "Cara", sp => sp.Get(sp.Player.Get<long[]>("planes")[0])["flyTime"] = 9000);
+        Assert.InRange(GamePlayer.LocalPlayer.Planes[0].flyTime, 1, SocialRequests.TradeFlight);
     }
 
     [Fact]

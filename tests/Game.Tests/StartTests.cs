@@ -24,6 +24,16 @@ public class StartTests : ClientTest
     }
 
     [Fact]
+    public void OperatorsNoticeIsTheOneTheLoginGets()
+    {
+        Assert.Equal("notice set", SocialRequests.Command(game, "notice \"Server down at five\"", update));
+        Login login = ToLogin();
+        // The notice panel opens 11 seconds in.
+        RunUntil(() => login.attentionpanel.gameObject.activeSelf, 400);
+        Assert.Equal("Server down at five", login.attentionpanel.content.text);
+    }
+
+    [Fact]
     public void ClosedServerIsRefusedAndAnotherCanBeChosen()
     {
         config_server closed = UpdateServer.LocalServer(game.Port, "1.0.0").recommend[0];
@@ -156,5 +166,22 @@ public class StartTests : ClientTest
         Assert.Equal(DataSet.text("ui_no_empty_n"), UIDialog.Instance.labelText.text);
         EngineLoop.Run(10);
         Assert.Equal(0, Received(GameWorld.MsgType.eMT_c2s_CreatePlayer));
+    }
+
+    [Fact]
+    public void BlankOrTakenRoleNameIsRefusedByTheServer()
+    {
+        NewRole("vera", "VaTwo");
+        NewClient();
+        LogIn("vic", "pw");
+        UICreatRole role = Wait(() => UICreatRole.Instance);
+        role.rolename.value = " ";
+        Click(role.btnconfirm);
+        RunUntil(() => UIDialog.Instance != null && UIDialog.Instance.labelText.text == DataSet.GetErrorString("error_name_empty"));
+        role.rolename.value = "VaTwo";
+        Click(role.btnconfirm);
+        RunUntil(() => UIDialog.Instance.labelText.text == DataSet.GetErrorString("error_name_exists"));
+        Assert.Null(game.accounts["vic"].Player);
+        Assert.Same(role, UICreatRole.Instance);
     }
 }
