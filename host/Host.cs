@@ -123,5 +123,7 @@ public static class Host
         }
         // The main menu moves aside under popups.
         ui.UIList[3].GetComponent<UIMainPanelMove>();
+        // The login's notice panel is saved hidden: Login shows it once the notice has come.
+        ui.UIList[2].GetComponent<Login>().attentionpanel.gameObject.SetActive(false);
     }
 }

@@ -177,8 +177,6 @@ public class Login : MonoBehaviour
             }
             else
             {
-                // The panel's Start may have run before the notice came.
-                attentionpanel.content.text = DataSet.notice;
                 attentionpanel.gameObject.SetActive(true);
             }
         }

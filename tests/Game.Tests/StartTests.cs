@@ -30,6 +30,7 @@ public class StartTests : ClientTest
         Login login = ToLogin();
         // The notice panel opens 11 seconds in.
         RunUntil(() => login.attentionpanel.gameObject.activeSelf, 400);
+        EngineLoop.Step();
         Assert.Equal("Server down at five", login.attentionpanel.content.text);
     }
 
