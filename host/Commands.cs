@@ -10,6 +10,7 @@ using UnityEngine;
 /// NGUI's UICamera does, "type name text" sets that UIInput's value, "show" prints the screen,
 /// "wait seconds" lets that much game time run before the next command, "tap x y" touches that
 /// screen point (a battle's grid cell, as "show" gives them), "back" presses the device's back key.
+/// "click name n" taps the n-th of several objects of that name; a disabled button takes no tap.
 /// </summary>
 public class Commands
 {
@@ -54,8 +55,17 @@ public class Commands
         switch (parts[0])
         {
             case "click":
-                go = parts.Length > 1 ? Find(parts[1], output) : null;
-                if (go != null)
+                int n = 0;
+                if (parts.Length > 2 && (!int.TryParse(parts[2], out n) || n < 1))
+                {
+                    break;
+                }
+                go = parts.Length > 1 ? Find(parts[1], output, n) : null;
+                if (go != null && !UICamera.Touchable(go))
+                {
+                    output.WriteLine("disabled: " + parts[1]);
+                }
+                else if (go != null)
                 {
                     go.SendMessage("OnPress", true);
                     go.SendMessage("OnPress", false);
@@ -99,7 +109,7 @@ public class Commands
                 }
                 break;
         }
-        output.WriteLine("unknown command: " + line + " (click <name>, type <name> <text>, tap <x> <y>, back, show, wait <seconds>)");
+        output.WriteLine("unknown command: " + line + " (click <name> [<n>], type <name> <text>, tap <x> <y>, back, show, wait <seconds>)");
     }
 
     static List<GameObject> Active()
@@ -117,18 +127,22 @@ public class Commands
         return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
     }
 
-    static GameObject Find(string name, TextWriter output)
+    /// <summary>
+    /// The only active object whose path ends with name, or the n-th of them (from 1) in the
+    /// order they are listed.
+    /// </summary>
+    static GameObject Find(string name, TextWriter output, int n = 0)
     {
         List<GameObject> found = Active().FindAll(go =>
         {
             string path = Path(go.transform);
             return path == name || path.EndsWith("/" + name);
         });
-        if (found.Count == 1)
+        if (n > 0 ? n <= found.Count : found.Count == 1)
         {
-            return found[0];
+            return found[Math.Max(n, 1) - 1];
         }
-        output.WriteLine((found.Count == 0 ? "no such object: " : "ambiguous name: ") + name);
+        output.WriteLine((found.Count == 0 ? "no such object: " : n > 0 ? "fewer than " + n + ": " : "ambiguous name: ") + name);
         foreach (GameObject go in found)
         {
             output.WriteLine("  " + Path(go.transform));
@@ -146,7 +160,7 @@ public class Commands
             }
             if (Tappable(go))
             {
-                output.WriteLine("button " + Path(go.transform));
+                output.WriteLine((UICamera.Touchable(go) ? "button " : "disabled ") + Path(go.transform));
             }
             else if (go.name.EndsWith("]") && Array.Exists(go.GetComponents<MonoBehaviour>(), mb => mb is UISprite))
             {

@@ -73,4 +73,31 @@ public class HostTests : ClientTest
         Assert.Equal(screen, Do("show"));
         Assert.NotNull(UISelectLanguagePanel.Instance);
     }
+
+    [Fact]
+    public void LockedDifficultyTakesNoClick()
+    {
+        PastFirstLevel("hal", "Hal", sp => sp.Player.Get<bool[]>("open_states")[(int)GamePlayer.Functions.Activity] = true);
+        Do("click btns[0]");
+        RunUntil(() => GamePlayer.LocalPlayer.activity_open_state[0]);
+        Do("click son(Clone)");
+        Assert.Contains("disabled UIManager/Root/UICarbonPanel(Clone)/popdifpanel/difficultybtn[1]" + Environment.NewLine, Do("show"));
+        Assert.Equal("disabled: difficultybtn[1]" + Environment.NewLine, Do("click difficultybtn[1]"));
+        Do("show");
+        Assert.Null(PopSetGroupPanel.Instance);
+    }
+
+    [Fact]
+    public void ClickWithANumberTapsThatMatch()
+    {
+        PastFirstLevel("nina", "Nina");
+        Do("click btns[8]");
+        Assert.StartsWith("ambiguous name: GetAwardBtn", Do("click GetAwardBtn"));
+        // The second row's task, not done, leads to where it is done.
+        Do("click GetAwardBtn 2");
+        Do("show");
+        Assert.Null(TaskPanel.Instance);
+        Assert.NotNull(GainCardPanel.Instance);
+    }
+
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera: gives the UI's camera; no pointer ever hovers a widget.
+// Stand-in for NGUI's UICamera: gives the UI's camera and whether a touch reaches an object; no pointer ever hovers a widget.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,6 +17,15 @@ public class UICamera : MonoBehaviour
                 return list[0].GetComponent<Camera>();
             return UIRoot.list.Count > 0 ? UIRoot.list[0].GetComponentInChildren<Camera>() : null;
         }
+    }
+
+    // A touch reaches only an enabled collider: a disabled UIImageButton has turned its own off.
+    public static bool Touchable(GameObject go)
+    {
+        foreach (UIImageButton button in go.GetComponents<UIImageButton>())
+            if (!button.isEnabled)
+                return false;
+        return true;
     }
 
     void OnEnable()

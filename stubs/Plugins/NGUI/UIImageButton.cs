@@ -1,4 +1,5 @@
-// Stand-in for NGUI's UIImageButton: shows the normal or disabled sprite name on the button's UISprite.
+// Stand-in for NGUI's UIImageButton: shows the normal or disabled sprite name on the button's UISprite; a disabled
+// one takes no touch (UICamera.Touchable), as NGUI turns its collider off.
 using UnityEngine;
 
 public class UIImageButton : MonoBehaviour
