@@ -67,11 +67,19 @@ public static class Host
     public static Engine StartScene(string masterAddress, string version)
     {
         EngineLoop.LevelLoader = LoadLevel;
-        // The prefab table: the length of each inspector array that the placeholders fill.
+        // The prefab table: the length of each inspector array that the placeholders fill, or the
+        // GameObject field whose object holds a field's placeholder.
         string table = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "prefabs.json"));
-        foreach (KeyValuePair<string, int> entry in JsonSerializer.Deserialize<Dictionary<string, int>>(table))
+        foreach (KeyValuePair<string, JsonElement> entry in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(table))
         {
-            Resources.PrefabArrays[entry.Key] = entry.Value;
+            if (entry.Value.ValueKind == JsonValueKind.String)
+            {
+                Resources.PrefabParents[entry.Key] = entry.Value.GetString();
+            }
+            else
+            {
+                Resources.PrefabArrays[entry.Key] = entry.Value.GetInt32();
+            }
         }
         // The waiting screen's prefab is saved hidden; UIWaiting.Show shows it.
         ((GameObject)Resources.Load("UIWaiting")).SetActive(false);
@@ -82,6 +90,8 @@ public static class Host
         mirror.popblesspanel.gameObject.SetActive(false);
         mirror.poprulepanel.gameObject.SetActive(false);
         mirror.bubble.SetActive(false);
+        // And the world boss's detail bubble, shown by a rank row.
+        ((GameObject)Resources.Load("UIWorldBoss")).GetComponent<UIWorldBoss>().detailbub.gameObject.SetActive(false);
         // The chapter screen's gates are numbered 1..n in its prefab (NewCallGate.index).
         NewCallGate[] gates = ((GameObject)Resources.Load("UIFighting")).GetComponent<UIFighting>().gateObj;
         for (int i = 0; i < gates.Length; i++)

@@ -56,9 +56,10 @@ internal static class Placeholders {
     }
 
     static object Blank(Component c, Type type, string name) {
-        if (type == typeof(GameObject)) return Child(c.m_GameObject, name);
-        if (type == typeof(Transform)) return Child(c.m_GameObject, name).m_Transform;
-        if (typeof(Component).IsAssignableFrom(type)) return type.IsAbstract ? null : Child(c.m_GameObject, name).GetComponent(type);
+        GameObject parent = Resources.PrefabParents.TryGetValue(c.GetType().Name + "." + name, out string field) ? (GameObject)c.GetType().GetField(field).GetValue(c) : c.m_GameObject;
+        if (type == typeof(GameObject)) return Child(parent, name);
+        if (type == typeof(Transform)) return Child(parent, name).m_Transform;
+        if (typeof(Component).IsAssignableFrom(type)) return type.IsAbstract ? null : Child(parent, name).GetComponent(type);
         return Resources.Blank(name, type);
     }
 }

@@ -8,6 +8,8 @@ public static class Resources {
     internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
     // The prefab table: for "Class.field", the length of that inspector array on a placeholder; the host fills it.
     public static readonly Dictionary<string, int> PrefabArrays = new Dictionary<string, int>();
+    // And for "Class.field", the GameObject field (declared before it) whose object holds that field's placeholder.
+    public static readonly Dictionary<string, string> PrefabParents = new Dictionary<string, string>();
 
     public static Object Load(string path) {
         return Load(path, typeof(GameObject));

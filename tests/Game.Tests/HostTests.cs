@@ -100,4 +100,12 @@ public class HostTests : ClientTest
         Assert.NotNull(GainCardPanel.Instance);
     }
 
+    [Fact]
+    public void UnionOnlyButtonsAreHiddenWithNoUnion()
+    {
+        PastFirstLevel("una", "Una", sp => sp.Player.Get<bool[]>("open_states")[(int)GamePlayer.Functions.Union] = true);
+        Do("click btns[11]");
+        Assert.Contains("/btncreate" + Environment.NewLine, Do("show"));
+        Assert.Equal("no such object: btnleave" + Environment.NewLine, Do("click btnleave"));
+    }
 }
