@@ -92,6 +92,8 @@ public class HostTests : ClientTest
     {
         PastFirstLevel("nina", "Nina");
         Do("click btns[8]");
+        // Each of the five lists rebuilds the rows as it comes.
+        RunUntil(() => TaskPanel.Instance.tasklist[4] != null);
         Assert.StartsWith("ambiguous name: GetAwardBtn", Do("click GetAwardBtn"));
         // The second row's task, not done, leads to where it is done.
         Do("click GetAwardBtn 2");
