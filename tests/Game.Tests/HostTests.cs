@@ -73,4 +73,41 @@ public class HostTests : ClientTest
         Assert.Equal(screen, Do("show"));
         Assert.NotNull(UISelectLanguagePanel.Instance);
     }
+
+    [Fact]
+    public void LockedDifficultyTakesNoClick()
+    {
+        PastFirstLevel("hal", "Hal", sp => sp.Player.Get<bool[]>("open_states")[(int)GamePlayer.Functions.Activity] = true);
+        Do("click btns[0]");
+        RunUntil(() => GamePlayer.LocalPlayer.activity_open_state[0]);
+        Do("click son(Clone)");
+        Assert.Contains("disabled UIManager/Root/UICarbonPanel(Clone)/popdifpanel/difficultybtn[1]" + Environment.NewLine, Do("show"));
+        Assert.Equal("disabled: difficultybtn[1]" + Environment.NewLine, Do("click difficultybtn[1]"));
+        Do("show");
+        Assert.Null(PopSetGroupPanel.Instance);
+    }
+
+    [Fact]
+    public void ClickWithANumberTapsThatMatch()
+    {
+        PastFirstLevel("nina", "Nina");
+        Do("click btns[8]");
+        // Each of the five lists rebuilds the rows as it comes.
+        RunUntil(() => TaskPanel.Instance.tasklist[4] != null);
+        Assert.StartsWith("ambiguous name: GetAwardBtn", Do("click GetAwardBtn"));
+        // The second row's task, not done, leads to where it is done.
+        Do("click GetAwardBtn 2");
+        Do("show");
+        Assert.Null(TaskPanel.Instance);
+        Assert.NotNull(GainCardPanel.Instance);
+    }
+
+    [Fact]
+    public void UnionOnlyButtonsAreHiddenWithNoUnion()
+    {
+        PastFirstLevel("una", "Una", sp => sp.Player.Get<bool[]>("open_states")[(int)GamePlayer.Functions.Union] = true);
+        Do("click btns[11]");
+        Assert.Contains("/btncreate" + Environment.NewLine, Do("show"));
+        Assert.Equal("no such object: btnleave" + Environment.NewLine, Do("click btnleave"));
+    }
 }
