@@ -105,6 +105,15 @@ public static class EconomyRequests
         return card;
     }
 
+    /// <summary>
+    /// The robots a player collects: those made of parts (the table holds the enemies too).
+    /// </summary>
+    public static List<config_card> Robots(List<config_card> cards)
+    {
+        List<config_card> pool = cards.FindAll(c => c.ssId != 0);
+        return pool.Count == 0 ? cards : pool;
+    }
+
     // ---- Recruit (J11) ----
 
     static object Chouka(Request req)
@@ -134,13 +143,8 @@ public static class EconomyRequests
             return ack;
         }
         string count = gold ? "gold_chouka_count" : type < 4 ? "diamond_chouka_count" : "vip8_chouka_count";
-        // The robots a player collects: those made of parts (the table holds the enemies too).
         List<config_card> cards = req.server.tables.Get<config_card>("config_card");
-        List<config_card> pool = cards.FindAll(c => c.ssId != 0);
-        if (pool.Count == 0)
-        {
-            pool = cards;
-        }
+        List<config_card> pool = Robots(cards);
         ack.data = new GamePlayer.LotteryData[draws];
         for (int i = 0; i < draws; i++)
         {

@@ -503,7 +503,7 @@ public static class RewardRequests
     }
 
     /// <summary>
-    /// A robot of the card table at random a draw, a point of event score each; the day's first
+    /// A robot a player collects at random a draw, a point of event score each; the day's first
     /// single draw is free, then holiday_chouka_diamond a draw and nine times that for ten.
     /// </summary>
     static object HolidayDraw(Request req)
@@ -528,12 +528,13 @@ public static class RewardRequests
             ack.error = "error_diamond_not_enough";
             return ack;
         }
-        int cards = req.server.tables.Count("config_card");
+        List<config_card> cards = req.server.tables.Get<config_card>("config_card");
+        List<config_card> robots = EconomyRequests.Robots(cards);
         ack.data = new GamePlayer.LotteryData[draws];
         for (int i = 0; i < draws; i++)
         {
             ack.data[i] = new GamePlayer.LotteryData();
-            ack.data[i].cardId = EconomyRequests.AddCard(req, random.Next(cards) + 1).id;
+            ack.data[i].cardId = EconomyRequests.AddCard(req, cards.IndexOf(robots[random.Next(robots.Count)]) + 1).id;
             ack.data[i].cardStar = 1;
         }
         sp.AddItem(GamePlayer.ITEM_HOLIDAY_SCORE_ID, draws);

@@ -327,6 +327,16 @@ public class RewardTests : ClientTest
     }
 
     [Fact]
+    public void HolidayDrawsGiveOnlyRobotsAPlayerOwns()
+    {
+        // The card table holds the enemies too (Drone, Guard: no parts).
+        Click(PastFirstLevel("hugo", "Hugo").actbtn);
+        Click(Wait(() => NationalDay.Instance).tenbtn);
+        RunUntil(() => GamePlayer.LocalPlayer.Package.cards.Count == 11);
+        Assert.All(GamePlayer.LocalPlayer.Package.cards, c => Assert.NotEqual(0, c.BaseData().ssId));
+    }
+
+    [Fact]
     public void SignInBadgeFollowsTheServerAndThePanelOpensAndCloses()
     {
         game.On(ClassType.GamePlayer, (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, req =>
