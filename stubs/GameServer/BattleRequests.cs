@@ -56,6 +56,12 @@ public static class BattleRequests
             ack.result = "error_not_enough_power";
             return ack;
         }
+        // An elite level's battles of the day, counted on a win as a sweep counts them.
+        if (lv.difficulty == 1 && sp.Player.Get<int[]>("count")[lv.id - 1] >= tables.world.instance_elite_max_battle_count)
+        {
+            ack.result = "error_no_battle_count";
+            return ack;
+        }
         List<long> team = Team(sp, body.group);
         if (team.Count == 0)
         {

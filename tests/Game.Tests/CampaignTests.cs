@@ -203,6 +203,25 @@ public class CampaignTests : ClientTest
     }
 
     [Fact]
+    public void AnEliteLevelPastTheDaysBattlesIsNotEntered()
+    {
+        // Elite 1-1, open once 2-1 is cleared, fought the day's times.
+        MainTable main = PastFirstLevel("ned", "ned", sp =>
+        {
+            sp.Player.Get<int[]>("score")[5] = 1;
+            sp.Player.Get<int[]>("count")[6] = game.tables.world.instance_elite_max_battle_count;
+        });
+        UIFighting map = OpenMap(main);
+        map.chapterroot.GetComponentsInChildren<CallChapter>(true)[0].OnClick();
+        Click(map.elitebtn);
+        PopFightPanel pop = OpenGate(map, 0);
+        Click(pop.btnfight);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.GetErrorString("error_no_battle_count"), UIDialog.Instance.labelText.text);
+        Assert.Same(pop, PopFightPanel.Instance);
+    }
+
+    [Fact]
     public void TheLevelIsNotEnteredWithAnEmptyTeamOrTooLittlePower()
     {
         PopFightPanel pop = OpenGate(OpenMap(Role("fay", 1)), 1);
