@@ -65,7 +65,7 @@ public class DungeonTests : ClientTest
     {
         MainTable main = PastFirstLevel("ada", "ada", sp =>
         {
-            sp.Player["level"] = 5;
+            sp.Player["level"] = 2;
             SetItem(sp, 41, 1);
         });
         GamePlayer p = GamePlayer.LocalPlayer;
@@ -114,12 +114,12 @@ public class DungeonTests : ClientTest
     {
         MainTable main = PastFirstLevel("bea", "bea", sp =>
         {
-            sp.Player["level"] = 5;
+            sp.Player["level"] = 2;
             sp.Player.Get<int[]>("activity_battle_count")[0] = GamePlayer.ACTIVITY_MAX_BATTLE_COUNT;
             SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, 19);
         });
         GamePlayer p = GamePlayer.LocalPlayer;
-        // The second dungeon opens at level 8.
+        // The second dungeon opens at level 3.
         PopChoiceDifficultyPanel panel = Dungeon(main, 2);
         Assert.False(panel.gameObject.activeSelf);
         Assert.Equal(DataSet.text("ui_act_not_open"), Dialog());
@@ -137,6 +137,22 @@ public class DungeonTests : ClientTest
         Assert.Equal(DataSet.GetErrorString("error_not_enough_diamond"), Dialog());
         Assert.Equal(0, p.activity_buy_count[0]);
         Assert.Equal(19, p.diamond);
+    }
+
+    [Fact]
+    public void EachDungeonAndDifficultyOpensAtTheLevelTheCampaignsExpReaches()
+    {
+        // The exp of each campaign level in data, cleared once.
+        PastFirstLevel("ivy", "ivy", sp => BattleRequests.GainExp(game.tables, sp,
+            Enumerable.Range(1, game.tables.Count("config_level")).Sum(id => DungeonRequests.Keys(game.tables, "config_level", id).Int("exp"))));
+        foreach (int actid in new[] { 1, 2 })
+        {
+            PopChoiceDifficultyPanel panel = Dungeon(Wait(() => MainTable.Instance), actid);
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.All(panel.difficultybtn, b => Assert.True(b.isEnabled));
+            Click(panel.backbtn);
+            Click(UICarbon.Instance.btnback);
+        }
     }
 
     [Fact]
