@@ -135,14 +135,21 @@ public class UIRelics : MonoBehaviour {
         if (Done(ack.error))
         {
             List<int> items = new List<int>();
+            int gold = 0;
             for (int i = 0; i < ack.item_ids.Length; i++)
             {
+                // Gold goes to the panel's gold, as the badge's reward does.
+                if (ack.item_ids[i] == GamePlayer.ITEM_GOLD_ID)
+                {
+                    gold += ack.item_counts[i];
+                    continue;
+                }
                 for (int n = 0; n < ack.item_counts[i]; n++)
                 {
                     items.Add(ack.item_ids[i]);
                 }
             }
-            PopQuickBattleGainPanel.Open().QuickBattleResultInfo(items.ToArray(), null);
+            PopQuickBattleGainPanel.Open().QuickBattleResultInfo(items.ToArray(), null, 0, gold);
         }
     }
 

@@ -264,6 +264,20 @@ public class DungeonTests : ClientTest
         Assert.Equal("2 Cleared: Drone, Drone", relics.levels[1].text);
     }
 
+    [Fact]
+    public void RelicsSweepShowsItsGoldAsTheGold()
+    {
+        // The first two relics cleared before, then reset.
+        PastFirstLevel("ole", "ole", sp => sp.Player.Get<int[]>("wk_count")[0] = sp.Player.Get<int[]>("wk_count")[1] = 1);
+        MainTable.Close();
+        UIRelics relics = Wait(() => UIRelics.Open());
+        Click(relics.btnsweep);
+        PopQuickBattleGainPanel gain = Wait(() => PopQuickBattleGainPanel.Instance);
+        RunUntil(() => gain.sweeplist.rewardsgold.text == "X130");
+        // Their drops, item 12 each: the only prop.
+        Assert.Equal(new[] { 12 }, gain.sweeplist.father1.GetComponentsInChildren<CallProps>(true).Select(c => c.index));
+    }
+
     /// <summary>
     /// The super mirror of a role owning a super robot (type 1, mirror level 1).
     /// </summary>
