@@ -287,6 +287,8 @@ public class DungeonTests : ClientTest
         {
             ServerObject card = game.builder.Card(sp, 5);
             sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], card.id };
+            // The super robot fights first, with its own skills.
+            sp.Player["groups"] = new long[] { card.id, sp.Package.Get<long[]>("cards")[0], 0, 0, 0, 0 };
             SetItem(sp, 41, 1);
             SetItem(sp, GamePlayer.ITEM_DIAMOND_ID, diamonds);
         });
