@@ -69,8 +69,17 @@ public class UIVFighting : MonoBehaviour {
         PopVFightingSetGroup6.Open(MapInfo.Info.cards, names);
     }
 
+    /// <summary>
+    /// A robot fallen in the defense (hp 0 in MapInfo) does not fight again (GameMapDefense leaves
+    /// it out), so a team with no other robot is refused as an empty one.
+    /// </summary>
     void OnFight(GameObject go)
     {
+        if (!System.Array.Exists(MapInfo.Info.cards, id => id != 0 && !(MapInfo.Info.BattlerMap.ContainsKey(id) && MapInfo.Info.BattlerMap[id].hp <= 0)))
+        {
+            UIDialog.Open(DataSet.GetErrorString("error_group_empty"));
+            return;
+        }
         GameWorld.Msg_c2s_EnterDefense m = new GameWorld.Msg_c2s_EnterDefense();
         m.defenseId = batl;
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_EnterDefense, m);

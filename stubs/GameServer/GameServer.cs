@@ -59,6 +59,10 @@ public class GameServer
     /// </summary>
     public readonly Dictionary<long, ServerObject> shared = new Dictionary<long, ServerObject>();
     readonly Dictionary<long, Handler> handlers = new Dictionary<long, Handler>();
+    /// <summary>
+    /// Run when a logged-in player's connection closes, as a request of that player's with no message.
+    /// </summary>
+    public Action<Request> Closed;
     readonly TcpListener listener;
     readonly List<Connection> sessions = new List<Connection>();
 
@@ -193,6 +197,7 @@ public class GameServer
                 if (c.player != null && c.player.connection == c)
                 {
                     c.player.connection = null;
+                    Closed?.Invoke(new Request(this, c, new Msg(0, 0, null)));
                 }
             }
             lock (sessions)

@@ -40,6 +40,7 @@ public static class PvpRequests
         server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_Back, Back);
         server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_AutoBattle, AutoBattle);
         server.On(ClassType.GameMapArena2, (int)GameMapArena2.MsgType.eMT_c2s_ExitMap, ExitMap);
+        server.Closed += Closed;
     }
 
     static ServerObject Arena(ServerPlayer sp)
@@ -979,6 +980,20 @@ public static class PvpRequests
             End(req, m, m.players[0] == req.player ? 1 : 0);
         }
         return null;
+    }
+
+    /// <summary>
+    /// A player whose connection closes leaves the battle as on ExitMap, or the match or the queue
+    /// as on Leave.
+    /// </summary>
+    static void Closed(Request req)
+    {
+        Match m;
+        if (matches.TryGetValue(req.player, out m) && m.map != null)
+        {
+            End(req, m, m.players[0] == req.player ? 1 : 0);
+        }
+        Leave(req);
     }
 
     /// <summary>

@@ -246,6 +246,31 @@ public class PvpTests : ClientTest
     }
 
     [Fact]
+    public void DefenseLostIsNotEnteredAgainWithItsFallenTeam()
+    {
+        MainTable main = PastFirstLevel("dan", "Dan", sp =>
+        {
+            sp.Player.Get<bool[]>("open_states")[(int)GamePlayer.Functions.VFight] = true;
+            sp.Player["level"] = 2;
+        });
+        Click(main.btns[5]);
+        Click(Wait(() => PopVFightChoiceDifficultyPanel.Instance).dif[1]);
+        Click(Wait(() => UIVFighting.Instance).btnFight);
+        GameMapDefense map = null;
+        RunUntil(() => (map = GameMap.Instance as GameMapDefense) != null && Active(UIPanelSkillList.Instance), 600);
+        Fight(map);
+        Assert.True(Active(UIPanelBattleFailed.Instance));
+        EngineLoop.Step();
+        Click(UIPanelBattleFailed.Instance.spriteBG);
+
+        // The team's only robot has fallen: the defense is not entered again.
+        Click(Wait(() => UIVFighting.Instance).btnFight);
+        RunUntil(() => UIDialog.Instance != null);
+        Assert.Equal(DataSet.text("error_group_empty"), UIDialog.Instance.labelText.text);
+        Assert.Equal(1, Received(GameWorld.MsgType.eMT_c2s_EnterDefense));
+    }
+
+    [Fact]
     public void RealTimeArenaMatchesTwoPlayersWhoPlayTheirBattle()
     {
         MainTable main = Opened("ann", "Ann", GamePlayer.Functions.RealTimeArena);
@@ -368,6 +393,37 @@ public class PvpTests : ClientTest
                 bob.player.Player["groups"] = new long[6];
             }
             Assert.Equal("error_group_empty", bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+        }
+    }
+
+    [Fact]
+    public void RealTimeBattleEndsWhenAPlayersConnectionCloses()
+    {
+        MainTable main = Opened("ann", "Ann", GamePlayer.Functions.RealTimeArena);
+        Peer bob = new Peer(game, "bob", "Bob");
+        long member = bob.Id(ClassType.ClassType_GameArenaMember);
+        int start = (int)GameArenaMember.MsgType.eMT_c2s_Start;
+        Click(main.btns[9]);
+        UIPanelGroup panel = Wait(() => UIPanelGroup.Instance);
+        Click(panel.btnSearch.transform);
+        RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start);
+        Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+        RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.ready);
+        Click(panel.btnReadyStart);
+        bob.Send(member, (int)GameArenaMember.MsgType.eMT_c2s_Ready, null);
+        bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck);
+        RunUntil(() => GameMap.Instance is GameMapArena2 && Active(UIPanelSkillList.Instance), 600);
+
+        // Bob's connection closes mid-battle: Ann wins, as if he had left the map.
+        bob.Dispose();
+        RunUntil(() => Active(UIPanelBattleSuccess.Instance), 2000);
+
+        // Both search again and are matched.
+        using (bob = new Peer(game, "bob", "Bob"))
+        {
+            Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.ArenaMember.GetID(), start, new GameArenaMember.Msg_c2s_Start());
+            Assert.Equal("Ann", bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_NotifyReady).BodyToObject<GameArenaMember.Msg_s2c_NotifyReady>().target.name);
         }
     }
 
