@@ -266,7 +266,7 @@ public class PvpTests : ClientTest
         // The team's only robot has fallen: the defense is not entered again.
         Click(Wait(() => UIVFighting.Instance).btnFight);
         RunUntil(() => UIDialog.Instance != null);
-        Assert.Equal(DataSet.text("error_group_empty"), UIDialog.Instance.labelText.text);
+        Assert.Equal(DataSet.GetErrorString("error_group_empty"), UIDialog.Instance.labelText.text);
         Assert.Equal(1, Received(GameWorld.MsgType.eMT_c2s_EnterDefense));
     }
 
@@ -403,16 +403,15 @@ public class PvpTests : ClientTest
         Peer bob = new Peer(game, "bob", "Bob");
         long member = bob.Id(ClassType.ClassType_GameArenaMember);
         int start = (int)GameArenaMember.MsgType.eMT_c2s_Start;
+        Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
         Click(main.btns[9]);
         UIPanelGroup panel = Wait(() => UIPanelGroup.Instance);
         Click(panel.btnSearch.transform);
-        RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.start);
-        Assert.Equal(string.Empty, bob.Ask<GameArenaMember.Msg_s2c_StartAck>(member, start, new GameArenaMember.Msg_c2s_Start()).error);
         RunUntil(() => GamePlayer.LocalPlayer.ArenaMember.ready);
         Click(panel.btnReadyStart);
         bob.Send(member, (int)GameArenaMember.MsgType.eMT_c2s_Ready, null);
         bob.Wait(member, (int)GameArenaMember.MsgType.eMT_s2c_ReadyAck);
-        RunUntil(() => GameMap.Instance is GameMapArena2 && Active(UIPanelSkillList.Instance), 600);
+        RunUntil(OthersTurn, 600);
 
         // Bob's connection closes mid-battle: Ann wins, as if he had left the map.
         bob.Dispose();
