@@ -58,14 +58,15 @@ public static class BattleScene
 
     /// <summary>
     /// A battle is busy while an action plays, while the camera still follows its target, and on
-    /// the other side's turn while both sides stand.
+    /// the other side's turn while both sides stand; not while the map is paused, where a dialog
+    /// (the defense's between waves) waits for a tap.
     /// </summary>
     public static bool Busy
     {
         get
         {
             GameMapHand map = GameMap.Instance as GameMapHand;
-            if (map == null || map.LocalPlayerGroup == null)
+            if (map == null || map.LocalPlayerGroup == null || map.pause)
                 return false;
             CameraControl control = CameraControl.Instance;
             if (control != null && control.targetActor != null && (control.transform.position - control.targetActor.transform.position - control.offset).magnitude > 0.01f)
