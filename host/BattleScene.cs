@@ -59,7 +59,8 @@ public static class BattleScene
     /// <summary>
     /// A battle is busy while an action plays, while the camera still follows its target, and on
     /// the other side's turn while both sides stand; not while the map is paused, where a dialog
-    /// (the defense's between waves) waits for a tap.
+    /// (the defense's between waves) waits for a tap, nor once the result panel shows (a battle
+    /// that the other player's leaving ended on his turn).
     /// </summary>
     public static bool Busy
     {
@@ -67,6 +68,9 @@ public static class BattleScene
         {
             GameMapHand map = GameMap.Instance as GameMapHand;
             if (map == null || map.LocalPlayerGroup == null || map.pause)
+                return false;
+            if (UIPanelBattleSuccess.Instance != null && UIPanelBattleSuccess.Instance.gameObject.activeSelf
+                || UIPanelBattleFailed.Instance != null && UIPanelBattleFailed.Instance.gameObject.activeSelf)
                 return false;
             CameraControl control = CameraControl.Instance;
             if (control != null && control.targetActor != null && (control.transform.position - control.targetActor.transform.position - control.offset).magnitude > 0.01f)

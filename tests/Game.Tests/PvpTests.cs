@@ -416,6 +416,8 @@ public class PvpTests : ClientTest
         // Bob's connection closes mid-battle: Ann wins, as if he had left the map.
         bob.Dispose();
         RunUntil(() => Active(UIPanelBattleSuccess.Instance), 2000);
+        // The host takes the player's next tap: the result panel's return.
+        Assert.False(BattleScene.Busy);
 
         // Both search again and are matched.
         using (bob = new Peer(game, "bob", "Bob"))
