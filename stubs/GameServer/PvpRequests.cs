@@ -142,7 +142,7 @@ public static class PvpRequests
     }
 
     /// <summary>
-    /// The five roles ranked just above the player, or below for the first.
+    /// Five roles from five ranks above the player, those below it filling the rest.
     /// </summary>
     static object GetOpponent(Request req)
     {
