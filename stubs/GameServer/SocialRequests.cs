@@ -135,7 +135,7 @@ public static class SocialRequests
         return null;
     }
 
-    public static ServerPlayer ByName(GameServer server, string name)
+    static ServerPlayer ByName(GameServer server, string name)
     {
         foreach (ServerPlayer p in Players(server))
         {
@@ -644,12 +644,19 @@ public static class SocialRequests
         return ack;
     }
 
+    /// <summary>
+    /// Why a role can't take the name (trimmed): empty or taken; empty when it can.
+    /// </summary>
+    public static string NameError(GameServer server, string name)
+    {
+        return name == string.Empty ? "error_name_empty" : ByName(server, name) != null ? "error_name_exists" : string.Empty;
+    }
+
     static object ChangeName(Request req)
     {
         GameWorld.Msg_s2c_ChangeNameAck ack = new GameWorld.Msg_s2c_ChangeNameAck();
         ack.name = (req.Body<GameWorld.Msg_c2s_ChangeName>().name ?? string.Empty).Trim();
-        ServerPlayer other = ByName(req.server, ack.name);
-        ack.error = ack.name == string.Empty ? "error_name_empty" : other != null ? "error_name_exists" : string.Empty;
+        ack.error = NameError(req.server, ack.name);
         if (ack.error == string.Empty)
         {
             req.player.Player["name"] = ack.name;

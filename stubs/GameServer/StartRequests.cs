@@ -72,10 +72,10 @@ public static class StartRequests
         }
         GameWorld.Msg_c2s_CreatePlayer body = req.Body<GameWorld.Msg_c2s_CreatePlayer>();
         body.name = (body.name ?? string.Empty).Trim();
-        if (body.name == string.Empty || SocialRequests.ByName(req.server, body.name) != null)
+        // A name empty or taken is refused as change-name refuses it.
+        ack.result = SocialRequests.NameError(req.server, body.name);
+        if (ack.result != string.Empty)
         {
-            // A name empty or taken is refused as change-name refuses it.
-            ack.result = body.name == string.Empty ? "error_name_empty" : "error_name_exists";
             return ack;
         }
         req.server.builder.Build(a, body);
