@@ -142,12 +142,14 @@ public class GainCardPanel : MonoBehaviour {
 
 	public void Onaddgold(GameObject go)
 	{
-		
+		BuyAttentionPanel.type = 0;
+		BuyAttentionPanel.Open();
 	}
 
 	public void Onadddiamond(GameObject go)
 	{
-		
+		Close();
+		TopUpPanel.Open();
 	}
 
 	public void OnBack(GameObject go)

@@ -135,10 +135,14 @@ public class TaskPanel : MonoBehaviour
 
     public void Onaddgold(GameObject go)
     {
+        BuyAttentionPanel.type = 0;
+        BuyAttentionPanel.Open();
     }
 
     public void Onadddiamond(GameObject go)
     {
+        Close();
+        TopUpPanel.Open();
     }
 
     public static bool newrobot = false;

@@ -132,6 +132,8 @@ public class TopUpPanel : MonoBehaviour
 
     public void Onaddgold(GameObject go)
     {
+        BuyAttentionPanel.type = 0;
+        BuyAttentionPanel.Open();
     }
 
     public void Onadddiamond(GameObject go)

@@ -143,10 +143,14 @@ public class UICarbon : MonoBehaviour {
 	
 	public void OnAddGold(GameObject go)
 	{
+		BuyAttentionPanel.type = 0;
+		BuyAttentionPanel.Open();
 	}
 	
 	public void OnAddDiamond(GameObject go)
 	{
+		Close();
+		TopUpPanel.Open();
 	}
 	
 	public void OnBack(GameObject go)

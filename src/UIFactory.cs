@@ -571,12 +571,13 @@ public class UIFactory : MonoBehaviour
     }
     public void OnAddGold(GameObject go)       //加钱
     {
-        Debug.Log("1");
-
+        BuyAttentionPanel.type = 0;
+        BuyAttentionPanel.Open();
     }
     public void OnAddDiamond(GameObject go)    //加钻石
     {
-        Debug.Log("2");
+        // The top-up screen opens in the main scene, where its back button leads.
+        Engine.Instance.LoadLevelAsync("Main", OnLoadTopUpFinish);
     }
     public void OnAddCage(GameObject go)       //加笼子
     {
@@ -682,6 +683,11 @@ public class UIFactory : MonoBehaviour
     static void OnLoadMainFinish()
     {
         MainTable.Open();
+    }
+    static void OnLoadTopUpFinish()
+    {
+        MainTable.Open();
+        TopUpPanel.Open();
     }
     public static void Open()
     {

@@ -170,12 +170,14 @@ public class UILaboratory : MonoBehaviour {
 	//增加金币按钮
 	public void OnAddGold(GameObject go)
 	{
-		Debug.Log(GamePlayer.LocalPlayer.Package.ItemNumber( 0 ));
+		BuyAttentionPanel.type = 0;
+		BuyAttentionPanel.Open();
 	}
 	//增加点卷按钮
 	public void OnAddDiamond(GameObject go)
 	{
-
+		Close();
+		TopUpPanel.Open();
 	}
 
 

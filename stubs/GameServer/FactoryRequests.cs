@@ -551,8 +551,9 @@ public static class FactoryRequests
     }
 
     /// <summary>
-    /// The break-through conditions of UIDiverBreakThroughPanel; the pilot's skills become those of
-    /// its tupoId. The pilot keeps its id: OnTuPAck reads its tupoId after the syncs.
+    /// The break-through conditions of UIDiverBreakThroughPanel, once a pilot (tupo marks it); the
+    /// pilot's skills become those of its tupoId. The pilot keeps its id: OnTuPAck reads its tupoId
+    /// after the syncs.
     /// </summary>
     static object TuPo(Request req)
     {
@@ -564,7 +565,7 @@ public static class FactoryRequests
         config_driver next = drivers.Find(d => d.id == data.tupoId);
         ServerObject[] skills = { req.player.Get(driver.Link("skill1")), req.player.Get(driver.Link("skill2")) };
         bool skillsDone = Array.TrueForAll(skills, s => (bool)s["learn"] && req.server.tables.Row<config_skill>("config_skill", s.Int("baseId")).to == 0);
-        if (next == null || card.Int("star") < 6 || driver.Int("level") != data.maxJinShenglv || !skillsDone)
+        if (next == null || driver.Int("tupo") != 0 || card.Int("star") < 6 || driver.Int("level") != data.maxJinShenglv || !skillsDone)
         {
             ack.error = "error_tupo_condition";
         }
@@ -576,8 +577,10 @@ public static class FactoryRequests
         {
             skills[0]["baseId"] = next.skill1;
             skills[1]["baseId"] = next.skill2;
+            driver["tupo"] = 1;
             req.player.Changed(skills[0]);
             req.player.Changed(skills[1]);
+            req.player.Changed(driver);
             ack.error = string.Empty;
         }
         return ack;

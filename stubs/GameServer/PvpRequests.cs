@@ -440,7 +440,7 @@ public static class PvpRequests
     {
         ServerObject log = req.player.Get(req.Body<GameWorld.Msg_c2s_PlayVideo>().vedioId);
         GameWorld.Msg_s2c_PlayVideoAck ack = new GameWorld.Msg_s2c_PlayVideoAck();
-        if (log == null || log.type != ClassType.ClassType_GameArenaLog)
+        if (log == null || log.type != ClassType.ClassType_GameArenaLog || string.IsNullOrEmpty(log.Get<string>("video")))
         {
             ack.error = "error_video_not_exist";
             return ack;

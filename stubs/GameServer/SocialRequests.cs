@@ -774,6 +774,7 @@ public static class SocialRequests
         Social me = S(req.player);
         if (me.searches >= SearchPerDay)
         {
+            ack.search_count = me.searches;
             ack.error = "error_search_count";
             return ack;
         }
