@@ -399,6 +399,22 @@ public class FactoryTests : ClientTest
     }
 
     [Fact]
+    public void FactorysPlusButtonsBuyGoldAndLeadToTheTopUp()
+    {
+        UIFactory factory = Factory(new Dictionary<int, int>());
+        Click(factory.addgold);
+        BuyAttentionPanel buy = Wait(() => BuyAttentionPanel.Instance);
+        Assert.Equal(string.Format(DataSet.text("ui_cost_get_jb_2"), DataSet.world.player_buy_gold_cost, DataSet.world.player_buy_gold_number), buy.describe.text);
+        Click(buy.btnback);
+
+        // The top-up opens in the main scene, over the main screen its back button returns to.
+        Click(factory.adddiamond);
+        Wait(() => TopUpPanel.Instance);
+        Assert.Null(UIFactory.Instance);
+        Assert.NotNull(MainTable.Instance);
+    }
+
+    [Fact]
     public void APilotBreaksThroughWhenItsConditionsAreMet()
     {
         MainTable main = PastFirstLevel("ann", "Ann", sp =>
@@ -408,7 +424,7 @@ public class FactoryTests : ClientTest
             ServerObject driver = sp.Get(card.Link("driver"));
             driver["level"] = 3;
             sp.Get(driver.Link("skill2"))["learn"] = true;
-            sp.AddItem(54, 1);
+            sp.AddItem(54, 2);
         });
         Click(main.pilotsbtn);
         UIPilotPanel panel = Wait(() => UIPilotPanel.Instance);
@@ -420,6 +436,15 @@ public class FactoryTests : ClientTest
         Assert.Equal(DataSet.text("ui_Tupo_good"), UIDialog.Instance.labelText.text);
         Assert.Equal("Skill 11", panel.pilot.skill1().name());
         Assert.Equal(11, ServerPlayerObject(ServerDriver().Link("skill1")).Int("baseId"));
-        Assert.Equal(0, ServerItem(54));
+        Assert.Equal(1, ServerItem(54));
+
+        // Once a pilot: a second break-through is refused and takes no core.
+        CloseDialog();
+        Click(panel.btnbreak);
+        tupo = Wait(() => UIDiverBreakThroughPanel.Instance);
+        Click(tupo.DiamondShopBtn);
+        Answered();
+        Assert.Equal(DataSet.GetErrorString("error_tupo_condition"), UIDialog.Instance.labelText.text);
+        Assert.Equal(1, ServerItem(54));
     }
 }

@@ -316,6 +316,18 @@ public class PvpTests : ClientTest
             }
             while (!end.Contains("\"winner\""));
             Assert.Contains("\"winner\":0", end);
+
+            // Its record has no video: the replay is refused, and the ranked arena's screen stays.
+            EngineLoop.Run(40);
+            Click(UIPanelBattleSuccess.Instance.btnReturn.transform);
+            Click(Wait(() => MainTable.Instance).btns[2]);
+            UIJJC jjc = Wait(() => UIJJC.Instance);
+            Click(jjc.btnRecord);
+            RunUntil(() => jjc.recordGrid.transform.childCount == 1);
+            Click(jjc.recordGrid.transform.GetChild(0).Find("Replay"));
+            RunUntil(() => UIDialog.Instance != null);
+            Assert.Equal(DataSet.GetErrorString("error_video_not_exist"), UIDialog.Instance.labelText.text);
+            Assert.Same(jjc, UIJJC.Instance);
         }
     }
 

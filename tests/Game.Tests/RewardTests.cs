@@ -117,6 +117,12 @@ public class RewardTests : ClientTest
 
         Click(panel.mybuylog);
         RunUntil(() => panel.mylogspanel.gameObject.activeSelf && panel.mylogspanel.logs.text == panel.luckierlogs.text);
+
+        // The rules show until a tap on them.
+        Click(panel.rulebtn);
+        Assert.True(panel.rulepanel.gameObject.activeSelf);
+        panel.rulepanel.gameObject.SendMessage("OnClick");
+        Assert.False(panel.rulepanel.gameObject.activeSelf);
     }
 
     [Fact]

@@ -283,6 +283,20 @@ public class SocialTests : ClientTest
             Assert.True(log.victory);
             string created = bob.Wait(bob.player.Player.id, (int)GamePlayer.MsgType.eMT_s2c_CreateObject).BodyToObject<GamePlayer.Msg_s2c_CreateObject>().data;
             Assert.Contains("\"attackerName\":\"Ann\"", created);
+
+            // With the day's searches spent, the refusal still shows the count.
+            for (int i = 1; i <= SocialRequests.SearchPerDay; i++)
+            {
+                if (UIDialog.Instance != null)
+                {
+                    Click(UIDialog.Instance);
+                    EngineLoop.Step();
+                }
+                Click(trade.searchbtn);
+                RunUntil(() => !UIWaiting.Instance.gameObject.activeSelf);
+            }
+            Assert.Equal(DataSet.GetErrorString("error_search_count"), UIDialog.Instance.labelText.text);
+            Assert.Equal(SocialRequests.SearchPerDay.ToString(), trade.searchcount.text);
         }
     }
 
