@@ -90,6 +90,10 @@ public static class Host
         mirror.popblesspanel.gameObject.SetActive(false);
         mirror.poprulepanel.gameObject.SetActive(false);
         mirror.bubble.SetActive(false);
+        // And the rule popups of the lucky draw, the crystals and the real-time arena.
+        ((GameObject)Resources.Load("UILuckyPrizePanel")).GetComponent<UILuckyPrizePanel>().rulepanel.gameObject.SetActive(false);
+        ((GameObject)Resources.Load("UIDiamondSystemPanel")).GetComponent<UIDiamondSystemPanel>().rulepanel.gameObject.SetActive(false);
+        ((GameObject)Resources.Load("UIList" + UIList.PageGroup)).GetComponent<UIPanelGroup>().panelArena2Rule.gameObject.SetActive(false);
         // And the world boss's detail bubble, shown by a rank row.
         ((GameObject)Resources.Load("UIWorldBoss")).GetComponent<UIWorldBoss>().detailbub.gameObject.SetActive(false);
         // The chapter screen's gates are numbered 1..n in its prefab (NewCallGate.index).

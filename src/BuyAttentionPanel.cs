@@ -74,10 +74,30 @@ public class BuyAttentionPanel : MonoBehaviour {
         {
             UIDialog.Open(DataSet.text("ui_bss"), null);
             Updatetimelimit();
-            // The recruit screen, which offers this popup when gold is short, shows the new gold.
+            // The screen that offers this popup (when gold is short, or from its + gold) shows the new gold.
             if (GainCardPanel.Instance != null)
             {
                 GainCardPanel.Instance.UpdateMoney();
+            }
+            if (TaskPanel.Instance != null)
+            {
+                TaskPanel.Instance.UpdateMoney();
+            }
+            if (TopUpPanel.Instance != null)
+            {
+                TopUpPanel.Instance.UpdateMoney();
+            }
+            if (UICarbon.Instance != null)
+            {
+                UICarbon.Instance.UpdateMoney();
+            }
+            if (UIFactory.Instance != null)
+            {
+                UIFactory.Instance.UpdateMoney();
+            }
+            if (UILaboratory.Instance != null)
+            {
+                UILaboratory.Instance.UpdateMoney();
             }
         }
         else

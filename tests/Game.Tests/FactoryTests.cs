@@ -402,9 +402,16 @@ public class FactoryTests : ClientTest
     public void FactorysPlusButtonsBuyGoldAndLeadToTheTopUp()
     {
         UIFactory factory = Factory(new Dictionary<int, int>());
+        int gold = GamePlayer.LocalPlayer.gold;
         Click(factory.addgold);
         BuyAttentionPanel buy = Wait(() => BuyAttentionPanel.Instance);
         Assert.Equal(string.Format(DataSet.text("ui_cost_get_jb_2"), DataSet.world.player_buy_gold_cost, DataSet.world.player_buy_gold_number), buy.describe.text);
+        // The gold bought shows on the factory at once.
+        Click(buy.btnbuy);
+        Answered();
+        Assert.Equal((gold + DataSet.world.player_buy_gold_number).ToString(), factory.gold.text);
+        Assert.Equal(GamePlayer.LocalPlayer.diamond.ToString(), factory.diamond.text);
+        CloseDialog();
         Click(buy.btnback);
 
         // The top-up opens in the main scene, over the main screen its back button returns to.

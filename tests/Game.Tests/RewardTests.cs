@@ -118,7 +118,8 @@ public class RewardTests : ClientTest
         Click(panel.mybuylog);
         RunUntil(() => panel.mylogspanel.gameObject.activeSelf && panel.mylogspanel.logs.text == panel.luckierlogs.text);
 
-        // The rules show until a tap on them.
+        // The rules show from their button until a tap on them.
+        Assert.False(panel.rulepanel.gameObject.activeSelf);
         Click(panel.rulebtn);
         Assert.True(panel.rulepanel.gameObject.activeSelf);
         panel.rulepanel.gameObject.SendMessage("OnClick");
