@@ -401,6 +401,7 @@ public class DataSet
         up(0.1f, "loading 10%");
         yield return null;
         cardexp = LoadData<List<config_cardexp>>("config_cardexp");	
+        drop = LoadData<List<config_drop>>("config_drop");
         Debug.Log("drop加载完成");
         up(0.2f, "loading 20%");
         yield return null;

@@ -58,8 +58,6 @@ public class GameMail : NetObject
 			title = node.get("title", title);
 			text = node.get("text", text);
 			date = node.get("date", date);
-			// Loaded from "deleteTime" but saved as "keepTime" below, so a save then load does not
-			// bring keepTime back.
 			keepTime = node.get("deleteTime", keepTime);
 			state = node.get("state", state);
 
@@ -86,7 +84,7 @@ public class GameMail : NetObject
 			node.put("title", title);
 			node.put("text", text);
 			node.put("date", date);
-			node.put("keepTime", keepTime);
+			node.put("deleteTime", keepTime);
 			node.put("state", state);
 
             node.put("gold", gold);

@@ -540,8 +540,11 @@ public class GamePlayer : NetObject {
 			d.put ("free_gold_chouka_count_today", free_gold_chouka_count_today);
 			d.put ("free_gold_chouka_timer", free_gold_chouka_timer);
 			d.put ("free_diamond_chouka_timer", free_diamond_chouka_timer);
+			d.put ("vip8_chouka_count", _vip8_chouka_count);
 			d.put ("free_worldtalk_count", free_worldtalk_count);
 			d.put ("free_skill_point_timer", free_skill_point_timer);
+			d.put("gold_chouka_count", _gold_chouka_count);
+			d.put("diamond_chouka_count", _diamond_chouka_count);
 			d.put("Package", owner.SaveLinkID(Package));
 			d.put("Shop0", owner.SaveLinkID(Shop0));
 			d.put("Shop1", owner.SaveLinkID(Shop1));
@@ -552,6 +555,7 @@ public class GamePlayer : NetObject {
 			d.put("MailBox", owner.SaveLinkID(MailBox));
 			d.put("ArenaMember", owner.SaveLinkID(ArenaMember));
 			d.put("MirrorSystem", owner.SaveLinkID(mirrorSystem));
+			d.put("AntiAddiction", owner.SaveLinkID(antiAddiction));
 			d.put("pay_item_count", pay_item_count);
 
 			// Each group card id is looked up live and turned into a link id. An empty slot, or a
@@ -573,6 +577,7 @@ public class GamePlayer : NetObject {
                 tmplist[i] = owner.SaveLinkID(Planes[i]);
             }
             node.put("planes", tmplist);
+            node.put("search_plane_count", search_plane_count);
 			node.put("buy_power_count_today", buy_power_count_today);
 			node.put("buy_gold_count_today", buy_gold_count_today);
             node.put("def_id_today", def_id_today);
@@ -580,7 +585,9 @@ public class GamePlayer : NetObject {
 			node.put("guides", guides);
             node.put("activity_buy_count", activity_buy_count);
 			node.put("activity_battle_count", activity_battle_count);
+            node.put("activity_open_state", activity_open_state);
             node.put("open_states", open_states);
+			node.put ("my_key", my_key);
 			node.put("wk_state", wk_state);
 			node.put("wk_count", wk_count);
 			node.put("reset_count_today", reset_count_today);

@@ -274,8 +274,8 @@ public class Login : MonoBehaviour
             return;
         }
 
-        // Only the first component is compared; the loop indexes the client parts by the server
-        // part count, so the client version needs at least as many parts, all numeric.
+        // Only the first component is compared; the server parts, and the client parts up to
+        // their count, must be numeric.
         string[] version_server = curr_server.version.Split('.');
         string[] version_client = Engine.Instance.ClientVersion.Split('.');
 
@@ -285,7 +285,8 @@ public class Login : MonoBehaviour
         for (int i = 0; i < version_server.Length; ++i)
         {
             _version_server[i] = int.Parse(version_server[i]);
-            _version_client[i] = int.Parse(version_client[i]);
+            if (i < version_client.Length)
+                _version_client[i] = int.Parse(version_client[i]);
         }
 
         // 版本检查

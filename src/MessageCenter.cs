@@ -24,7 +24,7 @@ public class MessageCenter
         ClearEmpty();
         if (delegateList.ContainsKey(msg))
         {
-            foreach (System.Delegate messageDelegate in delegateList[msg])
+            foreach (System.Delegate messageDelegate in delegateList[msg].ToArray())
             {
                 if (messageDelegate != null)
                 {

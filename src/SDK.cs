@@ -171,9 +171,8 @@ public class SDK : MonoBehaviour
                 break;
 
             case (int)AnySDKUserStatusCode.kSetDataSuccess:
-                // The anti-addiction answer is read from the whole raw message, not from the
-                // parsed "msg" field.
-                AntiAddictionQueryAck ack = JSON.ToObject<AntiAddictionQueryAck>(msg);
+                // The anti-addiction answer is the message's "msg" field.
+                AntiAddictionQueryAck ack = JSON.ToObject<AntiAddictionQueryAck>(codeMsg);
                 if (ack.error_code == 0)
                 {
                     if (ack.content.ret != null)
@@ -218,7 +217,7 @@ public class SDK : MonoBehaviour
     }
  
 	/// <summary>
-	/// Shape of the anti-addiction query reply that fastJSON maps the callback message onto.
+	/// Shape of the anti-addiction query reply that fastJSON maps the callback's "msg" field onto.
 	/// </summary>
 	public class AntiAddictionQueryAck
 	{

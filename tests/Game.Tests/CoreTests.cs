@@ -184,6 +184,27 @@ public class CoreTests
     }
 
     [Fact]
+    public void HandlerThatRemovesItselfWhilePostedLeavesTheNextOneCalled()
+    {
+        int calls = 0;
+        MessageCenter.MessageDelegate once = null;
+        MessageCenter.MessageDelegate each = () => calls++;
+        once = () => MessageCenter.RemoveMessage(EMessage.Apple_Login, once);
+        MessageCenter.AddMessage(EMessage.Apple_Login, once);
+        MessageCenter.AddMessage(EMessage.Apple_Login, each);
+        try
+        {
+            MessageCenter.PostMessage(EMessage.Apple_Login);
+            Assert.Equal(1, calls);
+        }
+        finally
+        {
+            MessageCenter.RemoveMessage(EMessage.Apple_Login, once);
+            MessageCenter.RemoveMessage(EMessage.Apple_Login, each);
+        }
+    }
+
+    [Fact]
     public void SavedTextComesBackWholeWithItsChineseCharacters()
     {
         string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../data/config_name.json"));

@@ -21,6 +21,7 @@ public class StartTests : ClientTest
         Assert.Equal("Local", DataSet.server[0].name);
         Assert.Equal(UserSetting.Langulage.english, Engine.Setting.langulage);
         Assert.Equal("notice", DataSet.notice);
+        Assert.Single(DataSet.Getconfigdrop(1));
     }
 
     [Fact]
@@ -155,6 +156,51 @@ public class StartTests : ClientTest
         Assert.Equal(DataSet.text("ui_version_no_match"), UIDialog.Instance.labelText.text);
         EngineLoop.Run(10);
         Assert.Null(UIPanelCreateAccount.Instance);
+    }
+
+    [Fact]
+    public void ServerVersionWithMorePartsLetsTheLoginOn()
+    {
+        update.ServerList.recommend[0].version = "1.0.0.1";
+        Click(ToLogin().loginBtn);
+        Wait(() => UIPanelCreateAccount.Instance);
+    }
+
+    [Fact]
+    public void SdkAntiAddictionAnswerIsSentToTheServer()
+    {
+        NewRole("amy", "Amy");
+        long id = GamePlayer.LocalPlayer.antiAddiction.GetID();
+        string answer = "{\"error_code\":0,\"content\":{\"ret\":[{\"qid\":\"1\",\"status\":1}]}}";
+        SDK.Instance.gameObject.SendMessage("UserExternalCall", fastJSON.JSON.ToJSON(new Dictionary<string, object> { { "code", ((int)anysdk.AnySDKUserStatusCode.kSetDataSuccess).ToString() }, { "msg", answer } }));
+        RunUntil(() => { lock (game.Received) return game.Received.Exists(m => m.ID == id && m.Type == 0); });
+    }
+
+    [Fact]
+    public void SavedPlayerAndMailLoadBackWhole()
+    {
+        NewRole("sam", "Sam");
+        GamePlayer player = GamePlayer.LocalPlayer;
+        player._vip8_chouka_count = 3;
+        player._gold_chouka_count = 4;
+        player._diamond_chouka_count = 5;
+        player.activity_open_state[0] = true;
+        player.my_key = "key";
+        player.search_plane_count = 2;
+        GameMail mail = (GameMail)ObjectManager.CreateGameObject(ClassType.GameMail);
+        mail.keepTime = 86400;
+        FileSerialize save = new FileSerialize();
+        save.AddObject(player);
+        save.AddObject(player.antiAddiction);
+        save.AddObject(mail);
+        FileSerialize load = new FileSerialize();
+        load.fromJSONString(save.toJSONString());
+        GamePlayer loaded = (GamePlayer)load.Objects[0];
+        Assert.Equal(new[] { 3, 4, 5, 2 }, new[] { loaded._vip8_chouka_count, loaded._gold_chouka_count, loaded._diamond_chouka_count, loaded.search_plane_count });
+        Assert.True(loaded.activity_open_state[0]);
+        Assert.Equal("key", loaded.my_key);
+        Assert.Same(load.Objects[1], loaded.antiAddiction);
+        Assert.Equal(86400, ((GameMail)load.Objects[2]).keepTime);
     }
 
     [Fact]
