@@ -75,6 +75,7 @@ public class AppleSDKMgr : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             OutLog.Log("服务端验证出错", www.error);
+            www.Dispose();
             yield break;
         }
         OutLog.Log("服务端验证成功", www.text);
@@ -111,6 +112,7 @@ public class AppleSDKMgr : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             OutLog.Log("服务端验证出错");
+            www.Dispose();
             yield break;
         }
         if (www.text == "success")
@@ -140,6 +142,7 @@ public class AppleSDKMgr : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             OutLog.Log("服务端验证出错");
+            www.Dispose();
             yield break;
         }
         //嵌套JSON处理

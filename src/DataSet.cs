@@ -577,6 +577,7 @@ public class DataSet
         if (!string.IsNullOrEmpty(wwwNotice.error))
         {
             Debug.LogWarning("Load Notice Failed " + wwwNotice.error);
+            wwwNotice.Dispose();
             yield break;
         }
         notice = wwwNotice.text;
@@ -707,10 +708,12 @@ public class DataSet
         // The whole list is rewritten each time from filehash_local, so it must not be null when
         // this is called.
         byte[] download_data = Util.ToBytes(filelist);
-        System.IO.FileStream fs = new System.IO.FileStream(Engine.local_datapath + "crc.txt", System.IO.FileMode.Create);
-        fs.Write(download_data, 0, download_data.Length);
-        fs.Flush();
-        fs.Close();
+        using (System.IO.FileStream fs = new System.IO.FileStream(Engine.local_datapath + "crc.txt", System.IO.FileMode.Create))
+        {
+            fs.Write(download_data, 0, download_data.Length);
+            fs.Flush();
+            fs.Close();
+        }
     }
 
     public static IEnumerator UpdateDataFromServer(UpdateProgress up)
@@ -758,13 +761,15 @@ public class DataSet
 						System.IO.Directory.CreateDirectory (dir);
 					}
 				}
-            System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Create);
             // The file is written before its entry in filehash_local changes, and the checksum
             // list is saved after each file. If a later download fails, the saved list marks only
             // completed files as current, so the next run fetches just the rest.
-            fs.Write(ddata, 0, ddata.Length);
-            fs.Flush();
-            fs.Close();
+            using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Create))
+            {
+                fs.Write(ddata, 0, ddata.Length);
+                fs.Flush();
+                fs.Close();
+            }
             filehash_local[NeedUpdateFileList[i].name] = NeedUpdateFileList[i];
             SaveLocalFileHash();               			
 			}

@@ -261,7 +261,7 @@ public class Engine : MonoBehaviour, IClientCallback {
         }
     }
     
-    void OnDestory() {
+    void OnDestroy() {
 		TalkingDataGA.OnEnd();
     }
 

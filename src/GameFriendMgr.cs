@@ -285,6 +285,11 @@ public class GameFriendMgr : NetObject
                     SendMessage("OnDeleteAck", msg);
                     break;
                 }
+            case GameFriendMgr.MsgType.eMT_s2c_BlackAck:
+                {
+                    SendMessage("OnBlackAck", msg);
+                    break;
+                }
             case GameFriendMgr.MsgType.eMT_s2c_BlessAck:
                 {
                   

@@ -117,9 +117,14 @@ public class GameMailBox : NetObject
             }
 		    case MsgType.eMT_s2c_ReadMailAck:
 		    {
-                // The error field is not checked; the callback gets the mail even when the read
-                // failed.
+                // A failed read shows its error; the callback gets only a mail that was read.
                 Msg_s2c_ReadMailAck m = msg.BodyToObject<Msg_s2c_ReadMailAck>();
+                if (!string.IsNullOrEmpty(m.error))
+                {
+                    Engine.HideWaitingUI();
+                    UIDialog.Open(DataSet.GetErrorString(m.error));
+                    break;
+                }
                 GameMail mm = ObjectManager.Find<GameMail>(m.id);
                 if (onReadMail != null)
                 {

@@ -533,6 +533,7 @@ public class FileSerialize : Serialize
 		{
 			IObject go = ObjectManager.CreateGameObject(ct);
 			this.Objects.Add(go);
+			this.IndexMap.Add(go, Objects.Count);
 		}
 		
 		for(int i=0;i<objects.Length;i++)

@@ -152,14 +152,12 @@ public class UICreatRole : MonoBehaviour {
 	
 		//机器人界面
 		robotimage1.depth = 5;
-		// Color takes 0-1 components, so 200 and 128 both exceed 1; the difference here is carried
-		// by depth, scale and position.
-		robotimage1.color = new Color(200,200,200);
+		robotimage1.color = new Color(200/255f,200/255f,200/255f);
 		iTween.ScaleTo(robotimage1.gameObject,iTween.Hash("scale",new Vector3(1,1,1),"islocal",true,"time",0.5f));
 		iTween.MoveTo(robotimage1.gameObject,iTween.Hash("position",new Vector3(-30,25,1),"islocal",true,"time",0.5f));
 		
 		robotimage2.depth = 3;
-		robotimage2.color = new Color(128,128,128);
+		robotimage2.color = new Color(128/255f,128/255f,128/255f);
 		iTween.ScaleTo(robotimage2.gameObject,iTween.Hash("scale",new Vector3(0.6f,0.6f,1),"islocal",true,"time",0.5f));	
 		iTween.MoveTo(robotimage2.gameObject,iTween.Hash("position",new Vector3(-220,120,1),"islocal",true,"time",0.5f));
 		
@@ -172,13 +170,13 @@ public class UICreatRole : MonoBehaviour {
 		robottype = 1;
 		//机器人界面
 		robotimage1.depth = 3;
-		robotimage1.color = new Color(128,128,128);
+		robotimage1.color = new Color(128/255f,128/255f,128/255f);
 		iTween.ScaleTo(robotimage1.gameObject,iTween.Hash("scale",new Vector3(0.6f,0.6f,1),"islocal",true,"time",0.5f));
 		iTween.MoveTo(robotimage1.gameObject,iTween.Hash("position",new Vector3(-220,120,1),"islocal",true,"time",0.5f));
 		
 		
 		robotimage2.depth = 5;
-		robotimage2.color = new Color(200,200,200);
+		robotimage2.color = new Color(200/255f,200/255f,200/255f);
 		iTween.ScaleTo(robotimage2.gameObject,iTween.Hash("scale",new Vector3(1,1,1),"islocal",true,"time",0.5f));	
 		iTween.MoveTo(robotimage2.gameObject,iTween.Hash("position",new Vector3(-30,25,1),"islocal",true,"time",0.5f));
 		

@@ -120,11 +120,7 @@ public class UIFriendsPanel : MonoBehaviour {
         btn.SetActive(show);
         UIEventListener.Get(btn).onClick = go =>
         {
-            // The black list's answer goes to no handler: its pushes refresh the rows.
-            if (type != GameFriendMgr.MsgType.eMT_c2s_Black)
-            {
-                Engine.ShowWaitingUI();
-            }
+            Engine.ShowWaitingUI();
             long id = GamePlayer.LocalPlayer.Friend.GetID();
             if (type == GameFriendMgr.MsgType.eMT_c2s_Accept)
             {
@@ -220,6 +216,11 @@ public class UIFriendsPanel : MonoBehaviour {
     }
 
     void OnDeleteAck(Msg msg)
+    {
+        Done(msg);
+    }
+
+    void OnBlackAck(Msg msg)
     {
         Done(msg);
     }
