@@ -42,6 +42,7 @@ public class EquipToBroken : MonoBehaviour {
 					// label refreshes on release.
 					int countkn=EquipBroken.Instance.cangetkn+=DataSet.GetEquip(equipid).kn;
 					selectnum++;
+					EquipBroken.Instance.eq2brokdic[index]=selectnum;
 					Commom.Debug(countkn);
 					time=1f;
 				}

@@ -171,9 +171,9 @@ public class GainCardPanel : MonoBehaviour {
 
 	public void OnGold1(GameObject go)
 	{
-		// The gold check is skipped when the free timer is 0, so a free draw is allowed without
-		// 10000 gold.
-		if (GamePlayer.LocalPlayer.gold < 10000 && goldtime != 0)
+		// The gold check is skipped once the free countdown has run out, so a free draw is allowed
+		// without 10000 gold.
+		if (GamePlayer.LocalPlayer.gold < 10000 && goldtime - time > 0)
         {
 			UIDialog.Open(DataSet.text("ui_jb_less_q"), new string[] {DataSet.text("ui_ok"), DataSet.text("ui_cancel")}, GoToBuyGold);
 			return;
@@ -219,7 +219,7 @@ public class GainCardPanel : MonoBehaviour {
 
 	public void OnDiamond1(GameObject go)
 	{
-		if (GamePlayer.LocalPlayer.diamond < 200 && diamondtime != 0)
+		if (GamePlayer.LocalPlayer.diamond < 200 && diamondtime - time > 0)
         {
 			UIDialog.Open(DataSet.text("ui_nls_less_q"), new string[] {DataSet.text("ui_ok"), DataSet.text("ui_cancel")}, GoToBuyDiamond);
 			return;

@@ -82,9 +82,9 @@ public class UIWheelsPrizePanel : MonoBehaviour
     /// </summary>
     public void RefreshNum()
     {
-        // Takes the shared list reference, not a copy, so it follows whatever UiWheelsInfoAck last
-        // stored.
-        PrizeTurn = PureSingleton<UiWheelsInfoAck>.instance.prizeTurn;
+        // Takes a copy of the list UiWheelsInfoAck last stored, so clearing it on destroy leaves
+        // the stored record for the next open.
+        PrizeTurn = new List<int>(PureSingleton<UiWheelsInfoAck>.instance.prizeTurn);
 
         if (PrizeTurn.Count == 15)
         {

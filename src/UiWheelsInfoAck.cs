@@ -12,8 +12,8 @@ public class UiWheelsInfoAck : PureSingleton<UiWheelsInfoAck>
     List<int> PrizeTurn = new List<int>();
 
     /// <summary>
-    /// UIWheelsPrizePanel holds this same list by reference, so replacing it is only seen there
-    /// after RefreshNum runs again.
+    /// UIWheelsPrizePanel holds a copy of this list, so replacing it is only seen there after
+    /// RefreshNum runs again.
     /// </summary>
     public List<int> prizeTurn { get { return PrizeTurn; } set { PrizeTurn = value; } }
 

@@ -97,6 +97,40 @@ public class EconomyTests : ClientTest
     }
 
     [Fact]
+    public void FreeDrawsComeWhenTheirCountdownsRunOutOnTheOpenScreen()
+    {
+        MainTable main = PastFirstLevel("freed", "Freed", sp =>
+        {
+            sp.Player["free_gold_chouka_timer"] = 1.0;
+            sp.Package.Get<int[]>("items")[GamePlayer.ITEM_GOLD_ID - 1] = 5000;
+            sp.Package.Get<int[]>("items")[GamePlayer.ITEM_DIAMOND_ID - 1] = 100;
+        });
+        int cards = GamePlayer.LocalPlayer.Package.cards.Count;
+        Click(main.btns[3]);
+        GainCardPanel panel = Wait(() => GainCardPanel.Instance);
+        EngineLoop.Run(60);
+        // Too little gold to pay, but the countdown has run out: the draw is free.
+        Click(panel.gaincard[0]);
+        Click(Wait(() => PopGetRobotPanel2.Instance).btnback);
+
+        // The same with diamonds (a draw's reply reads the timers again, so in a new login).
+        lock (game.accounts)
+        {
+            game.accounts["freed"].Player["free_diamond_chouka_timer"] = 1.0;
+        }
+        NewClient();
+        LogIn("freed", "pw");
+        Click(Wait(() => MainTable.Instance).btns[3]);
+        panel = Wait(() => GainCardPanel.Instance);
+        EngineLoop.Run(60);
+        Click(panel.gaincard[2]);
+        Wait(() => PopGetRobotPanel2.Instance);
+        Assert.Equal(cards + 2, GamePlayer.LocalPlayer.Package.cards.Count);
+        Assert.Equal(5000, GamePlayer.LocalPlayer.gold);
+        Assert.Equal(100, GamePlayer.LocalPlayer.diamond);
+    }
+
+    [Fact]
     public void BuyPowerAndGold()
     {
         MainTable main = PastFirstLevel("buy", "Buy");
@@ -232,9 +266,13 @@ public class EconomyTests : ClientTest
         UIDiamondSystemPanel system = Wait(() => UIDiamondSystemPanel.Instance);
         Click(system.equipbreakupbtn);
         EquipBroken panel = Wait(() => EquipBroken.Instance);
-        // Equipment first, then crystals: two armors and one crystal chosen.
-        panel.fatheer.transform.GetChild(0).gameObject.SendMessage("OnClick");
-        panel.fatheer.transform.GetChild(0).gameObject.SendMessage("OnClick");
+        // Equipment first, then crystals: two armors chosen by holding the entry until all are
+        // chosen, and one crystal by a tap.
+        GameObject armor = panel.fatheer.transform.GetChild(0).gameObject;
+        armor.SendMessage("OnPress", true);
+        RunUntil(() => armor.GetComponent<EquipToBroken>().num.text == "2/2");
+        armor.SendMessage("OnPress", false);
+        armor.SendMessage("OnClick");
         panel.fatheer.transform.GetChild(1).gameObject.SendMessage("OnClick");
         int kn = 2 * DataSet.GetEquip(DataSet.GetItem(17).arg1).kn + DataSet.GetEquip(DataSet.GetItem(15).arg1).kn;
         Assert.Equal(string.Format(DataSet.text("ui_can_get_kn_1"), kn), panel.wouldgetdiamp.text);
