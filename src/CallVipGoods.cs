@@ -34,13 +34,14 @@ public class CallVipGoods : MonoBehaviour {
 		price.text = String.Format ("{0}",p);
     selloutmark.SetActive(sellout);
 		nu = num;
-		// The discount badge is only ever turned on here, so a reused row keeps its badge after
-		// the discount drops to 0.
+		// The discount badge shows only while the row's discount is above 0.
 		if(discount>0){
 			Rebate.SetActive(true);
 			rebateLable.text = String.Format (DataSet.text("UI_商品折扣"), discount);
 			Debug.Log (discount + "  打折个数");
 		}
+		else
+			Rebate.SetActive(false);
 
   }
 

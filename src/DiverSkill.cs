@@ -126,9 +126,7 @@ public class DiverSkill : MonoBehaviour
                 DataSet.GetSkill(skillid).distance_max +"\n";
             if(DataSet.GetSkill(skillid).cant_use_after_move>0)
                 str +=DataSet.text("client_gamecard_skill_18")+ "\n";
-            // Tests the same field as the previous check, so both lines appear together or not at
-            // all.
-            if(DataSet.GetSkill(skillid).cant_use_after_move>0)
+            if(DataSet.GetSkill(skillid).cant_counterattack>0)
                 str +=DataSet.text("client_gamecard_skill_19")+ "\n";
             
             #endregion
@@ -176,7 +174,7 @@ public class DiverSkill : MonoBehaviour
                 str += string.Format( DataSet.text("client_gamecard_skill_33"), (int)(DataSet.GetSkill(skillid).prob1*100)) + 
                 DataSet.GetState(DataSet.GetSkill(skillid).statePlus1).name+":" + DataSet.GetState(DataSet.GetSkill(skillid).statePlus1).description+"\n";
             if(DataSet.GetSkill(skillid).statePlus2 != 0)
-                str += string.Format( DataSet.text("client_gamecard_skill_34"), (int)(DataSet.GetSkill(skillid).prob1*100)) + 
+                str += string.Format( DataSet.text("client_gamecard_skill_34"), (int)(DataSet.GetSkill(skillid).prob2*100)) + 
                 DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).name+":" + DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).description+"\n";
             #endregion
             // The tip is anchored at the pressed button's world-space origin.

@@ -1282,7 +1282,7 @@ public class GameCard : NetObject,IBattler
         }
         if (_skill.statePlus2() != 0)
         {
-            info += string.Format(DataSet.text("client_gamecard_skill_34"), (int)(_skill.prob1() * 100)) + DataSet.GetState(_skill.statePlus2()).name
+            info += string.Format(DataSet.text("client_gamecard_skill_34"), (int)(_skill.prob2() * 100)) + DataSet.GetState(_skill.statePlus2()).name
                 + ":" + DataSet.GetState(_skill.statePlus2()).description + "\n";
         }
         return info;

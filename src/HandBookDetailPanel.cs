@@ -40,7 +40,7 @@ public class HandBookDetailPanel : MonoBehaviour
 
     /// <summary>
     /// Sets c_id before instantiating because Awake reads it during AddChild. If an instance
-    /// already exists it is returned as is, so a new id is stored but not shown until that panel is
+    /// already exists it is returned as is, still showing its own card, cc, until that panel is
     /// closed and reopened.
     /// </summary>
     public static HandBookDetailPanel Open (int id)
@@ -252,36 +252,36 @@ public class HandBookDetailPanel : MonoBehaviour
     }
     
     /// <summary>
-    /// The skill id is read again from DataSet on each press, from c_id rather than from cc.
+    /// The skill id is read on each press from cc, the card the panel shows.
     /// </summary>
     public void Onsskill1(GameObject go,bool b)
     {
-        Showbubble(0,b,DataSet.GetDriver (DataSet.GetCard(c_id).driver_id).skill1);
+        Showbubble(0,b,DataSet.GetDriver (cc.driver_id).skill1);
     }
     
     public void Onsskill2(GameObject go,bool b)
     {
-        Showbubble(1,b,DataSet.GetDriver (DataSet.GetCard(c_id).driver_id).skill2);
+        Showbubble(1,b,DataSet.GetDriver (cc.driver_id).skill2);
     }
     
     public void Onsskill3(GameObject go,bool b)
     {
-        Showbubble(2,b,DataSet.GetDriver (DataSet.GetCard(c_id).driver_id).skill3);
+        Showbubble(2,b,DataSet.GetDriver (cc.driver_id).skill3);
     }
     
     public void Onwskill1(GameObject go,bool b)
     {
-        Showbubble(3,b,DataSet.GetCard(c_id).attackSkill);
+        Showbubble(3,b,cc.attackSkill);
     }
     
     public void Onwskill2(GameObject go,bool b)
     {
-        Showbubble(4,b,DataSet.GetCard(c_id).skill1);
+        Showbubble(4,b,cc.skill1);
     }
     
     public void Onwskill3(GameObject go,bool b)
     {
-        Showbubble(5,b,DataSet.GetCard(c_id).skill2);
+        Showbubble(5,b,cc.skill2);
     }
     
     
@@ -356,7 +356,7 @@ public class HandBookDetailPanel : MonoBehaviour
                 tipdesc = tipdesc + DataSet.text("client_gamecard_skill_18") + "\n";
             }
             
-            if(DataSet.GetSkill(skillid).cant_use_after_move>0)
+            if(DataSet.GetSkill(skillid).cant_counterattack>0)
             {
                 tipdesc = tipdesc + DataSet.text("client_gamecard_skill_19") + "\n";
             }
@@ -442,7 +442,7 @@ public class HandBookDetailPanel : MonoBehaviour
             
             if(DataSet.GetSkill(skillid).statePlus2 != 0)
             {
-                tipdesc = tipdesc+(string.Format(DataSet.text("client_gamecard_skill_34"),(int)(DataSet.GetSkill(skillid).prob1*100))) + DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).name+":"+DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).description+"\n";
+                tipdesc = tipdesc+(string.Format(DataSet.text("client_gamecard_skill_34"),(int)(DataSet.GetSkill(skillid).prob2*100))) + DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).name+":"+DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).description+"\n";
                 
             }
             
@@ -461,9 +461,11 @@ public class HandBookDetailPanel : MonoBehaviour
     
     
     /// <summary>
-    /// Clears the static reference if the panel is destroyed by any path other than Close.
+    /// Clears the static reference if the panel is destroyed by any path other than Close, unless
+    /// it already refers to a newer panel.
     /// </summary>
     void OnDestroy(){
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
     }
 }

@@ -107,7 +107,7 @@ public class HandBookSkill {
 				tipdesc = tipdesc + DataSet.text("client_gamecard_skill_18") + "\n";
 			}
 			
-			if(DataSet.GetSkill(skillid).cant_use_after_move>0)
+			if(DataSet.GetSkill(skillid).cant_counterattack>0)
 			{
 				tipdesc = tipdesc + DataSet.text("client_gamecard_skill_19") + "\n";
 			}
@@ -193,7 +193,7 @@ public class HandBookSkill {
 			
 			if(DataSet.GetSkill(skillid).statePlus2 != 0)
 			{
-				tipdesc = tipdesc+(string.Format(DataSet.text("client_gamecard_skill_34"),(int)(DataSet.GetSkill(skillid).prob1*100))) + DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).name+":"+DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).description+"\n";
+				tipdesc = tipdesc+(string.Format(DataSet.text("client_gamecard_skill_34"),(int)(DataSet.GetSkill(skillid).prob2*100))) + DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).name+":"+DataSet.GetState(DataSet.GetSkill(skillid).statePlus2).description+"\n";
 				
 			}
 			

@@ -105,8 +105,9 @@ public class RobotUpLvPanel : MonoBehaviour {
 					EatEnd();
 				}
 				// Advances by a fixed step rather than resetting, so a slow frame can make the
-				// next frames each spend one item to catch up.
-				toltime = toltime + 0.2f;
+				// next frames each spend one item to catch up. A hold that ended keeps EatEnd's 0.
+				else
+					toltime = toltime + 0.2f;
 			}
 		}
 	}

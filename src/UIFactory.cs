@@ -715,9 +715,14 @@ public class UIFactory : MonoBehaviour
         if (onekeytensweep)
         {
             int backCount = GamePlayer.LocalPlayer.Package.ItemNumber(41);
+            // A failed sweep shows its error instead of a gain, and still counts toward the batch.
             // If Open returns null, it is called a second time and the panel from that call is
             // used.
-            if (PopQuickBattleGainPanel.Open() != null)
+            if (!string.IsNullOrEmpty(ack.result))
+            {
+                UIDialog.Open(DataSet.GetErrorString(ack.result));
+            }
+            else if (PopQuickBattleGainPanel.Open() != null)
             {
                 PopQuickBattleGainPanel.Instance.TenBattleShow(ack.items, ack.ext_items, ack.exp, ack.gold,quicktime);
             }

@@ -99,9 +99,8 @@ public class UILaboratory : MonoBehaviour {
 		}
 		else
 		{
-			// Same rule as Start but with a hard-coded suffix, so a different string from Start's
-			// localized one can make the first refresh shake even when the amount has not changed.
-			golddisplay = GamePlayer.LocalPlayer.gold / 10000 + "万";
+			// Same rule and localized text as Start, so the shake plays only when the amount changes.
+			golddisplay = string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
 		}
 		// Compares the new text with the shown text before assigning, so the shake only plays when
 		// the displayed value changes.
@@ -744,14 +743,13 @@ public class UILaboratory : MonoBehaviour {
 		GamePlayer.Msg_s2c_UseItemAck ack = msg.BodyToObject<GamePlayer.Msg_s2c_UseItemAck>();
 		if (ack.result == 1)
 		{
-			// isbox suppresses the success dialog for one reply, and is cleared after it.
+			// isbox suppresses the success dialog for one reply, and is cleared after any reply.
 			if (!isbox)
 			{
 				UIDialog.Open( DataSet.text("ui_use_success"));
 			}
 
 			FrushProps();
-			isbox = false;
 		}
 		else if (ack.result == -1)
 		{
@@ -765,6 +763,7 @@ public class UILaboratory : MonoBehaviour {
 		{
 			UIDialog.Open("错误的道具id");
 		}
+		isbox = false;
 	}
 	//出售物品相应
 	public void OnSellItemAck(Msg msg)
@@ -834,7 +833,12 @@ public class UILaboratory : MonoBehaviour {
 		{
 			int one = GamePlayer.LocalPlayer.Package.ItemNumber(41);
 
-			if(PopQuickBattleGainPanel.Open () != null)
+			// A failed sweep shows its error instead of a gain, and still counts toward the batch.
+			if (!string.IsNullOrEmpty(ack.result))
+			{
+				UIDialog.Open(DataSet.GetErrorString(ack.result));
+			}
+			else if(PopQuickBattleGainPanel.Open () != null)
 			{
 				PopQuickBattleGainPanel.Instance.TenBattleShow(ack.items,ack.ext_items, ack.exp, ack.gold, quicktime);
 			}
