@@ -603,6 +603,11 @@ public abstract class GameBattler:GameActor
 			_moveEnd = false;
 			
 			UpdateState();
+			// A state tick that killed the battler has reported its death: nothing more is added.
+			if ( hp == 0)
+			{
+				return;
+			}
 	
 			rage += DataSet.world.battler_default_get_rage;
 			
@@ -1724,7 +1729,7 @@ public abstract class GameBattler:GameActor
                                 if (b)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
-                                    return (int)(this.base_pdef() + DataSet.world.local_battle_buff[j].value * 10000);
+                                    return (int)(DataSet.world.local_battle_buff[j].value * 10000);
                                 }
                                 
                             }
@@ -1733,7 +1738,7 @@ public abstract class GameBattler:GameActor
                                 if (c)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
-                                    return (int)(this.base_mdef() + DataSet.world.local_battle_buff[j].value * 10000);
+                                    return (int)(DataSet.world.local_battle_buff[j].value * 10000);
                                 }
                                 
                             }

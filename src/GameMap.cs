@@ -66,8 +66,7 @@ public abstract class GameMap : ObjectBase
 
     /// <summary>
     /// Pausing sets the time scale to zero after storing the old scale, and resuming puts that
-    /// scale back. Setting pause to true twice stores 0, so the next resume would leave the game
-    /// frozen.
+    /// scale back. A pause while paused keeps the scale stored by the first.
     /// </summary>
     public bool pause
     {
@@ -77,11 +76,15 @@ public abstract class GameMap : ObjectBase
         }
         set
         {
+            bool paused = _pause;
             _pause = value;
 
             if (_pause)
             {
-                lastTimeScale = Time.timeScale;
+                if (!paused)
+                {
+                    lastTimeScale = Time.timeScale;
+                }
                 Time.timeScale = 0;
             }
             else
@@ -229,12 +232,16 @@ public abstract class GameMap : ObjectBase
     {
         if(_pa==null && actions.Count>0)
         {
-            // If the action type has no player, createPlayAction returns null. This branch then
-            // runs again on the next frame, and OnPlayActionStart is called again for the same
-            // action.
+            // If the action type has no player, createPlayAction returns null, and the action ends
+            // at once.
             _pa = createPlayAction(actions[0]);
 
             OnPlayActionStart(actions[0]);
+            if (_pa == null)
+            {
+                OnPlayActionEnd(actions[0]);
+                actions.RemoveAt(0);
+            }
         }
         if (_pa != null)
         {
@@ -470,9 +477,8 @@ public abstract class GameMap : ObjectBase
     }
 
     /// <summary>
-    /// An unknown type gives null, and SerializeVideo adds that null to the queue as it is.
-    /// AddState and RemoveState can be loaded here even though createPlayAction has no player for
-    /// them.
+    /// An unknown type gives null, which SerializeVideo leaves out of the queue. AddState and
+    /// RemoveState can be loaded here even though createPlayAction has no player for them.
     /// </summary>
     protected battle.Action LoadAction(Document.SNode node)
     { 
@@ -524,7 +530,9 @@ public abstract class GameMap : ObjectBase
             this.actions = new List<battle.Action>();
             for(int i= 0;i<w.Length;i++)
             {
-                this.actions.Add(LoadAction(w[i]));
+                battle.Action ac = LoadAction(w[i]);
+                if (ac != null)
+                    this.actions.Add(ac);
             }
         }
         else

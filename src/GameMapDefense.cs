@@ -46,9 +46,9 @@ public class GameMapDefense : GameMapHand
     {
         get
         {
-            // Returns the group numbered ENEMY_GROUP, and the squad's characters are created in
-            // that same group, so the local player's units sit in group 1 while group 0 is counted
-            // as the other side by Judge.
+            // GetGroup takes the 1-based id, so this is the first group made, the player's (group_id
+            // PLAYER_GROUP); the squad's characters are created in it, and Judge counts them by that
+            // group_id.
             return GetGroup(ENEMY_GROUP);
         }
     }

@@ -131,8 +131,8 @@ public abstract class GameMapHand : GameMap
     }
 
     /// <summary>
-    /// Cycles to the next battler of the current camp after current that has not ended its action,
-    /// wrapping round the actor list; does nothing outside the local side's turn.
+    /// Cycles to the next living battler of the current camp after current that has not ended its
+    /// action, wrapping round the actor list; does nothing outside the local side's turn.
     /// </summary>
     public void ChangeCard(GameBattler current)
     {
@@ -143,9 +143,9 @@ public abstract class GameMapHand : GameMap
 		int idx = 0;
 		if (current != null)
 		{
-			// IndexOf returns -1 for a current that is not in the list; the loop then starts at -1
-			// and the first index, -1 % Count, is negative.
-			idx = aStar._actors.IndexOf(current);
+			// IndexOf returns -1 for a current that is not in the list; the scan then starts at the
+			// front.
+			idx = Mathf.Max(0, aStar._actors.IndexOf(current));
 		}
         
 		for (int i = idx; i < idx + aStar._actors.Count; i++)
@@ -153,7 +153,7 @@ public abstract class GameMapHand : GameMap
 			// The cast yields null for non-battler actors, and bt.actionEnd would then throw, so
 			// the list is expected to hold only battlers here.
 			GameBattler bt = aStar._actors[i%aStar._actors.Count] as GameBattler;
-			if ((bt != current) && !bt.actionEnd && bt.group.id == PlayCamp)
+			if ((bt != current) && !bt.actionEnd && bt.group.id == PlayCamp && bt.hp > 0)
 			{
 				target = bt;
 				break;
@@ -619,9 +619,7 @@ public abstract class GameMapHand : GameMap
         {
             if (onUnSelectSkill != null)
             {
-                // _selectedSkill is already null here, so listeners get null rather than the skill
-                // that was dropped.
-                onUnSelectSkill(_selectedSkill);
+                onUnSelectSkill(preSkill);
             }
         }
     }

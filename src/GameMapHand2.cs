@@ -17,7 +17,6 @@ public abstract class GameMapHand2 : GameMapHand
 		get { return  _action_battler; }
 		set 
 		{ 
-			_action_battler = value;
             _actionStep = ActionStep.eAS_None;
             ClearPath();
             ClearRange();
@@ -49,9 +48,8 @@ public abstract class GameMapHand2 : GameMapHand
             {
                 GameBattler b1 = (GameBattler)o1;
                 GameBattler b2 = (GameBattler)o2;
-                // Never returns 0 for two battlers, even for equal speeds, so battlers are sorted
-                // by ascending speed and equal speeds end in no set order.
-                return b1.speed() >= b2.speed() ? 1 : -1;
+                // Battlers are sorted by ascending speed; equal speeds end in no set order.
+                return b1.speed().CompareTo(b2.speed());
             }
             return 0;
         });

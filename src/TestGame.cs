@@ -325,6 +325,11 @@ public class TestGameBattler : GameBattler
 					anim.SetFloat("speed", 1f);
 				}
 			}
+			else
+			{
+				// A move of no steps holds only the current cell: it ends at once.
+				Path.Clear();
+			}
 			
 			if(Path.Count == 0)
 			{
@@ -339,6 +344,10 @@ public class TestGameBattler : GameBattler
 
 	public override void ActionAnimation(string name)
 	{
+		if(anim == null)
+		{
+			return;
+		}
 		if(name.Contains("attack"))
 		{
 			anim.Play(anim_attack);
@@ -363,7 +372,10 @@ public class TestGameBattler : GameBattler
 
 	public override void SetEvaState(bool evaState)
 	{
-		anim.SetBool("eva", evaState);
+		if(anim != null)
+		{
+			anim.SetBool("eva", evaState);
+		}
 	}
 
 	public void Attack(GameBattler targetEnemy,  Skill skill)

@@ -231,6 +231,11 @@ public class UIPanelAction : MonoBehaviour {
         GameMapHand map = GameMap.Instance as GameMapHand;
         if (map != null)
         {
+            // Disabled buttons still receive clicks, so the enabled check is made here.
+            if (go.GetComponent<UIImageButton2>().isEnabled == false)
+            {
+                return;
+            }
             map.OnMove();
 			Grid.gameObject.SetActive (false);
             // Subscribing adds a handler each click, so repeated clicks before onMoveEnd fires
@@ -267,7 +272,11 @@ public class UIPanelAction : MonoBehaviour {
             skillPrefab[2].Init(_battler, _battler.skill2());
 
 		    // A new UIGrid child is added to the clicked button on every click and is kept in
-		    // subMenu.
+		    // subMenu; the previous one is destroyed.
+		    if (subMenu != null)
+		    {
+		        Destroy(subMenu.gameObject);
+		    }
 		    subMenu = NGUITools.AddChild<UIGrid>(go);
             subMenu.transform.localPosition += new Vector3(200, 0, 0);
             subMenu.arrangement = UIGrid.Arrangement.Vertical;

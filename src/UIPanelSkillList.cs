@@ -25,6 +25,7 @@ public class UIPanelSkillList : MonoBehaviour {
             {
                 _battler.onMoveEnd -= this.OnBattlerMoveEnd;
                 _battler.onSkillEnd -= this.OnBattlerSkillEnd;
+                _battler.onBackEnd -= this.OnBackEnd;
             }
             _battler = value;
             InitSkillList();
@@ -129,17 +130,19 @@ public class UIPanelSkillList : MonoBehaviour {
             return;
         }
 
-        // Here the battler is cleared but the panel stays in whatever active state it had; no
-        // events are hooked.
+        // A battler of another side, or one that has acted, clears the battler and hides the
+        // panel; no events are hooked.
         if (battler.group != mp.LocalPlayerGroup)
         {
             _battler = null;
+            gameObject.SetActive(false);
             return;
         }
 
         if (_battler.actionEnd)
         {
             _battler = null;
+            gameObject.SetActive(false);
             return;
         }
 
@@ -279,7 +282,7 @@ public class UIPanelSkillList : MonoBehaviour {
             foreach (var btn in mp.aStar.actors)
             {
                 var actor = btn as GameBattler;
-                if (actor != null)
+                if (actor != null && actor.group == mp.LocalPlayerGroup)
                 {
                     if (!actor.actionEnd)
                     {

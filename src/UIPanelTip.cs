@@ -189,16 +189,13 @@ public class UIPanelTip : MonoBehaviour
             firstmin++;
         }
         int j = 0;
-        // Diagonal cells with both i and k at least 1 and i+k < max, mirrored into all four
-        // quadrants; both skip checks need a zero index, which the loop bounds never reach, so
-        // they never fire.
+        // Diagonal cells with both i and k at least 1 and i+k <= max, mirrored into all four
+        // quadrants; cells closer than min (i+k < min) are skipped.
         for (int i = 1; i < max; i++)
         {
             for (int k = 1; k < max - j; k++)
             {
-                if (i < min && k == 0)
-                    continue;
-                if (i == 0 && k < min)
+                if (i + k < min)
                     continue;
                 lp.Add(new Position(i, k));
                 lp.Add(new Position(-i, k));

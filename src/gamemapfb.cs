@@ -584,6 +584,7 @@ public partial class GameMapFB : GameMapHand
 		if(_levelId == 1 && GamePlayer.LocalPlayer.score[_levelId - 1] == 0)
 		{
 			GamePlayer.Msg_c2s_PassLevel msg_PassLevel = new GamePlayer.Msg_c2s_PassLevel();
+			msg_PassLevel.level_id = _levelId;
 			msg_PassLevel.result = true;
 			msg_PassLevel.star = 1;
 			msg_PassLevel.kills = kills;
@@ -592,6 +593,7 @@ public partial class GameMapFB : GameMapHand
 		}
 		
 		GamePlayer.Msg_c2s_PassLevel msg_PassLevel2 = new GamePlayer.Msg_c2s_PassLevel();
+		msg_PassLevel2.level_id = _levelId;
 		msg_PassLevel2.result = false;
 		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel2);
 	}

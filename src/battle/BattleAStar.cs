@@ -64,14 +64,16 @@ namespace battle
 			List<GameActor> targetActors = FindActor(tx, ty);
 			// Actors on the target cell are made passable only for this search so A* can end
 			// there, then restored.
+			bool[] passable = new bool[targetActors.Count];
 			for (int i = 0; i < targetActors.Count; i++)
 			{
+				passable[i] = targetActors[i].passable;
 				targetActors[i].passable = true;
 			}
 			List<Node> pathList = AStar(x, y, tx, ty);
 			for (int i = 0; i < targetActors.Count; i++)
 			{
-				targetActors[i].passable = false;
+				targetActors[i].passable = passable[i];
 			}
 
 			if (pathList != null)

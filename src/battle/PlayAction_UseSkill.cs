@@ -111,9 +111,9 @@ namespace battle
             if (skill == null)
             {
                 Debug.LogError("not skill for " + _skillResult.skillId);
-                // With no skill config, playback jumps to the post-skill wait, and cleanup then
-                // runs through the normal end path.
-                _step = Step.eStep_PostSkill;
+                // With no skill config, Update runs OnEndSkill on the next frame and finishes the
+                // action, as for a missing user.
+                _initFailed = true;
                 return;
             }
             user = _manager.FindBattler(_skillResult.user);
@@ -516,7 +516,11 @@ namespace battle
 
             var effect = this.effect;
             if (effect == null)
+            {
+                // A counterattack with no effect still restores what the attack hid.
+                OnEndSkill();
                 return true;
+            }
             switch (_step)
             {
                 case Step.eStep_CameraAnim:
