@@ -93,9 +93,34 @@ public class PvpTests : ClientTest
             Transform record = jjc.recordGrid.transform.GetChild(1);
             Assert.Equal("Bob", record.Find("Attacker").GetComponent<UILabel>().text);
             Assert.Equal("1", record.Find("Shift").GetComponent<UILabel>().text);
+            // The videos also hold a state added and a type unknown, which no player plays, a
+            // skill with no config, and a last strike countered by a skill with no effect: the
+            // replay plays past them to its end, and the level shows again.
+            lock (game.accounts)
+            {
+                ServerPlayer sp = game.accounts["ann"];
+                foreach (long id in sp.Get(sp.Player.Link("ArenaMember")).Get<long[]>("logs"))
+                {
+                    Dictionary<string, object> video = (Dictionary<string, object>)fastJSON.JSON.Parse(sp.Get(id).Get<string>("video"));
+                    List<object> actions = (List<object>)video["actions"];
+                    Dictionary<string, object> strike = (Dictionary<string, object>)actions[actions.Count - 2];
+                    Dictionary<string, object> counter = new Dictionary<string, object>((Dictionary<string, object>)strike["attack"]);
+                    counter["skillId"] = 11;
+                    counter["damages"] = new List<object>();
+                    strike["counterattack"] = counter;
+                    actions.InsertRange(0, new object[]
+                    {
+                        new Dictionary<string, object> { { "type", (int)battle.ActionType.AddState }, { "target", strike["user"] }, { "stateId", 1 } },
+                        new Dictionary<string, object> { { "type", 99 } },
+                        new Dictionary<string, object> { { "type", 0 }, { "user", strike["user"] }, { "attack", new Dictionary<string, object> { { "skillId", 99 }, { "user", strike["user"] } } } },
+                    });
+                    sp.Get(id)["video"] = fastJSON.JSON.ToJSON(video);
+                }
+            }
             Click(record.Find("Replay"));
             RunUntil(() => Active(UIPanelBattleVideo.Instance), 3000);
             EngineLoop.Step();
+            Assert.True(Level.Instance.gameObject.activeSelf);
             Assert.Equal("Bob", UIPanelBattleVideo.Instance.labelAttackerName.text);
             Assert.Equal("Ann", UIPanelBattleVideo.Instance.labelTargetName.text);
             Assert.False(Active(UIPanelBattleFailed.Instance));
