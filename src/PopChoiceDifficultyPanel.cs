@@ -80,6 +80,12 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
             }
         }
         UpdateBuyCount();
+        // A button locked on an earlier opening opens again once its level is reached.
+        for (int a = 0; a < 4; a++)
+        {
+            difficultybtn[a].isEnabled = true;
+            difficultybtn[a].transform.Find("Background").GetComponent<UISprite>().color = Color.white;
+        }
         // Each pass disables every button whose unlock level is above the player level, e.g.
         // levels 10/20/30/40 at level 25 leave buttons 0 and 1 enabled; the result is the same on
         // every pass.
@@ -176,7 +182,11 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
         UICarbon.Instance.UpdateMoney();
 
         //TalkingData 逆袭副本购买
-        TDGAItem.OnPurchase(string.Format("购买逆袭副本"), 1, nxfbcost);
+        // Logged only for a purchase the server confirmed, not for an opening of the panel.
+        if (nxfbcost != 0)
+        {
+            TDGAItem.OnPurchase(string.Format("购买逆袭副本"), 1, nxfbcost);
+        }
         nxfbcost = 0;
     }
 
@@ -199,6 +209,8 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
         }
         else
         {
+            // A refused purchase is not logged at the next opening either.
+            nxfbcost = 0;
             UIDialog.Open(DataSet.GetErrorString(ack.error), null, null);
         }
     }

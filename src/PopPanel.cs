@@ -178,7 +178,8 @@ public class PopPanel : MonoBehaviour
 		} else if (DataSet.GetEquip(DataSet.GetItem (a).arg1).level > DataSet.GetEquip(DataSet.GetItem (b).arg1).level) {
 			return 1;
 		} else if (DataSet.GetEquip(DataSet.GetItem (a).arg1).level == DataSet.GetEquip(DataSet.GetItem (b).arg1).level) {
-			return 0;
+			// Equal levels keep the quality order, which the unstable sort would lose.
+			return sorttype(a, b);
 		}
 		
 		return 0;
@@ -659,7 +660,9 @@ public class PopPanel : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		Instance = null;
+		// The panel Open closed in the frame it made another must not forget the new one.
+		if (Instance == this)
+			Instance = null;
 	}
 
 

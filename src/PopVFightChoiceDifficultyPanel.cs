@@ -71,7 +71,9 @@ public class PopVFightChoiceDifficultyPanel : MonoBehaviour
         {
             UIMainPanelMove.Instance.PopPosition();
         }
-        Instance = null;
+        // The panel Open closed in the frame it made another must not forget the new one.
+        if (Instance == this)
+            Instance = null;
     }
 
     public static PopVFightChoiceDifficultyPanel Open()

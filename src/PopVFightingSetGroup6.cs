@@ -56,7 +56,9 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 		if(MapInfo.Info.cards[5]!=0){
 			robotset[5].isEnabled=false;
 			rtid[5]=MapInfo.Info.cards[5];
+			// A borrowed mech is a member's CardInfo, not a local GameCard: it keeps the caller's name.
 			GameCard bcard=ObjectManager.Find<GameCard>(rtid[5]);
+			if(bcard!=null)
       rtname[5]=bcard.GetName();
 		}
 
@@ -330,6 +332,8 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
     for (int i = 0; i < 5; i++) {
       GameCard card = ObjectManager.Find<GameCard>(rtid[i]);
       if (card != null) {
+        // The star of the slot's previous mech goes before the new one's shows.
+        SetAllStarHide(i);
         Starset(i,card);
       } else {
         SetAllStarHide(i);

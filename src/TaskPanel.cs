@@ -83,12 +83,16 @@ public class TaskPanel : MonoBehaviour
 
     void Update()
     {
-        // The flag is set by OnTaskListAck; the list is rebuilt here on the next frame, and any
-        // pending level-up popup is shown only after a task list has arrived.
+        // The flag is set by OnTaskListAck; the shown tab's list, once it has come, is rebuilt here
+        // on the next frame, and any pending level-up popup is shown only after a task list has
+        // arrived.
         if (regettask)
         {
             regettask = false;
-            CreatList(tasklist[ty]);
+            if (tasklist[ty] != null)
+            {
+                CreatList(tasklist[ty]);
+            }
             if (LocalPlayer.last_level != 0)
             {
                 LevelupControl.Open();

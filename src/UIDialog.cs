@@ -41,9 +41,8 @@ public class UIDialog : MonoBehaviour
     {
         if (counterstart)
         {
-            // Uses the fixed timestep rather than frame time, so the count follows the physics
-            // step length, not real time.
-            time -= Time.fixedDeltaTime;
+            // Counts real seconds, which run on while the map's pause holds the time scale at 0.
+            time -= RealTime.deltaTime;
             if (time >= 0)
             {
                 counter.gameObject.SetActive(true);
@@ -67,6 +66,8 @@ public class UIDialog : MonoBehaviour
     {
         labelText.text = text;
         onBtnClick = click;
+        // A click on the dialog itself closes it only while it has no buttons.
+        UIEventListener.Get(gameObject).onClick = null;
         // Old buttons are removed before new ones are added. Destroy is deferred, so the old
         // children stay until the end of the frame.
         for (int i = 0; i < btnRoot.transform.childCount; i++)

@@ -82,7 +82,9 @@ public class UIMercenaryList : MonoBehaviour {
 	{
 
 
-		// Takes the active toggle of group 1, so the mercenary toggles must use that group.
-		return UIToggle.GetActiveToggle(1).GetComponent<UIMercenary>();
+		// Takes the active toggle of group 1, so the mercenary toggles must use that group; with
+		// none active, nothing is selected.
+		UIToggle toggle = UIToggle.GetActiveToggle(1);
+		return toggle != null ? toggle.GetComponent<UIMercenary>() : null;
 	}
 }

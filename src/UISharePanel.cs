@@ -126,15 +126,18 @@ public class UISharePanel : MonoBehaviour {
     {
         Engine.HideWaitingUI();
 
-        // Replies are told apart by the show type of their first task; an empty task array would
-        // throw on ack.task[0].
+        // Replies are told apart by their show type; an empty share-zone list leaves the task as it
+        // is.
         GamePlayer.Msg_s2c_GetTaskListAck ack = msg.BodyToObject<GamePlayer.Msg_s2c_GetTaskListAck>();
 
-        if (DataSet.GetTask(ack.task[0].id).showType == (int)Task.showType_enum.AppStore)
+        if (ack.show_type == (int)Task.showType_enum.AppStore)
         {
-            taskShareZone.Init(ack.task[0]);
+            if (ack.task.Length > 0)
+            {
+                taskShareZone.Init(ack.task[0]);
 
-            btnShareZone.isEnabled = ack.task[0].state == 0;
+                btnShareZone.isEnabled = ack.task[0].state == 0;
+            }
         }
         else
         {

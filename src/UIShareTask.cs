@@ -46,6 +46,7 @@ public class UIShareTask : MonoBehaviour
 
         // labelNum must have at least as many entries as needNum; a need of zero hides its
         // counter.
+        bool done = true;
         for (int i = 0; i < taskData.needNum.Length; i++)
         {
             if (taskData.needNum[i] > 0)
@@ -53,15 +54,16 @@ public class UIShareTask : MonoBehaviour
                 labelNum[i].gameObject.SetActive(true);
                 labelNum[i].text = taskState.param[i] + "/" + taskData.needNum[i];
 
-                // Each counted requirement overwrites the wait/success toggles, so the last
-                // positive requirement decides which one shows.
-                if (taskState.param[i] >= taskData.needNum[i])
+                // Success shows only while every positive requirement so far is met; one unmet
+                // requirement keeps the wait toggle.
+                if (done && taskState.param[i] >= taskData.needNum[i])
                 {
                     toggleWait.gameObject.SetActive(false);
                     toggleSuccess.gameObject.SetActive(true);
                 }
                 else
                 {
+                    done = false;
                     toggleWait.gameObject.SetActive(true);
                     toggleSuccess.gameObject.SetActive(false);
                 }

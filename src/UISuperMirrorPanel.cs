@@ -298,16 +298,19 @@ public class UISuperMirrorPanel : MonoBehaviour {
         return ListStr;
     }
     /// <summary>
-    /// Recomputes all buttons and labels; buttons are only ever disabled here, except bless which
-    /// is re-enabled first.
+    /// Recomputes all buttons and labels; bless and fight are re-enabled first and quick battle
+    /// follows the bless level, then each is disabled where its conditions fail.
     /// </summary>
     public void SuperMirrorInfo()
     {
         ButtonDic.Clear();
         blessbtn.isEnabled = true;
-        // Blessing is only possible with cards, attempts left and no bless level set yet.
+        fightbtn.isEnabled = true;
+        UpSaoDangBtn();
+        // Blessing is only possible with cards, attempts left and no bless level set yet; quick
+        // battle needs the bless level, so a set one leaves it as UpSaoDangBtn put it.
         if (supercardnum == 0 || GamePlayer.LocalPlayer.mirrorSystem.battle_left_count == 0 || GamePlayer.LocalPlayer.mirrorSystem.bless_level!=0)
-        { blessbtn.isEnabled = false; SaoDangBtn.isEnabled = false;}
+        { blessbtn.isEnabled = false; }
 
         // mirrorid 0 means no challenge is selected, so fight and drop previews stay off.
         if (supercardnum == 0 || GamePlayer.LocalPlayer.mirrorSystem.battle_left_count == 0 || mirrorid == 0)

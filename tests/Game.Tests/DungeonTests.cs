@@ -66,6 +66,8 @@ public class DungeonTests : ClientTest
         MainTable main = PastFirstLevel("ada", "ada", sp =>
         {
             sp.Player["level"] = 2;
+            // The battle's and the sweep's exp, 40 each, reach level 3 (200).
+            sp.Player["exp"] = 120;
             SetItem(sp, 41, 1);
         });
         GamePlayer p = GamePlayer.LocalPlayer;
@@ -104,9 +106,16 @@ public class DungeonTests : ClientTest
         PopQuickBattleGainPanel gain = Wait(() => PopQuickBattleGainPanel.Instance);
         Assert.Equal("X40", gain.sweeplist.rewardsexp.text);
         RunUntil(() => p.Package.ItemNumber(41) == 0);
-        Assert.Equal(exp + 40, p.exp);
+        Assert.Equal(exp + 40 - 200, p.exp);
+        Assert.Equal(3, p.level);
         Assert.Equal(2, p.activity_battle_count[0]);
         Assert.Equal("X 0", panel.transform.Find("Saodangquan/QuickAttack/Label").GetComponent<UILabel>().text);
+
+        // Opened again, the dungeon's difficulties of level 3 are open.
+        Click(gain.btnback);
+        Click(panel.backbtn);
+        panel = Row(1);
+        Assert.All(panel.difficultybtn, b => Assert.True(b.isEnabled));
     }
 
     [Fact]
@@ -281,10 +290,11 @@ public class DungeonTests : ClientTest
     /// <summary>
     /// The super mirror of a role owning a super robot (type 1, mirror level 1).
     /// </summary>
-    UISuperMirrorPanel Mirror(string account, int diamonds)
+    UISuperMirrorPanel Mirror(string account, int diamonds, System.Action<ServerPlayer> set = null)
     {
         PastFirstLevel(account, account, sp =>
         {
+            set?.Invoke(sp);
             ServerObject card = game.builder.Card(sp, 5);
             sp.Package["cards"] = new long[] { sp.Package.Get<long[]>("cards")[0], card.id };
             // The super robot fights first, with its own skills.
@@ -318,6 +328,8 @@ public class DungeonTests : ClientTest
         Assert.Equal(DataSet.text("ui_bless_success"), Dialog());
         Assert.Equal(1, ms.bless_level);
         Assert.Equal(90, GamePlayer.LocalPlayer.diamond);
+        // The bless level allows the quick battle.
+        Assert.True(mirror.SaoDangBtn.isEnabled);
 
         Click(mirror.buybtn);
         ClickDialog();
@@ -349,6 +361,18 @@ public class DungeonTests : ClientTest
         Assert.Equal(0, GamePlayer.LocalPlayer.Package.ItemNumber(41));
         Assert.Equal(2, ms.battle_left_count);
         Assert.Null(PopSetGroupPanel.Instance);
+    }
+
+    [Fact]
+    public void SuperMirrorWithNoBattlesLeftFightsOnceOneIsBought()
+    {
+        UISuperMirrorPanel mirror = Mirror("nia", 100, sp => sp.Get(sp.Player.Link("MirrorSystem"))["battle_left_count"] = 0);
+        Assert.False(mirror.fightbtn.isEnabled);
+        Click(mirror.buybtn);
+        ClickDialog();
+        Assert.Equal(DataSet.text("ui_bss"), Dialog());
+        Assert.Equal(1, GamePlayer.LocalPlayer.mirrorSystem.battle_left_count);
+        Assert.True(mirror.fightbtn.isEnabled);
     }
 
     [Fact]

@@ -191,6 +191,12 @@ public class FactoryTests : ClientTest
         Assert.Equal(DataSet.GetErrorString("error_equip_level"), UIDialog.Instance.labelText.text);
         Assert.Equal(0, factory.card.GetEquipID(1));
         Assert.Equal(1, ServerItem(49));
+
+        // Another slot tapped while the list is open opens its own list, which stays.
+        Click(panel.equipimage[0]);
+        EngineLoop.Step();
+        Assert.NotNull(PopPanel.Instance);
+        Assert.NotSame(pop, PopPanel.Instance);
     }
 
     RobotEvolvePanel Evolve(UIFactory factory)

@@ -466,7 +466,11 @@ public class PvpTests : ClientTest
             Assert.Equal(string.Empty, bob.Ask<GameUnion.Msg_s2c_SendMercenaryAck>(union, (int)GameUnion.MsgType.eMT_c2s_SendMercenary, lend).error);
             RunUntil(() => GameUnion.Instance != null);
 
+            // A second tap opens the difficulties anew, and they stay.
             Click(main.btns[5]);
+            Wait(() => PopVFightChoiceDifficultyPanel.Instance);
+            Click(main.btns[5]);
+            EngineLoop.Step();
             Click(Wait(() => PopVFightChoiceDifficultyPanel.Instance).dif[0]);
             UIVFighting vf = Wait(() => UIVFighting.Instance);
             Click(vf.btnSetGroup);
@@ -478,6 +482,15 @@ public class PvpTests : ClientTest
             Assert.Equal(bob.Team[0], team.rtid[5]);
             Click(team.confirm);
             Assert.Equal(bob.Team[0], MapInfo.Info.cards[5]);
+            // The team opens again with the lent robot in its slot, and closes.
+            EngineLoop.Step();
+            Click(vf.btnSetGroup);
+            team = Wait(() => PopVFightingSetGroup6.Instance);
+            Assert.False(team.robotset[5].isEnabled);
+            Assert.Equal(GamePlayer.LocalPlayer.Package.cards.Count, team.robotObj.Count);
+            Click(team.btnback);
+            EngineLoop.Step();
+            Assert.Null(PopVFightingSetGroup6.Instance);
 
             Click(vf.btnFight);
             GameMapDefense map = null;
