@@ -167,11 +167,11 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 
 	/// <summary>
 	/// Collects up to two stationed mechs per member and skips the local player by name. members
-	/// stays null until OnGetUnionMemberAck has run, so this must not be called before then.
+	/// stays null until OnGetUnionMemberAck has run; before then none are listed.
 	/// </summary>
 	public List<UnionRobot> GetAllBarracksRobots(){
 		List<UnionRobot> result=new List<UnionRobot>();
-		if(GameUnion.Instance!=null){
+		if(GameUnion.Instance!=null&&members!=null){
 			for (int i = 0; i < members.Length; i++) {
 				GameUnion.MemberInfo meb = members [i];
         if(meb.mercenary[0]!=null&&meb.pi.name!=GamePlayer.LocalPlayer.name){

@@ -475,6 +475,10 @@ public class PvpTests : ClientTest
             UIVFighting vf = Wait(() => UIVFighting.Instance);
             Click(vf.btnSetGroup);
             PopVFightingSetGroup6 team = Wait(() => PopVFightingSetGroup6.Instance);
+            // The union's tab before its members have come: slot 6 takes the pick, none listed yet.
+            Click(team.frirt);
+            Assert.True(team.robotset[5].isEnabled);
+            Assert.Empty(team.unionrobotObj);
             RunUntil(() => team.members != null);
             Click(team.frirt);
             Assert.Single(team.unionrobotObj);
