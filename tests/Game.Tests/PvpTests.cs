@@ -473,12 +473,17 @@ public class PvpTests : ClientTest
             EngineLoop.Step();
             Click(Wait(() => PopVFightChoiceDifficultyPanel.Instance).dif[0]);
             UIVFighting vf = Wait(() => UIVFighting.Instance);
-            Click(vf.btnSetGroup);
-            PopVFightingSetGroup6 team = Wait(() => PopVFightingSetGroup6.Instance);
-            // The union's tab before its members have come: slot 6 takes the pick, none listed yet.
-            Click(team.frirt);
-            Assert.True(team.robotset[5].isEnabled);
-            Assert.Empty(team.unionrobotObj);
+            PopVFightingSetGroup6 team;
+            // The union's tab before its members have come (the server held): slot 6 takes the
+            // pick, none listed yet.
+            lock (game.accounts)
+            {
+                Click(vf.btnSetGroup);
+                team = Wait(() => PopVFightingSetGroup6.Instance);
+                Click(team.frirt);
+                Assert.True(team.robotset[5].isEnabled);
+                Assert.Empty(team.unionrobotObj);
+            }
             RunUntil(() => team.members != null);
             Click(team.frirt);
             Assert.Single(team.unionrobotObj);
