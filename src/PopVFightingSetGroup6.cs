@@ -56,7 +56,9 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 		if(MapInfo.Info.cards[5]!=0){
 			robotset[5].isEnabled=false;
 			rtid[5]=MapInfo.Info.cards[5];
+			// A borrowed mech is a member's CardInfo, not a local GameCard: it keeps the caller's name.
 			GameCard bcard=ObjectManager.Find<GameCard>(rtid[5]);
+			if(bcard!=null)
       rtname[5]=bcard.GetName();
 		}
 
@@ -165,11 +167,11 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 
 	/// <summary>
 	/// Collects up to two stationed mechs per member and skips the local player by name. members
-	/// stays null until OnGetUnionMemberAck has run, so this must not be called before then.
+	/// stays null until OnGetUnionMemberAck has run; before then none are listed.
 	/// </summary>
 	public List<UnionRobot> GetAllBarracksRobots(){
 		List<UnionRobot> result=new List<UnionRobot>();
-		if(GameUnion.Instance!=null){
+		if(GameUnion.Instance!=null&&members!=null){
 			for (int i = 0; i < members.Length; i++) {
 				GameUnion.MemberInfo meb = members [i];
         if(meb.mercenary[0]!=null&&meb.pi.name!=GamePlayer.LocalPlayer.name){
@@ -330,6 +332,8 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
     for (int i = 0; i < 5; i++) {
       GameCard card = ObjectManager.Find<GameCard>(rtid[i]);
       if (card != null) {
+        // The star of the slot's previous mech goes before the new one's shows.
+        SetAllStarHide(i);
         Starset(i,card);
       } else {
         SetAllStarHide(i);
