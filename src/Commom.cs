@@ -9,48 +9,38 @@ public class Commom : MonoBehaviour
 	/// </summary>
 	public static string QtyMark(int c)
 	{
-		string text = string.Empty;
 		switch (c)
 		{
 		case 0:
-			text = "09说明界面_阶位C";
-            return text;
+			return "09说明界面_阶位C";
             case 1:
-			text = "09说明界面_阶位B";
-			return text;
+			return "09说明界面_阶位B";
 		case 2:
-            text = "09说明界面_阶位A";
-            return text;
+            return "09说明界面_阶位A";
 		case 3:
-            text = "09说明界面_阶位S";
-            return text;
+            return "09说明界面_阶位S";
 		case 4:
-            text = "09说明界面_阶位SS";
-            return text;
+            return "09说明界面_阶位SS";
         case 5:
-            text = "09说明界面_阶位SSS";
-            return text;
+            return "09说明界面_阶位SSS";
 		case 6:
-			text = "09说明界面_阶位4S";
-			return text;
+			return "09说明界面_阶位4S";
 		case 7:
-			text = "09说明界面_阶位5S";
-			return text;
+			return "09说明界面_阶位5S";
 		case 8:
-			text = "09说明界面_阶位max";
-			return text;
+			return "09说明界面_阶位max";
 		}
-		return text;
+		return string.Empty;
 	}
 
 	public static string TimesCounter(float t)
 	{
 		// Fractions are dropped and hours are not capped. For example, 3725.9 gives "01:02:05",
 		// and 360000 gives "100:00:00".
-		int num = (int)t / 3600;
-		int num2 = (int)t % 3600 / 60;
-		int num3 = (int)t % 3600 % 60;
-		return string.Format("{0:D2}:{1:D2}:{2:D2}", num, num2, num3);
+		int hours = (int)t / 3600;
+		int minutes = (int)t % 3600 / 60;
+		int seconds = (int)t % 3600 % 60;
+		return string.Format("{0:D2}:{1:D2}:{2:D2}", hours, minutes, seconds);
 	}
 
 	public static string GetDiamondValue(int itemId)
@@ -125,7 +115,7 @@ public class Commom : MonoBehaviour
         {
             UIFactory.Instance.spritemark[2].SetActive(true);
         }
-        bool b = false;
+        bool hasBetterEquip = false;
         // An empty slot (id 0) counts as level 0, so any usable candidate outranks it.
         int level = (c.GetEquipID(0) != 0) ? DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(0)).arg1).level : 0;
         int level2 = (c.GetEquipID(1) != 0) ? DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(1)).arg1).level : 0;
@@ -152,12 +142,12 @@ public class Commom : MonoBehaviour
                 {
                     if (DataSet.GetEquip(DataSet.GetItem(list[j]).arg1).level > array[i])
                     {
-                        b = true;
+                        hasBetterEquip = true;
                     }
                 }
             }
         }
-        if (b)
+        if (hasBetterEquip)
         {
             UIFactory.Instance.spritemark[3].SetActive(true);
         }
