@@ -245,7 +245,7 @@ public class GamePlayer : NetObject {
     }
 	public int kn {
 		get {
-			return Package.ItemNumber(ITEM_ID_KN);; 
+			return Package.ItemNumber(ITEM_ID_KN); 
 		}
 		set {
 			Package.items [ITEM_ID_PP]=value; 
@@ -405,7 +405,7 @@ public class GamePlayer : NetObject {
 
 	public override int GetClassType()
 	{
-		return 1;
+		return ClassType.GamePlayer;
 	}
 
 	public override void OnAddNetObject(Serialize s)
@@ -662,27 +662,27 @@ public class GamePlayer : NetObject {
 			break;
 		case MsgType.eMT_s2c_SyncExpLevel:
 		{
-			var m3 = msg.BodyToObject<Msg_s2c_SyncExpLevel>();
-			exp = m3.exp;
+			var m = msg.BodyToObject<Msg_s2c_SyncExpLevel>();
+			exp = m.exp;
 			// last_level is recorded only when it is 0. Several level-ups in a row therefore keep
 			// the level from before the first of them, until something else resets last_level to
 			// 0.
-			if (level != m3.level && last_level == 0)
+			if (level != m.level && last_level == 0)
 			{
 				last_level = level;
 			}
 			// exp and level are replaced outright by the server values, not added to.
-			level = m3.level;
+			level = m.level;
 			break;
 		}
 		case MsgType.eMT_s2c_SyncScore:
 		{
-			var m4 = msg.BodyToObject<Msg_s2c_SyncScore>();
+			var m = msg.BodyToObject<Msg_s2c_SyncScore>();
 			// The server sends level ids starting at 1. An id of 0, or one beyond the level table,
 			// throws.
-			score[m4.levelId - 1] = m4.score;
-			count[m4.levelId - 1] = m4.count;
-			level_reset_count[m4.levelId - 1] = m4.reset;
+			score[m.levelId - 1] = m.score;
+			count[m.levelId - 1] = m.count;
+			level_reset_count[m.levelId - 1] = m.reset;
 			break;
 		}
 
@@ -875,10 +875,10 @@ public class GamePlayer : NetObject {
 		{
 			// The battle result is passed only when the current map is a stage map. Otherwise it
 			// is dropped.
-			GameMapFB map2 = (GameMap.Instance as GameMapFB);
-			if (map2 != null)
+			GameMapFB map = (GameMap.Instance as GameMapFB);
+			if (map != null)
 			{
-				map2.OnBattleResultAck(msg);
+				map.OnBattleResultAck(msg);
 			}
 
 			break;
@@ -886,10 +886,10 @@ public class GamePlayer : NetObject {
 
 		case MsgType.eMT_s2c_PassActivityLevelAck:
 		{
-			GameMapActivity map2 = (GameMap.Instance as GameMapActivity);
-			if (map2 != null)
+			GameMapActivity map = (GameMap.Instance as GameMapActivity);
+			if (map != null)
 			{
-				map2.OnBattleResult(msg);
+				map.OnBattleResult(msg);
 			}
 			break;
 		}

@@ -82,7 +82,7 @@ public class Login : MonoBehaviour
     {
         GameObject.Find("UIManager").audio.enabled = false;
         // UIList index 37 is enabled when this screen starts.
-        UIManager.Instance.UIList[37].gameObject.SetActive(true);
+        UIManager.Instance.UIList[(int)UIType.TYPE_LOGIN].gameObject.SetActive(true);
         UIEventListener.Get(rechoiceBtn.gameObject).onClick = OnReChoice;
         UIEventListener.Get(loginBtn.gameObject).onClick = OnLogin;
         UIEventListener.Get(backclick).onClick = OnBackClick;
@@ -251,7 +251,7 @@ public class Login : MonoBehaviour
         msg.visitor = visitor;
         msg.visitor_name = visitor_name;
 
-        Client.Instance.SendMessage(GameWorld.Instance.GetID(), 12, msg);
+        Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_Login, msg);
         Engine.ShowWaitingUI();
     }
     /// <summary>
