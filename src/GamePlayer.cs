@@ -636,7 +636,7 @@ public class GamePlayer : NetObject {
 			// be done with the result here.
 			Msg_s2c_SyncObject m = msg.BodyToObject<Msg_s2c_SyncObject>();
 			var serialize = new SyncSerialize();
-			serialize.formJSONString(m.data);
+			serialize.fromJSONString(m.data);
 			break;
 		}
 		case MsgType.eMT_s2c_CreateObject:

@@ -402,8 +402,8 @@ public class NetSerialize : Serialize
 		index = 0;
 		foreach(IObject no in Objects)
 		{
-			Document.SNode no2 = objs[index++];
-			no.OnSerialize(false, this, no2);
+			Document.SNode node = objs[index++];
+			no.OnSerialize(false, this, node);
 		}
 		
 		return root.toJSONString();
@@ -439,7 +439,7 @@ public class SyncSerialize : Serialize
 		return ObjectManager.Find<IObject>(linkId);
 	}
 	
-	public void formJSONString(string jsString)
+	public void fromJSONString(string jsString)
 	{
 		JSDocument.JSNode root = new JSDocument.JSNode("root", jsString);
 		foreach(Document.SNode son in root.getChildren("objects"))
