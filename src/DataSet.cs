@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class DataSet
 {
     public static List<config_drop> drop;
-	public static List<config_card_pic> crdp;
+	public static List<config_card_pic> card_pic;
 	public static List<config_wk> wk;
     public static List<config_tip> tip;
     public static List<config_super_evolution> super_evolution;
@@ -122,10 +122,10 @@ public class DataSet
 	public static config_card_pic GetCardPic(int id)
 	{
 		// Most tables are looked up by position: id n is element n-1, so ids must be 1-based and
-		// match the row order. For example, GetCardPic(3) returns crdp[2]; 0, negative ids and ids
+		// match the row order. For example, GetCardPic(3) returns card_pic[2]; 0, negative ids and ids
 		// past the count give null.
-		if (id > 0 && id <= crdp.Count){
-			return crdp[id-1];
+		if (id > 0 && id <= card_pic.Count){
+			return card_pic[id-1];
 		}
 		return null;
 	}
@@ -464,7 +464,7 @@ public class DataSet
         up(0.98f, "loading 98%");
         yield return null;
         wk = LoadData<List<config_wk>>("config_wk");
-		crdp = LoadData<List<config_card_pic> >("config_card_pic");
+		card_pic = LoadData<List<config_card_pic> >("config_card_pic");
 		Debug.Log ("加载成就系统数据完成");
 
         plane = LoadData<List<config_plane>>("config_plane");

@@ -1266,9 +1266,9 @@ public class GamePlayer : NetObject {
 			return -1;
 		}
 		int lv = GetAchieveLevel(type);
-		for (int i = 0; i < DataSet.crdp.Count; ++i)
+		for (int i = 0; i < DataSet.card_pic.Count; ++i)
 		{
-			config_card_pic pic = DataSet.crdp[i];
+			config_card_pic pic = DataSet.card_pic[i];
 			if (pic.card_type == type && pic.chenghao_lv == lv)
 			{
 				return i;
@@ -1284,31 +1284,31 @@ public class GamePlayer : NetObject {
 	public int GetTypeAddHp(int type)
 	{
 		int index = FindAchievePicIndex(type);
-		return index < 0 ? 0 : DataSet.crdp[index].hp_p;
+		return index < 0 ? 0 : DataSet.card_pic[index].hp_p;
 	}
 
 	public int GetTypeAddDef(int type)
 	{
 		int index = FindAchievePicIndex(type);
-		return index < 0 ? 0 : DataSet.crdp[index].defense_p;
+		return index < 0 ? 0 : DataSet.card_pic[index].defense_p;
 	}
 
 	public int GetTypeAddCrit(int type)
 	{
 		int index = FindAchievePicIndex(type);
-		return index < 0 ? 0 : DataSet.crdp[index].crit_p;
+		return index < 0 ? 0 : DataSet.card_pic[index].crit_p;
 	}
 
 	public int GetTypeAddAck(int type)
 	{
 		int index = FindAchievePicIndex(type);
-		return index < 0 ? 0 : DataSet.crdp[index].ack_p;
+		return index < 0 ? 0 : DataSet.card_pic[index].ack_p;
 	}
 
 	public int GetTypeAddEva(int type)
 	{
 		int index = FindAchievePicIndex(type);
-		return index < 0 ? 0 : DataSet.crdp[index].eva_p;
+		return index < 0 ? 0 : DataSet.card_pic[index].eva_p;
 	}
 
 	/// <summary>
@@ -1352,7 +1352,7 @@ public class GamePlayer : NetObject {
 			UnityEngine.Debug.Log(string.Empty);
 			return string.Empty;
 		}
-		config_card_pic pic = DataSet.crdp[index];
+		config_card_pic pic = DataSet.card_pic[index];
 		return DataSet.text("client_gameplayer_item_maxhpPlus") + pic.hp_p
 			+ "," + DataSet.text("client_gameplayer_item_pdefPlus") + pic.defense_p
 			+ "," + DataSet.text("client_gameplayer_item_mdefPlus") + pic.defense_p
@@ -1371,9 +1371,9 @@ public class GamePlayer : NetObject {
 		{
 			return true;
 		}
-		for (int i = 0; i < DataSet.crdp.Count; ++i)
+		for (int i = 0; i < DataSet.card_pic.Count; ++i)
 		{
-			if (DataSet.crdp[i].card_type == type)
+			if (DataSet.card_pic[i].card_type == type)
 			{
 				return false;
 			}
@@ -1387,9 +1387,9 @@ public class GamePlayer : NetObject {
 	/// </summary>
 	public string GetTypeIcon(int type)
 	{
-		for (int i = 0; i < DataSet.crdp.Count; ++i)
+		for (int i = 0; i < DataSet.card_pic.Count; ++i)
 		{
-			config_card_pic pic = DataSet.crdp[i];
+			config_card_pic pic = DataSet.card_pic[i];
 			if (pic.card_type == type)
 			{
 				return pic.icon;
@@ -1407,7 +1407,7 @@ public class GamePlayer : NetObject {
 			UnityEngine.Debug.Log(string.Empty);
 			return string.Empty;
 		}
-		return DataSet.crdp[index].name;
+		return DataSet.card_pic[index].name;
 	}
 
 	/// <summary>
@@ -1419,9 +1419,9 @@ public class GamePlayer : NetObject {
 		if (IsAchieveType(type))
 		{
 			int lv = GetAchieveLevel(type);
-			for (int i = 0; i < DataSet.crdp.Count; ++i)
+			for (int i = 0; i < DataSet.card_pic.Count; ++i)
 			{
-				config_card_pic pic = DataSet.crdp[i];
+				config_card_pic pic = DataSet.card_pic[i];
 				// At level 0 any row of this type is accepted, so progress shows before the first
 				// title is earned. At higher levels a row for the current level must exist,
 				// otherwise the result is 0.
@@ -1443,7 +1443,7 @@ public class GamePlayer : NetObject {
 	public int GetNextLvRobotNum(int type, int lv)
 	{
 		int maxLv = DataSet.world.CardAchieve_max_Lv;
-		for (int i = 0; i < DataSet.crdp.Count; ++i)
+		for (int i = 0; i < DataSet.card_pic.Count; ++i)
 		{
 			// This check sits inside the loop, so it only takes effect when the table has at least
 			// one row. With an empty table the method returns 0 even at the max level.
@@ -1451,7 +1451,7 @@ public class GamePlayer : NetObject {
 			{
 				return maxLv;
 			}
-			config_card_pic pic = DataSet.crdp[i];
+			config_card_pic pic = DataSet.card_pic[i];
 			// The row is matched against the stored level + 1 from GetAchieveLevel, not against
 			// the lv argument. The argument only decides the max-level early return.
 			if (IsAchieveType(type) && pic.card_type == type && lv < maxLv && pic.chenghao_lv == GetAchieveLevel(type) + 1)
@@ -1471,9 +1471,9 @@ public class GamePlayer : NetObject {
 		if (IsAchieveType(type))
 		{
 			int lv = GetAchieveLevel(type);
-			for (int i = 0; i < DataSet.crdp.Count; ++i)
+			for (int i = 0; i < DataSet.card_pic.Count; ++i)
 			{
-				config_card_pic pic = DataSet.crdp[i];
+				config_card_pic pic = DataSet.card_pic[i];
 				if (pic.card_type == type && (lv == 0 || pic.chenghao_lv == lv))
 				{
 					string progress = GetAchieveNum(type) + "/" + GetNextLvRobotNum(type, lv);
