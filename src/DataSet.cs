@@ -112,8 +112,7 @@ public class DataSet
 	{
 		if (id > 0){
 			// A group id of 0 or less gives null; a group with no rows gives an empty list.
-			List<config_drop> cd = drop.FindAll (a => a.group == id);
-			return cd;
+			return drop.FindAll (a => a.group == id);
 		}
 
 		return null;
@@ -174,7 +173,6 @@ public class DataSet
 		// limits the ids that can be found.
 		if (id > 0 && id <= driver.Count)
 		{
-            driver.Find(a => a.id == id);
             return driver.Find(a => a.id == id);
 		}
 		return null;
@@ -649,14 +647,13 @@ public class DataSet
                 yield break;
             }
 
-            var utf8 = new System.Text.UTF8Encoding(false);
             var content = System.Text.Encoding.UTF8.GetString(wwwServer.bytes);
 
-            ServerFileList localFileInfos = Util.ToObject<ServerFileList>(content);
+            ServerFileList serverFileInfos = Util.ToObject<ServerFileList>(content);
 
-            for (int i = 0; i < localFileInfos.filehash.Length; i++)
+            for (int i = 0; i < serverFileInfos.filehash.Length; i++)
             {
-                filehash_server[localFileInfos.filehash[i].name] = localFileInfos.filehash[i];
+                filehash_server[serverFileInfos.filehash[i].name] = serverFileInfos.filehash[i];
             }
 
             server_crc_data = wwwServer.bytes;
