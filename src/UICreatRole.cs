@@ -29,12 +29,12 @@ public class UICreatRole : MonoBehaviour {
 	private int sex = 0;							//性别
 	private byte[] mapData;
 	
-	private string str = "03创建界面_头像1";		//头像种类
+	private string icon = "03创建界面_头像1";		//头像种类
 	/// <summary>
 	/// Holds the robot the next OnAlt press will switch to: 2 means robot 2 is next, so the first
 	/// press selects robot 2.
 	/// </summary>
-	private int	act = 2;									//判断显示哪个英雄形象
+	private int	nextRobot = 2;									//判断显示哪个英雄形象
 	public static UICreatRole	Instance;
 	// Use this for initialization
 	void Start () {
@@ -75,19 +75,19 @@ public class UICreatRole : MonoBehaviour {
 	{	
 		// Setting the toggle both now and as startsActive keeps the shown robot selected if the
 		// toggle is re-enabled.
-		switch(act)
+		switch(nextRobot)
 		{
 		case 1:
 			btnrobot[0].GetComponent<UIToggle>().value = true;
 			btnrobot[0].GetComponent<UIToggle>().startsActive = true;
 			OnRobot1(null);
-			act = 2;
+			nextRobot = 2;
 			break;
 		case 2:
 			btnrobot[1].GetComponent<UIToggle>().value = true;
 			btnrobot[1].GetComponent<UIToggle>().startsActive = true;
 			OnRobot2(null);
-			act = 1;
+			nextRobot = 1;
 			break;
 		}
 		
@@ -116,7 +116,7 @@ public class UICreatRole : MonoBehaviour {
 		
 		GameWorld.Msg_c2s_CreatePlayer requestData = new GameWorld.Msg_c2s_CreatePlayer();
 		requestData.actorIndex = robottype;
-		requestData.icon = str;			//头像
+		requestData.icon = icon;			//头像
 		requestData.name = rolename.value;
 		Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)eMsgOperate.C2S_CreatePlayer, requestData);
 		Engine.ShowWaitingUI();
@@ -131,19 +131,19 @@ public class UICreatRole : MonoBehaviour {
 		
 		int index_1 = Random.Range(0,390);
 		int index_2 = Random.Range(0,390);
-		string robotStr = string.Empty;
+		string randomName = string.Empty;
 		
 		if(sex == 0)
 		{
-			robotStr =DataSet.name[index].fn +DataSet.name[index_1].manName0;
+			randomName =DataSet.name[index].fn +DataSet.name[index_1].manName0;
 		}
 		
 		if(sex == 1)
 		{
-			robotStr =DataSet.name[index].fn +DataSet.name[index_2].maleName0;
+			randomName =DataSet.name[index].fn +DataSet.name[index_2].maleName0;
 		}
-		(rolename.transform.Find("Label").GetComponent<UILabel>()).text = robotStr;
-		rolename.value = robotStr;
+		(rolename.transform.Find("Label").GetComponent<UILabel>()).text = randomName;
+		rolename.value = randomName;
 	}
 	
 	public void OnRobot1(GameObject go)					//机器人1角色
@@ -190,7 +190,7 @@ public class UICreatRole : MonoBehaviour {
 	/// </summary>
 	public void OnRole1(GameObject go)				 	//选择形象1
 	{
-		str = "03创建界面_头像1";
+		icon = "03创建界面_头像1";
 		roleimage.spriteName = "03创建界面_主角1";
 		roleimage.MakePixelPerfect();
 		
@@ -200,11 +200,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 		
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole2(GameObject go)
 	{
-		str = "03创建界面_头像2";
+		icon = "03创建界面_头像2";
 		roleimage.spriteName = "03创建界面_主角2";
 		roleimage.MakePixelPerfect();
 	
@@ -213,11 +213,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole3(GameObject go)
 	{
-		str = "03创建界面_头像3";
+		icon = "03创建界面_头像3";
 		roleimage.spriteName = "03创建界面_主角3";
 		roleimage.MakePixelPerfect();
 		
@@ -226,11 +226,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole4(GameObject go)
 	{
-		str = "03创建界面_头像4";
+		icon = "03创建界面_头像4";
 		roleimage.spriteName = "03创建界面_主角4";
 		roleimage.MakePixelPerfect();
 		
@@ -239,11 +239,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole5(GameObject go)
 	{
-		str = "03创建界面_头像5";
+		icon = "03创建界面_头像5";
 		roleimage.spriteName = "03创建界面_主角5";
 		roleimage.MakePixelPerfect();
 	
@@ -252,11 +252,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole6(GameObject go)
 	{
-		str = "03创建界面_头像6";
+		icon = "03创建界面_头像6";
 		roleimage.spriteName = "03创建界面_主角6";
 		roleimage.MakePixelPerfect();
 	
@@ -265,11 +265,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole7(GameObject go)
 	{
-		str = "03创建界面_头像7";
+		icon = "03创建界面_头像7";
 		roleimage.spriteName = "03创建界面_主角7";
 		roleimage.MakePixelPerfect();
 	
@@ -278,11 +278,11 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnRole8(GameObject go)
 	{
-		str = "03创建界面_头像8";
+		icon = "03创建界面_头像8";
 		roleimage.spriteName = "03创建界面_主角8";
 		roleimage.MakePixelPerfect();
 	
@@ -291,7 +291,7 @@ public class UICreatRole : MonoBehaviour {
 		
 		images.SetActive(false);
 
-		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(str);
+		(seltimage.transform.Find("image").GetComponent<UITexture>()).mainTexture = ResourceManager.LoadIcon(icon);
 	}
 	public void OnCreatePlayerAck(Msg msg)
 	{
