@@ -331,7 +331,7 @@ public class Engine : MonoBehaviour, IClientCallback {
             return;
         }
         OnLoadLevelFinished = eventFinishLevel;
-        UIPanelLoading uipanel = UIPanelMapLoading.Open();
+        UIPanelMapLoading.Open();
         _loadLevelOperation = Application.LoadLevelAsync(name);
     }
     void OnLevelWasLoaded(int level) {

@@ -382,10 +382,10 @@ public class GameWorld : NetObject {
 			case MsgType.eMT_s2c_GetTurnIsOpen:
 				// The class read here shares its name with the enum member; it is the nested data
 				// class declared at the end of this file.
-				eMT_s2c_GetTurnIsOpen temp = msg.BodyToObject<eMT_s2c_GetTurnIsOpen>();
+				eMT_s2c_GetTurnIsOpen ack = msg.BodyToObject<eMT_s2c_GetTurnIsOpen>();
 				// Only this reply updates the stored open flag, so the value persists until the
 				// next such message arrives.
-				PureSingleton<UiWheelsInfoAck>.instance.TurnOpen = temp.turnOpen;
+				PureSingleton<UiWheelsInfoAck>.instance.TurnOpen = ack.turnOpen;
 				break;
 			// The nested switches act as one: an inner case is reached only when no outer case
 			// matched, so a code listed in two levels is handled only at the outermost one.
