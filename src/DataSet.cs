@@ -375,12 +375,12 @@ public class DataSet
     {
         // The data bundle must already be in the local data path; a missing file throws before any
         // progress is reported.
-        var crcLocalBundle = AssetBundle.CreateFromMemory(System.IO.File.ReadAllBytes(Engine.local_datapath + "Data.unity3d"));
+        var bundleRequest = AssetBundle.CreateFromMemory(System.IO.File.ReadAllBytes(Engine.local_datapath + "Data.unity3d"));
         Commom.Debug(Engine.local_datapath);
         Commom.Debug(Engine.local_datapath + "Data.unity3d");
-        yield return crcLocalBundle;
+        yield return bundleRequest;
         Debug.Log("load finished");
-        bundle = crcLocalBundle.assetBundle;
+        bundle = bundleRequest.assetBundle;
 
         // Each yield after a progress report gives the UI a frame to redraw, so tables are loaded
         // in batches between reports.
@@ -832,16 +832,16 @@ public class DataSet
 
     public static List<int> UnionLandIDList()
     {
-        List<int> obj = new List<int>();
+        List<int> ids = new List<int>();
         int count = level.Count;
         for (int i = 0; i < count; i++)
         {
             if (level[i].open != 0)
             {
-                obj.Add(level[i].id);
+                ids.Add(level[i].id);
             }
         }
-        return obj;
+        return ids;
     }
     public static List<int> RelicsEnemiesID(config_wk f)
     {

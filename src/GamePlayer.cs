@@ -657,8 +657,8 @@ public class GamePlayer : NetObject {
 		case MsgType.eMT_s2c_SyncMoney:
 			break;
 		case MsgType.eMT_s2c_SyncPower:
-			var m2 = msg.BodyToObject<Msg_s2c_SyncPower>();
-			power = m2.power;
+			var powerSync = msg.BodyToObject<Msg_s2c_SyncPower>();
+			power = powerSync.power;
 			break;
 		case MsgType.eMT_s2c_SyncExpLevel:
 		{
