@@ -14,18 +14,18 @@ public class BundleIPv6 : PureSingleton<BundleIPv6>
 
         try
         {
-            string mStringTemp = MyStoreKit.GetIPv6(serverIp, serverPorts);
-            if (!string.IsNullOrEmpty(mStringTemp))
+            string reply = MyStoreKit.GetIPv6(serverIp, serverPorts);
+            if (!string.IsNullOrEmpty(reply))
             {
-                string[] mArrayTemp = System.Text.RegularExpressions.Regex.Split(mStringTemp, "&&");
+                string[] parts = System.Text.RegularExpressions.Regex.Split(reply, "&&");
 
                 // Replies with fewer than two parts, or any other type, keep the IPv4 defaults.
-                if (mArrayTemp != null && mArrayTemp.Length >= 2)
+                if (parts != null && parts.Length >= 2)
                 {
-                    string ipType = mArrayTemp[1];
+                    string ipType = parts[1];
                     if (ipType == "ipv6")
                     {
-                        newServerIp = mArrayTemp[0];
+                        newServerIp = parts[0];
                         mIPType = AddressFamily.InterNetworkV6;
                     }
                 }
