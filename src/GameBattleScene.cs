@@ -129,7 +129,7 @@ public class GameBattleScene : GameScene
 
     override public int GetClassType()
     {
-        return (int)ClassType.ClassType_GameBattleScene;
+        return ClassType.ClassType_GameBattleScene;
     }
 
     /// <summary>

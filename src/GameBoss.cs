@@ -8,7 +8,7 @@ public class GameBoss : GameCharactor
     }
     public override int GetClassType()
     {
-        return 55;
+        return ClassType.GameBoss;
     }
     public void Awake()
     {

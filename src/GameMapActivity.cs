@@ -18,7 +18,7 @@ public class GameMapActivity : GameMapHand
     private battle.BattleResultAction last_action;
     private bool get_result;
 
-	public override int GetClassType() { return 49; }
+	public override int GetClassType() { return ClassType.GameMapActivity; }
 	/// <summary>
 	/// Enemies are stored as link IDs, so on load each ID must resolve to a GameEnemy or the cast
 	/// throws.
@@ -144,7 +144,7 @@ public class GameMapActivity : GameMapHand
     {
         base.OnPlayActionEnd( ac );
 
-        if (ac.type == 7)
+        if (ac.type == (int)ActionType.Summon)
         {
             target = SelectTarget();
         }

@@ -13,7 +13,7 @@ public class GameMapArena : GameMap
 
     public override string GetBGS() { return DataSet.world.arena_bgs; }
 
-    public override int GetClassType() { return 36; }
+    public override int GetClassType() { return ClassType.GameMapArena; }
 
 	private void OnLoadFinish()
 	{

@@ -12,7 +12,7 @@ public class GameMapArena2 : GameMapHand
 
     public float operator_time = 0;
 
-    public override int GetClassType() { return 47; }
+    public override int GetClassType() { return ClassType.GameMapArena2; }
     public override string GetBGS()
     {
         return DataSet.world.arena_bgs;
@@ -126,7 +126,7 @@ public class GameMapArena2 : GameMapHand
         actions.Add(ac);
 
         // Action type 3 resets the per-action timer to arena2_action_time.
-        if (ac.type == 3)
+        if (ac.type == (int)ActionType.AddTun)
         {
             operator_time = DataSet.world.arena2_action_time;
         }
@@ -211,7 +211,7 @@ public class GameMapArena2 : GameMapHand
 
         // After a type 3 action during live play, AI control is turned off before the target is
         // selected again.
-        if (ac.type == 3 && IsPlayVideo == false)
+        if (ac.type == (int)ActionType.AddTun && IsPlayVideo == false)
         {
             IsAIControl = false;
             SelectMyTarget();

@@ -58,7 +58,7 @@ public abstract class GameMapHand2 : GameMapHand
 	protected override void OnPlayActionEnd(battle.Action ac)
 	{
 		base.OnPlayActionEnd(ac);
-		if (ac.type == 3)
+		if (ac.type == (int)battle.ActionType.AddTun)
 		{
 			//对行动速度进行排序
 			SortBattlers();
@@ -72,7 +72,7 @@ public abstract class GameMapHand2 : GameMapHand
     {
         public ChangeTunAction2()
         {
-            type = 3;
+            type = (int)battle.ActionType.AddTun;
         }
 
         public override void Apply()

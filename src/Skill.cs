@@ -28,7 +28,7 @@ public class Skill : NetObject
 
 	override public int GetClassType()
 	{
-		return 46;
+		return ClassType.Skill;
 	}
 
 	public config_skill data
@@ -153,7 +153,7 @@ public class Skill : NetObject
 	{
 		// Created through the object manager with the same class type as GetClassType so the copy
 		// is registered like any other skill.
-		Skill skill = (Skill)ObjectManager.CreateGameObject(46);
+		Skill skill = (Skill)ObjectManager.CreateGameObject(ClassType.Skill);
 		skill._baseId = this._baseId;
 		skill._learn = this._learn;
 		skill._level = this._level;

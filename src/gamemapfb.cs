@@ -37,7 +37,7 @@ public partial class GameMapFB : GameMapHand
 
 	public override int GetClassType()
 	{
-		return 13;
+		return ClassType.GameMapFB;
 	}
 
 	public config_level level

@@ -67,7 +67,7 @@ namespace battle
 		{
 			// type codes: 0 skill, 1 add state, 2 remove state, 3 change turn, 4 move, 5 result, 6
 			// wait, 7 summon, 8 back.
-			type = 6;
+			type = (int)ActionType.Wait;
 		}
 
 		public override void Apply()
@@ -83,7 +83,7 @@ namespace battle
 
 		public BattleResultAction()
 		{
-			type = 5;
+			type = (int)ActionType.BattleEnd;
 		}
 
 		public override void OnSerialize(bool load, Document.SNode node)
@@ -107,7 +107,7 @@ namespace battle
 
 		public SkillAction()
 		{
-			type = 0;
+			type = (int)ActionType.UseSkill;
 		}
 
 		public override void OnSerialize(bool load, Document.SNode node)
@@ -154,7 +154,7 @@ namespace battle
 
 		public MoveAction()
 		{
-			type = 4;
+			type = (int)ActionType.Move;
 		}
 
 		public override void OnSerialize(bool load, Document.SNode node)
@@ -183,7 +183,7 @@ namespace battle
 	{
 		public BackAction()
 		{
-			type = 8;
+			type = (int)ActionType.Back;
 		}
 
 		public override void Apply()
@@ -199,7 +199,7 @@ namespace battle
 
 		public ChangeTunAction()
 		{
-			type = 3;
+			type = (int)ActionType.AddTun;
 		}
 
 		public override void OnSerialize(bool load, Document.SNode node)
@@ -255,7 +255,7 @@ namespace battle
 
 		public SummonAction()
 		{
-			type = 7;
+			type = (int)ActionType.Summon;
 		}
 
 		public override void OnSerialize(bool load, Document.SNode node)
@@ -284,7 +284,7 @@ namespace battle
 	{
 		public AddStateAction()
 		{
-			type = 1;
+			type = (int)ActionType.AddState;
 		}
 	}
 
@@ -292,7 +292,7 @@ namespace battle
 	{
 		public RemoveStateAction()
 		{
-			type = 2;
+			type = (int)ActionType.RemoveState;
 		}
 	}
 }
