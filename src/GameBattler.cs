@@ -754,7 +754,7 @@ public abstract class GameBattler:GameActor
 		foreach( GameBattler.StateInfo info in this.States.Values)
 		{
 			config_state state = DataSet.GetState( info.state);
-			if ( state.releaseCondition == 1 ) //受伤自动解除
+			if ( state.releaseCondition == (int)config_state.ReleaseCondition.Shock ) //受伤自动解除
 			{
 				remove.Add( info.state);
 			}
@@ -771,7 +771,7 @@ public abstract class GameBattler:GameActor
 		foreach( GameBattler.StateInfo info in this.States.Values)
 		{
 			config_state state = DataSet.GetState( info.state);
-			if ( state.releaseCondition == 2) //攻击时自动解除
+			if ( state.releaseCondition == (int)config_state.ReleaseCondition.Attack) //攻击时自动解除
 			{
 				remove.Add( info.state);
 			}
@@ -788,7 +788,7 @@ public abstract class GameBattler:GameActor
 		foreach( GameBattler.StateInfo info in this.States.Values)
 		{
 			config_state state = DataSet.GetState( info.state);
-			if ( state.releaseCondition == 3)
+			if ( state.releaseCondition == (int)config_state.ReleaseCondition.Eva)
 			{
 				remove.Add( info.state);
 			}
@@ -1094,7 +1094,7 @@ public abstract class GameBattler:GameActor
 		// Target codes: 0 is enemies in the area, 1 is friends in the area, 2 is self, 3 is all
 		// friends and 4 is all enemies. No hp filter is applied here. A cell listed twice in the
 		// range yields the same battler twice.
-		if ( skill.target() == 0 || skill.target() == 1)
+		if ( skill.target() == (int)config_skill.TargetType.Enemy || skill.target() == (int)config_skill.TargetType.Party)
 		{
 			List<battle.Position> list = this.GetSkillTargetList( targetx, targety,skill);
 	
@@ -1106,11 +1106,11 @@ public abstract class GameBattler:GameActor
 					if ( a is GameBattler)
 					{
 						GameBattler battle = (GameBattler)a;
-						if ( battle.IsEnemy( this) && skill.target() == 0)
+						if ( battle.IsEnemy( this) && skill.target() == (int)config_skill.TargetType.Enemy)
 						{
 							battlers.Add(battle);
 						}
-						else if ( battle.IsEnemy(this) == false && skill.target() == 1)
+						else if ( battle.IsEnemy(this) == false && skill.target() == (int)config_skill.TargetType.Party)
 						{
 							battlers.Add( battle);
 						}	
@@ -1118,7 +1118,7 @@ public abstract class GameBattler:GameActor
 				}
 			}
 		}
-		else if ( skill.target() == 2)
+		else if ( skill.target() == (int)config_skill.TargetType.Self)
 		{
 			battlers.Add(this);
 		}
@@ -1129,11 +1129,11 @@ public abstract class GameBattler:GameActor
 				if ( a is GameBattler)
 				{
 					GameBattler battle = (GameBattler)a;
-					if ( battle.IsEnemy( this) && skill.target() == 4)
+					if ( battle.IsEnemy( this) && skill.target() == (int)config_skill.TargetType.AllEnemy)
 					{
 						battlers.Add(battle);
 					}
-					else if ( battle.IsEnemy(this) == false && skill.target() == 3)
+					else if ( battle.IsEnemy(this) == false && skill.target() == (int)config_skill.TargetType.AllParty)
 					{
 						battlers.Add( battle);
 					}	
@@ -1684,7 +1684,7 @@ public abstract class GameBattler:GameActor
 			{
 				// use_condition 2 casts at the unit's own cell. Attack returns early unless
 				// distance 0 is within range.
-				if ( skill.data.use_condition == 2)
+				if ( skill.data.use_condition == (int)config_skill.UseCondition.Auto)
 				{
 					Attack( x,y,skill);
 				}

@@ -228,7 +228,7 @@ public class GameMapActivity : GameMapHand
     {
         GamePlayer.Msg_c2s_PassActivityLevel msg = new GamePlayer.Msg_c2s_PassActivityLevel();
         msg.result = false;
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 60, msg);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassActivityLevel, msg);
     }
 
     public override string GetBGS() { return DataSet.GetActivityLevel(_activityId).bgs; }
@@ -316,7 +316,7 @@ public class GameMapActivity : GameMapHand
         msg.result = action.winner == PLAYER_GROUP;
         msg.activity_level_id = _activityId;
         msg.kills = kills;
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 60, msg);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassActivityLevel, msg);
 
         Engine.ShowWaitingUI();
     }

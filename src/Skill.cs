@@ -75,8 +75,8 @@ public class Skill : NetObject
 		// Target types 3 and 4 ignore distance; any other type needs distance within
 		// [distance_min, distance_max] inclusive.
 		return 
-			target() == 4 ||
-			target() == 3 ||
+			target() == (int)config_skill.TargetType.AllEnemy ||
+			target() == (int)config_skill.TargetType.AllParty ||
 			(data.distance_min <= distance 
 			 && data.distance_max >= distance);
 	}

@@ -554,7 +554,7 @@ public partial class GameMapFB : GameMapHand
 		// gives 1.
 		msg_PassLevel.star = System.Math.Min(3, System.Math.Max(1, 3 - _deadCharactorCount));
 		msg_PassLevel.kills = kills;
-		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel);
+		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassLevel, msg_PassLevel);
 		Engine.ShowWaitingUI();
 	}
 
@@ -588,14 +588,14 @@ public partial class GameMapFB : GameMapHand
 			msg_PassLevel.result = true;
 			msg_PassLevel.star = 1;
 			msg_PassLevel.kills = kills;
-			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel);
+			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassLevel, msg_PassLevel);
 			return;
 		}
 		
 		GamePlayer.Msg_c2s_PassLevel msg_PassLevel2 = new GamePlayer.Msg_c2s_PassLevel();
 		msg_PassLevel2.level_id = _levelId;
 		msg_PassLevel2.result = false;
-		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel2);
+		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassLevel, msg_PassLevel2);
 	}
 
 	void OnLoadFinish()
