@@ -72,24 +72,24 @@ public abstract class GameBattler:GameActor
 		}
 	}
 	
-	private GameBattler.EventNotify ep;
+	private GameBattler.EventNotify moveEndListeners;
 	public event GameBattler.EventNotify onMoveEnd
 	{
-		add { ep += value; }
-		remove { ep -= value; }
+		add { moveEndListeners += value; }
+		remove { moveEndListeners -= value; }
 	}
-	private GameBattler.EventNotify er;
+	private GameBattler.EventNotify backEndListeners;
 	public event GameBattler.EventNotify onBackEnd
 	{
-		add { er += value; }
-		remove { er -= value; }
+		add { backEndListeners += value; }
+		remove { backEndListeners -= value; }
 	}
 	
-	private GameBattler.EventNotify es;
+	private GameBattler.EventNotify skillEndListeners;
 	public event GameBattler.EventNotify onSkillEnd
 	{
-		add { es += value; }
-		remove { es -= value; }
+		add { skillEndListeners += value; }
+		remove { skillEndListeners -= value; }
 	}
 
 	private Controller _controller;
@@ -675,7 +675,7 @@ public abstract class GameBattler:GameActor
 			{
 				dmg = new battle.Damage();
 				dmg.flag = (state.args <= 0) ? battle.DamageType.Cure : battle.DamageType.Damage;
-				dmg.hp = (int)(((float)state.args/10000f) * this.maxhp());
+				dmg.hp = (int)((state.args/10000f) * this.maxhp());
 			}
 			
 			if ( dmg != null)
@@ -1340,7 +1340,7 @@ public abstract class GameBattler:GameActor
 	
 	protected void NotifyMoveEnd()
 	{
-		if ( ep != null) 
+		if ( moveEndListeners != null) 
 		{
             // Tile animations are refreshed only when a move listener exists and the buff set is
             // present.
@@ -1348,15 +1348,15 @@ public abstract class GameBattler:GameActor
             {
                 Animation_Control();
             }
-            ep(this);
+            moveEndListeners(this);
 		}
 	}
 	
 	protected void NotifySkillEnd()
 	{
-		if ( es != null) 
+		if ( skillEndListeners != null) 
 		{
-			es(this);
+			skillEndListeners(this);
 		}
 	}
 	
@@ -1378,9 +1378,9 @@ public abstract class GameBattler:GameActor
 		_moveEnd = false;
 		// Data is refreshed before onBackEnd listeners run.
 		OnDataChanged();
-		if ( er != null)
+		if ( backEndListeners != null)
 		{
-			er(this);
+			backEndListeners(this);
 		}
 	}
 
@@ -1696,7 +1696,7 @@ public abstract class GameBattler:GameActor
 	/// The flags pick a stat. Only tile entries with turn 0 (persistent) count, and the first
 	/// matching entry returns. It also marks the buff set active when this is its tracked tile.
 	/// </summary>
-	public int AddBattleMapBaseBuff(bool a , bool b , bool c, bool d )
+	public int AddBattleMapBaseBuff(bool addAtk , bool addPdef , bool addMdef, bool addHp )
 	{
         if (BattleMapBuffSet.Instance != null)
         {
@@ -1717,7 +1717,7 @@ public abstract class GameBattler:GameActor
                         {
                             if (DataSet.world.local_battle_buff[j].type == "atk")
                             {
-                                if (a)
+                                if (addAtk)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_atk() * DataSet.world.local_battle_buff[j].value);
@@ -1726,7 +1726,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def1")
                             {
-                                if (b)
+                                if (addPdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(DataSet.world.local_battle_buff[j].value * 10000);
@@ -1735,7 +1735,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def2")
                             {
-                                if (c)
+                                if (addMdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(DataSet.world.local_battle_buff[j].value * 10000);
@@ -1744,7 +1744,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "hp")
                             {
-                                if (d)
+                                if (addHp)
                                 {
                                     return (int)(this.base_maxhp() + DataSet.world.local_battle_buff[j].value);
                                 }
@@ -1760,7 +1760,7 @@ public abstract class GameBattler:GameActor
 	/// <summary>
 	/// Same as the base buff, but only for entries with turn 1, which OnNewTun applies each turn.
 	/// </summary>
-	public int AddBattleMapTurnBuff(bool a , bool b , bool c, bool d )
+	public int AddBattleMapTurnBuff(bool addAtk , bool addPdef , bool addMdef, bool addHp )
 	{
         if (BattleMapBuffSet.Instance != null)
         {
@@ -1781,7 +1781,7 @@ public abstract class GameBattler:GameActor
                         {
                             if (DataSet.world.local_battle_buff[j].type == "atk")
                             {
-                                if (a)
+                                if (addAtk)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_atk() * DataSet.world.local_battle_buff[j].value);
@@ -1790,7 +1790,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def1")
                             {
-                                if (b)
+                                if (addPdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_pdef()+DataSet.world.local_battle_buff[j].value * 10000);
@@ -1799,7 +1799,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def2")
                             {
-                                if (c)
+                                if (addMdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_mdef() + DataSet.world.local_battle_buff[j].value * 10000);
@@ -1808,7 +1808,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "hp")
                             {
-                                if (d)
+                                if (addHp)
                                 {
                                     return (int)(this.base_maxhp() * DataSet.world.local_battle_buff[j].value);
                                 }
@@ -1821,7 +1821,7 @@ public abstract class GameBattler:GameActor
 		return 0;
 	}
 
-	private bool[] b1;
+	private bool[] occupied;
 	/// <summary>
 	/// It rebuilds tile occupancy from every actor. Tiles that become occupied play "open" once
 	/// (state 0 to 1), and tiles no longer occupied play "close". The open step also needs the
@@ -1831,10 +1831,10 @@ public abstract class GameBattler:GameActor
 	{
 		int actnum = GameMap.Instance.aStar._actors.Count;
 		int objnum = GameMap.objlist.Count;
-		b1 = new bool[objnum];
+		occupied = new bool[objnum];
 		for (int j = 0; j < objnum; j++)
 		{
-			b1[j] = false;
+			occupied[j] = false;
 		}
 		
 		for (int i = 0; i < actnum; i++)
@@ -1843,7 +1843,7 @@ public abstract class GameBattler:GameActor
 			{
 				if (GameMap.Instance.aStar._actors[i].x == GameMap.objlist[j].x && GameMap.Instance.aStar._actors[i].y == GameMap.objlist[j].y)
 				{
-					b1[j] = true;
+					occupied[j] = true;
 					if (GameMap.objlist[j].index == j &&GameMap.objlist[j].state == 0)
 					{				
 						GameMap.objlist[j].set_on = true;
@@ -1855,7 +1855,7 @@ public abstract class GameBattler:GameActor
 		}
 		for (int j = 0; j < objnum; j++)
 		{
-			if (b1[j] == false)
+			if (occupied[j] == false)
 			{	
 				if (GameMap.objlist[j].state == 1)
 				{
