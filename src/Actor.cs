@@ -66,10 +66,10 @@ public class Actor : MonoBehaviour
 	/// <summary>
 	/// ms is the move's duration in seconds, not a speed; it must be non-zero.
 	/// </summary>
-	public void MoveTo(Vector3 tartetPos, float ms)
+	public void MoveTo(Vector3 targetPos, float ms)
 	{
 		start = transform.localPosition;
-		target = tartetPos;
+		target = targetPos;
 		moveSpeed = ms;
 		moving = true;
 		moveTime = 0;

@@ -347,13 +347,13 @@ public abstract class GameMap : ObjectBase
             {
                 if (_user != null && _target != null && !Group.state_eva)
                 {
-                    int wen = _user.x - _target.x;
-                    int wen1 = _user.y - _target.y;
-                    float q = Mathf.Sqrt(wen * wen + wen1 * wen1) - 0.5f;
+                    int dx = _user.x - _target.x;
+                    int dy = _user.y - _target.y;
+                    float distance = Mathf.Sqrt(dx * dx + dy * dy) - 0.5f;
                     num = t.GetComponent<WaitDestroyThisTimed>().board.Length;
                     for (int j = 0; j < num; j++)
                     {
-                        t.GetComponent<WaitDestroyThisTimed>().board[j].transform.localPosition = new Vector3(0, 0, q);
+                        t.GetComponent<WaitDestroyThisTimed>().board[j].transform.localPosition = new Vector3(0, 0, distance);
                     }
                     Group.id1 = 0;
                     Group.id2 = 0;
@@ -483,8 +483,7 @@ public abstract class GameMap : ObjectBase
     protected battle.Action LoadAction(Document.SNode node)
     { 
         Debug.Log("Load Action "+node.get("type",-1));
-        Document.SNode work = node;
-        int type = work.get("type", -1);
+        int type = node.get("type", -1);
         battle.Action ac = null;
         switch((battle.ActionType)type)
         {
@@ -518,7 +517,7 @@ public abstract class GameMap : ObjectBase
 
         }
         if(ac!=null)
-            ac.OnSerialize(true, work);
+            ac.OnSerialize(true, node);
 
         return ac;
     }

@@ -379,8 +379,8 @@ public abstract class GameMapHand : GameMap
             if (_actionStep == ActionStep.eAS_None)
             {
                 // With no step in progress, a tap on any battler, friend or foe, selects it.
-                List<GameActor> aoa = aStar.FindActor(touch_x, touch_y);
-                foreach (GameActor go in aoa)
+                List<GameActor> actors = aStar.FindActor(touch_x, touch_y);
+                foreach (GameActor go in actors)
                 {
                     GameBattler bo = go as GameBattler;
                     if (bo != null)
@@ -399,8 +399,8 @@ public abstract class GameMapHand : GameMap
                 if (target != null && target.group == LocalPlayerGroup
                     && (_actionStep == ActionStep.eAS_SelectPath || _actionStep == ActionStep.eAS_None))
                 {
-                    List<GameActor> aoa = aStar.FindActor(touch_x, touch_y);
-                    foreach (GameActor go in aoa)
+                    List<GameActor> actors = aStar.FindActor(touch_x, touch_y);
+                    foreach (GameActor go in actors)
                     {
                         GameBattler bo = go as GameBattler;
                         if (bo != null && bo != target)
@@ -485,8 +485,8 @@ public abstract class GameMapHand : GameMap
                             UnSelectSkill();
                         }
 
-                        List<GameActor> aoa = aStar.FindActor(touch_x, touch_y);
-                        foreach (GameActor go in aoa)
+                        List<GameActor> actors = aStar.FindActor(touch_x, touch_y);
+                        foreach (GameActor go in actors)
                         {
                             GameBattler bo = go as GameBattler;
                             if (bo != null && bo != target)

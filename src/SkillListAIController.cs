@@ -19,9 +19,9 @@ public class SkillListAIController : AIController
 	/// </summary>
 	List<int> used_skill_list = new List<int>();
 
-	public SkillListAIController(SkillList[] range)
+	public SkillListAIController(SkillList[] skillLists)
 	{
-		skilllist = range;
+		skilllist = skillLists;
 	}
 
 	override public void Bind(GameBattler battler)
@@ -90,7 +90,7 @@ public class SkillListAIController : AIController
 		skillNow = skill;
 		int tx = 0;
 		int ty = 0;
-		int die = 0;
+		int bestCount = 0;
 
 		if(_battler.skill_can_use(skillNow))
 		{
@@ -135,15 +135,15 @@ public class SkillListAIController : AIController
 					}
 				}
 				// Strictly greater keeps the first best cell found on ties.
-				if(die < goodnum) 
+				if(bestCount < goodnum) 
 				{
-					die = goodnum;
+					bestCount = goodnum;
 					tx = x + _battler.x;
 					ty = y + _battler.y;
 				}
 			}
 
-			if(die > 0)
+			if(bestCount > 0)
 			{
 				_battler.Attack(tx, ty, skill);
 				return true;

@@ -383,7 +383,7 @@ public partial class GameMapFB : GameMapHand
 		{
 			// Spread grows with item count: 3 items are scattered within a radius of 3 around the
 			// enemy.
-			Vector2 xzPos = UnityEngine.Random.insideUnitCircle * (float)(enemy._items.Length);
+			Vector2 xzPos = UnityEngine.Random.insideUnitCircle * enemy._items.Length;
 			Vector3 pos = enemy.transform.position + new Vector3(xzPos.x, 0.0f, xzPos.y);
 			pos = Wrap(pos);
 			pos.y = GetHeight(pos);

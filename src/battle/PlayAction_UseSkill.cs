@@ -86,7 +86,7 @@ namespace battle
             return false;
         }
 
-        private static string LEVEL_LATER_NAME = "level";
+        private static string LEVEL_LAYER_NAME = "level";
 
         bool AOE = false;
         Color last_camera_background;
@@ -204,7 +204,7 @@ namespace battle
                         }
                     }
                     // 隐藏场景层
-                    int levelLayerMask = 1 << UnityEngine.LayerMask.NameToLayer(LEVEL_LATER_NAME);
+                    int levelLayerMask = 1 << UnityEngine.LayerMask.NameToLayer(LEVEL_LAYER_NAME);
                     UnityEngine.Camera.main.cullingMask &= ~levelLayerMask;
                     last_camera_background = UnityEngine.Camera.main.backgroundColor;
                     UnityEngine.Camera.main.backgroundColor = Color.black;
@@ -331,7 +331,7 @@ namespace battle
                 if (_skillResult.damages.Length > 0)
                 {
                     Group.id2 = _skillResult.damages[0].target;
-                    Group.state_eva = _skillResult.damages[0].flag == DamageType.Eva ? true : false;
+                    Group.state_eva = _skillResult.damages[0].flag == DamageType.Eva;
                 }
                 var fx = _manager.PlayFx(ef.startSelfFx, user.GetID());
                 user.ActionAnimation(ef.startSelfAnim);
@@ -492,7 +492,7 @@ namespace battle
                         one.gameObject.SetActive(true);
                 }
                 hide_battlers.Clear();
-                int levelLayerMask = 1 << UnityEngine.LayerMask.NameToLayer(LEVEL_LATER_NAME);
+                int levelLayerMask = 1 << UnityEngine.LayerMask.NameToLayer(LEVEL_LAYER_NAME);
                 UnityEngine.Camera.main.cullingMask |= levelLayerMask;
                 UnityEngine.Camera.main.backgroundColor = last_camera_background;
                 UIPanelHUD.Instance.gameObject.SetActive(true);
@@ -546,7 +546,6 @@ namespace battle
                     if (_simulateTime > effect.postSkillInterval)
                     {
                         ReleaseWeapon();
-                        var tmpUser = user;
                         foreach (var one in _skillResult.damages)
                         {
                             GameBattler target = _manager.FindBattler(one.target);
@@ -556,7 +555,7 @@ namespace battle
                                 // weapons are released.
                                 if (target.hp == 0)
                                 {
-                                    _manager.OnBattlerDie(tmpUser, target);
+                                    _manager.OnBattlerDie(user, target);
                                 }
                             }
                         }
