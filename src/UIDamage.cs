@@ -71,29 +71,29 @@ public class UIDamage : MonoBehaviour
             {
                 GameObject g1 = NGUITools.AddChild(gameObject, label_hp_critical_prefab);
                 BitmapFont f1 = g1.GetComponentInChildren<BitmapFont>();
-                UILabel a1 = g1.GetComponentInChildren<UILabel>();
+                UILabel absorbLabel = g1.GetComponentInChildren<UILabel>();
                 if (f1 != null)
                 {
                     f1.number = sr.hp;
                 }
                 if(sr.absorb>0)
-                    a1.text = string.Format(DataSet.text("ui_absorb_1"), sr.absorb);
+                    absorbLabel.text = string.Format(DataSet.text("ui_absorb_1"), sr.absorb);
                 else
-                    a1.gameObject.SetActive(false);
+                    absorbLabel.gameObject.SetActive(false);
             }
             else
             {
                 GameObject g = NGUITools.AddChild(gameObject, label_hp_damage_prefab);
                 BitmapFont f = g.GetComponentInChildren<BitmapFont>();
-                UILabel a = g.GetComponentInChildren<UILabel>();
+                UILabel absorbLabel = g.GetComponentInChildren<UILabel>();
                 if (f != null)
                 {
                     f.number = sr.hp;
                 }
              if(sr.absorb>0)
-                    a.text = string.Format(DataSet.text("ui_absorb_1"), sr.absorb);
+                    absorbLabel.text = string.Format(DataSet.text("ui_absorb_1"), sr.absorb);
                 else
-                    a.gameObject.SetActive(false);
+                    absorbLabel.gameObject.SetActive(false);
             }
 
           

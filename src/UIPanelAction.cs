@@ -293,8 +293,8 @@ public class UIPanelAction : MonoBehaviour {
             Skill skill = go.GetComponent<UISkill>().skill;
             // A positive return means the map accepted the skill. Only then is the menu hidden and
             // the skill-end callback subscribed.
-            int num = map.OnSelectSkill(skill);
-            if (num > 0)
+            int result = map.OnSelectSkill(skill);
+            if (result > 0)
             {
                 Grid.gameObject.SetActive(false);
                 _battler.onSkillEnd += OnBattlerSkillEnd;
@@ -307,8 +307,8 @@ public class UIPanelAction : MonoBehaviour {
 		if (map != null)
 		{
 			Skill skill = go.GetComponent<UISpiritSKill>().skill;
-		    int num = map.OnSelectSkill(skill);
-		    if (num > 0)
+		    int result = map.OnSelectSkill(skill);
+		    if (result > 0)
 		    {
 		        Grid.gameObject.SetActive(false);
 		        _battler.onSkillEnd += OnBattlerSkillEnd;

@@ -90,16 +90,16 @@ public class UIPanelBattleResult : MonoBehaviour {
     {
         PlayStar(star);
         //构造物品列表
-        Dictionary<int, int> itObject = new Dictionary<int, int>();
+        Dictionary<int, int> itemCounts = new Dictionary<int, int>();
         for (int i = 0; i < items.Length; i++)
         {
-            if (!itObject.ContainsKey(items[i]))
+            if (!itemCounts.ContainsKey(items[i]))
             {
-                itObject.Add(items[i], 1);
+                itemCounts.Add(items[i], 1);
             }
             else
             {
-                itObject[items[i]] += 1;
+                itemCounts[items[i]] += 1;
             }
         }
         this.exp.text = "[00ff00]+" + exp;
@@ -107,7 +107,7 @@ public class UIPanelBattleResult : MonoBehaviour {
         this.item.text = "[00ff00]+" + items.Length;
         int index = 0;
         //物品列表
-        foreach (var entry in itObject)
+        foreach (var entry in itemCounts)
         {
             UIItem iitem = NGUITools.AddChild(itemRootNode.gameObject, itemPrefab.gameObject).GetComponent<UIItem>();
             iitem.UpdateItem(entry.Key, entry.Value);

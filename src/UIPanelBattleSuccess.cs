@@ -115,22 +115,22 @@ public class UIPanelBattleSuccess : MonoBehaviour {
     /// </summary>
     public void InitReward(int star, int gold, int player_exp, int[] items,  long[] cards, int exp)
     {
-        Dictionary<int, int> itObject = new Dictionary<int, int>();
+        Dictionary<int, int> itemCounts = new Dictionary<int, int>();
         if (items != null)
         {
             for (int i = 0; i < items.Length; i++)
             {
-                if (!itObject.ContainsKey(items[i]))
+                if (!itemCounts.ContainsKey(items[i]))
                 {
-                    itObject.Add(items[i], 1);
+                    itemCounts.Add(items[i], 1);
                 }
                 else
                 {
-                    itObject[items[i]] += 1;
+                    itemCounts[items[i]] += 1;
                 }
             }
         }
-        InitReward(star, gold, player_exp, cards, itObject, exp);
+        InitReward(star, gold, player_exp, cards, itemCounts, exp);
     }
 
     void InitCardExp(List<GameCard> cards, int exp)

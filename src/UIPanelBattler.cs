@@ -95,7 +95,6 @@ public class UIPanelBattler : MonoBehaviour {
     /// </summary>
     public void Init(GameBattler battler)
     {
-        GameBattler bt = _battler;
         Show();
 
         _battler = battler;
@@ -141,10 +140,10 @@ public class UIPanelBattler : MonoBehaviour {
                 Destroy(StateRoot.transform.GetChild(i).gameObject);
             }
             int count = 0;
-            foreach (int a in _battler.States.Keys)
+            foreach (int stateId in _battler.States.Keys)
             {
                 UITexture t = NGUITools.AddChild<UITexture>(StateRoot.gameObject);
-                t.mainTexture = ResourceManager.LoadIcon(DataSet.GetState(a).icon);
+                t.mainTexture = ResourceManager.LoadIcon(DataSet.GetState(stateId).icon);
                 t.MakePixelPerfect();
                 // Icons are 50 units apart, with the first centred at x = 25.
                 t.transform.localPosition = new Vector3(count++ * 50 + 25, 0, 0);

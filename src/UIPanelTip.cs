@@ -44,7 +44,7 @@ public class UIPanelTip : MonoBehaviour
     }
     public void SetTip(bool toLeft, Vector3 world_position, string tip, int skillid = 0)
     {
-        IfSkillRange.SetActive(skillid != 0 ? true : false);
+        IfSkillRange.SetActive(skillid != 0);
         if (skillid != 0)
         {
             Skillposition(skillid);
@@ -93,9 +93,9 @@ public class UIPanelTip : MonoBehaviour
         labelText.transform.localPosition = spriteFrame.transform.localPosition + new Vector3(10, -10, 0);
     }
 
-    internal void Skillposition(int num)
+    internal void Skillposition(int skillId)
     {
-        skill = DataSet.GetSkill(num);
+        skill = DataSet.GetSkill(skillId);
         List<battle.Position> LpositionBZ = new List<Position>();
         LpositionBZ = PureSingleton<StringSplitUtil>.instance.StringSplit(skill.range);
         BaoZhaPosition(LpositionBZ, skill.distance_max);
@@ -105,7 +105,7 @@ public class UIPanelTip : MonoBehaviour
         Gongjiposition(LpositionGJ);
     }
 
-    private void BaoZhaPosition(List<battle.Position> positionlist, int num)
+    private void BaoZhaPosition(List<battle.Position> positionlist, int distanceMax)
     {
         for (int i = 0; i < positionlist.Count; i++)
         {
@@ -117,14 +117,14 @@ public class UIPanelTip : MonoBehaviour
                 Vector3 v3 = this.v3(positionlist[i]);
                 // Blast cells move up by distance_max cells, placing the blast shape at the
                 // farthest reach straight ahead of the attack grid.
-                BaozhaPrefab.transform.localPosition = new Vector3(v3.x, v3.y + num * height, 0);
+                BaozhaPrefab.transform.localPosition = new Vector3(v3.x, v3.y + distanceMax * height, 0);
                 Debug.Log(BaozhaPrefab.transform.localPosition);
                 BaozhaPrefab.transform.localRotation = Quaternion.identity;
                 BaozhaPrefab.layer = father.layer;
             }
             else
             {
-                GameObject go = Gameob(BaozhaPrefab, positionlist[i], true);
+                AddCell(BaozhaPrefab, positionlist[i], true);
             }
         }
     }
@@ -142,17 +142,17 @@ public class UIPanelTip : MonoBehaviour
             }
             else
             {
-                GameObject golj = Gameob(gonhjiPrefab, positionlist[i], false);
+                AddCell(gonhjiPrefab, positionlist[i], false);
             }
         }
     }
 
-    private GameObject Gameob(GameObject prefab, Position pos, bool boo = false)
+    private GameObject AddCell(GameObject prefab, Position pos, bool blast = false)
     {
         GameObject gs = (GameObject)Instantiate(prefab);
         gs.transform.parent = father.transform;
         gs.transform.localRotation = Quaternion.identity;
-        if (boo)
+        if (blast)
         {
             gs.transform.localPosition = new Vector3(v3(pos).x, v3(pos).y + skill.distance_max * height, 0);
         }
