@@ -9,7 +9,7 @@ public class Flyer : MonoBehaviour {
 	Vector3 _startPos;
 	Vector3 _targetPos;
 
-	float _flyTime;
+	float _flyDistance;
 
 	// Use this for initialization
 	void Start () {
@@ -21,10 +21,10 @@ public class Flyer : MonoBehaviour {
 	void Update () {
 		if(update)
 		{
-			// _flyTime holds distance, not seconds, because MoveTowards caps movement at it. For
+			// _flyDistance counts distance, not seconds, because MoveTowards caps movement at it. For
 			// example, flySpeed 10 after 0.5 s gives 5 units from the start.
-			_flyTime+=Time.deltaTime*_fx.flySpeed;
-			transform.localPosition = Vector3.MoveTowards(_startPos,_targetPos,_flyTime);
+			_flyDistance+=Time.deltaTime*_fx.flySpeed;
+			transform.localPosition = Vector3.MoveTowards(_startPos,_targetPos,_flyDistance);
 			// Exact equality holds because MoveTowards returns the target itself once it is within
 			// reach.
 			if(transform.localPosition == _targetPos)

@@ -33,8 +33,8 @@ public abstract class GameMap : ObjectBase
     {
         get
         {
-            GameMapFB ff = Instance as GameMapFB;
-            return ff != null && ff.IsPlayingScript();
+            GameMapFB fb = Instance as GameMapFB;
+            return fb != null && fb.IsPlayingScript();
         }
     }
 

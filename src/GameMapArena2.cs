@@ -163,10 +163,10 @@ public class GameMapArena2 : GameMapHand
         Engine.ShowWaitingUI();
     }
 
-    protected override void MoveImplement(GameBattler attakcer, int[] path)
+    protected override void MoveImplement(GameBattler battler, int[] path)
     {
         Msg_c2s_Move msg = new Msg_c2s_Move();
-        msg.battler = attakcer.GetID();
+        msg.battler = battler.GetID();
         msg.path = path;
         Client.Instance.SendMessage(GetID(), (int)MsgType.eMT_c2s_Move, msg);
         Engine.ShowWaitingUI();

@@ -439,16 +439,16 @@ public abstract class GameMapHand : GameMap
                     if (_path != null && _path.GetNode(pick_x, pick_y) != null && _path.GetNode(pick_x, pick_y).pass && preTarget.can_move)
                     {
                         battle.Node end = _path.GetNode(pick_x, pick_y);
-                        List<battle.Node> nos = new List<battle.Node>();
+                        List<battle.Node> nodes = new List<battle.Node>();
                         // The node chain is walked back from the end to the start and then
                         // reversed so the direction list runs from the battler outward.
                         while (end != null)
                         {
-                            nos.Add(end);
+                            nodes.Add(end);
                             end = end.parent;
                         }
-                        nos.Reverse();
-                        MoveImplement(preTarget, GameBattler.GetMoveDirList(nos));
+                        nodes.Reverse();
+                        MoveImplement(preTarget, GameBattler.GetMoveDirList(nodes));
                         return;
                     }
 
@@ -722,9 +722,9 @@ public abstract class GameMapHand : GameMap
     {
         attacker.Attack(x, y, skill);
     }
-    protected virtual void MoveImplement(GameBattler attakcer, int[] path)
+    protected virtual void MoveImplement(GameBattler battler, int[] path)
     {
-        attakcer.Move(path);
+        battler.Move(path);
     }
 
 	protected virtual void WaitImplement(GameBattler battler)

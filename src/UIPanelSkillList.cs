@@ -279,9 +279,9 @@ public class UIPanelSkillList : MonoBehaviour {
         if (mp != null)
         {
             if (mp.LocalPlayerGroup.id != mp.PlayCamp) return;
-            foreach (var btn in mp.aStar.actors)
+            foreach (var a in mp.aStar.actors)
             {
-                var actor = btn as GameBattler;
+                var actor = a as GameBattler;
                 if (actor != null && actor.group == mp.LocalPlayerGroup)
                 {
                     if (!actor.actionEnd)
