@@ -614,14 +614,14 @@ public abstract class GameBattler:GameActor
 			hp += hp_recover();
 			rage += rage_recover();
 			
-			int buffpostion =0;
+			int turnBuff =0;
 			// Per-turn tile bonus, added to hp. With base_maxhp 2000 and value 0.05 it adds 100. A
 			// negative value damages.
-			buffpostion = AddBattleMapTurnBuff(false,false,false,true);
-			hp += buffpostion;
+			turnBuff = AddBattleMapTurnBuff(false,false,false,true);
+			hp += turnBuff;
 			battle.Damage buffdmg = null;
 			buffdmg = new battle.Damage(); 
-			if(buffpostion>0)
+			if(turnBuff>0)
 			{
 				buffdmg.flag = battle.DamageType.Cure;
 			}
@@ -630,14 +630,14 @@ public abstract class GameBattler:GameActor
 				buffdmg.flag = battle.DamageType.Damage;
 			}
 			// The popup uses negative hp for healing, matching Damage's sign rule.
-			buffdmg.hp = 0-buffpostion;
+			buffdmg.hp = 0-turnBuff;
 			UIDamage buffui = UIDamage.Create();
 			if ( buffui != null)
 			{
 				buffui.SetDamage(this,buffdmg);
 			}		
 			
-			buffpostion =0;
+			turnBuff =0;
 			battle.Damage healdmg = null;
 			healdmg = new battle.Damage(); 
 			healdmg.flag = battle.DamageType.Cure;

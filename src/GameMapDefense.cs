@@ -295,13 +295,13 @@ public class GameMapDefense : GameMapHand
 
         // Every character now on the map is first marked for removal; matching squad cards are
         // unmarked below, so only characters with no living card are destroyed.
-        List<GameCharactor> Remove = new List<GameCharactor>();
+        List<GameCharactor> toRemove = new List<GameCharactor>();
         foreach (GameActor c2 in aStar._actors)
         {
             GameCharactor c = c2 as GameCharactor;
             if (c != null)
             {
-                Remove.Add(c);
+                toRemove.Add(c);
             }
         }
 
@@ -327,7 +327,7 @@ public class GameMapDefense : GameMapHand
                     if (c3 != null && c3.card == card)
                     {
                         c = c3;
-                        Remove.Remove(c3);
+                        toRemove.Remove(c3);
                         break;
                     }
                 }
@@ -368,7 +368,7 @@ public class GameMapDefense : GameMapHand
             }
         }
 
-        foreach (GameCharactor c in Remove)
+        foreach (GameCharactor c in toRemove)
         {
             aStar._actors.Remove(c);
             ObjectManager.DestroyGameObject(c);
