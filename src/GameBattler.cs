@@ -72,24 +72,24 @@ public abstract class GameBattler:GameActor
 		}
 	}
 	
-	private GameBattler.EventNotify ep;
+	private GameBattler.EventNotify moveEndListeners;
 	public event GameBattler.EventNotify onMoveEnd
 	{
-		add { ep += value; }
-		remove { ep -= value; }
+		add { moveEndListeners += value; }
+		remove { moveEndListeners -= value; }
 	}
-	private GameBattler.EventNotify er;
+	private GameBattler.EventNotify backEndListeners;
 	public event GameBattler.EventNotify onBackEnd
 	{
-		add { er += value; }
-		remove { er -= value; }
+		add { backEndListeners += value; }
+		remove { backEndListeners -= value; }
 	}
 	
-	private GameBattler.EventNotify es;
+	private GameBattler.EventNotify skillEndListeners;
 	public event GameBattler.EventNotify onSkillEnd
 	{
-		add { es += value; }
-		remove { es -= value; }
+		add { skillEndListeners += value; }
+		remove { skillEndListeners -= value; }
 	}
 
 	private Controller _controller;
@@ -614,14 +614,14 @@ public abstract class GameBattler:GameActor
 			hp += hp_recover();
 			rage += rage_recover();
 			
-			int buffpostion =0;
+			int turnBuff =0;
 			// Per-turn tile bonus, added to hp. With base_maxhp 2000 and value 0.05 it adds 100. A
 			// negative value damages.
-			buffpostion = AddBattleMapTurnBuff(false,false,false,true);
-			hp += buffpostion;
+			turnBuff = AddBattleMapTurnBuff(false,false,false,true);
+			hp += turnBuff;
 			battle.Damage buffdmg = null;
 			buffdmg = new battle.Damage(); 
-			if(buffpostion>0)
+			if(turnBuff>0)
 			{
 				buffdmg.flag = battle.DamageType.Cure;
 			}
@@ -630,14 +630,14 @@ public abstract class GameBattler:GameActor
 				buffdmg.flag = battle.DamageType.Damage;
 			}
 			// The popup uses negative hp for healing, matching Damage's sign rule.
-			buffdmg.hp = 0-buffpostion;
+			buffdmg.hp = 0-turnBuff;
 			UIDamage buffui = UIDamage.Create();
 			if ( buffui != null)
 			{
 				buffui.SetDamage(this,buffdmg);
 			}		
 			
-			buffpostion =0;
+			turnBuff =0;
 			battle.Damage healdmg = null;
 			healdmg = new battle.Damage(); 
 			healdmg.flag = battle.DamageType.Cure;
@@ -675,7 +675,7 @@ public abstract class GameBattler:GameActor
 			{
 				dmg = new battle.Damage();
 				dmg.flag = (state.args <= 0) ? battle.DamageType.Cure : battle.DamageType.Damage;
-				dmg.hp = (int)(((float)state.args/10000f) * this.maxhp());
+				dmg.hp = (int)((state.args/10000f) * this.maxhp());
 			}
 			
 			if ( dmg != null)
@@ -754,7 +754,7 @@ public abstract class GameBattler:GameActor
 		foreach( GameBattler.StateInfo info in this.States.Values)
 		{
 			config_state state = DataSet.GetState( info.state);
-			if ( state.releaseCondition == 1 ) //受伤自动解除
+			if ( state.releaseCondition == (int)config_state.ReleaseCondition.Shock ) //受伤自动解除
 			{
 				remove.Add( info.state);
 			}
@@ -771,7 +771,7 @@ public abstract class GameBattler:GameActor
 		foreach( GameBattler.StateInfo info in this.States.Values)
 		{
 			config_state state = DataSet.GetState( info.state);
-			if ( state.releaseCondition == 2) //攻击时自动解除
+			if ( state.releaseCondition == (int)config_state.ReleaseCondition.Attack) //攻击时自动解除
 			{
 				remove.Add( info.state);
 			}
@@ -788,7 +788,7 @@ public abstract class GameBattler:GameActor
 		foreach( GameBattler.StateInfo info in this.States.Values)
 		{
 			config_state state = DataSet.GetState( info.state);
-			if ( state.releaseCondition == 3)
+			if ( state.releaseCondition == (int)config_state.ReleaseCondition.Eva)
 			{
 				remove.Add( info.state);
 			}
@@ -1094,7 +1094,7 @@ public abstract class GameBattler:GameActor
 		// Target codes: 0 is enemies in the area, 1 is friends in the area, 2 is self, 3 is all
 		// friends and 4 is all enemies. No hp filter is applied here. A cell listed twice in the
 		// range yields the same battler twice.
-		if ( skill.target() == 0 || skill.target() == 1)
+		if ( skill.target() == (int)config_skill.TargetType.Enemy || skill.target() == (int)config_skill.TargetType.Party)
 		{
 			List<battle.Position> list = this.GetSkillTargetList( targetx, targety,skill);
 	
@@ -1106,11 +1106,11 @@ public abstract class GameBattler:GameActor
 					if ( a is GameBattler)
 					{
 						GameBattler battle = (GameBattler)a;
-						if ( battle.IsEnemy( this) && skill.target() == 0)
+						if ( battle.IsEnemy( this) && skill.target() == (int)config_skill.TargetType.Enemy)
 						{
 							battlers.Add(battle);
 						}
-						else if ( battle.IsEnemy(this) == false && skill.target() == 1)
+						else if ( battle.IsEnemy(this) == false && skill.target() == (int)config_skill.TargetType.Party)
 						{
 							battlers.Add( battle);
 						}	
@@ -1118,7 +1118,7 @@ public abstract class GameBattler:GameActor
 				}
 			}
 		}
-		else if ( skill.target() == 2)
+		else if ( skill.target() == (int)config_skill.TargetType.Self)
 		{
 			battlers.Add(this);
 		}
@@ -1129,11 +1129,11 @@ public abstract class GameBattler:GameActor
 				if ( a is GameBattler)
 				{
 					GameBattler battle = (GameBattler)a;
-					if ( battle.IsEnemy( this) && skill.target() == 4)
+					if ( battle.IsEnemy( this) && skill.target() == (int)config_skill.TargetType.AllEnemy)
 					{
 						battlers.Add(battle);
 					}
-					else if ( battle.IsEnemy(this) == false && skill.target() == 3)
+					else if ( battle.IsEnemy(this) == false && skill.target() == (int)config_skill.TargetType.AllParty)
 					{
 						battlers.Add( battle);
 					}	
@@ -1340,7 +1340,7 @@ public abstract class GameBattler:GameActor
 	
 	protected void NotifyMoveEnd()
 	{
-		if ( ep != null) 
+		if ( moveEndListeners != null) 
 		{
             // Tile animations are refreshed only when a move listener exists and the buff set is
             // present.
@@ -1348,15 +1348,15 @@ public abstract class GameBattler:GameActor
             {
                 Animation_Control();
             }
-            ep(this);
+            moveEndListeners(this);
 		}
 	}
 	
 	protected void NotifySkillEnd()
 	{
-		if ( es != null) 
+		if ( skillEndListeners != null) 
 		{
-			es(this);
+			skillEndListeners(this);
 		}
 	}
 	
@@ -1378,9 +1378,9 @@ public abstract class GameBattler:GameActor
 		_moveEnd = false;
 		// Data is refreshed before onBackEnd listeners run.
 		OnDataChanged();
-		if ( er != null)
+		if ( backEndListeners != null)
 		{
-			er(this);
+			backEndListeners(this);
 		}
 	}
 
@@ -1684,7 +1684,7 @@ public abstract class GameBattler:GameActor
 			{
 				// use_condition 2 casts at the unit's own cell. Attack returns early unless
 				// distance 0 is within range.
-				if ( skill.data.use_condition == 2)
+				if ( skill.data.use_condition == (int)config_skill.UseCondition.Auto)
 				{
 					Attack( x,y,skill);
 				}
@@ -1696,7 +1696,7 @@ public abstract class GameBattler:GameActor
 	/// The flags pick a stat. Only tile entries with turn 0 (persistent) count, and the first
 	/// matching entry returns. It also marks the buff set active when this is its tracked tile.
 	/// </summary>
-	public int AddBattleMapBaseBuff(bool a , bool b , bool c, bool d )
+	public int AddBattleMapBaseBuff(bool addAtk , bool addPdef , bool addMdef, bool addHp )
 	{
         if (BattleMapBuffSet.Instance != null)
         {
@@ -1717,7 +1717,7 @@ public abstract class GameBattler:GameActor
                         {
                             if (DataSet.world.local_battle_buff[j].type == "atk")
                             {
-                                if (a)
+                                if (addAtk)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_atk() * DataSet.world.local_battle_buff[j].value);
@@ -1726,7 +1726,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def1")
                             {
-                                if (b)
+                                if (addPdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(DataSet.world.local_battle_buff[j].value * 10000);
@@ -1735,7 +1735,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def2")
                             {
-                                if (c)
+                                if (addMdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(DataSet.world.local_battle_buff[j].value * 10000);
@@ -1744,7 +1744,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "hp")
                             {
-                                if (d)
+                                if (addHp)
                                 {
                                     return (int)(this.base_maxhp() + DataSet.world.local_battle_buff[j].value);
                                 }
@@ -1760,7 +1760,7 @@ public abstract class GameBattler:GameActor
 	/// <summary>
 	/// Same as the base buff, but only for entries with turn 1, which OnNewTun applies each turn.
 	/// </summary>
-	public int AddBattleMapTurnBuff(bool a , bool b , bool c, bool d )
+	public int AddBattleMapTurnBuff(bool addAtk , bool addPdef , bool addMdef, bool addHp )
 	{
         if (BattleMapBuffSet.Instance != null)
         {
@@ -1781,7 +1781,7 @@ public abstract class GameBattler:GameActor
                         {
                             if (DataSet.world.local_battle_buff[j].type == "atk")
                             {
-                                if (a)
+                                if (addAtk)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_atk() * DataSet.world.local_battle_buff[j].value);
@@ -1790,7 +1790,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def1")
                             {
-                                if (b)
+                                if (addPdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_pdef()+DataSet.world.local_battle_buff[j].value * 10000);
@@ -1799,7 +1799,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "def2")
                             {
-                                if (c)
+                                if (addMdef)
                                 {
                                     Debug.Log(DataSet.world.local_battle_buff[j].value);
                                     return (int)(this.base_mdef() + DataSet.world.local_battle_buff[j].value * 10000);
@@ -1808,7 +1808,7 @@ public abstract class GameBattler:GameActor
                             }
                             if (DataSet.world.local_battle_buff[j].type == "hp")
                             {
-                                if (d)
+                                if (addHp)
                                 {
                                     return (int)(this.base_maxhp() * DataSet.world.local_battle_buff[j].value);
                                 }
@@ -1821,7 +1821,7 @@ public abstract class GameBattler:GameActor
 		return 0;
 	}
 
-	private bool[] b1;
+	private bool[] occupied;
 	/// <summary>
 	/// It rebuilds tile occupancy from every actor. Tiles that become occupied play "open" once
 	/// (state 0 to 1), and tiles no longer occupied play "close". The open step also needs the
@@ -1831,10 +1831,10 @@ public abstract class GameBattler:GameActor
 	{
 		int actnum = GameMap.Instance.aStar._actors.Count;
 		int objnum = GameMap.objlist.Count;
-		b1 = new bool[objnum];
+		occupied = new bool[objnum];
 		for (int j = 0; j < objnum; j++)
 		{
-			b1[j] = false;
+			occupied[j] = false;
 		}
 		
 		for (int i = 0; i < actnum; i++)
@@ -1843,7 +1843,7 @@ public abstract class GameBattler:GameActor
 			{
 				if (GameMap.Instance.aStar._actors[i].x == GameMap.objlist[j].x && GameMap.Instance.aStar._actors[i].y == GameMap.objlist[j].y)
 				{
-					b1[j] = true;
+					occupied[j] = true;
 					if (GameMap.objlist[j].index == j &&GameMap.objlist[j].state == 0)
 					{				
 						GameMap.objlist[j].set_on = true;
@@ -1855,7 +1855,7 @@ public abstract class GameBattler:GameActor
 		}
 		for (int j = 0; j < objnum; j++)
 		{
-			if (b1[j] == false)
+			if (occupied[j] == false)
 			{	
 				if (GameMap.objlist[j].state == 1)
 				{

@@ -37,7 +37,7 @@ public partial class GameMapFB : GameMapHand
 
 	public override int GetClassType()
 	{
-		return 13;
+		return ClassType.GameMapFB;
 	}
 
 	public config_level level
@@ -383,7 +383,7 @@ public partial class GameMapFB : GameMapHand
 		{
 			// Spread grows with item count: 3 items are scattered within a radius of 3 around the
 			// enemy.
-			Vector2 xzPos = UnityEngine.Random.insideUnitCircle * (float)(enemy._items.Length);
+			Vector2 xzPos = UnityEngine.Random.insideUnitCircle * enemy._items.Length;
 			Vector3 pos = enemy.transform.position + new Vector3(xzPos.x, 0.0f, xzPos.y);
 			pos = Wrap(pos);
 			pos.y = GetHeight(pos);
@@ -554,7 +554,7 @@ public partial class GameMapFB : GameMapHand
 		// gives 1.
 		msg_PassLevel.star = System.Math.Min(3, System.Math.Max(1, 3 - _deadCharactorCount));
 		msg_PassLevel.kills = kills;
-		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel);
+		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassLevel, msg_PassLevel);
 		Engine.ShowWaitingUI();
 	}
 
@@ -588,14 +588,14 @@ public partial class GameMapFB : GameMapHand
 			msg_PassLevel.result = true;
 			msg_PassLevel.star = 1;
 			msg_PassLevel.kills = kills;
-			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel);
+			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassLevel, msg_PassLevel);
 			return;
 		}
 		
 		GamePlayer.Msg_c2s_PassLevel msg_PassLevel2 = new GamePlayer.Msg_c2s_PassLevel();
 		msg_PassLevel2.level_id = _levelId;
 		msg_PassLevel2.result = false;
-		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 58, msg_PassLevel2);
+		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_PassLevel, msg_PassLevel2);
 	}
 
 	void OnLoadFinish()
