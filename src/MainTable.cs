@@ -117,7 +117,7 @@ public class MainTable : MonoBehaviour
             m.group[0] = GamePlayer.LocalPlayer.Package.cards[0].GetID();
             // The reply comes back through OnEnterLevelAck, which hides the waiting UI shown
             // below.
-            Client.Instance.SendMessage(GameWorld.Instance.GetID(), 18, m);
+            Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_EnterLevel, m);
             Engine.ShowWaitingUI();
         }
         else
@@ -149,7 +149,7 @@ public class MainTable : MonoBehaviour
             LevelLimitOpen();
             // Message 49 is answered by OnCheckNewInfoAck, which fills the notice flags and calls
             // Updatemark.
-            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 49, null);
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, null);
             RefreshEmail();
             // Only the first 14 entries of btns are wired, so btns must hold at least 14 buttons.
             // OnBtns handles indexes 0 to 13.

@@ -42,7 +42,7 @@ public class PopBlessPanel : MonoBehaviour
 			Engine.ShowWaitingUI();
 			GameMirrorSystem.Msg_c2s_SetBlessLevel msg = new GameMirrorSystem.Msg_c2s_SetBlessLevel();
 			msg.level = blessgrade;
-			Client.Instance.SendMessage(LocalPlayer.mirrorSystem.GetID(), 0, msg);
+			Client.Instance.SendMessage(LocalPlayer.mirrorSystem.GetID(), (int)GameMirrorSystem.MsgType.eMT_c2s_SetBlessLevel, msg);
 		} 
 		else 
 		{

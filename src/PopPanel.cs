@@ -118,7 +118,7 @@ public class PopPanel : MonoBehaviour
 				msg.card = UIFactory.Instance.equippanel.card.GetID ();
 				msg.item = 0;
 				msg.slot = UIFactory.Instance.equippanel.solt;
-				Client.Instance.SendMessage (GamePlayer.LocalPlayer.GetID (), 11, msg);
+				Client.Instance.SendMessage (GamePlayer.LocalPlayer.GetID (), (int)GamePlayer.MsgType.eMT_c2s_EquipCard, msg);
 			} else {
 
 				if (last_equip_id != 0) {
@@ -131,7 +131,7 @@ public class PopPanel : MonoBehaviour
 					msg.card = UIFactory.Instance.equippanel.card.GetID ();
 					msg.item = id;
 					msg.slot = UIFactory.Instance.equippanel.solt;
-					Client.Instance.SendMessage (GamePlayer.LocalPlayer.GetID (), 11, msg);
+					Client.Instance.SendMessage (GamePlayer.LocalPlayer.GetID (), (int)GamePlayer.MsgType.eMT_c2s_EquipCard, msg);
 				}
 
 
@@ -143,7 +143,7 @@ public class PopPanel : MonoBehaviour
 				msg.card = UIFactory.Instance.equippanel.card.GetID();
 				msg.item = 0;
 				msg.slot = UIFactory.Instance.equippanel.solt;
-				Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 11, msg);
+				Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_EquipCard, msg);
 
 			}
 		} else if(have == -1) {

@@ -45,19 +45,19 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 0;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 1;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 2;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 3;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 4;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         UIEventListener.Get(dailytaskbtn.gameObject).onClick = OnDaily;
         UIEventListener.Get(leveltaskbtn.gameObject).onClick = OnLevel;
         UIEventListener.Get(Gatetaskbtn.gameObject).onClick = OnGate;
@@ -188,7 +188,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 0;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnLevel(GameObject go)
@@ -197,7 +197,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 1;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnGate(GameObject go)
@@ -206,7 +206,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 2;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnTopup(GameObject go)
@@ -215,7 +215,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 3;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnVip(GameObject go)
@@ -224,7 +224,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 4;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     /// <summary>
@@ -395,7 +395,7 @@ public class TaskPanel : MonoBehaviour
         {
             Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
             msg1.show_type = ty;
-            Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+            Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
             UpdateMoney();
             // The robot popup uses the static fields newrobot, robotid and star; they are reset
             // after use so the popup does not show again on the next claim.

@@ -87,12 +87,12 @@ public class UISharePanel : MonoBehaviour {
         GamePlayer.Msg_c2s_GetTaskList msg = new GamePlayer.Msg_c2s_GetTaskList();
         msg.show_type = (int)Task.showType_enum.BeforeActive;
         msg.all = true;
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 28, msg);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg);
 
         msg = new GamePlayer.Msg_c2s_GetTaskList();
         msg.show_type = (int)Task.showType_enum.AppStore;
         msg.all = true;
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 28, msg);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg);
 
         Engine.ShowWaitingUI();
     }
@@ -168,7 +168,7 @@ public class UISharePanel : MonoBehaviour {
 
         GamePlayer.Msg_c2s_GetTaskReward msg=new GamePlayer.Msg_c2s_GetTaskReward();
         msg.taskId = ui.taskData.id;
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 30, msg);
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskReward, msg);
 
         Engine.ShowWaitingUI();
     }

@@ -116,7 +116,7 @@ public class UISuperMirrorPanel : MonoBehaviour {
                 Engine.ShowWaitingUI();
                 // Request 2 on the mirror system buys an attempt; the reply comes to
                 // BuySuperMirrorCountAck.
-                Client.Instance.SendMessage(GamePlayer.LocalPlayer.mirrorSystem.GetID(), 2, null);
+                Client.Instance.SendMessage(GamePlayer.LocalPlayer.mirrorSystem.GetID(), (int)GameMirrorSystem.MsgType.eMT_c2s_BuyBattleTicket, null);
             }
             else
             {
