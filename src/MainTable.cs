@@ -99,7 +99,7 @@ public class MainTable : MonoBehaviour
     {
         PureSingleton<UiWheelsInfoAck>.instance.GetTurnInfoAck();//当进入主界面时有轮盘界面发送服务器请求
         Wedchong.SetActive(DataSet.world.Main_WebTopup_Btn);//Web充值按钮开关
-        UIManager.Instance.UIList[37].gameObject.SetActive(false);
+        UIManager.Instance.UIList[(int)UIType.TYPE_LOGIN].gameObject.SetActive(false);
         TDGAAccount account = TDGAAccount.SetAccount(SDK.GetUserUnicodeID(GamePlayer.LocalPlayer));
         account.SetAccountName(GamePlayer.LocalPlayer.name);
         account.SetLevel(GamePlayer.LocalPlayer.level);
@@ -291,16 +291,16 @@ public class MainTable : MonoBehaviour
             trademark.SetActive(tradeidelorrecord());
             // Each button's visibility follows one open_states index. The indexes are not in
             // button order.
-            signupbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[12]);
-            vipshopbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[19]);
+            signupbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.SignUp]);
+            vipshopbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.VipShop]);
             firsttopupbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[11]);
             btnShare.gameObject.SetActive(false);
-            handbookbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[9]);
-            btns[7].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[14]);
-            pilotsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[15]);
-            friendsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[17]);
-            supermirrorbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[20]);
-            btns[8].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[22]);
+            handbookbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Book]);
+            btns[7].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Card]);
+            pilotsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Driver]);
+            friendsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Friend]);
+            supermirrorbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Mirror]);
+            btns[8].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Task]);
             // Grids only re-lay out when asked, so they are flagged after visibility changes to
             // close the gaps left by hidden buttons.
             topLeftGrid.repositionNow = true;
@@ -373,9 +373,9 @@ public class MainTable : MonoBehaviour
     {
         // The button can still be clicked while locked. It then shows the unlock level from
         // player_functions_open_level[10] instead of opening the panel.
-        if (!GamePlayer.LocalPlayer.open_states[10])
+        if (!GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Relics])
         {
-            UIDialog.Open(string.Format(DataSet.text("ui_open_lv_yj_1"), DataSet.world.player_functions_open_level[10]), null, null);
+            UIDialog.Open(string.Format(DataSet.text("ui_open_lv_yj_1"), DataSet.world.player_functions_open_level[(int)GamePlayer.Functions.Relics]), null, null);
             return;
         }
         Close();
@@ -474,19 +474,19 @@ public class MainTable : MonoBehaviour
         diambtn.isEnabled = false;
         diambtn.transform.Find("SpriteK").gameObject.SetActive(false);
         diambtn.transform.Find("Label").GetComponent<UILabel>().text = string.Empty;
-        if (GamePlayer.LocalPlayer.open_states[0])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Arena])
         {
             btns[2].isEnabled = true;
             btns[2].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[2].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_wddh");
         }
-        if (GamePlayer.LocalPlayer.open_states[1])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Activity])
         {
             btns[0].isEnabled = true;
             btns[0].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[0].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_title1");
         }
-        if (GamePlayer.LocalPlayer.open_states[2])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Activity2])
         {
             btns[13].isEnabled = true;
             btns[13].transform.Find("SpriteK").gameObject.SetActive(true);
@@ -494,37 +494,37 @@ public class MainTable : MonoBehaviour
         }
         // btns[12] is tied to open_states[4] and btns[5] to open_states[3]. The indexes are
         // crossed relative to the order of the checks.
-        if (GamePlayer.LocalPlayer.open_states[4])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Plane])
         {
             btns[12].isEnabled = true;
             btns[12].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[12].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_xjmy");
         }
-        if (GamePlayer.LocalPlayer.open_states[3])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.VFight])
         {
             btns[5].isEnabled = true;
             btns[5].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[5].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_vzz");
         }
-        if (GamePlayer.LocalPlayer.open_states[5])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Union])
         {
             btns[11].isEnabled = true;
             btns[11].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[11].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_lm");
         }
-        if (GamePlayer.LocalPlayer.open_states[6])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.RealTimeArena])
         {
             btns[9].isEnabled = true;
             btns[9].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[9].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_ssjj");
         }
-        if (GamePlayer.LocalPlayer.open_states[10])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Relics])
         {
             relicsbtn.isEnabled = true;
             relicsbtn.transform.Find("SpriteK").gameObject.SetActive(true);
             relicsbtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_yjts");
         }
-        if (GamePlayer.LocalPlayer.open_states[21])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.EquipFactory])
         {
             diambtn.isEnabled = true;
             diambtn.transform.Find("SpriteK").gameObject.SetActive(true);
@@ -573,7 +573,7 @@ public class MainTable : MonoBehaviour
         worldbossopen = m.boss;
         // Guide 23 shows when the boss is open, guide 23 is not yet done (guides[22], by the k - 1
         // rule) and feature 7 is open.
-        if (m.boss && !GamePlayer.LocalPlayer.guides[22] && GamePlayer.LocalPlayer.open_states[7])
+        if (m.boss && !GamePlayer.LocalPlayer.guides[22] && GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.WorldBoss])
         {
             UIPanelGuide.StaticShowGuide(23);
         }
@@ -918,12 +918,12 @@ public class MainTable : MonoBehaviour
         if (go == btns[0].gameObject)
         {
             Close();
-            UICarbon.Open(1);
+            UICarbon.Open((int)Carbon.CarbonType.PVE_CARBON);
         }
         if (go == btns[1].gameObject)
         {
             Close();
-            UIFighting.Open(0, 0, 0);
+            UIFighting.Open(0, (int)eFightingType.Normal, 0);
         }
         if (go == btns[2].gameObject)
         {
