@@ -193,7 +193,7 @@ public class PopPanel : MonoBehaviour
 
 		Debug.Log(str);
 
-		List<int> kelistTwo = new List<int>();
+		List<int> cardEquipIds = new List<int>();
 		
 		
 		
@@ -218,7 +218,7 @@ public class PopPanel : MonoBehaviour
 					
 					int num = int.Parse(splitsTwo[i]);
 					
-					kelistTwo.Add(num);
+					cardEquipIds.Add(num);
 					
 				}
 			}
@@ -229,7 +229,7 @@ public class PopPanel : MonoBehaviour
 
 
 		 
-		List<int> kelist = new List<int>();
+		List<int> slotEquipIds = new List<int>();
 		
 		
 		
@@ -250,7 +250,7 @@ public class PopPanel : MonoBehaviour
 					
 					int num = int.Parse(splits[i]);
 					
-					kelist.Add(num);
+					slotEquipIds.Add(num);
 					
 				}
 			}
@@ -268,35 +268,35 @@ public class PopPanel : MonoBehaviour
 		
 		
 		
-		List<int> keTwo = new List<int>();
+		List<int> sharedEquipIds = new List<int>();
 		
 		
 		if(splitsTwo != null & splits != null)
 		{
 			
-			int asd = kelist.Count;
+			int slotEquipCount = slotEquipIds.Count;
 			
-			int fdg = kelistTwo.Count;
+			int cardEquipCount = cardEquipIds.Count;
 			
-			Debug.Log(asd);
+			Debug.Log(slotEquipCount);
 			
-			Debug.Log(fdg);
+			Debug.Log(cardEquipCount);
 			
-			for (int i = 0; i < asd; i++) 
+			for (int i = 0; i < slotEquipCount; i++) 
 			{
 
 								
-				for (int j = 0; j < fdg; j++) 
+				for (int j = 0; j < cardEquipCount; j++) 
 				{
 										
-					if(kelist[i] == kelistTwo[j])
+					if(slotEquipIds[i] == cardEquipIds[j])
 					{
 						
-						int kskd = kelist[i];
+						int equipId = slotEquipIds[i];
 						
-						Debug.Log(kskd);
+						Debug.Log(equipId);
 						
-						keTwo.Add(kskd);
+						sharedEquipIds.Add(equipId);
 					}	
 				}	
 			}
@@ -307,18 +307,18 @@ public class PopPanel : MonoBehaviour
 
 
 
-		List<int> sakfhas = new List<int>();
+		List<int> equipIds = new List<int>();
 		
 		
 		
-		if(kelistTwo.Count == 0){
-			sakfhas = kelist;
+		if(cardEquipIds.Count == 0){
+			equipIds = slotEquipIds;
 		}else{
-			sakfhas = keTwo;
+			equipIds = sharedEquipIds;
 		}
 		
 		
-		return sakfhas;
+		return equipIds;
 		
 		
 		
@@ -340,7 +340,7 @@ public class PopPanel : MonoBehaviour
 		Debug.Log(str);
 
 
-		List<int> kelistTwo = new List<int>();
+		List<int> cardEquipIds = new List<int>();
 
 
 
@@ -367,7 +367,7 @@ public class PopPanel : MonoBehaviour
 					
 					int num = int.Parse(splitsTwo[i]);
 					
-					kelistTwo.Add(num);
+					cardEquipIds.Add(num);
 					
 				}
 			}
@@ -377,7 +377,7 @@ public class PopPanel : MonoBehaviour
 
 
 
-		List<int> kelist = new List<int>();
+		List<int> slotEquipIds = new List<int>();
 
 
 		
@@ -398,7 +398,7 @@ public class PopPanel : MonoBehaviour
 					
 					int num = int.Parse(splits[i]);
 					
-					kelist.Add(num);
+					slotEquipIds.Add(num);
 					
 				}
 			}
@@ -414,34 +414,34 @@ public class PopPanel : MonoBehaviour
 		
 		
 
-		List<int> keTwo = new List<int>();
+		List<int> sharedEquipIds = new List<int>();
 
 
 		if(splitsTwo != null & splits != null)
 		{
 			
-			int asd = kelist.Count;
+			int slotEquipCount = slotEquipIds.Count;
 			
-			int fdg = kelistTwo.Count;
+			int cardEquipCount = cardEquipIds.Count;
 			
-			Debug.Log(asd);
+			Debug.Log(slotEquipCount);
 			
-			Debug.Log(fdg);
+			Debug.Log(cardEquipCount);
 			
-			for (int i = 0; i < asd; i++) 
+			for (int i = 0; i < slotEquipCount; i++) 
 			{
 
-				for (int j = 0; j < fdg; j++) 
+				for (int j = 0; j < cardEquipCount; j++) 
 				{
 										
-					if(kelist[i] == kelistTwo[j])
+					if(slotEquipIds[i] == cardEquipIds[j])
 					{
 
-						int kskd = kelist[i];
+						int equipId = slotEquipIds[i];
 						
-						Debug.Log(kskd);
+						Debug.Log(equipId);
 						
-						keTwo.Add(kskd);
+						sharedEquipIds.Add(equipId);
 					}	
 				}	
 			}
@@ -451,43 +451,43 @@ public class PopPanel : MonoBehaviour
 
 
 
-		List<int> sakfhas = new List<int>();
+		List<int> equipIds = new List<int>();
 
 
 		
-		if(kelistTwo.Count == 0){
-			sakfhas = kelist;
+		if(cardEquipIds.Count == 0){
+			equipIds = slotEquipIds;
 		}else{
-			sakfhas = keTwo;
+			equipIds = sharedEquipIds;
 		}
 		
 
-		int ss = sakfhas.Count;
+		int equipCount = equipIds.Count;
 
 
 
 
-		sakfhas.Sort(sorttype);
+		equipIds.Sort(sorttype);
 
 	
 
-		sakfhas.Sort (sortlv);
+		equipIds.Sort (sortlv);
 
 
 
 
 
 
-		for (int i = 0; i < ss; i++) {
+		for (int i = 0; i < equipCount; i++) {
 
 			Equipment eq = NGUITools.AddChild (dragpanel, equipm).GetComponent<Equipment> ();
 		
 			eq.transform.localPosition = new Vector3(-90 + 90 * i, 0, 0);
 
-			eq.equipmentimage.mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(sakfhas[i]).icon);
+			eq.equipmentimage.mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(equipIds[i]).icon);
 
-			eq.index = sakfhas[i];
-			eq.name = "Equipment" + sakfhas[i];
+			eq.index = equipIds[i];
+			eq.name = "Equipment" + equipIds[i];
 
 
 
@@ -495,7 +495,7 @@ public class PopPanel : MonoBehaviour
 
 
 			//佣兵的等级 大于 代表等级显示隐藏 小于 代表等级显示
-			if(card.level() >= DataSet.GetEquip(DataSet.GetItem(sakfhas[i]).arg1).level){
+			if(card.level() >= DataSet.GetEquip(DataSet.GetItem(equipIds[i]).arg1).level){
 
 				eq.beyondlv.gameObject.SetActive(false);
 
@@ -592,11 +592,11 @@ public class PopPanel : MonoBehaviour
 		int plusHp = (nowEquip == null ? 0 : nowEquip.maxhpPlus) - (lastEquip == null ? 0 : lastEquip.maxhpPlus);
 		int plusAtk = (nowEquip == null ? 0 :nowEquip.atkPlus) - (lastEquip == null ? 0 : lastEquip.atkPlus);
 		int plusEn = (nowEquip == null ? 0 :nowEquip.enPlus) - (lastEquip == null ? 0 : lastEquip.enPlus);
-		int plusPdef = (nowEquip == null ? 0 :nowEquip.hitPlus) - (lastEquip == null ? 0 : lastEquip.hitPlus);
-		int plusMatk = (nowEquip == null ? 0 :nowEquip.evaPlus)  - (lastEquip == null ? 0 : lastEquip.evaPlus);
-		int plusZk = (nowEquip == null ? 0 :nowEquip.criticalPlus) - (lastEquip == null ? 0 : lastEquip.criticalPlus);
-		int plusWF = (nowEquip == null ? 0 :nowEquip.pdefPlus)- (lastEquip == null ? 0 : lastEquip.pdefPlus);
-		int plusFF = (nowEquip == null ? 0 :nowEquip.mdefPlus) - (lastEquip == null ? 0 : lastEquip.mdefPlus);
+		int plusHit = (nowEquip == null ? 0 :nowEquip.hitPlus) - (lastEquip == null ? 0 : lastEquip.hitPlus);
+		int plusEva = (nowEquip == null ? 0 :nowEquip.evaPlus)  - (lastEquip == null ? 0 : lastEquip.evaPlus);
+		int plusCrit = (nowEquip == null ? 0 :nowEquip.criticalPlus) - (lastEquip == null ? 0 : lastEquip.criticalPlus);
+		int plusPdef = (nowEquip == null ? 0 :nowEquip.pdefPlus)- (lastEquip == null ? 0 : lastEquip.pdefPlus);
+		int plusMdef = (nowEquip == null ? 0 :nowEquip.mdefPlus) - (lastEquip == null ? 0 : lastEquip.mdefPlus);
 
 		if (plusHp != 0) {
 			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_max_hp_1"), valueSined(plusHp)));
@@ -607,20 +607,20 @@ public class PopPanel : MonoBehaviour
 		if(plusEn != 0){
 			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_nl_1"), valueSined(plusEn)));
 		}
+		if(plusHit != 0){
+			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_mz_1"),  valueSined(plusHit)));
+		}
+		if(plusEva != 0){
+			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_sb_1"),  valueSined(plusEva)));
+		}
+		if(plusCrit != 0){
+			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_bj_1"), valueSined(plusCrit)));
+		}
 		if(plusPdef != 0){
-			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_mz_1"),  valueSined(plusPdef)));
+			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_wf_1"), valueSined(plusPdef)));
 		}
-		if(plusMatk != 0){
-			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_sb_1"),  valueSined(plusMatk)));
-		}
-		if(plusZk != 0){
-			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_bj_1"), valueSined(plusZk)));
-		}
-		if(plusWF != 0){
-			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_wf_1"), valueSined(plusWF)));
-		}
-		if(plusFF != 0){
-			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_ff_1"), valueSined(plusFF)));
+		if(plusMdef != 0){
+			UIFactory.Instance.AddAttributeChanged (string.Format(DataSet.text("ui_ff_1"), valueSined(plusMdef)));
 		}
 	}
 
@@ -667,7 +667,7 @@ public class PopPanel : MonoBehaviour
 
 
 
-	public static PopPanel Open(int slt)
+	public static PopPanel Open(int slot)
 	{
 		if (Instance != null)
 		{
@@ -676,7 +676,7 @@ public class PopPanel : MonoBehaviour
 		}
 		
 		Instance = NGUITools.AddChild(GameObject.Find("UIFactory"), (GameObject)Resources.Load("PopPanel")).GetComponent<PopPanel>();
-		Instance.equipsolt = slt;
+		Instance.equipsolt = slot;
 		return Instance;
 	}
 
@@ -724,7 +724,7 @@ public class PopPanel : MonoBehaviour
 			
 		}
 		
-		bool ssd = false;
+		bool betterEquipFound = false;
 		
 		int equipLvs = c.GetEquipID(0) == 0 ? 0 : DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(0)).arg1).level;
 		
@@ -734,29 +734,29 @@ public class PopPanel : MonoBehaviour
 		
 		int equipLvs3 = c.GetEquipID(3) == 0 ? 0 : DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(3)).arg1).level;
 		
-		int[] equipLvs4 = {equipLvs, equipLvs1, equipLvs2, equipLvs3};
+		int[] equipLevels = {equipLvs, equipLvs1, equipLvs2, equipLvs3};
 		
 		for (int i = 0; i < 4; i++) {
 			string str = RobotEquipPanel.EquipStr(i);
 			
-			List<int> okg = PopPanel.CardPartEquipmentsForTips(c, str);
+			List<int> slotEquips = PopPanel.CardPartEquipmentsForTips(c, str);
 			
-			int sk = okg.Count;
+			int slotEquipCount = slotEquips.Count;
 			
 			
-			for (int j = 0; j < sk; j++) {
+			for (int j = 0; j < slotEquipCount; j++) {
 				
-				if(DataSet.GetEquip(DataSet.GetItem(okg[j]).arg1).level <= c.level()
-				   && DataSet.GetEquip(DataSet.GetItem(okg[j]).arg1).level > equipLvs4[i]
+				if(DataSet.GetEquip(DataSet.GetItem(slotEquips[j]).arg1).level <= c.level()
+				   && DataSet.GetEquip(DataSet.GetItem(slotEquips[j]).arg1).level > equipLevels[i]
 
 				   ){		
-					ssd = true;
+					betterEquipFound = true;
 				}
             }		
             
         }
 		
-		if(ssd)
+		if(betterEquipFound)
 		{
 			
 			UIFactory.Instance.spritemark[3].SetActive(true);
