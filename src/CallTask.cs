@@ -190,28 +190,28 @@ public class CallTask : MonoBehaviour {
 
 	/// <summary>
 	/// Parallel lists per reward: type, count, icon, robot id (0 when the reward is not a robot)
-	/// and reward id. All must have the same length as ls1.
+	/// and reward id. All must have the same length as types.
 	/// </summary>
-	public void TaskInfo(ArrayList ls1, ArrayList ls2, ArrayList ls3, ArrayList ls4, ArrayList ls5)
+	public void TaskInfo(ArrayList types, ArrayList values, ArrayList icons, ArrayList cardIds, ArrayList ids)
 	{
 		float x = 0;
-		int count = ls1.Count;
+		int count = types.Count;
 
 		for (int i = 0; i < count; i++) {
 			CallReward cr = NGUITools.AddChild(father, son).GetComponent<CallReward>();
 			// Rewards start at x = -180 and each following one is offset by the width of the
 			// previous one plus 30.
 			cr.transform.localPosition = new Vector3(-180 + x, 0, 0);
-            if ((int)ls4[i] != 0)
+            if ((int)cardIds[i] != 0)
             {
                 // If several rewards are robots, only the last one is kept.
                 newrobotget = true;
-                robotid = (int)ls4[i];
-                star    = (int)ls2[i];
+                robotid = (int)cardIds[i];
+                star    = (int)values[i];
                 Debug.Log(robotid);
                 Debug.Log(star);
             }
-			x = x + cr.AwardInfo((int)ls1[i],(int)ls2[i],(string)ls3[i],(int)ls5[i]) + 30;
+			x = x + cr.AwardInfo((int)types[i],(int)values[i],(string)icons[i],(int)ids[i]) + 30;
 		}
 	}
 

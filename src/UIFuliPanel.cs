@@ -46,7 +46,6 @@ public class UIFuliPanel : MonoBehaviour {
         FuliInfo();
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg_list = new Msg_c2s_GetTaskList();
-        msg_list = new Msg_c2s_GetTaskList();
         msg_list.show_type = 10;
         Client.Instance.SendMessage(LocalPlayer.GetID(), (int)Msg.Message.MSG_GET_TASK_LIST, msg_list);
         msg_list = new Msg_c2s_GetTaskList();
@@ -109,22 +108,22 @@ public class UIFuliPanel : MonoBehaviour {
     public void CreateTaskList(List<TaskData> lst)
     {
         DeleteObj();
-        ArrayList cs = new ArrayList();
-        ArrayList nm = new ArrayList();
-        ArrayList im = new ArrayList();
-        ArrayList en = new ArrayList();
-        ArrayList ix = new ArrayList();
+        ArrayList types = new ArrayList();
+        ArrayList values = new ArrayList();
+        ArrayList icons = new ArrayList();
+        ArrayList cardIds = new ArrayList();
+        ArrayList ids = new ArrayList();
         // Springs the scroll panel back to its start position so the new list is seen from the
         // top.
         NGUITools.AddMissingComponent<SpringPanel>(father).target = new Vector3(100,-20,0);
         NGUITools.AddMissingComponent<SpringPanel>(father).enabled = true;
         for (int i = 0, j = lst.Count ; i < j ; i ++)
         {
-            cs.Clear();
-            nm.Clear();
-            im.Clear();
-            en.Clear();
-            ix.Clear();
+            types.Clear();
+            values.Clear();
+            icons.Clear();
+            cardIds.Clear();
+            ids.Clear();
             
             
             CallTask task = NGUITools.AddChild(father, son).GetComponent<CallTask>();
@@ -172,60 +171,59 @@ public class UIFuliPanel : MonoBehaviour {
             string temp_cardicon1 = temp_cardId != 0 ? DataSet.GetCard(temp_cardId).icon1 : "null";
             int temp_cardstar = DataSet.GetTask(lst[i].id).cardStar;
 
-            // The five lists run side by side, one entry per reward. cs is the kind: 0 is exp, 2
-            // is an item, 1 is a card. nm is the amount, or the star level for a card. im is the
-            // icon, en is the card id, and ix is the item or card id. The order is exp, items 1 to
-            // 4, then the card.
+            // The five lists run side by side, one entry per reward. types is the kind: 0 is exp,
+            // 2 is an item, 1 is a card. values is the amount, or the star level for a card; ids is
+            // the item or card id. The order is exp, items 1 to 4, then the card.
             if (temp_exp != 0)
             {
-                cs.Add(0);
-                nm.Add(temp_exp);
-                im.Add("null");
-                en.Add(0);
-                ix.Add(0);
+                types.Add(0);
+                values.Add(temp_exp);
+                icons.Add("null");
+                cardIds.Add(0);
+                ids.Add(0);
             }
             // An item is only shown when its amount is not zero, whatever its id is.
             if (temp_num1 != 0)
             {
-                cs.Add(2);
-                nm.Add(temp_num1);
-                im.Add(temp_icon1);
-                en.Add(0);
-                ix.Add(DataSet.GetTask(lst[i].id).item1);
+                types.Add(2);
+                values.Add(temp_num1);
+                icons.Add(temp_icon1);
+                cardIds.Add(0);
+                ids.Add(DataSet.GetTask(lst[i].id).item1);
             }
             if (temp_num2 != 0)
             {
-                cs.Add(2);
-                nm.Add(temp_num2);
-                im.Add(temp_icon2);
-                en.Add(0);
-                ix.Add(DataSet.GetTask(lst[i].id).item2);
+                types.Add(2);
+                values.Add(temp_num2);
+                icons.Add(temp_icon2);
+                cardIds.Add(0);
+                ids.Add(DataSet.GetTask(lst[i].id).item2);
             }
             if (temp_num3 != 0)
             {
-                cs.Add(2);
-                nm.Add(temp_num3);
-                im.Add(temp_icon3);
-                en.Add(0);
-                ix.Add(DataSet.GetTask(lst[i].id).item3);
+                types.Add(2);
+                values.Add(temp_num3);
+                icons.Add(temp_icon3);
+                cardIds.Add(0);
+                ids.Add(DataSet.GetTask(lst[i].id).item3);
             }
             if (temp_num4 != 0)
             {
-                cs.Add(2);
-                nm.Add(temp_num4);
-                im.Add(temp_icon4);
-                en.Add(0);
-                ix.Add(DataSet.GetTask(lst[i].id).item4);
+                types.Add(2);
+                values.Add(temp_num4);
+                icons.Add(temp_icon4);
+                cardIds.Add(0);
+                ids.Add(DataSet.GetTask(lst[i].id).item4);
             }
             if (temp_cardId != 0)
             {
-                cs.Add(1);
-                nm.Add(temp_cardstar);
-                im.Add(temp_cardicon1);
-                en.Add(temp_cardId);
-                ix.Add(temp_cardId);
+                types.Add(1);
+                values.Add(temp_cardstar);
+                icons.Add(temp_cardicon1);
+                cardIds.Add(temp_cardId);
+                ids.Add(temp_cardId);
             }
-            task.TaskInfo(cs, nm, im, en, ix);
+            task.TaskInfo(types, values, icons, cardIds, ids);
         }
     }
 
