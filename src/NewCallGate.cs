@@ -156,8 +156,8 @@ public class NewCallGate : MonoBehaviour {
 	public void OnClick()
 	{
 		// Chapters are numbered from 1 and the open-level table from 0.
-		int temp = DataSet.world.level_chapter_open_level [lvchapter - 1];
-		if (GamePlayer.LocalPlayer.level < temp) {
+		int openLevel = DataSet.world.level_chapter_open_level [lvchapter - 1];
+		if (GamePlayer.LocalPlayer.level < openLevel) {
 			UIDialog.Open(DataSet.text("ui_lv_less"),null,null);
 			return;
 		}

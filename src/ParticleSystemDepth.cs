@@ -12,10 +12,10 @@ public class ParticleSystemDepth : MonoBehaviour {
     /// <summary>
     /// The given value becomes the exact render queue, since the depth offset is zeroed.
     /// </summary>
-    public void SetAbsoluteDepth(int r)
+    public void SetAbsoluteDepth(int renderQueue)
     {
         depth = 0;
-        standardDepth = r;
+        standardDepth = renderQueue;
     }
     void Update()
     {

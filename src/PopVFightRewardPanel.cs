@@ -32,10 +32,10 @@ public class PopVFightRewardPanel : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
-    public void RewardInfo(string it, int itnum, int gold, int vcoin)
+    public void RewardInfo(string icon, int itemCount, int gold, int vcoin)
     {
-        item.mainTexture = ResourceManager.LoadIcon(it);
-        itemnum.text = string.Format("X{0}", itnum);
+        item.mainTexture = ResourceManager.LoadIcon(icon);
+        itemnum.text = string.Format("X{0}", itemCount);
         goldnum.text = string.Format("X{0}", gold);
         vcoinnum.text = string.Format("X{0}", vcoin);
         // The vcoin row is hidden when the battle gave no vcoin.

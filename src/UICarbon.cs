@@ -73,13 +73,13 @@ public class UICarbon : MonoBehaviour {
 	/// </summary>
 	public void CarbonInfo()
 	{
-		int type = DataSet.activity.Count;
+		int count = DataSet.activity.Count;
 		if(need_toshow == 0)
 		{
 			// actids and cbobj must stay in step: entry i of each refers to the same card, which
 			// OnGetActStateAck relies on.
 			actids.Clear();
-			for(int i = 0; i < type; ++i)
+			for(int i = 0; i < count; ++i)
 			{
 				CallCarbon obj = NGUITools.AddChild(father,son).GetComponent<CallCarbon>();
 				obj.transform.localPosition = new Vector3(-300 + i * 240,0,0);
@@ -98,7 +98,7 @@ public class UICarbon : MonoBehaviour {
 			actids.Clear();
 			title.text = DataSet.text("ui_title1");
 			int index = 0;
-			for(int i = 0; i < type; ++i)
+			for(int i = 0; i < count; ++i)
 			{
 				if(DataSet.activity[i].in_it == need_toshow)
 				{
@@ -121,7 +121,7 @@ public class UICarbon : MonoBehaviour {
 			actids.Clear();
 			title.text = DataSet.text("ui_title2");
 			int index = 0;
-			for(int i = 0; i < type; ++i)
+			for(int i = 0; i < count; ++i)
 			{
 				if(DataSet.activity[i].in_it == need_toshow)
 				{

@@ -33,14 +33,14 @@ public class UIShareTask : MonoBehaviour
     /// Call after the component exists; every visual is rebuilt from the given state, so the same
     /// row can be re-initialised with fresh server data.
     /// </summary>
-    public void Init(GamePlayer.task_state t)
+    public void Init(GamePlayer.task_state state)
     {
         EnableButton = true;
         btnGet.normalSprite = RT.ENVELOPE_STATUS.spriteName[0];
         btnGet.hoverSprite = RT.ENVELOPE_STATUS.spriteName[0];
 
-        taskState = t;
-        taskData = DataSet.GetTask(t.id);
+        taskState = state;
+        taskData = DataSet.GetTask(state.id);
 
         labelMsg.text = taskData.name;
 
@@ -83,7 +83,7 @@ public class UIShareTask : MonoBehaviour
             zoneInstallTip.gameObject.SetActive(false);
 
             // 不需要检查是否安装，直接显示可以领取
-            if (taskData.showType == 7)
+            if (taskData.showType == (int)Task.showType_enum.AppStore)
             {
                 if (taskState.param[0] == 0)
                 {

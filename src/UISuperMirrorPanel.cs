@@ -107,7 +107,7 @@ public class UISuperMirrorPanel : MonoBehaviour {
         Close();
         MainTable.Open();
     }
-    void OnConfirmBy(string name)
+    void OnConfirmBuy(string name)
     {
         if (name == DataSet.text("ui_ok"))
         {
@@ -131,7 +131,7 @@ public class UISuperMirrorPanel : MonoBehaviour {
     public void OnBuy(GameObject go)
     {
         UIDialog.Open(DataSet.text("ui_mirror_buy_count"),
-             new string[] {  DataSet.text("ui_ok"), DataSet.text("ui_cancel") }, OnConfirmBy);
+             new string[] {  DataSet.text("ui_ok"), DataSet.text("ui_cancel") }, OnConfirmBuy);
     }
     public void OnDrop(GameObject go, bool b)
     {
@@ -346,7 +346,7 @@ public class UISuperMirrorPanel : MonoBehaviour {
             // with infinite cost.
             if (GamePlayer.LocalPlayer.mirrorSystem.buy_ticket_count < DataSet.world.mirror_system_buy_ticket_cost.Length)
             {
-                buycost.text = string.Format("{0}", DataSet.world.mirror_system_buy_ticket_cost[(int)(GamePlayer.LocalPlayer.mirrorSystem.buy_ticket_count)]);
+                buycost.text = string.Format("{0}", DataSet.world.mirror_system_buy_ticket_cost[GamePlayer.LocalPlayer.mirrorSystem.buy_ticket_count]);
                 buybtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_buy_count");
             }
             else
