@@ -197,10 +197,10 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
     List<UnionRobot> mlist=new List<UnionRobot>();
     mlist=GetAllBarracksRobots();
     for (int i = 0; i < mlist.Count; i++) {
-      UnionRobot indo= mlist[i];
+      UnionRobot robot= mlist[i];
 			CallUnionrobot cui=NGUITools.AddChild(father, son2).GetComponent<CallUnionrobot>();
       cui.transform.localPosition=new Vector3(0, 210-120*i, 0);
-			cui.UnionRobotInfo(indo.ci,indo.str);
+			cui.UnionRobotInfo(robot.ci,robot.str);
 			unionrobotObj.Add(cui);
 		}
 	}
@@ -235,28 +235,28 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
   }
 
   /// <summary>
-  /// Each star row is expected to hold 10 objects; p picks the row.
+  /// Each star row is expected to hold 10 objects; slot picks the row.
   /// </summary>
-  public void SetAllStarHide(int p)
+  public void SetAllStarHide(int slot)
   {
     for (int i = 0; i < 10; i++)
       {
-        if (p==0) {
+        if (slot==0) {
           stars1[i].SetActive(false);
         }
-        if (p==1) {
+        if (slot==1) {
           stars2[i].SetActive(false);
         }
-        if (p==2) {
+        if (slot==2) {
           stars3[i].SetActive(false);
         }
-        if (p==3) {
+        if (slot==3) {
           stars4[i].SetActive(false);
         }
-        if (p==4) {
+        if (slot==4) {
           stars5[i].SetActive(false);
         }
-        if (p==5) {
+        if (slot==5) {
           stars6[i].SetActive(false);
         }
       }
@@ -266,20 +266,20 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
   /// Turns on the single object at index star-1, so star 3 lights stars[2]. Other stars are not
   /// cleared here, and only slots 0-4 are handled.
   /// </summary>
-  public void Starset(int ips,GameCard cd){
-    if (ips==0) {
+  public void Starset(int slot,GameCard cd){
+    if (slot==0) {
       stars1[cd.star()-1].SetActive(true);
     }
-    if (ips==1) {
+    if (slot==1) {
       stars2[cd.star()-1].SetActive(true);
     }
-    if (ips==2) {
+    if (slot==2) {
       stars3[cd.star()-1].SetActive(true);
     }
-    if (ips==3) {
+    if (slot==3) {
       stars4[cd.star()-1].SetActive(true);
     }
-    if (ips==4) {
+    if (slot==4) {
       stars5[cd.star()-1].SetActive(true);
     }
   }
@@ -535,8 +535,8 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 	public void OnGetUnionMemberAck(Msg msg)
 	{
 		Engine.HideWaitingUI ();
-		GameUnion.Msg_s2c_GetMemberListAck mag = msg.BodyToObject<GameUnion.Msg_s2c_GetMemberListAck> ();
-		members = mag.members;
+		GameUnion.Msg_s2c_GetMemberListAck ack = msg.BodyToObject<GameUnion.Msg_s2c_GetMemberListAck> ();
+		members = ack.members;
 	}
 
 	void OnDestroy() {
@@ -546,14 +546,14 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 	/// <summary>
 	/// Only one instance exists; a repeat call returns the open popup and ignores the new arrays.
 	/// </summary>
-	static public PopVFightingSetGroup6 Open(long[] log,string[] str) {
+	static public PopVFightingSetGroup6 Open(long[] ids,string[] names) {
 		if(Instance!=null) {
 			return Instance;
 		}
 		Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, UIManager.Instance.UIList[21])
 			.GetComponent<PopVFightingSetGroup6>();
-		Instance.rtid = log;
-		Instance.rtname = str;
+		Instance.rtid = ids;
+		Instance.rtname = names;
 
     return Instance;
 	}

@@ -159,23 +159,23 @@ public class TeamGroup6 : MonoBehaviour {
     }
 	}
 
-  public void RobotSetShow(int position,long lon,CardInfo g){
+  public void RobotSetShow(int position,long cardId,CardInfo info){
     // A non-zero id whose card is not found shows the frame but leaves the old icon and level in
     // place.
-    if (lon!=0) {
+    if (cardId!=0) {
       kuang[position].gameObject.SetActive(true);
-      GameCard gcd = ObjectManager.Find<GameCard>(lon);
+      GameCard gcd = ObjectManager.Find<GameCard>(cardId);
       if (gcd!=null) {
         image[position].mainTexture = ResourceManager.LoadIcon(gcd.icon1());
         QualityColor(position, gcd, null);
         showlevel[position].number=gcd.level();
       }
     }else
-    if (g!=null) {
+    if (info!=null) {
       kuang[position].gameObject.SetActive(true);
-      image[position].mainTexture = ResourceManager.LoadIcon(DataSet.GetCard(g.baseId).icon1);
-      QualityColor(position, null, g);
-      showlevel[position].number=g.level;
+      image[position].mainTexture = ResourceManager.LoadIcon(DataSet.GetCard(info.baseId).icon1);
+      QualityColor(position, null, info);
+      showlevel[position].number=info.level;
     }else{
             kuang[position].gameObject.SetActive(false);
             image[position].mainTexture = null;
@@ -185,9 +185,9 @@ public class TeamGroup6 : MonoBehaviour {
   }
 
   // 颜色
-  public void QualityColor(int pos, GameCard gcd,CardInfo gc)
+  public void QualityColor(int pos, GameCard gcd,CardInfo info)
 	{
-    if (gcd == null && gc == null)
+    if (gcd == null && info == null)
 		{
 			kuang[pos].color=new Vector4(255f, 255f, 255f, 1);
 			return;
@@ -197,8 +197,8 @@ public class TeamGroup6 : MonoBehaviour {
     if (gcd != null) {
       quality = gcd.quality();
     }
-    if (gc != null) {
-      quality = DataSet.GetCard(gc.baseId).quality;
+    if (info != null) {
+      quality = DataSet.GetCard(info.baseId).quality;
     }
 		kuang[pos].color = Util.quality_color(quality);
 	}
