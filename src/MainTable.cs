@@ -162,7 +162,7 @@ public class MainTable : MonoBehaviour
             UIEventListener.Get(adddiamond.gameObject).onClick = Onadddiamond;
             UIEventListener.Get(addpowerbtn.gameObject).onClick = Onaddpower;
             UIEventListener.Get(Wedchong.gameObject).onClick = OnWedchong;
-            UIEventListener.Get(vipreward.gameObject).onClick = OnViprwward;
+            UIEventListener.Get(vipreward.gameObject).onClick = OnVipReward;
             UIEventListener.Get(topupbtn.gameObject).onClick = OnTopUp;
             UIEventListener.Get(signupbtn.gameObject).onClick = OnSignUp;
             UIEventListener.Get(actbtn.gameObject).onClick = OnAct;
@@ -331,18 +331,18 @@ public class MainTable : MonoBehaviour
     public void OnEnterLevelAck(Msg msg)
     {
         Engine.HideWaitingUI();
-        GameWorld.Msg_s2c_EnterLevelAck a = msg.BodyToObject<GameWorld.Msg_s2c_EnterLevelAck>();
+        GameWorld.Msg_s2c_EnterLevelAck ack = msg.BodyToObject<GameWorld.Msg_s2c_EnterLevelAck>();
         // An empty or null result means the server accepted the request. Any other value is an
         // error key looked up for the dialog.
-        if (string.IsNullOrEmpty(a.result))
+        if (string.IsNullOrEmpty(ack.result))
         {
             Close();
-            mapData = a.map;
-            Engine.Instance.LoadLevelAsync(a.static_map, OnLoadSceneFinish);
+            mapData = ack.map;
+            Engine.Instance.LoadLevelAsync(ack.static_map, OnLoadSceneFinish);
         }
         else
         {
-            UIDialog.Open(DataSet.GetErrorString(a.result), null, null);
+            UIDialog.Open(DataSet.GetErrorString(ack.result), null, null);
         }
     }
 
@@ -736,21 +736,21 @@ public class MainTable : MonoBehaviour
             com.smallcommunity.SetActive(true);
             if (PopCommunicationPanel.worldcommunicatelist.Count != 0)
             {
-                string a;
-                var b = PopCommunicationPanel.worldcommunicatelist[0];
+                string shown;
+                var latest = PopCommunicationPanel.worldcommunicatelist[0];
                 // Messages longer than 20 characters are cut. For example, a 25-character message
                 // shows its first 20 characters followed by "...".
-                if (b.content.Length <= 20)
+                if (latest.content.Length <= 20)
                 {
-                    a = PopCommunicationPanel.worldcommunicatelist[0].content;
+                    shown = PopCommunicationPanel.worldcommunicatelist[0].content;
                 }
                 else
                 {
-                    a = string.Format("{0}...", PopCommunicationPanel.worldcommunicatelist[0].content.Substring(0, 20));
+                    shown = string.Format("{0}...", PopCommunicationPanel.worldcommunicatelist[0].content.Substring(0, 20));
                 }
                 // The bracketed hex codes are NGUI color tags: cyan for the name, white for the
                 // text.
-                com.smallshowmsg.text = string.Format("[00ffff]{0}:[ffffff]{1}", PopCommunicationPanel.worldcommunicatelist[0].name, a);
+                com.smallshowmsg.text = string.Format("[00ffff]{0}:[ffffff]{1}", PopCommunicationPanel.worldcommunicatelist[0].name, shown);
             }
             if (time2 > 9)
             {
@@ -789,7 +789,7 @@ public class MainTable : MonoBehaviour
         UIDiamondSystemPanel.Open();
     }
 
-    public void OnViprwward(GameObject go)
+    public void OnVipReward(GameObject go)
     {
         Close();
         // pl is set before Open so the top-up panel starts on its VIP reward view.
