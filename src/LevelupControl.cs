@@ -39,18 +39,18 @@ public class LevelupControl : MonoBehaviour
         }
     }
     
-    public void levelupinfo(int lvf)
+    public void levelupinfo(int oldLevel)
     {
-        lv[0].number = lvf;
+        lv[0].number = oldLevel;
         lv[1].number = GamePlayer.LocalPlayer.level;
         // Previous power is rebuilt by subtracting the commander row's addPower, e.g. power 120
         // with addPower 20 shows 100.
-        power[0].text = string.Format("{0}", GamePlayer.LocalPlayer.power - DataSet.commander[lvf - 1].addPower);
+        power[0].text = string.Format("{0}", GamePlayer.LocalPlayer.power - DataSet.commander[oldLevel - 1].addPower);
         power[1].text = GamePlayer.LocalPlayer.power.ToString();
-        // commander is indexed by level minus one, so lvf must be at least 1 or this throws.
-        powermax[0].text = DataSet.commander[lvf - 1].maxPower.ToString();
+        // commander is indexed by level minus one, so oldLevel must be at least 1 or this throws.
+        powermax[0].text = DataSet.commander[oldLevel - 1].maxPower.ToString();
         powermax[1].text = GamePlayer.LocalPlayer.GetMaxPower().ToString();
-        robotlvmax[0].text = DataSet.commander[lvf - 1].maxCard.ToString();
+        robotlvmax[0].text = DataSet.commander[oldLevel - 1].maxCard.ToString();
         robotlvmax[1].text = DataSet.commander[GamePlayer.LocalPlayer.level - 1].maxCard.ToString();
         opennew.text = DataSet.text("ui_no");
     }
