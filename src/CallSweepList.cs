@@ -28,34 +28,34 @@ public class CallSweepList : MonoBehaviour {
 	/// <summary>
 	/// Counts repeated item ids: [5, 5, 7] becomes {5: 2, 7: 1}. A null array gives an empty group.
 	/// </summary>
-	public void QuickBattleResultInfo(int[] a,int[] b, int exp, int gold){
+	public void QuickBattleResultInfo(int[] items,int[] ext_items, int exp, int gold){
 		Dictionary<int, int> idnum1 = new Dictionary<int, int>();
-		if (a != null)
-		for (int i = 0, imax = a.Length; i < imax; ++i)
+		if (items != null)
+		for (int i = 0, imax = items.Length; i < imax; ++i)
 		{
-			Debug.Log(string.Format("{0}", a[i]));
-			if (idnum1.ContainsKey(a[i]))
+			Debug.Log(string.Format("{0}", items[i]));
+			if (idnum1.ContainsKey(items[i]))
 			{
-				idnum1[a[i]]++;
+				idnum1[items[i]]++;
 			}
 			else
 			{
-				idnum1.Add(a[i], 1);
+				idnum1.Add(items[i], 1);
 			}
 		}
 		
 		Dictionary<int, int> idnum2 = new Dictionary<int, int>();
-		if (b != null)
-		for (int i = 0, imax = b.Length; i < imax; ++i)
+		if (ext_items != null)
+		for (int i = 0, imax = ext_items.Length; i < imax; ++i)
 		{
-			Debug.Log(string.Format("{0}", b[i]));
-			if (idnum2.ContainsKey(b[i]))
+			Debug.Log(string.Format("{0}", ext_items[i]));
+			if (idnum2.ContainsKey(ext_items[i]))
 			{
-				idnum2[b[i]]++;
+				idnum2[ext_items[i]]++;
 			}
 			else
 			{
-				idnum2.Add(b[i], 1);
+				idnum2.Add(ext_items[i], 1);
 			}
 		}
 

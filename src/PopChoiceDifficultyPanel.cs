@@ -47,7 +47,7 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
 
     }
 
-    public void ThInfo()
+    public void DifficultyInfo()
     {
         saodangBtn.Clear();
         
@@ -220,7 +220,7 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
     /// </summary>
     public void OnEnable()
     {
-        ThInfo();
+        DifficultyInfo();
         InitSaoDang();
     }
 
@@ -308,12 +308,12 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
     }
     
 
-    public void InitSaoDangBtn(bool [] boo)
+    public void InitSaoDangBtn(bool [] sweepable)
     {
         for (int i = 0; i < saodangBtn.Count; i++)
         {
-            // boo must hold at least as many entries as there are sweep buttons.
-            saodangBtn[i].isEnabled = boo[i];
+            // sweepable must hold at least as many entries as there are sweep buttons.
+            saodangBtn[i].isEnabled = sweepable[i];
         }
     }
 
