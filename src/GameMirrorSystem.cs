@@ -71,7 +71,7 @@ public class GameMirrorSystem : NetObject
     
     public override int GetClassType()
     {
-        return 60;
+        return ClassType.GameMirrorSystem;
     }
 
     public override void OnSerialize(bool load, Serialize owner, Document.SNode node)
