@@ -277,36 +277,36 @@ public class TaskPanel : MonoBehaviour
             iconlist.Clear();
             cartid.Clear();
             itemid.Clear();
-            CallTask day = NGUITools.AddChild(father, son).GetComponent<CallTask>();
+            CallTask row = NGUITools.AddChild(father, son).GetComponent<CallTask>();
             // Rows are placed 120 units apart from y = 170 downward: row 0 at 170, row 1 at 50,
             // row 2 at -70.
-            day.transform.localPosition = new Vector3(0f, 170 - (120 * i), 0f);
-            day.rewardname.text = DataSet.GetTask(lst[i].id).name;
-            day.progress.text = lst[i].progress;
-            day.taskData = lst[i];
+            row.transform.localPosition = new Vector3(0f, 170 - (120 * i), 0f);
+            row.rewardname.text = DataSet.GetTask(lst[i].id).name;
+            row.progress.text = lst[i].progress;
+            row.taskData = lst[i];
             // State 0 means not finished: the button says "go to", or is disabled and says "not
             // finished" when the task has no Goto target. State 1 means the reward can be claimed.
             if (lst[i].state == 0)
             {
-                day.finishflag.gameObject.SetActive(false);
-                day.notfinishflag.gameObject.SetActive(true);
-                day.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_goto");
+                row.finishflag.gameObject.SetActive(false);
+                row.notfinishflag.gameObject.SetActive(true);
+                row.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_goto");
                 if (string.IsNullOrEmpty(DataSet.GetTask(lst[i].id).Goto))
                 {
-                    day.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_no_finish");
-                    day.GetAwardBtn.isEnabled = false;
+                    row.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_no_finish");
+                    row.GetAwardBtn.isEnabled = false;
                 }
             }
             if (lst[i].state == 1)
             {
-                day.finishflag.gameObject.SetActive(true);
-                day.notfinishflag.gameObject.SetActive(false);
-                day.GetAwardBtn.isEnabled = true;
-                day.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_get");
+                row.finishflag.gameObject.SetActive(true);
+                row.notfinishflag.gameObject.SetActive(false);
+                row.GetAwardBtn.isEnabled = true;
+                row.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_get");
             }
 
 
-            TaskObj.Add(day);
+            TaskObj.Add(row);
 
             int r1 = 0;
             int r2 = 0;
@@ -380,7 +380,7 @@ public class TaskPanel : MonoBehaviour
                 cartid.Add(cardid);
                 itemid.Add(cardid);
             }
-            day.TaskInfo(typelist, valuelist, iconlist, cartid, itemid);
+            row.TaskInfo(typelist, valuelist, iconlist, cartid, itemid);
         }
 
     }
