@@ -49,10 +49,10 @@ public class TeamGroup6 : MonoBehaviour {
   }
 
   /// <summary>
-  /// Card ids win when lo is non-null; p is used only when lo is null. Either array must have at
+  /// cardIds wins when non-null; infos is used only when cardIds is null. Either array must have at
   /// least 6 entries. The CardInfo path leaves the HP/EN bars empty.
   /// </summary>
-  public void GroupInfo(long[] lo,CardInfo[] p) {
+  public void GroupInfo(long[] cardIds,CardInfo[] infos) {
     for (int j = 0; j < 6; j++) {
         hp[j].fillAmount=0;
         en[j].fillAmount=0;
@@ -60,90 +60,90 @@ public class TeamGroup6 : MonoBehaviour {
     // Stars are cleared first because each slot only turns on its own star below. This clear
     // covers indices 0-4, so 5 stars is the highest that gets hidden again.
     SetAllStarHide();
-    if (lo != null) {
-      count=lo.Length;
-    if (lo[0] != 0) {
-      GameCard c0=ObjectManager.Find<GameCard>(lo[0]);
+    if (cardIds != null) {
+      count=cardIds.Length;
+    if (cardIds[0] != 0) {
+      GameCard c0=ObjectManager.Find<GameCard>(cardIds[0]);
       if (c0!=null) {
         stars1[c0.star()-1].SetActive(true);
       }
     }
-    if (lo[1] != 0) {
-      GameCard c1=ObjectManager.Find<GameCard>(lo[1]);
+    if (cardIds[1] != 0) {
+      GameCard c1=ObjectManager.Find<GameCard>(cardIds[1]);
       if (c1!=null) {
         stars2[c1.star()-1].SetActive(true);
       }
     }
-    if (lo[2] != 0) {
-      GameCard c2=ObjectManager.Find<GameCard>(lo[2]);
+    if (cardIds[2] != 0) {
+      GameCard c2=ObjectManager.Find<GameCard>(cardIds[2]);
       if (c2!=null) {
         stars3[c2.star()-1].SetActive(true);
       }
     }
-    if (lo[3] != 0) {
-      GameCard c3=ObjectManager.Find<GameCard>(lo[3]);
+    if (cardIds[3] != 0) {
+      GameCard c3=ObjectManager.Find<GameCard>(cardIds[3]);
       if (c3!=null) {
         stars4[c3.star()-1].SetActive(true);
       }
     }
-    if (lo[4] != 0) {
-      GameCard c4=ObjectManager.Find<GameCard>(lo[4]);
+    if (cardIds[4] != 0) {
+      GameCard c4=ObjectManager.Find<GameCard>(cardIds[4]);
       if (c4!=null) {
         stars5[c4.star()-1].SetActive(true);
       }
     }
-    if (lo[5] != 0) {
-      GameCard c5=ObjectManager.Find<GameCard>(lo[5]);
+    if (cardIds[5] != 0) {
+      GameCard c5=ObjectManager.Find<GameCard>(cardIds[5]);
       if (c5!=null) {
         stars6[c5.star()-1].SetActive(true);
       }
     }
-    RobotSetShow(0, lo[0], null);
-    RobotSetShow(1, lo[1], null);
-    RobotSetShow(2, lo[2], null);
-    RobotSetShow(3, lo[3], null);
-    RobotSetShow(4, lo[4], null);
-    RobotSetShow(5, lo[5], null);
-    GameCard c00 = ObjectManager.Find<GameCard>(lo[0]);
+    RobotSetShow(0, cardIds[0], null);
+    RobotSetShow(1, cardIds[1], null);
+    RobotSetShow(2, cardIds[2], null);
+    RobotSetShow(3, cardIds[3], null);
+    RobotSetShow(4, cardIds[4], null);
+    RobotSetShow(5, cardIds[5], null);
+    GameCard c00 = ObjectManager.Find<GameCard>(cardIds[0]);
     HpEn(0,c00);
-    GameCard c11 = ObjectManager.Find<GameCard>(lo[1]);
+    GameCard c11 = ObjectManager.Find<GameCard>(cardIds[1]);
     HpEn(1,c11);
-    GameCard c22 = ObjectManager.Find<GameCard>(lo[2]);
+    GameCard c22 = ObjectManager.Find<GameCard>(cardIds[2]);
     HpEn(2,c22);
-    GameCard c33 = ObjectManager.Find<GameCard>(lo[3]);
+    GameCard c33 = ObjectManager.Find<GameCard>(cardIds[3]);
     HpEn(3,c33);
-    GameCard c44 = ObjectManager.Find<GameCard>(lo[4]);
+    GameCard c44 = ObjectManager.Find<GameCard>(cardIds[4]);
     HpEn(4,c44);
-    GameCard c55 = ObjectManager.Find<GameCard>(lo[5]);
+    GameCard c55 = ObjectManager.Find<GameCard>(cardIds[5]);
     HpEn(5,c55);
     }
-    else if (p!=null)
+    else if (infos!=null)
     {
-      count=p.Length;
-      if (p[0] != null) {
-        stars1[p[0].star-1].SetActive(true);
+      count=infos.Length;
+      if (infos[0] != null) {
+        stars1[infos[0].star-1].SetActive(true);
       }
-      if (p[1] != null) {
-        stars2[p[1].star-1].SetActive(true);
+      if (infos[1] != null) {
+        stars2[infos[1].star-1].SetActive(true);
       }
-      if (p[2] != null) {
-        stars3[p[2].star-1].SetActive(true);
+      if (infos[2] != null) {
+        stars3[infos[2].star-1].SetActive(true);
       }
-      if (p[3] != null) {
-        stars4[p[3].star-1].SetActive(true);
+      if (infos[3] != null) {
+        stars4[infos[3].star-1].SetActive(true);
       }
-      if (p[4] != null) {
-        stars5[p[4].star-1].SetActive(true);
+      if (infos[4] != null) {
+        stars5[infos[4].star-1].SetActive(true);
       }
-      if (p[5] != null) {
-        stars6[p[5].star-1].SetActive(true);
+      if (infos[5] != null) {
+        stars6[infos[5].star-1].SetActive(true);
       }
-      RobotSetShow(0, 0, p[0]);
-      RobotSetShow(1, 0, p[1]);
-      RobotSetShow(2, 0, p[2]);
-      RobotSetShow(3, 0, p[3]);
-      RobotSetShow(4, 0, p[4]);
-      RobotSetShow(5, 0, p[5]);
+      RobotSetShow(0, 0, infos[0]);
+      RobotSetShow(1, 0, infos[1]);
+      RobotSetShow(2, 0, infos[2]);
+      RobotSetShow(3, 0, infos[3]);
+      RobotSetShow(4, 0, infos[4]);
+      RobotSetShow(5, 0, infos[5]);
     }
   }
 
