@@ -28,12 +28,12 @@ public class CallCarbon : MonoBehaviour
     string GetDayOfWeekLocal()
     {
         // DayOfWeek counts Sunday as 0; it is remapped so the week runs 1 (Monday) to 7 (Sunday).
-        int num = (int)(System.DateTime.Now.DayOfWeek);
-        if (num == 0)
+        int day = (int)(System.DateTime.Now.DayOfWeek);
+        if (day == 0)
         {
-            num = 7;
+            day = 7;
         }
-        return num.ToString();
+        return day.ToString();
     }
 
 

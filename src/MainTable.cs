@@ -192,8 +192,7 @@ public class MainTable : MonoBehaviour
             powerline.fillAmount = (float)GamePlayer.LocalPlayer.power / (float)GamePlayer.LocalPlayer.GetMaxPower();
             // Gold above 1,000,000 is shown in units of 10,000 through the localized format, and
             // integer division truncates. For example, 2,345,678 shows as 234 in that format.
-            string g = GamePlayer.LocalPlayer.gold <= 1000000 ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
-            gold.text = g;
+            gold.text = GamePlayer.LocalPlayer.gold <= 1000000 ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
             diamond.text = GamePlayer.LocalPlayer.diamond.ToString();
             // Walks the configured main-panel guide ids in order and shows at most one guide. A
             // "return" also skips everything after this loop, so button visibility and badges

@@ -28,8 +28,7 @@ public class UICarbon : MonoBehaviour {
 			
 		// Above 1,000,000 gold is shown in units of ten thousand, e.g. 2,500,000 becomes 250 in
 		// the ui_money_w_1 format.
-		string strGold = (GamePlayer.LocalPlayer.gold <= 1000000) ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
-		gold.text = strGold;
+		gold.text = (GamePlayer.LocalPlayer.gold <= 1000000) ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
 		diamond.text = GamePlayer.LocalPlayer.diamond.ToString();
 	
 		UIEventListener.Get(addgold.gameObject).onClick = OnAddGold;

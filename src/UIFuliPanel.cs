@@ -231,8 +231,7 @@ public class UIFuliPanel : MonoBehaviour {
     {
         // Gold above 1,000,000 is shown through the ui_money_w_1 format, divided by 10,000 with
         // integer division. For example, 1,234,567 gives 123.
-        string goldtemp = LocalPlayer.gold <= 1000000 ? LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"),LocalPlayer.gold /10000);
-        gold.text = goldtemp;
+        gold.text = LocalPlayer.gold <= 1000000 ? LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"),LocalPlayer.gold /10000);
         diamond.text = LocalPlayer.diamond.ToString();
     }
 
