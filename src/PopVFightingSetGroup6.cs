@@ -161,8 +161,8 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 
 	public struct UnionRobot
 	{
-		public CardInfo ci;
-		public string str;
+		public CardInfo card;
+		public string owner;
 	}
 
 	/// <summary>
@@ -176,14 +176,14 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
 				GameUnion.MemberInfo meb = members [i];
         if(meb.mercenary[0]!=null&&meb.pi.name!=GamePlayer.LocalPlayer.name){
 					UnionRobot ur;
-					ur.ci=meb.mercenary[0].card;
-					ur.str=meb.pi.name;
+					ur.card=meb.mercenary[0].card;
+					ur.owner=meb.pi.name;
 					result.Add(ur);
         }
 				if(meb.mercenary[1]!=null&&meb.pi.name!=GamePlayer.LocalPlayer.name){
 					UnionRobot ur;
-					ur.ci=meb.mercenary[1].card;
-					ur.str=meb.pi.name;
+					ur.card=meb.mercenary[1].card;
+					ur.owner=meb.pi.name;
 					result.Add(ur);
 				}
 			}
@@ -200,7 +200,7 @@ public class PopVFightingSetGroup6 : MonoBehaviour {
       UnionRobot robot= mlist[i];
 			CallUnionrobot cui=NGUITools.AddChild(father, son2).GetComponent<CallUnionrobot>();
       cui.transform.localPosition=new Vector3(0, 210-120*i, 0);
-			cui.UnionRobotInfo(robot.ci,robot.str);
+			cui.UnionRobotInfo(robot.card,robot.owner);
 			unionrobotObj.Add(cui);
 		}
 	}
