@@ -99,7 +99,7 @@ public class MainTable : MonoBehaviour
     {
         PureSingleton<UiWheelsInfoAck>.instance.GetTurnInfoAck();//当进入主界面时有轮盘界面发送服务器请求
         Wedchong.SetActive(DataSet.world.Main_WebTopup_Btn);//Web充值按钮开关
-        UIManager.Instance.UIList[37].gameObject.SetActive(false);
+        UIManager.Instance.UIList[(int)UIType.TYPE_LOGIN].gameObject.SetActive(false);
         TDGAAccount account = TDGAAccount.SetAccount(SDK.GetUserUnicodeID(GamePlayer.LocalPlayer));
         account.SetAccountName(GamePlayer.LocalPlayer.name);
         account.SetLevel(GamePlayer.LocalPlayer.level);
@@ -117,7 +117,7 @@ public class MainTable : MonoBehaviour
             m.group[0] = GamePlayer.LocalPlayer.Package.cards[0].GetID();
             // The reply comes back through OnEnterLevelAck, which hides the waiting UI shown
             // below.
-            Client.Instance.SendMessage(GameWorld.Instance.GetID(), 18, m);
+            Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MsgType.eMT_c2s_EnterLevel, m);
             Engine.ShowWaitingUI();
         }
         else
@@ -149,7 +149,7 @@ public class MainTable : MonoBehaviour
             LevelLimitOpen();
             // Message 49 is answered by OnCheckNewInfoAck, which fills the notice flags and calls
             // Updatemark.
-            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 49, null);
+            Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, null);
             RefreshEmail();
             // Only the first 14 entries of btns are wired, so btns must hold at least 14 buttons.
             // OnBtns handles indexes 0 to 13.
@@ -162,7 +162,7 @@ public class MainTable : MonoBehaviour
             UIEventListener.Get(adddiamond.gameObject).onClick = Onadddiamond;
             UIEventListener.Get(addpowerbtn.gameObject).onClick = Onaddpower;
             UIEventListener.Get(Wedchong.gameObject).onClick = OnWedchong;
-            UIEventListener.Get(vipreward.gameObject).onClick = OnViprwward;
+            UIEventListener.Get(vipreward.gameObject).onClick = OnVipReward;
             UIEventListener.Get(topupbtn.gameObject).onClick = OnTopUp;
             UIEventListener.Get(signupbtn.gameObject).onClick = OnSignUp;
             UIEventListener.Get(actbtn.gameObject).onClick = OnAct;
@@ -192,8 +192,7 @@ public class MainTable : MonoBehaviour
             powerline.fillAmount = (float)GamePlayer.LocalPlayer.power / (float)GamePlayer.LocalPlayer.GetMaxPower();
             // Gold above 1,000,000 is shown in units of 10,000 through the localized format, and
             // integer division truncates. For example, 2,345,678 shows as 234 in that format.
-            string g = GamePlayer.LocalPlayer.gold <= 1000000 ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
-            gold.text = g;
+            gold.text = GamePlayer.LocalPlayer.gold <= 1000000 ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
             diamond.text = GamePlayer.LocalPlayer.diamond.ToString();
             // Walks the configured main-panel guide ids in order and shows at most one guide. A
             // "return" also skips everything after this loop, so button visibility and badges
@@ -291,16 +290,16 @@ public class MainTable : MonoBehaviour
             trademark.SetActive(tradeidelorrecord());
             // Each button's visibility follows one open_states index. The indexes are not in
             // button order.
-            signupbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[12]);
-            vipshopbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[19]);
+            signupbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.SignUp]);
+            vipshopbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.VipShop]);
             firsttopupbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[11]);
             btnShare.gameObject.SetActive(false);
-            handbookbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[9]);
-            btns[7].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[14]);
-            pilotsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[15]);
-            friendsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[17]);
-            supermirrorbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[20]);
-            btns[8].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[22]);
+            handbookbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Book]);
+            btns[7].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Card]);
+            pilotsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Driver]);
+            friendsbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Friend]);
+            supermirrorbtn.gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Mirror]);
+            btns[8].gameObject.SetActive(GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Task]);
             // Grids only re-lay out when asked, so they are flagged after visibility changes to
             // close the gaps left by hidden buttons.
             topLeftGrid.repositionNow = true;
@@ -331,18 +330,18 @@ public class MainTable : MonoBehaviour
     public void OnEnterLevelAck(Msg msg)
     {
         Engine.HideWaitingUI();
-        GameWorld.Msg_s2c_EnterLevelAck a = msg.BodyToObject<GameWorld.Msg_s2c_EnterLevelAck>();
+        GameWorld.Msg_s2c_EnterLevelAck ack = msg.BodyToObject<GameWorld.Msg_s2c_EnterLevelAck>();
         // An empty or null result means the server accepted the request. Any other value is an
         // error key looked up for the dialog.
-        if (string.IsNullOrEmpty(a.result))
+        if (string.IsNullOrEmpty(ack.result))
         {
             Close();
-            mapData = a.map;
-            Engine.Instance.LoadLevelAsync(a.static_map, OnLoadSceneFinish);
+            mapData = ack.map;
+            Engine.Instance.LoadLevelAsync(ack.static_map, OnLoadSceneFinish);
         }
         else
         {
-            UIDialog.Open(DataSet.GetErrorString(a.result), null, null);
+            UIDialog.Open(DataSet.GetErrorString(ack.result), null, null);
         }
     }
 
@@ -373,9 +372,9 @@ public class MainTable : MonoBehaviour
     {
         // The button can still be clicked while locked. It then shows the unlock level from
         // player_functions_open_level[10] instead of opening the panel.
-        if (!GamePlayer.LocalPlayer.open_states[10])
+        if (!GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Relics])
         {
-            UIDialog.Open(string.Format(DataSet.text("ui_open_lv_yj_1"), DataSet.world.player_functions_open_level[10]), null, null);
+            UIDialog.Open(string.Format(DataSet.text("ui_open_lv_yj_1"), DataSet.world.player_functions_open_level[(int)GamePlayer.Functions.Relics]), null, null);
             return;
         }
         Close();
@@ -474,19 +473,19 @@ public class MainTable : MonoBehaviour
         diambtn.isEnabled = false;
         diambtn.transform.Find("SpriteK").gameObject.SetActive(false);
         diambtn.transform.Find("Label").GetComponent<UILabel>().text = string.Empty;
-        if (GamePlayer.LocalPlayer.open_states[0])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Arena])
         {
             btns[2].isEnabled = true;
             btns[2].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[2].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_wddh");
         }
-        if (GamePlayer.LocalPlayer.open_states[1])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Activity])
         {
             btns[0].isEnabled = true;
             btns[0].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[0].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_title1");
         }
-        if (GamePlayer.LocalPlayer.open_states[2])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Activity2])
         {
             btns[13].isEnabled = true;
             btns[13].transform.Find("SpriteK").gameObject.SetActive(true);
@@ -494,37 +493,37 @@ public class MainTable : MonoBehaviour
         }
         // btns[12] is tied to open_states[4] and btns[5] to open_states[3]. The indexes are
         // crossed relative to the order of the checks.
-        if (GamePlayer.LocalPlayer.open_states[4])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Plane])
         {
             btns[12].isEnabled = true;
             btns[12].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[12].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_xjmy");
         }
-        if (GamePlayer.LocalPlayer.open_states[3])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.VFight])
         {
             btns[5].isEnabled = true;
             btns[5].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[5].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_vzz");
         }
-        if (GamePlayer.LocalPlayer.open_states[5])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Union])
         {
             btns[11].isEnabled = true;
             btns[11].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[11].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_lm");
         }
-        if (GamePlayer.LocalPlayer.open_states[6])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.RealTimeArena])
         {
             btns[9].isEnabled = true;
             btns[9].transform.Find("SpriteK").gameObject.SetActive(true);
             btns[9].transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_ssjj");
         }
-        if (GamePlayer.LocalPlayer.open_states[10])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.Relics])
         {
             relicsbtn.isEnabled = true;
             relicsbtn.transform.Find("SpriteK").gameObject.SetActive(true);
             relicsbtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_yjts");
         }
-        if (GamePlayer.LocalPlayer.open_states[21])
+        if (GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.EquipFactory])
         {
             diambtn.isEnabled = true;
             diambtn.transform.Find("SpriteK").gameObject.SetActive(true);
@@ -573,7 +572,7 @@ public class MainTable : MonoBehaviour
         worldbossopen = m.boss;
         // Guide 23 shows when the boss is open, guide 23 is not yet done (guides[22], by the k - 1
         // rule) and feature 7 is open.
-        if (m.boss && !GamePlayer.LocalPlayer.guides[22] && GamePlayer.LocalPlayer.open_states[7])
+        if (m.boss && !GamePlayer.LocalPlayer.guides[22] && GamePlayer.LocalPlayer.open_states[(int)GamePlayer.Functions.WorldBoss])
         {
             UIPanelGuide.StaticShowGuide(23);
         }
@@ -736,21 +735,21 @@ public class MainTable : MonoBehaviour
             com.smallcommunity.SetActive(true);
             if (PopCommunicationPanel.worldcommunicatelist.Count != 0)
             {
-                string a;
-                var b = PopCommunicationPanel.worldcommunicatelist[0];
+                string shown;
+                var latest = PopCommunicationPanel.worldcommunicatelist[0];
                 // Messages longer than 20 characters are cut. For example, a 25-character message
                 // shows its first 20 characters followed by "...".
-                if (b.content.Length <= 20)
+                if (latest.content.Length <= 20)
                 {
-                    a = PopCommunicationPanel.worldcommunicatelist[0].content;
+                    shown = PopCommunicationPanel.worldcommunicatelist[0].content;
                 }
                 else
                 {
-                    a = string.Format("{0}...", PopCommunicationPanel.worldcommunicatelist[0].content.Substring(0, 20));
+                    shown = string.Format("{0}...", PopCommunicationPanel.worldcommunicatelist[0].content.Substring(0, 20));
                 }
                 // The bracketed hex codes are NGUI color tags: cyan for the name, white for the
                 // text.
-                com.smallshowmsg.text = string.Format("[00ffff]{0}:[ffffff]{1}", PopCommunicationPanel.worldcommunicatelist[0].name, a);
+                com.smallshowmsg.text = string.Format("[00ffff]{0}:[ffffff]{1}", PopCommunicationPanel.worldcommunicatelist[0].name, shown);
             }
             if (time2 > 9)
             {
@@ -789,7 +788,7 @@ public class MainTable : MonoBehaviour
         UIDiamondSystemPanel.Open();
     }
 
-    public void OnViprwward(GameObject go)
+    public void OnVipReward(GameObject go)
     {
         Close();
         // pl is set before Open so the top-up panel starts on its VIP reward view.
@@ -918,12 +917,12 @@ public class MainTable : MonoBehaviour
         if (go == btns[0].gameObject)
         {
             Close();
-            UICarbon.Open(1);
+            UICarbon.Open((int)Carbon.CarbonType.PVE_CARBON);
         }
         if (go == btns[1].gameObject)
         {
             Close();
-            UIFighting.Open(0, 0, 0);
+            UIFighting.Open(0, (int)eFightingType.Normal, 0);
         }
         if (go == btns[2].gameObject)
         {

@@ -45,19 +45,19 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 0;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 1;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 2;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 3;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 4;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
         UIEventListener.Get(dailytaskbtn.gameObject).onClick = OnDaily;
         UIEventListener.Get(leveltaskbtn.gameObject).onClick = OnLevel;
         UIEventListener.Get(Gatetaskbtn.gameObject).onClick = OnGate;
@@ -188,7 +188,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 0;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnLevel(GameObject go)
@@ -197,7 +197,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 1;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnGate(GameObject go)
@@ -206,7 +206,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 2;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnTopup(GameObject go)
@@ -215,7 +215,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 3;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     public void OnVip(GameObject go)
@@ -224,7 +224,7 @@ public class TaskPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
         msg1.show_type = 4;
-        Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+        Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
     }
 
     /// <summary>
@@ -277,36 +277,36 @@ public class TaskPanel : MonoBehaviour
             iconlist.Clear();
             cartid.Clear();
             itemid.Clear();
-            CallTask day = NGUITools.AddChild(father, son).GetComponent<CallTask>();
+            CallTask row = NGUITools.AddChild(father, son).GetComponent<CallTask>();
             // Rows are placed 120 units apart from y = 170 downward: row 0 at 170, row 1 at 50,
             // row 2 at -70.
-            day.transform.localPosition = new Vector3(0f, 170 - (120 * i), 0f);
-            day.rewardname.text = DataSet.GetTask(lst[i].id).name;
-            day.progress.text = lst[i].progress;
-            day.taskData = lst[i];
+            row.transform.localPosition = new Vector3(0f, 170 - (120 * i), 0f);
+            row.rewardname.text = DataSet.GetTask(lst[i].id).name;
+            row.progress.text = lst[i].progress;
+            row.taskData = lst[i];
             // State 0 means not finished: the button says "go to", or is disabled and says "not
             // finished" when the task has no Goto target. State 1 means the reward can be claimed.
             if (lst[i].state == 0)
             {
-                day.finishflag.gameObject.SetActive(false);
-                day.notfinishflag.gameObject.SetActive(true);
-                day.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_goto");
+                row.finishflag.gameObject.SetActive(false);
+                row.notfinishflag.gameObject.SetActive(true);
+                row.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_goto");
                 if (string.IsNullOrEmpty(DataSet.GetTask(lst[i].id).Goto))
                 {
-                    day.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_no_finish");
-                    day.GetAwardBtn.isEnabled = false;
+                    row.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_no_finish");
+                    row.GetAwardBtn.isEnabled = false;
                 }
             }
             if (lst[i].state == 1)
             {
-                day.finishflag.gameObject.SetActive(true);
-                day.notfinishflag.gameObject.SetActive(false);
-                day.GetAwardBtn.isEnabled = true;
-                day.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_get");
+                row.finishflag.gameObject.SetActive(true);
+                row.notfinishflag.gameObject.SetActive(false);
+                row.GetAwardBtn.isEnabled = true;
+                row.GetAwardBtn.transform.Find("Label").GetComponent<UILabel>().text = DataSet.text("ui_get");
             }
 
 
-            TaskObj.Add(day);
+            TaskObj.Add(row);
 
             int r1 = 0;
             int r2 = 0;
@@ -380,7 +380,7 @@ public class TaskPanel : MonoBehaviour
                 cartid.Add(cardid);
                 itemid.Add(cardid);
             }
-            day.TaskInfo(typelist, valuelist, iconlist, cartid, itemid);
+            row.TaskInfo(typelist, valuelist, iconlist, cartid, itemid);
         }
 
     }
@@ -395,7 +395,7 @@ public class TaskPanel : MonoBehaviour
         {
             Msg_c2s_GetTaskList msg1 = new Msg_c2s_GetTaskList();
             msg1.show_type = ty;
-            Client.Instance.SendMessage(LocalPlayer.GetID(), 28, msg1);
+            Client.Instance.SendMessage(LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_GetTaskList, msg1);
             UpdateMoney();
             // The robot popup uses the static fields newrobot, robotid and star; they are reset
             // after use so the popup does not show again on the next claim.

@@ -28,8 +28,7 @@ public class UICarbon : MonoBehaviour {
 			
 		// Above 1,000,000 gold is shown in units of ten thousand, e.g. 2,500,000 becomes 250 in
 		// the ui_money_w_1 format.
-		string strGold = (GamePlayer.LocalPlayer.gold <= 1000000) ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
-		gold.text = strGold;
+		gold.text = (GamePlayer.LocalPlayer.gold <= 1000000) ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), GamePlayer.LocalPlayer.gold / 10000);
 		diamond.text = GamePlayer.LocalPlayer.diamond.ToString();
 	
 		UIEventListener.Get(addgold.gameObject).onClick = OnAddGold;
@@ -73,13 +72,13 @@ public class UICarbon : MonoBehaviour {
 	/// </summary>
 	public void CarbonInfo()
 	{
-		int type = DataSet.activity.Count;
+		int count = DataSet.activity.Count;
 		if(need_toshow == 0)
 		{
 			// actids and cbobj must stay in step: entry i of each refers to the same card, which
 			// OnGetActStateAck relies on.
 			actids.Clear();
-			for(int i = 0; i < type; ++i)
+			for(int i = 0; i < count; ++i)
 			{
 				CallCarbon obj = NGUITools.AddChild(father,son).GetComponent<CallCarbon>();
 				obj.transform.localPosition = new Vector3(-300 + i * 240,0,0);
@@ -98,7 +97,7 @@ public class UICarbon : MonoBehaviour {
 			actids.Clear();
 			title.text = DataSet.text("ui_title1");
 			int index = 0;
-			for(int i = 0; i < type; ++i)
+			for(int i = 0; i < count; ++i)
 			{
 				if(DataSet.activity[i].in_it == need_toshow)
 				{
@@ -121,7 +120,7 @@ public class UICarbon : MonoBehaviour {
 			actids.Clear();
 			title.text = DataSet.text("ui_title2");
 			int index = 0;
-			for(int i = 0; i < type; ++i)
+			for(int i = 0; i < count; ++i)
 			{
 				if(DataSet.activity[i].in_it == need_toshow)
 				{
