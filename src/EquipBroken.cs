@@ -78,7 +78,7 @@ public class EquipBroken : MonoBehaviour {
 			msg.equips=eids.ToArray();
 			msg.numbers=nums.ToArray();
 			// Waiting UI stays up until OnBrokenEquipsAck hides it.
-			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 77, msg);
+			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_BreakEquip, msg);
 		}
 		else if(a==DataSet.text("ui_cancel"))
 		{

@@ -111,7 +111,7 @@ public class GameDriver : NetObject
 
     public override int GetClassType()
     {
-        return 53;
+        return ClassType.GameDriver;
     }
 
     public config_military_rank GetMR()
@@ -206,11 +206,11 @@ public class GameDriver : NetObject
         // id must be set first; both skills are built from this driver's config row.
         this.id = id;
         //create skill
-        _skill1 =(Skill) ObjectManager.CreateGameObject(46);
+        _skill1 =(Skill) ObjectManager.CreateGameObject(ClassType.Skill);
         // The third argument is true only when the config's hd1 is 0; both skills start at level
         // 1.
         _skill1.InitCreate(DataSet.GetDriver(id).skill1, 1, DataSet.GetDriver(id).hd1==0);
-        _skill2 = (Skill)ObjectManager.CreateGameObject(46);
+        _skill2 = (Skill)ObjectManager.CreateGameObject(ClassType.Skill);
         _skill2.InitCreate(DataSet.GetDriver(id).skill2, 1, DataSet.GetDriver(id).hd2==0);
     }
 

@@ -82,8 +82,8 @@ public class ItemMixPanel : MonoBehaviour {
         GamePlayer.Msg_c2s_CompoundEquip msg = new GamePlayer.Msg_c2s_CompoundEquip();
         msg.id = ItemId;
         msg.num = itemNum;
-        // 19 is the message code for this request; the waiting UI stays until something hides it.
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 19, msg);
+        // The waiting UI stays until something hides it.
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_CompoundEquip, msg);
         Engine.ShowWaitingUI();
     }
     /// <summary>

@@ -50,7 +50,7 @@ public class PopDiamBag : MonoBehaviour {
 		msg.diamond_id=ItemID;
 		// Socketing and removing use the same message; a diamond_id of 0 removes the gem from the
 		// slot.
-		Client.Instance.SendMessage(card.GetID(), 0, msg);
+		Client.Instance.SendMessage(card.GetID(), (int)GameCard.MsgType.eMT_c2s_LockDiamond, msg);
 	}
 
 	void OnBack(GameObject go)
@@ -65,7 +65,7 @@ public class PopDiamBag : MonoBehaviour {
 		msg.equip_slot=eqpos;
 		msg.diamond_slot=soltpos;
 		msg.diamond_id=0;
-		Client.Instance.SendMessage(card.GetID(), 0, msg);
+		Client.Instance.SendMessage(card.GetID(), (int)GameCard.MsgType.eMT_c2s_LockDiamond, msg);
 	}
 
 	public void CreateDiam()

@@ -76,7 +76,7 @@ public class RobotUpLvPanel : MonoBehaviour {
 			// The items taken off one by one during the hold are put back here, so the package
 			// again holds the pre-hold stock until the server acknowledges the spend.
 			GamePlayer.LocalPlayer.Package.items[_selected_item_id - 1] += _selected_item_count;
-			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 5, msg);
+			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_UpgradeCard, msg);
 			Engine.ShowWaitingUI();
 			press = false;
 			time = 0;
@@ -167,7 +167,7 @@ public class RobotUpLvPanel : MonoBehaviour {
 		msg.card = card.GetID();
 		msg.item = 42;
 		msg.number = 1;
-		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 5, msg);
+		Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_UpgradeCard, msg);
 	}
 
 	/// <summary>

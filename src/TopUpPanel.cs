@@ -179,9 +179,9 @@ public class TopUpPanel : MonoBehaviour
     public void OnBack(GameObject go)
     {
 		Engine.ShowWaitingUI ();
-		// Sends message 49 with no body before returning to the main screen, and shows the waiting
+		// Sends CheckNewInfo with no body before returning to the main screen, and shows the waiting
 		// overlay while it is pending.
-		Client.Instance.SendMessage (GamePlayer.LocalPlayer.GetID (), 49, null);
+		Client.Instance.SendMessage (GamePlayer.LocalPlayer.GetID (), (int)GamePlayer.MsgType.eMT_c2s_CheckNewInfo, null);
         pl = 0;
         Close();
         MainTable.Open();

@@ -84,7 +84,7 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
         Engine.ShowWaitingUI();
         GameDriver.Msg_c2s_TuPo msg = new GameDriver.Msg_c2s_TuPo();
         // The reply is handled in OnTuPAck, which hides the waiting UI again.
-        Client.Instance.SendMessage(gadreiver.GetID(), 8, msg);
+        Client.Instance.SendMessage(gadreiver.GetID(), (int)GameDriver.MsgType.Msg_c2s_TuPo, msg);
     }
 
     public void OnTuPAck(Msg msg)

@@ -471,7 +471,7 @@ public class UIFactory : MonoBehaviour
         GameMapFactory map = GameMap.Instance as GameMapFactory;
         // A fresh character is created from the card and handed to the factory map on every card
         // change.
-        GameCharactor charactor = ObjectManager.CreateGameObject(8) as GameCharactor;
+        GameCharactor charactor = ObjectManager.CreateGameObject(ClassType.GameCharactor) as GameCharactor;
         charactor.hide_group = true;
         charactor.InitCreate(card, map.GetGroup(1));
         charactor.map = map;

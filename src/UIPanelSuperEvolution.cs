@@ -125,9 +125,8 @@ public class UIPanelSuperEvolution : MonoBehaviour {
 	{
 		GamePlayer.Msg_c2s_SuperEvolution body = new GamePlayer.Msg_c2s_SuperEvolution ();
 		body.se_id = _ev_id;
-        // 63 is the message id for this request; the waiting UI stays up until OnSuperEvolutionAck
-        // hides it.
-        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), 63, body);
+        // The waiting UI stays up until OnSuperEvolutionAck hides it.
+        Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_SuperEvolution, body);
 		Engine.ShowWaitingUI();
 	}
 
