@@ -289,7 +289,7 @@ public class RobotUpLvPanel : MonoBehaviour {
 		UIFactory.Instance.AddAttributeChanged(string.Format (DataSet.text ("ui_hp_add_1"), card.maxhp()-hp));
 		UIFactory.Instance.AddAttributeChanged(string.Format (DataSet.text ("ui_atk_add_1"), card.atk()-atk));
 		GameObject levelup = (GameObject)Object.Instantiate(Resources.Load("FX/FX_LevelUp"));
-		levelup.transform.parent = ((GameMapFactory)(object)GameMap.Instance).attacker.transform;
+		levelup.transform.parent = ((GameMapFactory)GameMap.Instance).attacker.transform;
 		levelup.transform.localPosition = Vector3.zero;
 		levelup.transform.localScale = Vector3.one;
 		levelup.transform.localRotation = Quaternion.identity;

@@ -213,7 +213,7 @@ public class UIFactory : MonoBehaviour
         {
             iTween.ShakeScale(sp.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
-        if (movementStr.ToString() != step.text)
+        if (movementStr != step.text)
         {
             iTween.ShakeScale(step.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
@@ -225,7 +225,7 @@ public class UIFactory : MonoBehaviour
         {
             iTween.ShakeScale(def2.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
-        if (evaStr.ToString() != eva.text)
+        if (evaStr != eva.text)
         {
             iTween.ShakeScale(eva.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
@@ -297,7 +297,7 @@ public class UIFactory : MonoBehaviour
             // Only Onleft handles this case, because moving right onto 5 needs no scroll.
             if (currentcardindex==5)
             {
-                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(0f, (float)(-25), 0f);
+                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(0f, -25, 0f);
                 NGUITools.AddMissingComponent<SpringPanel>(Grid).enabled = true;
             }
             if (currentcardindex>5)
@@ -306,7 +306,7 @@ public class UIFactory : MonoBehaviour
                 // The 110 step matches the icon spacing in UpdateRobotList, so each index past 5
                 // shifts the grid one icon left. Example: index 8 gives Runrobotcount 3 and x =
                 // -330.
-                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), (float)(-25), 0f);
+                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), -25, 0f);
                 NGUITools.AddMissingComponent<SpringPanel>(Grid).enabled = true;
             }
 
@@ -345,7 +345,7 @@ public class UIFactory : MonoBehaviour
             if (currentcardindex > 5)
             {
                 int Runrobotcount = currentcardindex - 5;
-                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), (float)(-25), 0f);
+                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), -25, 0f);
                 NGUITools.AddMissingComponent<SpringPanel>(Grid).enabled = true;
             }
 
