@@ -127,17 +127,17 @@ public class GameDriver : NetObject
         return DataSet.GetDriver(id).name;
     }
 
-    public int TroughId()
+    public int BreakThroughId()
     {
         return DataSet.GetDriver(id).tupoId;
     }
 
-    public int TroughItemId()
+    public int BreakThroughItemId()
     {
         return DataSet.GetDriver(id).tupoItem;
     }
 
-    public int TroughItemNum()
+    public int BreakThroughItemNum()
     {
         return DataSet.GetDriver(id).tupoItemNum;
     }

@@ -15,7 +15,7 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
 
     public UIImageButton DiamondShopBtn; 
 
-    private GameDriver gadreiver;
+    private GameDriver driver;
     private string s;
     public static UIDiverBreakThroughPanel Instance;
 
@@ -32,27 +32,27 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
         DiverSkill1.InitDiverBreakSkill(DiverSkill1.gameObject,true);
         DiverSkill2.InitDiverBreakSkill(DiverSkill2.gameObject, false);
         // The pilot must be set in DiverBreakGameDriver.Game before this panel is created.
-        gadreiver = DiverBreakGameDriver.Game;
-        GameCard gacard = ObjectManager.Find<GameCard>(gadreiver.TroughId());
-        NeedItem.transform.Find("ItemIcon").GetComponent<UITexture>().mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(gadreiver.TroughItemId()).icon);
-        NeedItem.transform.Find("Label").GetComponent<UILabel>().text = gadreiver.TroughItemNum().ToString();
-        Id = gadreiver.TroughItemId();
+        driver = DiverBreakGameDriver.Game;
+        GameCard gacard = ObjectManager.Find<GameCard>(driver.BreakThroughId());
+        NeedItem.transform.Find("ItemIcon").GetComponent<UITexture>().mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(driver.BreakThroughItemId()).icon);
+        NeedItem.transform.Find("Label").GetComponent<UILabel>().text = driver.BreakThroughItemNum().ToString();
+        Id = driver.BreakThroughItemId();
         UIEventListener.Get(BackBtn.gameObject).onClick = BackButton;
-        UIEventListener.Get(DiamondShopBtn.gameObject).onClick = DiamondShop;
+        UIEventListener.Get(DiamondShopBtn.gameObject).onClick = OnBreakThrough;
         UIEventListener.Get(NeedItem).onPress = OnPress;
     }
 
     void Start()
     {
-        DiverSkill1.InitGameDriver(gadreiver);
-        DiverSkill2.InitGameDriver(gadreiver.TroughId());
+        DiverSkill1.InitGameDriver(driver);
+        DiverSkill2.InitGameDriver(driver.BreakThroughId());
         ThroughCondition();
         DiamondShopSet();
     }
 
-    public void OnPress(GameObject go, bool boo)
+    public void OnPress(GameObject go, bool pressed)
     {
-        if (boo && Id != -1)
+        if (pressed && Id != -1)
         {
             // IsCard chooses the data table for the tip: 2 for items, 1 for cards. Any other value
             // shows no tip.
@@ -79,12 +79,12 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
         }
     }
     
-    public void DiamondShop(GameObject go)
+    public void OnBreakThrough(GameObject go)
     {
         Engine.ShowWaitingUI();
         GameDriver.Msg_c2s_TuPo msg = new GameDriver.Msg_c2s_TuPo();
         // The reply is handled in OnTuPAck, which hides the waiting UI again.
-        Client.Instance.SendMessage(gadreiver.GetID(), (int)GameDriver.MsgType.Msg_c2s_TuPo, msg);
+        Client.Instance.SendMessage(driver.GetID(), (int)GameDriver.MsgType.Msg_c2s_TuPo, msg);
     }
 
     public void OnTuPAck(Msg msg)
@@ -95,9 +95,9 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
         {
             // On success the skill base IDs are copied from the pilot data of the breakthrough
             // target.
-            gadreiver.skill1()._baseId = DataSet.GetDriver(gadreiver.TroughId()).skill1;
-            gadreiver.skill2()._baseId = DataSet.GetDriver(gadreiver.TroughId()).skill2;
-            UIPilotPanel.Instance.UIPilotInfo(gadreiver);
+            driver.skill1()._baseId = DataSet.GetDriver(driver.BreakThroughId()).skill1;
+            driver.skill2()._baseId = DataSet.GetDriver(driver.BreakThroughId()).skill2;
+            UIPilotPanel.Instance.UIPilotInfo(driver);
             UIDialog.Open(DataSet.text("ui_Tupo_good"));
         }
         else
@@ -111,13 +111,13 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
         // The button is enabled only when all four checks pass: star 6 or more, level at
         // maxJinShenglv, both skills learned with no next step ("to" is 0), and enough of the
         // required item.
-        if ((gadreiver.card.star() >= 6))
+        if ((driver.card.star() >= 6))
         {
-            if (gadreiver.level == DataSet.GetDriver(gadreiver.id).maxJinShenglv)
+            if (driver.level == DataSet.GetDriver(driver.id).maxJinShenglv)
             {
-                if (gadreiver.skill1().learn() && DataSet.GetSkill(gadreiver.skill1().id()).to == 0 && gadreiver.skill2().learn() && DataSet.GetSkill(gadreiver.skill2().id()).to == 0)
+                if (driver.skill1().learn() && DataSet.GetSkill(driver.skill1().id()).to == 0 && driver.skill2().learn() && DataSet.GetSkill(driver.skill2().id()).to == 0)
                 {
-                    if (!(gadreiver.card.Owner.Package.ItemNumber(gadreiver.TroughItemId()) < gadreiver.TroughItemNum()))
+                    if (!(driver.card.Owner.Package.ItemNumber(driver.BreakThroughItemId()) < driver.BreakThroughItemNum()))
                     {
                         DiamondShopBtn.isEnabled = true;
                     }
@@ -144,29 +144,29 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
 
     public void ThroughCondition()
     {
-        int FuHao = gadreiver.card.Owner.Package.ItemNumber(gadreiver.TroughItemId());
+        int owned = driver.card.Owner.Package.ItemNumber(driver.BreakThroughItemId());
         // Each line starts out red and turns to plain text once its condition is met; the checks
         // match DiamondShopSet.
         Tupo[0].text = "[FF0000]" + DataSet.text("ui_ThroughCondition_Star") + "[-]";
         Tupo[1].text = "[FF0000]" + DataSet.text("ui_ThroughCondition_Level") + "[-]";
         Tupo[2].text = "[FF0000]" + DataSet.text("ui_ThroughCondition_to") + "[-]";
         // The item line shows the required count, then the count owned, for example "5 /3".
-        Tupo[3].text = "[FF0000]" + string.Format(DataSet.text("ui_ThroughCondition_Item"), DataSet.GetItem(gadreiver.TroughItemId()).name, gadreiver.TroughItemNum() + " /" + FuHao) + "[-]";
-        if ((gadreiver.card.star() >= 6))
+        Tupo[3].text = "[FF0000]" + string.Format(DataSet.text("ui_ThroughCondition_Item"), DataSet.GetItem(driver.BreakThroughItemId()).name, driver.BreakThroughItemNum() + " /" + owned) + "[-]";
+        if ((driver.card.star() >= 6))
         {
             Tupo[0].text = DataSet.text("ui_ThroughCondition_Star");
         }
-        if (gadreiver.level == DataSet.GetDriver(gadreiver.id).maxJinShenglv)
+        if (driver.level == DataSet.GetDriver(driver.id).maxJinShenglv)
         {
             Tupo[1].text = DataSet.text("ui_ThroughCondition_Level");
         }
-        if (gadreiver.skill1().learn() && DataSet.GetSkill(gadreiver.skill1().id()).to == 0 && gadreiver.skill2().learn() && DataSet.GetSkill(gadreiver.skill2().id()).to == 0)
+        if (driver.skill1().learn() && DataSet.GetSkill(driver.skill1().id()).to == 0 && driver.skill2().learn() && DataSet.GetSkill(driver.skill2().id()).to == 0)
         {
             Tupo[2].text = DataSet.text("ui_ThroughCondition_to");
         }
-        if (!(gadreiver.card.Owner.Package.ItemNumber(gadreiver.TroughItemId()) < gadreiver.TroughItemNum()))
+        if (!(driver.card.Owner.Package.ItemNumber(driver.BreakThroughItemId()) < driver.BreakThroughItemNum()))
         {
-            Tupo[3].text = string.Format(DataSet.text("ui_ThroughCondition_Item"), DataSet.GetItem(gadreiver.TroughItemId()).name, gadreiver.TroughItemNum() + " /" + FuHao);
+            Tupo[3].text = string.Format(DataSet.text("ui_ThroughCondition_Item"), DataSet.GetItem(driver.BreakThroughItemId()).name, driver.BreakThroughItemNum() + " /" + owned);
         }
     }
 

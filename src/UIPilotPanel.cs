@@ -72,7 +72,7 @@ public class UIPilotPanel : MonoBehaviour {
         {
             skillname[i].text = skills[i].learn() ? skills[i].name() : "[808080]" + skills[i].name();
         }
-        btnbreak.gameObject.SetActive(gd.TroughId() != 0);
+        btnbreak.gameObject.SetActive(gd.BreakThroughId() != 0);
         foreach (CallPilot row in rows)
         {
             if (row.pilot == gd)
