@@ -8,28 +8,28 @@ using UnityEngine;
 public class DiverSkill : MonoBehaviour
 {              
 
-   UILabel PiotsName; //飞行员名称
-   UITexture PiootsIcon; //飞行员头像
-   UILabel SkollName1;   //第一个技能名称
+   UILabel PilotName; //飞行员名称
+   UITexture PilotIcon; //飞行员头像
+   UILabel SkillName1;   //第一个技能名称
    UITexture SkillGround1;// 第一个技能图片
-   UILabel SkollName2;   //第二个技能名称
+   UILabel SkillName2;   //第二个技能名称
    UITexture SkillGround2;// 第二个技能图片
    int ID;//飞行员ID
     public UIButton[] SkillButton;
-    private bool bo ;
+    private bool toLeft ;
 
    /// <summary>
    /// Must run before InitGameDriver, which writes into the labels and textures looked up here; the
    /// child paths must exist under go or GetComponent throws.
    /// </summary>
-   public void InitDiverBreakSkill(GameObject go,bool boo)
+   public void InitDiverBreakSkill(GameObject go,bool toLeft)
    {
-       bo = boo;
-       PiotsName = go.transform.FindChild("PilotsName").GetComponent<UILabel>();
-       PiootsIcon = go.transform.FindChild("PilotsIcon").GetComponent<UITexture>();
-       SkollName1 = go.transform.FindChild("SSkill1/SkillName").GetComponent<UILabel>();
+       this.toLeft = toLeft;
+       PilotName = go.transform.FindChild("PilotsName").GetComponent<UILabel>();
+       PilotIcon = go.transform.FindChild("PilotsIcon").GetComponent<UITexture>();
+       SkillName1 = go.transform.FindChild("SSkill1/SkillName").GetComponent<UILabel>();
        SkillGround1 = go.transform.FindChild("SSkill1/Bubbleshow/Background").GetComponent<UITexture>();
-       SkollName2 = go.transform.FindChild("SSkill2/SkillName").GetComponent<UILabel>();
+       SkillName2 = go.transform.FindChild("SSkill2/SkillName").GetComponent<UILabel>();
        SkillGround2 = go.transform.FindChild("SSkill2/Bubbleshow/Background").GetComponent<UITexture>();
    }
    /// <summary>
@@ -39,12 +39,12 @@ public class DiverSkill : MonoBehaviour
    public void InitGameDriver(int id)
    {
        ID = id;
-       PiotsName.text = DataSet.GetDriver(id).name;
-       PiootsIcon.mainTexture = ResourceManager.LoadIcon(DataSet.GetDriver(id).icon); 
+       PilotName.text = DataSet.GetDriver(id).name;
+       PilotIcon.mainTexture = ResourceManager.LoadIcon(DataSet.GetDriver(id).icon); 
        SkillGround1.mainTexture = ResourceManager.LoadIcon( DataSet.GetSkill(DataSet.GetDriver(id).skill1).icon);
        SkillGround2.mainTexture = ResourceManager.LoadIcon( DataSet.GetSkill(DataSet.GetDriver(id).skill2).icon);
-	   SkollName1.text= DataSet.GetSkill(DataSet.GetDriver(id).skill1).name;
-	   SkollName2.text= DataSet.GetSkill(DataSet.GetDriver(id).skill2).name;
+	   SkillName1.text= DataSet.GetSkill(DataSet.GetDriver(id).skill1).name;
+	   SkillName2.text= DataSet.GetSkill(DataSet.GetDriver(id).skill2).name;
    }
 
 

@@ -6,37 +6,37 @@ using UnityEngine;
 /// </summary>
 public class UIDiverBreakSkill : MonoBehaviour
 {
-    private UILabel PiotsName;
-    private UITexture PiootsIcon;
-    private UILabel SkollName1;
+    private UILabel PilotName;
+    private UITexture PilotIcon;
+    private UILabel SkillName1;
     private UITexture SkillGround1;
-    private UILabel SkollName2;
+    private UILabel SkillName2;
     private UITexture SkillGround2;
     private GameDriver GaDriver;
     public UIButton[] SkillButton;
  
-    private bool bo;
+    private bool toLeft;
 
     /// <summary>
     /// Looks up child widgets by path, so the prefab must have these exact child names.
     /// </summary>
-    public void InitDiverBreakSkill(GameObject go,bool boo )
+    public void InitDiverBreakSkill(GameObject go,bool toLeft )
     {
         // Passed on to SetTip to choose how the tip is shown for this panel.
-        bo = boo;
-        PiotsName = go.transform.FindChild("PilotsName").GetComponent<UILabel>();
-        PiootsIcon = go.transform.FindChild("PilotsIcon").GetComponent<UITexture>(); 
+        this.toLeft = toLeft;
+        PilotName = go.transform.FindChild("PilotsName").GetComponent<UILabel>();
+        PilotIcon = go.transform.FindChild("PilotsIcon").GetComponent<UITexture>(); 
  
-        SkollName1 = go.transform.FindChild("SSkill1/SkillName").GetComponent<UILabel>();
+        SkillName1 = go.transform.FindChild("SSkill1/SkillName").GetComponent<UILabel>();
         SkillGround1 = go.transform.FindChild("SSkill1/Bubbleshow/Background").GetComponent<UITexture>(); 
  
-       SkollName2 = go.transform.FindChild("SSkill2/SkillName").GetComponent<UILabel>();
+       SkillName2 = go.transform.FindChild("SSkill2/SkillName").GetComponent<UILabel>();
        SkillGround2 = go.transform.FindChild("SSkill2/Bubbleshow/Background").GetComponent<UITexture>(); 
    }
 
-    public void InitGameDriver(GameDriver go)
+    public void InitGameDriver(GameDriver driver)
     {
-        GaDriver = go;
+        GaDriver = driver;
         // onPress fires with true on press and false on release, which opens and closes the tip.
         UIEventListener.Get(SkillButton[0].gameObject).onPress = SkillBut1;
         UIEventListener.Get(SkillButton[1].gameObject).onPress = SkillBut2;
@@ -46,11 +46,11 @@ public class UIDiverBreakSkill : MonoBehaviour
 
     public void InitPanel()
     {
-        PiotsName.text = GaDriver.name();
-        PiootsIcon.mainTexture = ResourceManager.LoadIcon(GaDriver.icon());
-        SkollName1.text = GaDriver.skill1().name();
+        PilotName.text = GaDriver.name();
+        PilotIcon.mainTexture = ResourceManager.LoadIcon(GaDriver.icon());
+        SkillName1.text = GaDriver.skill1().name();
         SkillGround1.mainTexture = ResourceManager.LoadIcon(GaDriver.skill1().icon());
-        SkollName2.text = GaDriver.skill2().name();
+        SkillName2.text = GaDriver.skill2().name();
         SkillGround2.mainTexture = ResourceManager.LoadIcon(GaDriver.skill2().icon());
     }
 
@@ -72,7 +72,7 @@ public class UIDiverBreakSkill : MonoBehaviour
 
             string s = GameCard.GetSkillDetallInfo(skl, 0);
             Vector3 vec = SkillButton[i].transform.TransformPoint(new Vector3(0, 0, 0));
-            UIPanelTip.Instance.SetTip(bo, vec, s, skillid);
+            UIPanelTip.Instance.SetTip(toLeft, vec, s, skillid);
         }
         else
         {
