@@ -26,9 +26,9 @@ public class CallHandBook : MonoBehaviour {
     // Marked as owned when any package card shares the same ssId, not the exact id.
     int recordssid = DataSet.GetCard(c_id).ssId;
     for (int i = 0; i < GamePlayer.LocalPlayer.Package.cards.Count; i++) {
-      GameCard gacr = GamePlayer.LocalPlayer.Package.cards[i];
-      int gacssid = DataSet.GetCard(gacr.baseId).ssId;
-      if (gacssid==recordssid) {
+      GameCard packageCard = GamePlayer.LocalPlayer.Package.cards[i];
+      int cardssid = DataSet.GetCard(packageCard.baseId).ssId;
+      if (cardssid==recordssid) {
         gained_mark.gameObject.SetActive(true);
       }
     }

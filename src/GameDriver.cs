@@ -341,11 +341,11 @@ public class GameDriver : NetObject
         string item = GetMR().jinsheng_item;
         if (!String.IsNullOrEmpty(item))
         {
-            foreach (var itemss in item.Split(','))
+            foreach (var pair in item.Split(','))
             {
-                string[] itemss_sp = itemss.Split(':');
+                string[] idAndCount = pair.Split(':');
                 // int.Parse throws on a badly formed entry; there is no skipping.
-                items.Add(int.Parse(itemss_sp[0]));
+                items.Add(int.Parse(idAndCount[0]));
             }
         }
         return items;
@@ -361,10 +361,10 @@ public class GameDriver : NetObject
         string item = GetMR().jinsheng_item;
         if (!String.IsNullOrEmpty(item))
         {
-            foreach (var itemss in item.Split(','))
+            foreach (var pair in item.Split(','))
             {
-                string[] itemss_sp = itemss.Split(':');
-                items.Add(int.Parse(itemss_sp[1]));
+                string[] idAndCount = pair.Split(':');
+                items.Add(int.Parse(idAndCount[1]));
             }
         }
         return items;

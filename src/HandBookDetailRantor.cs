@@ -6,20 +6,20 @@ using UnityEngine;
 /// </summary>
 public class HandBookDetailRantor : MonoBehaviour {
 
-	private GameObject	Mapprefab;
+	private GameObject	actorRoot;
 	public float			rotateSpeed = 60f;
 
 	// Use this for initialization
 	void	Start () {
 		// Found once at Start; if ActorRoot is missing, drags do nothing.
-		Mapprefab = GameObject.Find("ActorRoot");
+		actorRoot = GameObject.Find("ActorRoot");
 	}
 	
 	void	OnDrag( Vector2 v2 ){
-		if( Mapprefab != null ){
+		if( actorRoot != null ){
 			// The turn scales with frame time, so the same drag turns less at higher frame rates.
 			// Dragging right turns it the negative way.
-			Mapprefab.transform.Rotate( Vector3.up, -v2.x * rotateSpeed*Time.deltaTime, Space.Self );
+			actorRoot.transform.Rotate( Vector3.up, -v2.x * rotateSpeed*Time.deltaTime, Space.Self );
 		}
 	}
 

@@ -15,9 +15,9 @@ public class HandBookSkill {
 	/// go must have children named SkillName, Bubbleshow and Bubbleshow/Background; FindChild
 	/// returns null otherwise and the lookup throws.
 	/// </summary>
-	public HandBookSkill(GameObject go,int num)
+	public HandBookSkill(GameObject go,int skillId)
 	{
-		SkillId = num;
+		SkillId = skillId;
 		config_skill skilldata = DataSet.GetSkill (SkillId);
 		Transform  curTransform = go.transform;
 		SkillName = curTransform.FindChild ("SkillName").GetComponent<UILabel> ();
@@ -25,7 +25,7 @@ public class HandBookSkill {
 		BubbleshowBtn = curTransform.FindChild("Bubbleshow").gameObject;
 		// The id text is overwritten by the skill name on the next line, so only the name is ever
 		// shown.
-		SkillName.text = num.ToString();
+		SkillName.text = skillId.ToString();
 		SkillName.text = skilldata.name;
 		
 		SkillTexture.mainTexture = ResourceManager.LoadIcon(skilldata.icon);
@@ -35,10 +35,10 @@ public class HandBookSkill {
 	}
 	
 	
-	public void	Onsskill1(GameObject go,bool bo)
+	public void	Onsskill1(GameObject go,bool pressed)
 	{
 		
-		Showbubble(bo,SkillId);
+		Showbubble(pressed,SkillId);
 	}
 	
 	/// <summary>
