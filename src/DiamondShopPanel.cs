@@ -65,8 +65,8 @@ public class DiamondShopPanel : MonoBehaviour {
 	{
 		Engine.HideWaitingUI();
 		
-		GameShop.Msg_c2s_BuyItemAck a=msg.BodyToObject<GameShop.Msg_c2s_BuyItemAck>();
-		if(string.IsNullOrEmpty(a.error)){
+		GameShop.Msg_c2s_BuyItemAck ack=msg.BodyToObject<GameShop.Msg_c2s_BuyItemAck>();
+		if(string.IsNullOrEmpty(ack.error)){
 			Dictionary<string,object> item=new Dictionary<string,object>();
 			// Level band in tens, e.g. level 27 gives "20~30".
 			string level =string.Format("{0}~{1}",(GamePlayer.LocalPlayer.level/10*10),((GamePlayer.LocalPlayer.level/10)+1)*10);
@@ -79,7 +79,7 @@ public class DiamondShopPanel : MonoBehaviour {
 			PopBuyPanel.Close();
 			diamp.text = string.Format("{0}",GamePlayer.LocalPlayer.kn);
 		}else{
-			UIDialog.Open(DataSet.GetErrorString(a.error));
+			UIDialog.Open(DataSet.GetErrorString(ack.error));
 		}
 	}
 

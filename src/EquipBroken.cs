@@ -45,16 +45,15 @@ public class EquipBroken : MonoBehaviour {
 		              , Onbroken);
 	}
 	
-	public void Onbroken(string a)
+	public void Onbroken(string button)
 	{
-		if(a==DataSet.text("ui_ok"))
+		if(button==DataSet.text("ui_ok"))
 		{
 			List<int> eids=new List<int>();
 			List<int> nums=new List<int>();
 			eids.Clear();
 			nums.Clear();
 			for (int i = 0,ilen=GamePlayer.LocalPlayer.Package.items.Length; i < ilen; i++) {
-				int a1=GamePlayer.LocalPlayer.Package.items[i];
 				// Item ids are probed as i+1 for every slot of the package, so only ids from 1 to
 				// items.Length are ever sent.
 				if(eq2brokdic.ContainsKey(i+1))
@@ -80,7 +79,7 @@ public class EquipBroken : MonoBehaviour {
 			// Waiting UI stays up until OnBrokenEquipsAck hides it.
 			Client.Instance.SendMessage(GamePlayer.LocalPlayer.GetID(), (int)GamePlayer.MsgType.eMT_c2s_BreakEquip, msg);
 		}
-		else if(a==DataSet.text("ui_cancel"))
+		else if(button==DataSet.text("ui_cancel"))
 		{
 			return;
 		}
@@ -125,8 +124,8 @@ public class EquipBroken : MonoBehaviour {
 	public void OnBrokenEquipsAck(Msg msg)
 	{
 		Engine.HideWaitingUI();
-		GamePlayer.Msg_s2c_BreakEquipAck a=msg.BodyToObject<GamePlayer.Msg_s2c_BreakEquipAck>();
-		if(string.IsNullOrEmpty(a.error)){
+		GamePlayer.Msg_s2c_BreakEquipAck ack=msg.BodyToObject<GamePlayer.Msg_s2c_BreakEquipAck>();
+		if(string.IsNullOrEmpty(ack.error)){
 			// The dialog shows cangetkn, so it has to be read before the reset below.
 			UIDialog.Open( string.Format(DataSet.text("ui_broken_success_get_1"),cangetkn));
 			diamp.text=string.Format("{0}",GamePlayer.LocalPlayer.kn);
@@ -136,7 +135,7 @@ public class EquipBroken : MonoBehaviour {
 			CreateEquipBag ();
 			eq2brokdic.Clear();
 		}else{
-			UIDialog.Open(DataSet.GetErrorString(a.error));
+			UIDialog.Open(DataSet.GetErrorString(ack.error));
 		}
 	}
 

@@ -82,8 +82,8 @@ public class PopDiamBag : MonoBehaviour {
 		List<UILaboratory.IDAndNum> boxes= UILaboratory.IDN(8);
 		List<UILaboratory.IDAndNum> diams=new List<UILaboratory.IDAndNum>();
 
-		int a=boxes.Count;
-		for (int j = 0; j < a; j++) {
+		int boxCount=boxes.Count;
+		for (int j = 0; j < boxCount; j++) {
 			// Only items whose arg2 matches diamtype are listed.
 			if(DataSet.GetItem(boxes[j].id).arg2==diamtype)
 				diams.Add(boxes[j]);
@@ -98,7 +98,7 @@ public class PopDiamBag : MonoBehaviour {
 			PD.PropsInfo();
 			PropsObj.Add(PD);
 			// Scrolling is judged on the whole unfiltered list, not on the gems shown.
-			if(a<12)
+			if(boxCount<12)
 				PD.GetComponent<UIDragScrollView>().enabled=false;
 		}
 	}
@@ -106,15 +106,15 @@ public class PopDiamBag : MonoBehaviour {
 	/// <summary>
 	/// Once open, later calls return the same instance and ignore the new card and slot arguments.
 	/// </summary>
-	public static PopDiamBag Open(GameCard c,int e1,int s1,int id)
+	public static PopDiamBag Open(GameCard c,int equipSlot,int gemSlot,int id)
 	{
 		if (Instance != null)
 			return Instance;
 		
 		Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, (GameObject)Resources.Load("CrystalBagPanel")).GetComponent<PopDiamBag>();
 		Instance.card=c;
-		Instance.eqpos=e1;
-		Instance.soltpos=s1;
+		Instance.eqpos=equipSlot;
+		Instance.soltpos=gemSlot;
 		Instance.diamondid=id;
 		return Instance;
 	}
