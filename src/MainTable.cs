@@ -97,7 +97,7 @@ public class MainTable : MonoBehaviour
     
     void Start()
     {
-        PureSingleton<UiWheelsInfoAck>.instance.GetTurnInfoAck();//当进入主界面时有轮盘界面发送服务器请求
+        PureSingleton<UiWheelsInfoAck>.instance.RequestTurnInfo();//当进入主界面时有轮盘界面发送服务器请求
         Wedchong.SetActive(DataSet.world.Main_WebTopup_Btn);//Web充值按钮开关
         UIManager.Instance.UIList[37].gameObject.SetActive(false);
         TDGAAccount account = TDGAAccount.SetAccount(SDK.GetUserUnicodeID(GamePlayer.LocalPlayer));

@@ -22,7 +22,7 @@ public class UIWheelsPrizePanel : MonoBehaviour
     public UIImageButton ChaAllBtn;
     public GameObject prizepanel;//转盘位置
 
-    UISprite CouponsSptite;//抽圈图标
+    UISprite CouponsSprite;//抽圈图标
     UILabel ActimeLabel;//活动时间
 
     UiwheelsUtile wheelsUtile;
@@ -32,16 +32,16 @@ public class UIWheelsPrizePanel : MonoBehaviour
     List<int> prizeTurn = new List<int>();
     public List<int> PrizeTurn { get { return prizeTurn; } set { prizeTurn = value; } }
 
-    GameObject PopBuyCouponsoobj;
+    GameObject popBuyCoupons;
 
     void Awake()
     {
         wheelsUtile = transform.gameObject.AddComponent<UiwheelsUtile>();
-        CouponsSptite = transform.Find("Coupons/Sprite").GetComponent<UISprite>();
+        CouponsSprite = transform.Find("Coupons/Sprite").GetComponent<UISprite>();
         ActimeLabel = transform.Find("Left/ActTime/Label").GetComponent<UILabel>();
-        PopBuyCouponsoobj = transform.Find("PopBuyCoupons").gameObject;
-        PopBuyCouponsoobj.SetActive(false);
-        PopBuyCouponsoobj.AddComponent<PopBuyCoupons>();
+        popBuyCoupons = transform.Find("PopBuyCoupons").gameObject;
+        popBuyCoupons.SetActive(false);
+        popBuyCoupons.AddComponent<PopBuyCoupons>();
 
         UIEventListener.Get(backbtn.gameObject).onClick = BackBtnMet;
         UIEventListener.Get(AddCoupons.gameObject).onClick = AddCouponsMet;
@@ -50,7 +50,7 @@ public class UIWheelsPrizePanel : MonoBehaviour
     }
     void Start()
     {
-        CouponsSptite.spriteName = DataSet.GetItem(14).icon;
+        CouponsSprite.spriteName = DataSet.GetItem(14).icon;
 
         UISprite spr = GETBtn.transform.Find("Sprite").GetComponent<UISprite>();
         spr.spriteName = DataSet.GetItem(14).icon;
@@ -113,20 +113,20 @@ public class UIWheelsPrizePanel : MonoBehaviour
     //转盘抽奖回调
     public void OnTurnAck(Msg msg)
     {
-        var request = msg.BodyToObject<Msg_c2s_TurnAck>();
+        var ack = msg.BodyToObject<Msg_c2s_TurnAck>();
 
-        if (request.error == null)
+        if (ack.error == null)
         {
             // On success the light animation starts first, and the record is fetched again so the
             // counters and the claimed marks match the server. The buttons stay disabled until the
             // animation finishes and re-enables them.
-            wheelsUtile.StartIer(request.turnId);
-            PureSingleton<UiWheelsInfoAck>.instance.GetTurnInfoAck();
+            wheelsUtile.StartLights(ack.turnId);
+            PureSingleton<UiWheelsInfoAck>.instance.RequestTurnInfo();
             Engine.HideWaitingUI();
         }
         else
         {
-            UIDialog.Open(DataSet.text(request.error));
+            UIDialog.Open(DataSet.text(ack.error));
             Engine.HideWaitingUI();
             // On error no animation runs, so the buttons must be re-enabled here.
             OpenIsEnabled();
@@ -136,24 +136,24 @@ public class UIWheelsPrizePanel : MonoBehaviour
     //一键抽奖回调
     public void OnTurnAllRewardAck(Msg msg)
     {
-        var request = msg.BodyToObject<Msg_c2s_TurnAllRewardAck>();
+        var ack = msg.BodyToObject<Msg_c2s_TurnAllRewardAck>();
 
-        if (request.error == null)
+        if (ack.error == null)
         {
-            foreach (var ior in request.data)
+            foreach (var rewardId in ack.data)
             {
                 // Reward ids are 1-based while GetchoukaPic is 0-based. cardId 0 means an item
                 // prize shown with its count; otherwise a card shown with its star level.
-                if (DataSet.GetchoukaPic(ior - 1).cardId == 0)
+                if (DataSet.GetchoukaPic(rewardId - 1).cardId == 0)
                 {
-                    UIPanelGetItem.Instance.AddItem(DataSet.GetchoukaPic(ior - 1).itemId,DataSet.GetchoukaPic(ior - 1).number, true);
+                    UIPanelGetItem.Instance.AddItem(DataSet.GetchoukaPic(rewardId - 1).itemId,DataSet.GetchoukaPic(rewardId - 1).number, true);
                 }
                 else
                 {
-                    UIPanelGetItem.Instance.AddItem(DataSet.GetchoukaPic(ior - 1).cardId, DataSet.GetchoukaPic(ior - 1).star, false);
+                    UIPanelGetItem.Instance.AddItem(DataSet.GetchoukaPic(rewardId - 1).cardId, DataSet.GetchoukaPic(rewardId - 1).star, false);
                 }
             }
-            PureSingleton<UiWheelsInfoAck>.instance.GetTurnInfoAck();
+            PureSingleton<UiWheelsInfoAck>.instance.RequestTurnInfo();
             Engine.HideWaitingUI();
             // Marks that the next record reply should rebuild the wheel grid, because claiming
             // everything changes every cell at once.
@@ -163,7 +163,7 @@ public class UIWheelsPrizePanel : MonoBehaviour
         }
         else
         {
-            UIDialog.Open(DataSet.text(request.error));
+            UIDialog.Open(DataSet.text(ack.error));
             Engine.HideWaitingUI();
             PureSingleton<UiWheelsInfoAck>.instance.CriteriaTurnInfoAkc = false;
             OpenIsEnabled();
@@ -178,7 +178,7 @@ public class UIWheelsPrizePanel : MonoBehaviour
 
     public void AddCouponsMet(GameObject go)
     {
-        PopBuyCouponsoobj.SetActive(true);
+        popBuyCoupons.SetActive(true);
     }
 
     /// <summary>
@@ -189,15 +189,15 @@ public class UIWheelsPrizePanel : MonoBehaviour
     {
         Engine.ShowWaitingUI();
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (short)GameWorld.enMessage.C2S_TurnReq, null);
-        isEnabled();
+        DisableButtons();
     }
     public void ChaAllBtnMet(GameObject go)
     {
         Engine.ShowWaitingUI();
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (short)GameWorld.enMessage.C2S_TurnAllRewardReq, null);
-        isEnabled();
+        DisableButtons();
     }
-    void isEnabled()
+    void DisableButtons()
     {
         GETBtn.isEnabled = false;
         ChaAllBtn.isEnabled = false;

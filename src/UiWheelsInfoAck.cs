@@ -4,8 +4,6 @@ using static GameWorld;
 
 public class UiWheelsInfoAck : PureSingleton<UiWheelsInfoAck>
 {
-    bool boo;
-
     bool criteriaturninfoakc;
 
     //转盘抽奖记录
@@ -28,7 +26,7 @@ public class UiWheelsInfoAck : PureSingleton<UiWheelsInfoAck>
         }
     }
 
-    public void GetTurnInfoAck()
+    public void RequestTurnInfo()
     {
         Client.Instance.SendMessage(GameWorld.Instance.GetID(), (short)GameWorld.enMessage.C2S_TurnInfoReq, null);
     }
@@ -36,16 +34,16 @@ public class UiWheelsInfoAck : PureSingleton<UiWheelsInfoAck>
 
     public void OnTurnInfoAck(Msg msg)
     {
-        var request = msg.BodyToObject<Msg_c2s_TurnInfoAck>();
+        var ack = msg.BodyToObject<Msg_c2s_TurnInfoAck>();
 
         // A reply with no record changes nothing, not even the TurnOpen flag.
-        if (request.zhuanpan_reward_record == null) return;
-            TurnOpen = request.turnOpen;
+        if (ack.zhuanpan_reward_record == null) return;
+            TurnOpen = ack.turnOpen;
             prizeTurn.Clear();
 
             // Assigning a fresh list makes the Clear above have no visible effect on the stored
             // value.
-            prizeTurn = DisposeNum(request.zhuanpan_reward_record);
+            prizeTurn = DisposeNum(ack.zhuanpan_reward_record);
             if (UIWheelsPrizePanel.Instance != null)
             {
                 UIWheelsPrizePanel.Instance.RefreshNum();
@@ -69,17 +67,17 @@ public class UiWheelsInfoAck : PureSingleton<UiWheelsInfoAck>
     /// Zero entries are empty slots and are dropped, so Count equals the number of prizes won this
     /// round.
     /// </summary>
-    public List<int> DisposeNum(int[] Num)
+    public List<int> DisposeNum(int[] record)
     {
-        List<int> listita = new List<int>();
-        foreach(int value in Num)
+        List<int> prizes = new List<int>();
+        foreach(int value in record)
         {
             if (value != 0)
             {
-                listita.Add(value);
+                prizes.Add(value);
             }
         }
-        return listita;
+        return prizes;
     }
 
 

@@ -14,8 +14,8 @@ public class UiwheelsUtile : MonoBehaviour
 
     #region 是否有抽取记录 抽取过为红框框
     UIWheelsPrizePanel Uipanel;
-    List<GameObject> GameoList = new List<GameObject>();
-    Dictionary<int, GameObject> GameoDic = new Dictionary<int, GameObject>();
+    List<GameObject> cells = new List<GameObject>();
+    Dictionary<int, GameObject> cellsById = new Dictionary<int, GameObject>();
 
     List<int> TurnReward = new List<int>();
     #endregion
@@ -23,16 +23,16 @@ public class UiwheelsUtile : MonoBehaviour
     #region 后台初始化转盘
     public void BackGamoList(Transform go, UIWheelsPrizePanel ui)
     {
-        GameoList.Clear();
-        GameoDic.Clear();
+        cells.Clear();
+        cellsById.Clear();
         TurnReward.Clear();
         Uipanel = ui;
 
         // Child order under the wheel root sets each cell's config index: the n-th child is
-        // GetchoukaPic(n-1) and GameoDic key n.
-        foreach (Transform gos in go)
+        // GetchoukaPic(n-1) and cellsById key n.
+        foreach (Transform child in go)
         {
-            GameoList.Add(gos.gameObject);
+            cells.Add(child.gameObject);
         }
         RefreshPrizepanel();
     }
@@ -41,33 +41,33 @@ public class UiwheelsUtile : MonoBehaviour
     #region 刷新转盘上奖品数量
     void RefreshPrizepanel()  //刷新转盘信息
     {
-        bool istet = false;
+        bool hasRecord = false;
         TurnReward = Uipanel.PrizeTurn;
 
         // PrizeTurn is assigned from a list created in the field initializer, so this flag is true
         // on every call reached through this code.
         if (TurnReward != null)
         {
-            istet = true;
+            hasRecord = true;
 
         }
-        int num = GameoList.Count;
-        for (int told = 0; told < num; told++)
+        int num = cells.Count;
+        for (int cellIndex = 0; cellIndex < num; cellIndex++)
         {
-            config_turn turns = DataSet.GetchoukaPic(told);
-            GameObject prizeObj = GameoList[told];   //获得转盘上行走的每个格子
-            GameObject zmdeng = prizeObj.transform.FindChild("Zoumandeng").gameObject;   //碰撞脚本之外的框框
-            zmdeng.SetActive(false);   //TRUE==勾上  FALSE==关闭
+            config_turn turns = DataSet.GetchoukaPic(cellIndex);
+            GameObject prizeObj = cells[cellIndex];   //获得转盘上行走的每个格子
+            GameObject lamp = prizeObj.transform.FindChild("Zoumandeng").gameObject;   //碰撞脚本之外的框框
+            lamp.SetActive(false);   //TRUE==勾上  FALSE==关闭
             // Dictionary.Add throws on a repeated key, so the dictionary must be cleared first, as
             // BackGamoList does.
-            GameoDic.Add(told + 1, prizeObj);
-            RefreshInitPanel(turns, prizeObj, istet);
+            cellsById.Add(cellIndex + 1, prizeObj);
+            RefreshInitPanel(turns, prizeObj, hasRecord);
         }
     }
     #endregion
 
     #region 刷新转盘
-    void RefreshInitPanel(config_turn turn, GameObject go, bool bo)
+    void RefreshInitPanel(config_turn turn, GameObject go, bool hasRecord)
     {
 
         CallReward callre = go.GetComponent<CallReward>();    //获取格子脚本
@@ -104,7 +104,7 @@ public class UiwheelsUtile : MonoBehaviour
         }
 
 
-        if (bo)
+        if (hasRecord)
         {
             // A cell is marked as claimed when its config id appears in the won list.
             go.transform.FindChild("BeGet").gameObject.SetActive(TurnReward.Exists(delegate (int a) { return a == turn.id; }));   //判断格子是否被抽中
@@ -118,20 +118,20 @@ public class UiwheelsUtile : MonoBehaviour
 
     #region 开始碰撞发光特效
     //开始发光
-    public void StartIer(int id)
+    public void StartLights(int id)
     {
         // Steps run 1 to 3 full laps, then the rest of the lap from UpTurnId back to cell 0, then
         // id more. Example with 15 cells, 2 laps, UpTurnId 4, id 7: 30 + 11 + 7 = 48.
-        int num = UnityEngine.Random.Range(1, 4) * GameoDic.Count + (GameoDic.Count - UpTurnId) + id;
-        cor = StartCoroutine(ire(num, 5, id));
+        int num = UnityEngine.Random.Range(1, 4) * cellsById.Count + (cellsById.Count - UpTurnId) + id;
+        lightRoutine = StartCoroutine(RunLights(num, 5, id));
     }
     #endregion
 
     #region 特效计数
 
     int UpTurnId;
-    Coroutine cor;
-    public IEnumerator ire(int num, int quanshu, int ID)
+    Coroutine lightRoutine;
+    public IEnumerator RunLights(int num, int quanshu, int ID)
     {
         // num:特效运行次数
         // quanshu:全速运行的次数
@@ -139,20 +139,20 @@ public class UiwheelsUtile : MonoBehaviour
 
 
         int start = UpTurnId == 0 ? 1 : UpTurnId + 1;
-        for (int tet = start; num > 0; tet++, num--)
+        for (int cell = start; num > 0; cell++, num--)
         {
             //判断是否是最后一个如果是就从第一个开始   
-            if (tet == GameoDic.Count + 1)
+            if (cell == cellsById.Count + 1)
             {
-                GameoDic[GameoDic.Count].transform.FindChild("Zoumandeng").gameObject.SetActive(false); //判断这次进行的tet是否是最后一个 关闭最后一个特效
-                tet = 1;  //为最后一个时从第一个开始
+                cellsById[cellsById.Count].transform.FindChild("Zoumandeng").gameObject.SetActive(false); //判断这次进行的cell是否是最后一个 关闭最后一个特效
+                cell = 1;  //为最后一个时从第一个开始
             }
 
-            GameoDic[tet].transform.FindChild("Zoumandeng").gameObject.SetActive(true);   //打开tet对应的转盘
-            if (tet != 1)   //判断是不是第一个如果是第一个则不关闭最后一个
+            cellsById[cell].transform.FindChild("Zoumandeng").gameObject.SetActive(true);   //打开cell对应的转盘
+            if (cell != 1)   //判断是不是第一个如果是第一个则不关闭最后一个
             {
 
-                GameoDic[tet - 1].transform.FindChild("Zoumandeng").gameObject.SetActive(false);  //从第tet-1个开始关闭给打开的进行覆盖
+                cellsById[cell - 1].transform.FindChild("Zoumandeng").gameObject.SetActive(false);  //从第cell-1个开始关闭给打开的进行覆盖
             }
             // The last quanshu steps run slow, 0.4 s each, against 0.08 s before that, so the
             // wheel appears to slow down.
@@ -175,10 +175,10 @@ public class UiwheelsUtile : MonoBehaviour
         {
             UIPanelGetItem.Instance.AddItem(DataSet.GetchoukaPic(ID - 1).cardId, DataSet.GetchoukaPic(ID - 1).star, false);
         }
-        GameoDic[ID].transform.FindChild("BeGet").gameObject.SetActive(true);  //开启红色对勾
+        cellsById[ID].transform.FindChild("BeGet").gameObject.SetActive(true);  //开启红色对勾
         // Stores the stop cell for the next spin's starting point and step count.
         UpTurnId = ID;
-        StopCoroutine(cor);
+        StopCoroutine(lightRoutine);
         Uipanel.OpenIsEnabled();
     }
 
