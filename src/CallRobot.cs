@@ -96,23 +96,23 @@ public class CallRobot : MonoBehaviour {
 
 	public void newequiptips(GameCard c){
 		// Level of the equipped piece in each of the four slots, or 0 when the slot is empty.
-		int[] atyle =new int[4];
+		int[] equipLevel =new int[4];
 		if(c.GetEquipID(0)!=0)
-			atyle[0]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(0)).arg1).level;
+			equipLevel[0]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(0)).arg1).level;
 		else
-			atyle[0]=0;
+			equipLevel[0]=0;
 		if(c.GetEquipID(1)!=0)
-			atyle[1]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(1)).arg1).level;
+			equipLevel[1]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(1)).arg1).level;
 		else
-			atyle[1]=0;
+			equipLevel[1]=0;
 		if(c.GetEquipID(2)!=0)
-			atyle[2]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(2)).arg1).level;
+			equipLevel[2]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(2)).arg1).level;
 		else
-			atyle[2]=0;
+			equipLevel[2]=0;
 		if(c.GetEquipID(3)!=0)
-			atyle[3]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(3)).arg1).level;
+			equipLevel[3]=DataSet.GetEquip(DataSet.GetItem(c.GetEquipID(3)).arg1).level;
 		else
-			atyle[3]=0;
+			equipLevel[3]=0;
 		for (int t = 0; t < 4; t++) {
 			string typestr=RobotEquipPanel.EquipStr(t);
 			List<int> eids=PopPanel.CardPartEquipmentsForTips(c,typestr);
@@ -121,7 +121,7 @@ public class CallRobot : MonoBehaviour {
 				int elevel=DataSet.GetEquip(DataSet.GetItem(eids[qe]).arg1).level;
 				// Tip only for a spare piece the card's level allows that is higher level than the
 				// one equipped.
-				if(elevel<=c.level() && elevel>atyle[t])
+				if(elevel<=c.level() && elevel>equipLevel[t])
 				{
 					havenewtips=true;
 					break;

@@ -154,14 +154,14 @@ public class UIDiamondSystemPanel : MonoBehaviour
         }
     }
     
-    private void Destroycsiobj()
+    private void DestroyRobotList()
     {
         if (crobj.Count != 0)
         {
             for (int i = 0; i < crobj.Count; i++)
             {
-                CallRobot csifb = crobj[i];
-                Destroy(csifb.gameObject);
+                CallRobot item = crobj[i];
+                Destroy(item.gameObject);
             }
             crobj.Clear();
         }
@@ -169,7 +169,7 @@ public class UIDiamondSystemPanel : MonoBehaviour
 
     public void CreateRobotList()
     {
-        Destroycsiobj();
+        DestroyRobotList();
         int count = GamePlayer.LocalPlayer.Package.cards.Count;
         for (int i = 0; i < count; i++)
         {

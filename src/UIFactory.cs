@@ -434,8 +434,8 @@ public class UIFactory : MonoBehaviour
     {
         // This assumes stars holds at least 10 entries; fewer throws, and extras beyond 10 are
         // left as they are.
-        int AllAate = 10;
-        for (int j = 0; j < AllAate; j++)
+        int starCount = 10;
+        for (int j = 0; j < starCount; j++)
         {
             stars[j].SetActive(false);
         }
@@ -637,13 +637,13 @@ public class UIFactory : MonoBehaviour
         image2.mainTexture = null;
         fightnum.number = 0;
     }
-    public void AddAttributeChanged(string lableText)
+    public void AddAttributeChanged(string labelText)
     {
         UILabel item = NGUITools.AddChild(attribute_changed_root.gameObject, attribute_changed_label_prefab.gameObject).GetComponent<UILabel>();
         // The label starts almost invisible until its delayed tweens begin. TweenAlpha then takes
         // it from 1 to 0.
         item.alpha = 0.01f;
-        item.text = "[00ff00]" + lableText;
+        item.text = "[00ff00]" + labelText;
         TweenPosition tp = item.gameObject.AddComponent<TweenPosition>();
         tp.duration = 1.0f;
         tp.from = Vector3.zero;

@@ -282,10 +282,10 @@ public class UILaboratory : MonoBehaviour {
 		{
 			show.Add(tmp2[x]);
 		}
-		int zx = tmp.Count;
+		int count = tmp.Count;
 		bool con = false;
 		// Adds the rest, skipping ids already added so no item shows twice.
-		for(int i = 0; i < zx; i++)
+		for(int i = 0; i < count; i++)
 		{
 			foreach(IDAndNum item in tmp2)
 			{
@@ -424,7 +424,7 @@ public class UILaboratory : MonoBehaviour {
 			{
 				int num = GamePlayer.LocalPlayer.Package.items[i];
 				int type_ = DataSet.GetItem(i+1).type;
-				if(num != 0 && type_ == 1)
+				if(num != 0 && type_ == (int)ItemType.eIT_Equip)
 				{
 					IDAndNum a = new IDAndNum();
 					a.id = i + 1;
@@ -715,9 +715,9 @@ public class UILaboratory : MonoBehaviour {
 		_canequiporrobot.Clear();
 		_canequiporrobot = IDN(6);
 		// Assumes PropsObj holds one entry per mainshowlist element in the same order.
-		for (int i = mainshowlist.Count, _i = 0; _i < i; _i++)
+		for (int count = mainshowlist.Count, i = 0; i < count; i++)
 		{
-			CallProps _calls = PropsObj[_i] as CallProps;
+			CallProps _calls = PropsObj[i] as CallProps;
 			_calls.PropsInfo();
 			_calls.canmark.gameObject.SetActive(false);
 
