@@ -46,9 +46,7 @@ public class GainCardPanel : MonoBehaviour {
         
 		// Above 1,000,000 gold is shown in units of ten thousand; e.g. 2,345,678 is formatted as
 		// 234.
-		string text =  GamePlayer.LocalPlayer.gold <= 1000000 ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), (GamePlayer.LocalPlayer.gold / 10000));
-
-		gold.text = text;
+		gold.text = GamePlayer.LocalPlayer.gold <= 1000000 ? GamePlayer.LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"), (GamePlayer.LocalPlayer.gold / 10000));
 
 		diamond.text = GamePlayer.LocalPlayer.diamond.ToString();
       

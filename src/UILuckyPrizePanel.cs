@@ -52,10 +52,10 @@ public class UILuckyPrizePanel : MonoBehaviour {
     public void OnGetLuckyChouJiangInfoAck(Msg msg)
     {
         Engine.HideWaitingUI();
-        GameWorld.Msg_s2c_GetLuckyChouJiangInfoAck tmp = msg.BodyToObject<GameWorld.Msg_s2c_GetLuckyChouJiangInfoAck>();
-        if (string.IsNullOrEmpty(tmp.error))
+        GameWorld.Msg_s2c_GetLuckyChouJiangInfoAck ack = msg.BodyToObject<GameWorld.Msg_s2c_GetLuckyChouJiangInfoAck>();
+        if (string.IsNullOrEmpty(ack.error))
         {
-            superegg_diamond.text = string.Format("{0}", tmp.storeDiamond);
+            superegg_diamond.text = string.Format("{0}", ack.storeDiamond);
             // Half-price pulls left today = the daily limit minus the half-price pulls already
             // used today.
             halfbuycount.text = string.Format(DataSet.text("ui_half_count_1"), DataSet.world.choujiang_max_half_diamond_count - LocalPlayer.onsale_choujiang_count_today);
@@ -65,11 +65,11 @@ public class UILuckyPrizePanel : MonoBehaviour {
             UpdateMoney();
 
             luckierlogs.text = string.Empty;
-            if (tmp.Luckiers_logs != null)
+            if (ack.Luckiers_logs != null)
             {
-                for (int i = 0; i < tmp.Luckiers_logs.Count; i++)
+                for (int i = 0; i < ack.Luckiers_logs.Count; i++)
                 {
-                    luckierlogs.text += tmp.Luckiers_logs[i] + "\n";
+                    luckierlogs.text += ack.Luckiers_logs[i] + "\n";
                     // The collider is resized after each line so the grown label still catches
                     // drag input.
                     luckierlogs.GetComponent<UIWidget>().ResizeCollider();
@@ -78,7 +78,7 @@ public class UILuckyPrizePanel : MonoBehaviour {
         }
         else
         {
-            UIDialog.Open(DataSet.GetErrorString(tmp.error));
+            UIDialog.Open(DataSet.GetErrorString(ack.error));
         }
     }
 
@@ -168,8 +168,7 @@ public class UILuckyPrizePanel : MonoBehaviour {
 
     public void UpdateMoney()
     {
-        string goldtemp = LocalPlayer.gold <= 1000000 ? LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"),LocalPlayer.gold / 10000);
-        gold.text = goldtemp;
+        gold.text = LocalPlayer.gold <= 1000000 ? LocalPlayer.gold.ToString() : string.Format(DataSet.text("ui_money_w_1"),LocalPlayer.gold / 10000);
         diamond.text = LocalPlayer.diamond.ToString();
     }
 
@@ -207,23 +206,23 @@ public class UILuckyPrizePanel : MonoBehaviour {
     public void GetSelfChouJiangLogsAck(Msg msg)
     {
         Engine.HideWaitingUI();
-        Msg_s2c_GetSelfChouJiangLogsAck tmp = msg.BodyToObject<Msg_s2c_GetSelfChouJiangLogsAck>();
-        if (string.IsNullOrEmpty(tmp.error))
+        Msg_s2c_GetSelfChouJiangLogsAck ack = msg.BodyToObject<Msg_s2c_GetSelfChouJiangLogsAck>();
+        if (string.IsNullOrEmpty(ack.error))
         {
             mylogspanel.gameObject.SetActive(true);
             mylogspanel.logs.text = string.Empty;
             // Springs the log list back to its top before it is filled.
             NGUITools.AddMissingComponent<SpringPanel>(mylogspanel.transform.Find("Panel").gameObject).target = new Vector3(0, -30, 0);
             NGUITools.AddMissingComponent<SpringPanel>(mylogspanel.transform.Find("Panel").gameObject).enabled = true;
-            for (int i = 0; i < tmp.player_choujiang_logs.Count; i ++)
+            for (int i = 0; i < ack.player_choujiang_logs.Count; i ++)
             {
-                mylogspanel.logs.text += tmp.player_choujiang_logs[i] + "\n";
+                mylogspanel.logs.text += ack.player_choujiang_logs[i] + "\n";
                 mylogspanel.logs.GetComponent<UIWidget>().ResizeCollider();
             }
         }
         else
         {
-            UIDialog.Open(DataSet.GetErrorString(tmp.error));
+            UIDialog.Open(DataSet.GetErrorString(ack.error));
         }
     }
 
