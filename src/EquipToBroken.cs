@@ -18,7 +18,7 @@ public class EquipToBroken : MonoBehaviour {
 
 	float alltime;
 	float time;
-	bool cld=false;
+	bool held=false;
 	float speed=0.1f;
 
 	// Use this for initialization
@@ -28,7 +28,7 @@ public class EquipToBroken : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(cld)
+		if(held)
 		{
 			alltime+=Time.deltaTime;
 			time+=Time.deltaTime;
@@ -119,12 +119,12 @@ public class EquipToBroken : MonoBehaviour {
 	void OnPress(bool p)
 	{
 		if (p) {
-			cld=true;
+			held=true;
 		}
 		else
 		{
 			EquipBroken.Instance.wouldgetdiamp.text=string.Format(DataSet.text("ui_can_get_kn_1"),EquipBroken.Instance.cangetkn);
-			cld=false;
+			held=false;
 			time=0;
 			alltime=0;
 			speed=0.1f;

@@ -312,8 +312,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.maxhpPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.maxhpPlus;
                     }
                 }
             }
@@ -365,8 +365,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.enPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.enPlus;
                     }
                 }
             }
@@ -413,8 +413,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.movement;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.movement;
                     }
                 }
             }
@@ -454,8 +454,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.atkPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.atkPlus;
                     }
                 }
             }
@@ -502,8 +502,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.pdefPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.pdefPlus;
                     }
                 }
             }
@@ -547,8 +547,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.mdefPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.mdefPlus;
                     }
                 }
             }
@@ -594,8 +594,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.hitPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.hitPlus;
                     }
                 }
             }
@@ -641,8 +641,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.criticalPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.criticalPlus;
                     }
                 }
             }
@@ -688,8 +688,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.evaPlus;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.evaPlus;
                     }
                 }
             }
@@ -729,8 +729,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.hp_recover;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.hp_recover;
                     }
                 }
             }
@@ -751,8 +751,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.en_recover;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.en_recover;
                     }
                 }
             }
@@ -773,8 +773,8 @@ public class GameCard : NetObject,IBattler
                 {
                     if (slots[i].diamonds[j] != 0)
                     {
-                        config_equip diamondAddNumber = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
-                        r += diamondAddNumber.rage_recover;
+                        config_equip gem = DataSet.GetEquip(DataSet.GetItem(slots[i].diamonds[j]).arg1);
+                        r += gem.rage_recover;
                     }
                 }
             }
