@@ -5,7 +5,7 @@ using UnityEngine;
 /// Instance.
 /// </summary>
 public class ItemMixPanel : MonoBehaviour {
-    private UISlider Sliderad;   //滑动条
+    private UISlider slider;   //滑动条
     private UIImageButton closebtn; //关闭按钮
     private UIImageButton confirmbtn;  //确认按钮
     private UILabel MinCount; //最小数目
@@ -21,7 +21,7 @@ public class ItemMixPanel : MonoBehaviour {
     private static int ItemId = -1;
 	// Use this for initialization
 	void Awake () {
-        Sliderad = transform.FindChild("Slider").GetComponent<UISlider>();
+        slider = transform.FindChild("Slider").GetComponent<UISlider>();
         closebtn = transform.FindChild("CloseBtn").GetComponent<UIImageButton>();
         confirmbtn = transform.FindChild("ConfirmBtn").GetComponent<UIImageButton>();
         ConfirmLabel = confirmbtn.transform.FindChild("Label").GetComponent<UILabel>();
@@ -32,7 +32,7 @@ public class ItemMixPanel : MonoBehaviour {
 	}
     void Start()
     {
-        Sliderad.value = 0;
+        slider.value = 0;
         UIEventListener.Get(closebtn.gameObject).onClick = ClosePanel;
         UIEventListener.Get(confirmbtn.gameObject).onClick = ConFirm;
         UIEventListener.Get(AlphaMask.gameObject).onClick = maskbtn;
@@ -42,7 +42,7 @@ public class ItemMixPanel : MonoBehaviour {
             InitPanel();
             // Slider handler is attached only after InitPanel has set steps and the starting
             // value.
-            EventDelegate.Add(Sliderad.onChange, Onslider);
+            EventDelegate.Add(slider.onChange, Onslider);
             // The count follows the starting value too, so a confirm without moving the slider
             // compounds one (or the only one).
             Onslider();
@@ -59,7 +59,7 @@ public class ItemMixPanel : MonoBehaviour {
     {
         // Maps the slider position to a count; anything below the maximum rounds up, so with max 5
         // and value 0.5 Num is 2.5 and the count becomes 3, and value 0 gives 1.
-        float Num = UILaboratory.GetItemComCount(ItemId) * (Sliderad.value / 1f);
+        float Num = UILaboratory.GetItemComCount(ItemId) * (slider.value / 1f);
 
         itemNum = (Mathf.FloorToInt(Num) == (UILaboratory.GetItemComCount(ItemId)))? Mathf.FloorToInt(Num) : (Mathf.FloorToInt(Num) +1);
         ConfirmLabel.text = string.Format(DataSet.text("UI_合成{0}个"), itemNum);
@@ -109,12 +109,12 @@ public class ItemMixPanel : MonoBehaviour {
                 return;
             }
             else if(MaxCount == 1)
-                Sliderad.value = 1;
+                slider.value = 1;
             else
-            Sliderad.value = 0;  //合成1个
+            slider.value = 0;  //合成1个
             maxCount.text = MaxCount.ToString() ;
             // One step per possible count, so the slider snaps to whole items.
-            Sliderad.numberOfSteps = UILaboratory.GetItemComCount(ItemId);
+            slider.numberOfSteps = UILaboratory.GetItemComCount(ItemId);
         }
         
     }

@@ -31,8 +31,8 @@ public class UIDiverBreakThroughPanel : MonoBehaviour
         // Child widgets are looked up in Awake so they exist before Start fills them in.
         DiverSkill1.InitDiverBreakSkill(DiverSkill1.gameObject,true);
         DiverSkill2.InitDiverBreakSkill(DiverSkill2.gameObject, false);
-        // The pilot must be set in DiverBreakGameDriver.Game before this panel is created.
-        driver = DiverBreakGameDriver.Game;
+        // The pilot must be set in DiverBreakGameDriver.Pilot before this panel is created.
+        driver = DiverBreakGameDriver.Pilot;
         GameCard gacard = ObjectManager.Find<GameCard>(driver.BreakThroughId());
         NeedItem.transform.Find("ItemIcon").GetComponent<UITexture>().mainTexture = ResourceManager.LoadIcon(DataSet.GetItem(driver.BreakThroughItemId()).icon);
         NeedItem.transform.Find("Label").GetComponent<UILabel>().text = driver.BreakThroughItemNum().ToString();

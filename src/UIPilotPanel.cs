@@ -112,7 +112,7 @@ public class UIPilotPanel : MonoBehaviour {
 
     void OnBreak(GameObject go)
     {
-        DiverBreakGameDriver.Game = pilot;
+        DiverBreakGameDriver.Pilot = pilot;
         UIDiverBreakThroughPanel.Open();
     }
 
