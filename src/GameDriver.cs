@@ -111,7 +111,7 @@ public class GameDriver : NetObject
 
     public override int GetClassType()
     {
-        return 53;
+        return ClassType.GameDriver;
     }
 
     public config_military_rank GetMR()
@@ -127,17 +127,17 @@ public class GameDriver : NetObject
         return DataSet.GetDriver(id).name;
     }
 
-    public int TroughId()
+    public int BreakThroughId()
     {
         return DataSet.GetDriver(id).tupoId;
     }
 
-    public int TroughItemId()
+    public int BreakThroughItemId()
     {
         return DataSet.GetDriver(id).tupoItem;
     }
 
-    public int TroughItemNum()
+    public int BreakThroughItemNum()
     {
         return DataSet.GetDriver(id).tupoItemNum;
     }
@@ -206,11 +206,11 @@ public class GameDriver : NetObject
         // id must be set first; both skills are built from this driver's config row.
         this.id = id;
         //create skill
-        _skill1 =(Skill) ObjectManager.CreateGameObject(46);
+        _skill1 =(Skill) ObjectManager.CreateGameObject(ClassType.Skill);
         // The third argument is true only when the config's hd1 is 0; both skills start at level
         // 1.
         _skill1.InitCreate(DataSet.GetDriver(id).skill1, 1, DataSet.GetDriver(id).hd1==0);
-        _skill2 = (Skill)ObjectManager.CreateGameObject(46);
+        _skill2 = (Skill)ObjectManager.CreateGameObject(ClassType.Skill);
         _skill2.InitCreate(DataSet.GetDriver(id).skill2, 1, DataSet.GetDriver(id).hd2==0);
     }
 
@@ -341,11 +341,11 @@ public class GameDriver : NetObject
         string item = GetMR().jinsheng_item;
         if (!String.IsNullOrEmpty(item))
         {
-            foreach (var itemss in item.Split(','))
+            foreach (var pair in item.Split(','))
             {
-                string[] itemss_sp = itemss.Split(':');
+                string[] idAndCount = pair.Split(':');
                 // int.Parse throws on a badly formed entry; there is no skipping.
-                items.Add(int.Parse(itemss_sp[0]));
+                items.Add(int.Parse(idAndCount[0]));
             }
         }
         return items;
@@ -361,10 +361,10 @@ public class GameDriver : NetObject
         string item = GetMR().jinsheng_item;
         if (!String.IsNullOrEmpty(item))
         {
-            foreach (var itemss in item.Split(','))
+            foreach (var pair in item.Split(','))
             {
-                string[] itemss_sp = itemss.Split(':');
-                items.Add(int.Parse(itemss_sp[1]));
+                string[] idAndCount = pair.Split(':');
+                items.Add(int.Parse(idAndCount[1]));
             }
         }
         return items;

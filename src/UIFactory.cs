@@ -213,7 +213,7 @@ public class UIFactory : MonoBehaviour
         {
             iTween.ShakeScale(sp.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
-        if (movementStr.ToString() != step.text)
+        if (movementStr != step.text)
         {
             iTween.ShakeScale(step.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
@@ -225,7 +225,7 @@ public class UIFactory : MonoBehaviour
         {
             iTween.ShakeScale(def2.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
-        if (evaStr.ToString() != eva.text)
+        if (evaStr != eva.text)
         {
             iTween.ShakeScale(eva.gameObject, iTween.Hash("amount", new Vector3(1.2f, 1.2f, 0), "islocal", true, "time", 0.3f, "delay", 0.1f));
         }
@@ -297,7 +297,7 @@ public class UIFactory : MonoBehaviour
             // Only Onleft handles this case, because moving right onto 5 needs no scroll.
             if (currentcardindex==5)
             {
-                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(0f, (float)(-25), 0f);
+                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(0f, -25, 0f);
                 NGUITools.AddMissingComponent<SpringPanel>(Grid).enabled = true;
             }
             if (currentcardindex>5)
@@ -306,7 +306,7 @@ public class UIFactory : MonoBehaviour
                 // The 110 step matches the icon spacing in UpdateRobotList, so each index past 5
                 // shifts the grid one icon left. Example: index 8 gives Runrobotcount 3 and x =
                 // -330.
-                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), (float)(-25), 0f);
+                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), -25, 0f);
                 NGUITools.AddMissingComponent<SpringPanel>(Grid).enabled = true;
             }
 
@@ -345,7 +345,7 @@ public class UIFactory : MonoBehaviour
             if (currentcardindex > 5)
             {
                 int Runrobotcount = currentcardindex - 5;
-                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), (float)(-25), 0f);
+                NGUITools.AddMissingComponent<SpringPanel>(Grid).target = new Vector3(110 * (-Runrobotcount), -25, 0f);
                 NGUITools.AddMissingComponent<SpringPanel>(Grid).enabled = true;
             }
 
@@ -434,8 +434,8 @@ public class UIFactory : MonoBehaviour
     {
         // This assumes stars holds at least 10 entries; fewer throws, and extras beyond 10 are
         // left as they are.
-        int AllAate = 10;
-        for (int j = 0; j < AllAate; j++)
+        int starCount = 10;
+        for (int j = 0; j < starCount; j++)
         {
             stars[j].SetActive(false);
         }
@@ -471,7 +471,7 @@ public class UIFactory : MonoBehaviour
         GameMapFactory map = GameMap.Instance as GameMapFactory;
         // A fresh character is created from the card and handed to the factory map on every card
         // change.
-        GameCharactor charactor = ObjectManager.CreateGameObject(8) as GameCharactor;
+        GameCharactor charactor = ObjectManager.CreateGameObject(ClassType.GameCharactor) as GameCharactor;
         charactor.hide_group = true;
         charactor.InitCreate(card, map.GetGroup(1));
         charactor.map = map;
@@ -637,13 +637,13 @@ public class UIFactory : MonoBehaviour
         image2.mainTexture = null;
         fightnum.number = 0;
     }
-    public void AddAttributeChanged(string lableText)
+    public void AddAttributeChanged(string labelText)
     {
         UILabel item = NGUITools.AddChild(attribute_changed_root.gameObject, attribute_changed_label_prefab.gameObject).GetComponent<UILabel>();
         // The label starts almost invisible until its delayed tweens begin. TweenAlpha then takes
         // it from 1 to 0.
         item.alpha = 0.01f;
-        item.text = "[00ff00]" + lableText;
+        item.text = "[00ff00]" + labelText;
         TweenPosition tp = item.gameObject.AddComponent<TweenPosition>();
         tp.duration = 1.0f;
         tp.from = Vector3.zero;
