@@ -17,7 +17,7 @@ public class GameArenaLog : NetObject
 
     public override int GetClassType()
     {
-        return (int)ClassType.ClassType_GameArenaLog;
+        return ClassType.ClassType_GameArenaLog;
     }
 
     public override void OnDestroy()

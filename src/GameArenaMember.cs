@@ -107,7 +107,7 @@ public class GameArenaMember : NetObject
 
     override public int GetClassType()
     {
-        return (int)ClassType.ClassType_GameArenaMember;
+        return ClassType.ClassType_GameArenaMember;
     }
 
     /// <summary>

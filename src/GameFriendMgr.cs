@@ -144,7 +144,7 @@ public class GameFriendMgr : NetObject
 
     public override int GetClassType()
     {
-        return 52;
+        return ClassType.GameFriendMgr;
     }
 
     public int max_friends()

@@ -35,7 +35,7 @@ public class GameGroup : NetObject
 
     public override int GetClassType()
     {
-        return 29;
+        return ClassType.GameGroup;
     }
 
     public GameGroup()

@@ -22,7 +22,7 @@ public class GameGroupMember : NetObject
     
 	public override int GetClassType ()
 	{
-        return 30;
+        return ClassType.GameGroupMember;
 	}
 	
     public override void OnSerialize (bool load, Serialize s, Document.SNode node)

@@ -46,7 +46,7 @@ public class GameMail : NetObject
     
     public override int GetClassType()
     {
-        return 17;
+        return ClassType.GameMail;
     }
     
 	public override void OnSerialize (bool load, Serialize s, Document.SNode node)

@@ -54,7 +54,7 @@ public class GameMailBox : NetObject
 	
     public override int GetClassType()
     {
-        return 18;
+        return ClassType.GameMailBox;
     }
 
 	public override void OnSerialize (bool load, Serialize s, Document.SNode node)
