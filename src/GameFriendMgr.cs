@@ -151,13 +151,13 @@ public class GameFriendMgr : NetObject
     {
         return DataSet.world.player_max_friends;
     }
-    public override void OnSerialize(bool load, Serialize owner, Document.SNode node)
+    public override void OnSerialize(bool load, Serialize s, Document.SNode node)
     {
         if (load)
         {
             // Owner's link must resolve on load, or the next line throws; it also hooks this
             // manager into the player.
-            Owner = (GamePlayer)owner.ResolveLinkID(node.get("Owner", (long)0));
+            Owner = (GamePlayer)s.ResolveLinkID(node.get("Owner", (long)0));
             Owner.Friend = this;
             // Every load asks the server for all four lists; the replies replace the lists
             // wholesale in ProcessNetMessage.
@@ -174,7 +174,7 @@ public class GameFriendMgr : NetObject
         else
         {
             // Only the owner link is saved; the lists are always fetched again from the server.
-            node.put("Owner", owner.SaveLinkID(Owner));
+            node.put("Owner", s.SaveLinkID(Owner));
         }
     }
 

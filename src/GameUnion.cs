@@ -84,7 +84,7 @@ public class GameUnion : NetObject {
             return null;
         }
      
-		  public override void OnSerialize(bool load, Serialize owner, Document.SNode node)
+		  public override void OnSerialize(bool load, Serialize s, Document.SNode node)
         {
             if (load)
             {
@@ -101,11 +101,11 @@ public class GameUnion : NetObject {
 
                 // Logs are stored as link IDs; the list is rebuilt from scratch on each load, and
                 // an ID that does not resolve to a GameArenaLog adds a null entry.
-                long[] tmps = node.get("logs", new long[0]);
+                long[] logIds = node.get("logs", new long[0]);
                 logs.Clear();
-                for (int i = 0; i < tmps.Length; ++i)
+                for (int i = 0; i < logIds.Length; ++i)
                 { 
-                  logs.Add(owner.ResolveLinkID(tmps[i]) as GameArenaLog);
+                  logs.Add(s.ResolveLinkID(logIds[i]) as GameArenaLog);
                 }
                 // Loading also reclaims the static Instance for this object.
                 Instance = this;
@@ -122,12 +122,12 @@ public class GameUnion : NetObject {
                 node.put("gold", gold);
 
                 // Log IDs are written in list order, so the order survives a save and reload.
-                long[] tmps = new long[logs.Count];
-                for (int i = 0; i < tmps.Length; ++i)
+                long[] logIds = new long[logs.Count];
+                for (int i = 0; i < logIds.Length; ++i)
                 {
-                    tmps[i]=owner.SaveLinkID(logs[i]);
+                    logIds[i]=s.SaveLinkID(logs[i]);
                 }
-                node.put("logs",tmps);
+                node.put("logs",logIds);
                 
             }
         }	
