@@ -9,7 +9,7 @@ public class PopNameClickBtns: MonoBehaviour
     public UIImageButton addfriend;
     public GameObject go;
     public UILabel playername;
-    string name = string.Empty;
+    string targetName = string.Empty;
     long playerid;
     
 
@@ -19,8 +19,8 @@ public class PopNameClickBtns: MonoBehaviour
         UIEventListener.Get(personaltalk.gameObject).onClick = OnPersonalTalk;
         UIEventListener.Get(addfriend.gameObject).onClick = OnAddFriend;
         UIEventListener.Get(go.gameObject).onClick = OnScreenClick;
-        // Runs after Open has set name and playerid, since Start comes on a later frame.
-        playername.text = string.Format( DataSet.text("ui_player_1"), name);
+        // Runs after Open has set targetName and playerid, since Start comes on a later frame.
+        playername.text = string.Format( DataSet.text("ui_player_1"), targetName);
     }
 
     void Update()
@@ -29,11 +29,11 @@ public class PopNameClickBtns: MonoBehaviour
 
     void OnPersonalTalk(GameObject go)
     {
-        // Close runs first; the name field is still readable because the object is only destroyed
+        // Close runs first; the target's name is still readable because the object is only destroyed
         // at frame end.
         Close();
         PopCommunicationPanel.state = 0;
-        PopCommunicationPanel.playername = name;
+        PopCommunicationPanel.playername = targetName;
         MainTable.Instance.personalopenstate();
         
     }
@@ -66,7 +66,7 @@ public class PopNameClickBtns: MonoBehaviour
         }
         Instance = NGUITools.AddChild(UIManager.Instance.Root.gameObject, 
             Resources.Load("PopNameClickBtns") as GameObject).GetComponent<PopNameClickBtns>();
-        Instance.name = name;
+        Instance.targetName = name;
         Instance.playerid = playerid;
         return Instance;
     }
