@@ -48,11 +48,11 @@ public class CallCommunity : MonoBehaviour
     public void OnShowvideo(GameObject go)
     {
         // Sends the link arguments of the chat message this line was built from.
-        GameWorld.Msg_c2s_ClickLink msg1 = new GameWorld.Msg_c2s_ClickLink();
-        msg1.link_type = msg.link_type;
-        msg1.arg1 = msg.arg1;
-        msg1.arg2 = msg.arg2;
-        msg1.arg3 = msg.arg3;
-        Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MessageID.c2s_ClickLink, msg1);
+        GameWorld.Msg_c2s_ClickLink clickMsg = new GameWorld.Msg_c2s_ClickLink();
+        clickMsg.link_type = msg.link_type;
+        clickMsg.arg1 = msg.arg1;
+        clickMsg.arg2 = msg.arg2;
+        clickMsg.arg3 = msg.arg3;
+        Client.Instance.SendMessage(GameWorld.Instance.GetID(), (int)GameWorld.MessageID.c2s_ClickLink, clickMsg);
     }
 }

@@ -35,7 +35,7 @@ public class CallUnionrobot : MonoBehaviour {
 	
 	}
 
-	public void UnionRobotInfo(CardInfo info, string s){
+	public void UnionRobotInfo(CardInfo info, string ownerName){
 
 
 
@@ -55,7 +55,7 @@ public class CallUnionrobot : MonoBehaviour {
 		
 		stars[info.star - 1].SetActive(true);
 
-		this.fromplayer.text = string.Format("{0}", s );
+		this.fromplayer.text = string.Format("{0}", ownerName );
 
 
 		this.needmoney.text = string.Format("{0}", guyonggold );
