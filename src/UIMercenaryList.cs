@@ -56,7 +56,7 @@ public class UIMercenaryList : MonoBehaviour {
 
 
 			// Below level 2, a member sees only their own mercenaries.
-			if(UIUnion.Instance.LocalMember.level < 2 && mcs[i].owner.pi.id != GamePlayer.LocalPlayer.GetID())
+			if(UIUnion.Instance.LocalMember.level < (int)GameUnion.LevelType.Colonel && mcs[i].owner.pi.id != GamePlayer.LocalPlayer.GetID())
 			{
 				continue;
 			}
