@@ -260,7 +260,7 @@ public class PopChoiceDifficultyPanel : MonoBehaviour
     public void OnBack(GameObject go)
     {
         this.gameObject.SetActive(false);
-        // Clearing here keeps the next ThInfo from reading stale unlock levels at indices 0..3.
+        // Clearing here keeps the next DifficultyInfo from reading stale unlock levels at indices 0..3.
         inbattlelv.Clear();
     }
 
